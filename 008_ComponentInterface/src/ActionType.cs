@@ -1,0 +1,14 @@
+namespace ComponentInterface
+{
+
+
+    /// <summary>
+    /// Unknown is zero, so an unset field reads as Unknown.
+    /// </summary>
+    public enum ActionType
+    {
+        Unknown,
+        Opened,
+        Closed
+    }
+}

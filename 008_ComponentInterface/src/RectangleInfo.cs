@@ -1,0 +1,91 @@
+using System.Xml;
+using System.Windows;
+
+namespace ComponentInterface
+{
+    /// <summary>
+    /// 矩形对象
+    /// </summary>
+    public class RectangleInfo : HotsoptInfo
+    {
+        public int Top = 0;
+        public int Left = 0;
+        public int Width = 0;
+        public int Height = 0;
+
+        public RectangleInfo(BookPageInfo bookInfo)
+            : base(bookInfo)
+        {
+        }
+        public RectangleInfo(RectangleInfo info)
+            : base(info)
+        {
+        }
+        /// <summary>
+        /// 解析XML
+        /// </summary>
+        /// <param name="node"></param>
+        /// <returns></returns>
+        public override bool Parse(XmlElement node)
+        {
+            if (node == null)
+            {
+                return false;
+            }
+            if (!base.Parse(node))
+            {
+                return false;
+            }
+            // A missing coordinate parses to -1. Rect rejects a negative width or height, so Bound
+            // and ToXML throw for a rectangle with no Width or Height.
+            this.Width = ParseInt(node.GetAttribute("Width"));
+            this.Height = ParseInt(node.GetAttribute("Height"));
+            this.Left = ParseInt(node.GetAttribute("Canvas.Left"));
+            this.Top = ParseInt(node.GetAttribute("Canvas.Top"));
+            return true;
+        }
+
+        /// <summary>
+        /// 边界矩形
+        /// </summary>
+        public override Rect Bound
+        {
+            set
+            {
+                // The int cast truncates toward zero, so a width of 10.7 is stored as 10.
+                Width = (int)value.Width;
+                Height = (int)value.Height;
+                Left = (int)value.X;
+                Top = (int)value.Y;
+            }
+            get
+            {
+                return new Rect(Left, Top, Width, Height);
+            }
+        }
+        public override HotsoptInfo clone()
+        {
+            RectangleInfo info = new RectangleInfo(this);
+            // The coordinates are fields of this class and the base copy constructor does not copy
+            // them, so Bound is copied here.
+            info.Bound = this.Bound;
+            return info;
+        }
+        public override string ToXML()
+        {
+            string s =
+                string.Format("<Rectangle Width=\"{0}\" Height=\"{1}\" Canvas.Left=\"{2}\" Canvas.Top=\"{3}\" eb:HotspotControl.Audio=\"{4}\" Panel.ZIndex=\"{5}\">",
+                                this.Bound.Width,
+                                this.Bound.Height,
+                                this.Bound.Left,
+                                this.Bound.Top,
+                                this.Audio,
+                                this.ZIndex);
+            // The popmenu markup belongs inside the Rectangle element, so it is appended before
+            // the closing tag.
+            s += base.ToXML();
+            s += "</Rectangle>";
+            return s;
+        }
+    }
+}

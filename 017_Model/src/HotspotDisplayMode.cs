@@ -1,0 +1,18 @@
+namespace Model
+{
+    /// <summary>
+    /// 热点显示模式
+    /// </summary>
+    public enum HotspotDisplayMode
+    {
+        /// <summary>
+        /// 卡片
+        /// </summary>
+        Picture,
+
+        /// <summary>
+        /// 文本
+        /// </summary>
+        Text
+    }
+}

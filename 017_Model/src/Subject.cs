@@ -1,0 +1,34 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Model
+{
+    /// <summary>
+    /// 科目
+    /// </summary>
+    [Serializable]
+    public class Subject
+    {
+        /// <summary>
+        /// 科目名
+        /// </summary>
+        public String Name { get; set; }
+        /// <summary>
+        /// ID
+        /// </summary>
+        public String ID { get; set; }
+
+        // 统计
+        private int  resCount;
+        /// <summary>
+        /// XmlSerializer skips this count, so a deserialized subject starts with zero until it is
+        /// recounted.
+        /// </summary>
+        [XmlIgnore]
+        public int ResCount
+        {
+            get { return resCount; }
+            set { resCount = value;} 
+        }
+    }
+}

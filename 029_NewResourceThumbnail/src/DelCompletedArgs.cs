@@ -1,0 +1,11 @@
+using System;
+
+namespace NewResourceThumbnail
+{
+	/// <summary>
+	/// Carries no data beyond EventArgs.
+	/// </summary>
+	public class DelCompletedArgs : EventArgs
+	{
+	}
+}

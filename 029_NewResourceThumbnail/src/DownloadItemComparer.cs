@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using Model;
+
+namespace NewResourceThumbnail
+{
+    /// <summary>
+    /// Two download items count as equal when their ResourceID values are equal.
+    /// </summary>
+    class DownloadItemComparer : IEqualityComparer<DownloadItem>
+    {
+        #region IEqualityComparer<DownloadItem> Members
+
+        public bool Equals(DownloadItem x, DownloadItem y)
+        {
+            return x.ResourceID == y.ResourceID;
+        }
+
+        public int GetHashCode(DownloadItem obj)
+        {
+            return obj.GetHashCode();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace NewResourceThumbnail
+{
+	/// <summary>
+	/// Carries no data; raising the event is the whole signal.
+	/// </summary>
+	public class MoreResourcesDisplayArgs : EventArgs
+	{
+		public MoreResourcesDisplayArgs()
+		{
+		}
+	}
+}

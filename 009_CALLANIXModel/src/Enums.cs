@@ -17,6 +17,7 @@ namespace CALLANIX.Model
     /// </summary>
     public enum EnumPhraseOption
     {
+        DefaultOption = 0,
         CustomPhrase = 1,
         CustomSentence = 2,
         TextWYSWYG = 4,

@@ -2,7 +2,7 @@ using System;
 using System.Web.UI;
 namespace CALLANIX.Model
 {
-    public class PinYinUtil
+    public partial class PinYinUtil
     {
         /// <summary>
         /// Static, so one Pair comparison is shared by every caller.

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace EBook
+{
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace UserTrackService
+namespace MelroFen.Common
 {
     public class MutexWaiter : IDisposable
     {
@@ -20,6 +20,20 @@ namespace UserTrackService
             catch (AbandonedMutexException)
             { 
             
+            }
+        }
+
+        public MutexWaiter(string mutexName, int millisecondsTimeout)
+        {
+            mutex = new Mutex(false, mutexName);
+
+            try
+            {
+                if (!mutex.WaitOne(millisecondsTimeout))
+                    throw new TimeoutException(mutexName);
+            }
+            catch (AbandonedMutexException)
+            {
             }
         }
 

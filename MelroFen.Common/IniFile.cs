@@ -2,7 +2,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows;
 
-namespace EBookLib
+namespace MelroFen.Common
 {
     /// <summary>   
     /// 声明INI文件的写操作函数 WritePrivateProfileString()  

@@ -20,6 +20,11 @@ namespace Logger
             log.Error(message, ex);
         }
 
+        public static void Error(object message)
+        {
+            log.Error(message);
+        }
+
         public static void Error(string format, params object[] args)
         {
             log.ErrorFormat(format, args);

@@ -87,11 +87,10 @@ namespace Model
                 {
                     // InstallPath is the parent of the folder holding this assembly. If the
                     // assembly is C:\App\bin\Model.dll, the directory is C:\App\bin and
-                    // InstallPath is C:\App. The path must contain a backslash; otherwise
-                    // LastIndexOf returns -1 and Substring throws ArgumentOutOfRangeException.
+                    // InstallPath is C:\App.
                     string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                     //截去最后一层目录
-                    path = path.Substring(0, path.LastIndexOf('\\'));
+                    path = Path.GetDirectoryName(path);
                     _installPath = path;
                 }
                 return _installPath;

@@ -13,6 +13,11 @@ namespace Model
         /// <summary>
         /// 文本
         /// </summary>
-        Text
+        Text,
+
+        /// <summary>
+        /// 原样显示（书页自带的样子）
+        /// </summary>
+        NATIVE
     }
 }

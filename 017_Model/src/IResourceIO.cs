@@ -22,7 +22,11 @@ namespace Model
         NetDrive = 0x0040,
         Demo = 0x0080,
         Provinces = 0x0100,
-        YUN = 0x0200
+        YUN = 0x0200,
+        Card = 0x0400,
+        Template = 0x0800,
+        Package = 0x1000,
+        Audio = 0x2000
     }
 
     /// <summary>

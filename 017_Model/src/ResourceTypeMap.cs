@@ -28,7 +28,9 @@ namespace Model
             {ResourceUsage.EBook,MivetroResourceType.EBook},
             {ResourceUsage.VirExpriment,MivetroResourceType.CourseWare_Experiment},
             {ResourceUsage.TestQuestion,MivetroResourceType.TestQuestion},
-            {ResourceUsage.TechingDesign,MivetroResourceType.TechingDesign}
+            {ResourceUsage.TechingDesign,MivetroResourceType.TechingDesign},
+            {ResourceUsage.TemplateAndNote,MivetroResourceType.Undefined},
+            {ResourceUsage.ICP,MivetroResourceType.Undefined}
         };
 
         /// <summary>

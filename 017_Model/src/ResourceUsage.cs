@@ -16,6 +16,8 @@ namespace Model
         EBook = 0x0005,         // 电子书
         VirExpriment = 0x0006,  // 虚拟实验
         TestQuestion = 0x0007,  // 试题
-        TechingDesign = 0x0008 // 教学设计
+        TechingDesign = 0x0008, // 教学设计
+        TemplateAndNote = 0x0009,
+        ICP = 0x000A
     }
 }

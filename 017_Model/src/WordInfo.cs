@@ -345,7 +345,7 @@ namespace Model
             get
             {
                 // Chinese text gets no left margin. Other languages get 10.
-                if (mPanel != null && mPanel.TextLanguage == Language.Chinese)
+                if (mPanel != null && mPanel.TextLanguage == WordLanguage.WL_Chinese)
                     return new Thickness(0, 5, 0, 0);
                 else
                     return new Thickness(10, 5, 0, 0);
@@ -365,7 +365,7 @@ namespace Model
                 // fallback list.
                 if (_fontFamily == null)
                 {
-                    if (mPanel != null && mPanel.TextLanguage == Language.Chinese)
+                    if (mPanel != null && mPanel.TextLanguage == WordLanguage.WL_Chinese)
                         _fontFamily = new FontFamily("楷体,楷体_GB2312,宋体");
                     else
                         _fontFamily = new FontFamily("Arial,Times New Roman");
@@ -404,7 +404,7 @@ namespace Model
                 {
                     // Uses the local flag, not the ShowPingYin property, so an attached panel's
                     // switch is not consulted here.
-                    if (mShowPingYin || (mPanel != null && mPanel.TextLanguage == Language.Chinese))
+                    if (mShowPingYin || (mPanel != null && mPanel.TextLanguage == WordLanguage.WL_Chinese))
                         _pyFontFamily = new FontFamily("GB Pinyinok-C,Arial,Times New Roman");
                     else
                         _pyFontFamily = new FontFamily("Arial,Times New Roman");
@@ -675,7 +675,7 @@ namespace Model
         /// <summary>
         /// 获取或设置文本语言
         /// </summary>
-        Language TextLanguage
+        WordLanguage TextLanguage
         {
             get;
             set;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Logger;
 using Model;
-using TTSRenderer;
 using Utils;
 using System.Windows.Media.Animation;
 

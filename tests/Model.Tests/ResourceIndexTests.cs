@@ -1,0 +1,37 @@
+using Model;
+using Xunit;
+
+namespace Model.Tests
+{
+    public class ResourceIndexTests
+    {
+        [Fact]
+        public void AutoFixInforTakesTypeAndUsageFromTheFileExtension()
+        {
+            var index = new ResourceIndex { ResourceFile = @"res\Unit 1 Song.MP3" };
+
+            index.AutoFixInfor();
+
+            Assert.Equal(ResourceType.Audio, index.ResourceType);
+            Assert.Equal(ResourceUsage.TeachMaterial, index.Usage);
+        }
+
+        [Fact]
+        public void PackagesAndIsoFilesFollowTheirOwnRules()
+        {
+            var package = new ResourceIndex { ResourceFile = "lesson.card" };
+            package.AutoFixInfor();
+            Assert.Equal(ResourceType.Package, package.ResourceType);
+            Assert.Equal(ResourceUsage.CardPackage, package.Usage);
+
+            // An .iso is a card unless its type is already Zip; a Zip .iso gets no usage.
+            var card = new ResourceIndex { ResourceFile = "disc.iso" };
+            card.AutoFixInfor();
+            Assert.Equal(ResourceUsage.Card, card.Usage);
+
+            var zip = new ResourceIndex { ResourceFile = "disc.iso", ResourceType = ResourceType.Zip };
+            zip.AutoFixInfor();
+            Assert.Equal(ResourceUsage.Undefined, zip.Usage);
+        }
+    }
+}

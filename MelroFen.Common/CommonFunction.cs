@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace MelroFen.Common
 {
@@ -11,7 +12,24 @@ namespace MelroFen.Common
         /// </summary>
         public static Process[] FindProcess(string processName)
         {
-            return Process.GetProcessesByName(processName);
+            Process[] found = Process.GetProcessesByName(processName);
+            if (found.Length > 0 || Type.GetType("Mono.Runtime") == null)
+                return found;
+            // Under Mono a managed program runs as "mono": find its .exe on the command line.
+            return Process.GetProcesses().Where(p => IsMonoRunning(p.Id, processName)).ToArray();
+        }
+
+        private static bool IsMonoRunning(int pid, string processName)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + pid + "/cmdline").Split('\0').Skip(1)
+                    .Any(a => string.Equals(Path.GetFileName(a), processName + ".exe", StringComparison.OrdinalIgnoreCase));
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>

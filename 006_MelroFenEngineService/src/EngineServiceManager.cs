@@ -53,7 +53,7 @@ namespace MelroFen.EngineService
             v = new EngineVariable(EngineType.EmbdEval);
             engineVars.Add(v);
 
-            v = new EngineVariable(EngineType.Evaluate);
+            v = new EngineVariable(EngineType.Eval);
             engineVars.Add(v);
 
             // The daemon starts before ConnectService is called. Until then isNeedChkHostProc is
@@ -266,7 +266,7 @@ namespace MelroFen.EngineService
                         case EngineType.TTS:
                             RegisterTTSSvcEvent(value);
                             break;
-                        case EngineType.Evaluate:
+                        case EngineType.Eval:
                             RegisterEvalSvcEvent(value);
                             break;
                         case EngineType.EmbdEval:
@@ -299,7 +299,7 @@ namespace MelroFen.EngineService
                 case EngineType.TTS:
                     UnRegisterTTSSvcEvent(value);
                     break;
-                case EngineType.Evaluate:
+                case EngineType.Eval:
                     UnRegisterEvalSvcEvent(value);
                     break;
                 case EngineType.EmbdEval:
@@ -417,7 +417,7 @@ namespace MelroFen.EngineService
                         case EngineType.TTS:
                             UnRegisterTTSSvcEvent(value);
                             break;
-                        case EngineType.Evaluate:
+                        case EngineType.Eval:
                             UnRegisterEvalSvcEvent(value);
                             break;
                         case EngineType.EmbdEval:
@@ -522,7 +522,7 @@ namespace MelroFen.EngineService
 
         public IEvaluateService EvalSvc
         {
-            get { return GetEngineSvc(EngineType.Evaluate) as IEvaluateService; }
+            get { return GetEngineSvc(EngineType.Eval) as IEvaluateService; }
         }
 
         public IEmbdEvalService EmbdEvalSvc
@@ -831,7 +831,7 @@ namespace MelroFen.EngineService
                     ServiceType = typeof(ITTSService);
                     SvrConst = RemotingConstant.TTS;
                     break;
-                case EngineType.Evaluate:
+                case EngineType.Eval:
                     ServiceType = typeof(IEvaluateService);
                     SvrConst = RemotingConstant.Eval;
                     break;

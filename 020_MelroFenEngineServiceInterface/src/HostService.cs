@@ -70,7 +70,7 @@ namespace MelroFen.EngineService.Interface
                 // The master's last refresh time, read from the shared memory map named above.
                 DateTime lastCheckTime = reader.Read<DateTime>();
                 double diff = DateTime.Now.Subtract(lastCheckTime).TotalSeconds;
-                return diff < (2000 + 1);
+                return diff < (2 + 1);
             }
         }
 

@@ -42,7 +42,7 @@ namespace EngineServiceClient
         try
         {
             // Also composes again when a manager exists but the service is not ready.
-            if (enginMgr == null || !enginMgr.IsReady(EngineType.EngService))
+            if (enginMgr == null || !enginMgr.IsReady(EngineType.EmbdEval))
             {
                 string enginePlgPath = Model.DirectoryStructure.EngineBinPath;
                 var catalog = new AggregateCatalog(new DirectoryCatalog(enginePlgPath, "MelroFen*.dll"));
@@ -53,10 +53,10 @@ namespace EngineServiceClient
                 enginMgr.EngineServiceBinPath = enginePlgPath;   //指定Engine Bin 執行路徑
    
                 enginMgr.ConnectService(true);
-                enginMgr.Ready(EngineType.EcEngine);
-                enginMgr.Ready(EngineType.EngService);
+                enginMgr.Ready(EngineType.Eval);
+                enginMgr.Ready(EngineType.EmbdEval);
                 
-                enginMgr.Ready(EngineType.TtsEngine);
+                enginMgr.Ready(EngineType.TTS);
 
             }
         }

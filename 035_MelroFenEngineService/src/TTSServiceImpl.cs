@@ -242,7 +242,7 @@ namespace MelroFen.EngineService
 
                 // useMspSvc selects the online engine. The switcher flips it at runtime, and
                 // Synthesize reads it for speaker choice and cache keys.
-                useMspSvc = (ttsType == TTSType.MSP || ttsType == TTSType.MSPHIGH);
+                useMspSvc = (ttsType == TTSType.MSP || ttsType == TTSType.Auto);
 
                 InitEngine(ttsType);
             }
@@ -258,7 +258,7 @@ namespace MelroFen.EngineService
 
         private void InitEngine(TTSType ttsType)
         {
-            if (ttsType == TTSType.MSP || ttsType == TTSType.MSPHIGH)
+            if (ttsType == TTSType.MSP || ttsType == TTSType.Auto)
             {
                 // An existing engine is reused only while the last initialization succeeded.
                 // isInitSuccess is shared by both engines, so it reflects whichever engine was
@@ -287,7 +287,7 @@ namespace MelroFen.EngineService
             }
 
             // Only MSPHIGH enables automatic switching; plain MSP and VIVI stay on one engine.
-            if (ttsType == TTSType.MSPHIGH)
+            if (ttsType == TTSType.Auto)
             {
                 StartAutoSwitcher();
             }
@@ -583,13 +583,13 @@ namespace MelroFen.EngineService
             VoiceSpeecher speecher = param.Speecher;
             // Online engine only: a single character requested with Jing is spoken with Xu_Jieyiju
             // instead.
-            if (useMspSvc && speecher == VoiceSpeecher.Jing)
+            if (useMspSvc && speecher == VoiceSpeecher.SpeakerXiaoYan)
             {
                 string synthText = GetPlainText(param);
                 if (IsSingleChineseWord(synthText))
                 {
                     //单字使用男声
-                    speecher = VoiceSpeecher.Xu_Jieyiju;
+                    speecher = VoiceSpeecher.SpeakerXiaoYu;
                 }
             }
 
@@ -804,7 +804,7 @@ namespace MelroFen.EngineService
                                 return;
                             }
                             LogUtil.Log.Warn("Connect to network failed!,will switch to VIVIVoice Engine!");
-                            InitEngine(TTSType.VIVI);
+                            InitEngine(TTSType.VIV);
                             // The flag changes only after InitEngine returns, so Synthesize keeps
                             // the online speaker and cache rules until the new engine is in place.
                             useMspSvc = false;

@@ -1,7 +1,8 @@
 using MelroFen.Common;
-using MelroFen.Common.LogUtil;
+using static MelroFen.Common.LogUtil;
 using MelroFen.EngineService.Model;
 using MelroFen.EngineService.Model.Msp;
+using Sentence = MelroFen.EngineService.Model.Msp.Sentence;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -59,23 +60,23 @@ namespace MelroFen.TTSEngine
             }
             // Any other speaker falls back to xiaoyan.
             string vdc = "vcn=xiaoyan";
-            if (speecher == VoiceSpeecher.xiaoyan)
+            if (speecher == VoiceSpeecher.SpeakerXiaoYan)
             {
                 vdc = "vcn=xiaoyan";
             }
-            else if (speecher == VoiceSpeecher.xiaoyu)
+            else if (speecher == VoiceSpeecher.SpeakerXiaoYu)
             {
                 vdc = "vcn=xiaoyu";
             }
-            else if (speecher == VoiceSpeecher.wangru)
+            else if (speecher == VoiceSpeecher.SpeakerWangRu)
             {
                 vdc = "vcn=wangru";
             }
-            else if (speecher == VoiceSpeecher.Henry)
+            else if (speecher == VoiceSpeecher.SpeakerHenry)
             {
                 vdc = "vcn=henry";
             }
-            else if (speecher == VoiceSpeecher.Mary)
+            else if (speecher == VoiceSpeecher.SpeakerMary)
             {
                 vdc = "vcn=mary";
             }
@@ -83,19 +84,19 @@ namespace MelroFen.TTSEngine
             // Any other speed adds no spd entry.
             switch (speed)
             {
-                case WordSpeed.歪脖子:
+                case WordSpeed.XSlow:
                     param = this.SetParam(param, "spd=x-slow");
                     break;
-                case WordSpeed.慢悠悠:
+                case WordSpeed.Slow:
                     param = this.SetParam(param, "spd=slow");
                     break;
-                case WordSpeed.标准:
+                case WordSpeed.Medium:
                     param = this.SetParam(param, "spd=medium");
                     break;
-                case WordSpeed.倍儿快:
+                case WordSpeed.Fast:
                     param = this.SetParam(param, "spd=fast");
                     break;
-                case WordSpeed.火箭:
+                case WordSpeed.XFast:
                     param = this.SetParam(param, "spd=x-fast");
                     break;
             }

@@ -1,6 +1,6 @@
 using ecl.Engine.Services;
 using MelroFen.Common;
-using MelroFen.Common.LogUtil;
+using static MelroFen.Common.LogUtil;
 using MelroFen.EngineService.Model;
 using Newtonsoft.Json;
 using System;
@@ -35,10 +35,10 @@ namespace MelroFen.TTSEngine
         {
             readOpt = new ReadOptions();
             readOpt.EnableCache = false;
-            readOpt.AudioType = EnumAudioType.WAV;
+            readOpt.AudioType = EnumAudioType.Wav;
             readOpt.Category = "bbt20";
-            readOpt.SynthType = EnumSynthType.SYNC;
-            readOpt.TextType = EnumTextType.TEXT;
+            readOpt.SynthType = EnumSynthType.Default;
+            readOpt.TextType = EnumTextType.PlainText;
             readOpt.BgSound = 0;
         }
         bool isInitSuccess = false;
@@ -92,14 +92,14 @@ namespace MelroFen.TTSEngine
             {
                 ReadOptions parameter = new ReadOptions();
                 parameter.Category = "bbt_test";
-                parameter.SynthType = EnumSynthType.SYNC;
-                parameter.TextType = EnumTextType.TEXT;
+                parameter.SynthType = EnumSynthType.Default;
+                parameter.TextType = EnumTextType.PlainText;
                 parameter.Speed = 0;
                 parameter.Vid = 10002; //设置为女声合成
                 parameter.SynthText = "测试";
                 //设置不使用缓存
                 parameter.EnableCache = false;
-                parameter.AudioType = EnumAudioType.WAV;
+                parameter.AudioType = EnumAudioType.Wav;
                 //调用引擎进行合成
                 TTSSentences result = _engineService.Text2Wave(parameter, null, null);
                
@@ -131,19 +131,19 @@ namespace MelroFen.TTSEngine
             // A speed outside these cases keeps nRate at 0.
             switch (speed)
             {
-                case WordSpeed.歪脖子:
+                case WordSpeed.XSlow:
                     nRate = -300;
                     break;
-                case WordSpeed.慢悠悠:
+                case WordSpeed.Slow:
                     nRate = -200;
                     break;
-                case WordSpeed.标准:
+                case WordSpeed.Medium:
                     nRate = 0;
                     break;
-                case WordSpeed.倍儿快:
+                case WordSpeed.Fast:
                     nRate = 200;
                     break;
-                case WordSpeed.火箭:
+                case WordSpeed.XFast:
                     nRate = 300;
                     break;
             }
@@ -154,25 +154,25 @@ namespace MelroFen.TTSEngine
             // the constructor or the previous call set it.
             switch (speecher)
             {
-                case VoiceSpeecher.wangru:
+                case VoiceSpeecher.SpeakerWangRu:
                     voicer = 10002;
                     readOpt.Category = "cn_bbt_cn";
                     break;
-                case VoiceSpeecher.xiaoyu:
+                case VoiceSpeecher.SpeakerXiaoYu:
                     voicer = 10004;
                     readOpt.Category = "cn_bbt_cn";
                     break;
-                case VoiceSpeecher.xiaoyan:
+                case VoiceSpeecher.SpeakerXiaoYan:
                     voicer = 10002;
                     readOpt.Category = "cn_bbt_cn";
                     break;
 
-                case VoiceSpeecher.Henry:
+                case VoiceSpeecher.SpeakerHenry:
                     voicer = 10051;
                     readOpt.Category = "en_bbt_en";
                     break;
 
-                case VoiceSpeecher.Mary:
+                case VoiceSpeecher.SpeakerMary:
                     voicer = 10022;
                     readOpt.Category = "en_bbt_en";
                     break;
@@ -198,7 +198,7 @@ namespace MelroFen.TTSEngine
                 readOpt.SynthText = txt;
                 // WordsType is cast straight to EnumSynthType. Only the value 1 turns VPTTreat on.
                 readOpt.SynthType = (EnumSynthType)wordstype;
-                readOpt.TextType = p.UseCSSML ? EnumTextType.TEXT : EnumTextType.SSML;
+                readOpt.TextType = p.UseCSSML ? EnumTextType.CSSML : EnumTextType.PlainText;
                 if (wordstype == 1)
                 {
                     readOpt.VPTTreat = true;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using Dictionary.Utils;
+using Utils;
 using DokanLib;
 using System.Data.SQLite;
 using System.Data;
@@ -32,6 +32,11 @@ namespace Dictionary
                 if (File.Exists(dictionaryDBFile))
                 {
                     dbConnection = new DBAccess(dictionaryDBFile, "");
+                    // Makes the tables of dictionary.sql (shipped in this assembly) that the file lacks.
+                    using (StreamReader reader = new StreamReader(typeof(DictionarySof).Assembly.GetManifestResourceStream("Dictionary.dictionary.sql")))
+                    {
+                        dbConnection.ExecuteSql(reader.ReadToEnd());
+                    }
                 }
                 else
                 {

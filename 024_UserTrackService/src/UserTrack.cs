@@ -8,7 +8,6 @@ using Model;
 using Newtonsoft.Json;
 using Utils;
 using System.Configuration;
-using MelroFen.Common;
 using System.IO;
 using System.Management;
 using System.Runtime.InteropServices;

@@ -7,7 +7,6 @@ using System.Data.SQLite;
 using Utils;
 using Model;
 
-using MelroFen.Common;
 
 namespace UserTrackService
 {
@@ -239,8 +238,8 @@ namespace UserTrackService
             if (dbConnection == null)
             {
                 string entryPath = Path.GetFullPath(Assembly.GetExecutingAssembly().Location);
-                // The directory is everything before the last backslash, a Windows path separator.
-                string dbPath = Path.Combine(entryPath.Substring(0, entryPath.LastIndexOf("\\")), this.DB_FILE_NAME);
+                // The database sits in the assembly's directory.
+                string dbPath = Path.Combine(Path.GetDirectoryName(entryPath), this.DB_FILE_NAME);
 
                 //判断文件是否存在
                 if (!File.Exists(dbPath))

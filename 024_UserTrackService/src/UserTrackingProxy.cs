@@ -237,7 +237,7 @@ namespace UserTrackService
 
     public class CallingRequest
     {
-        public CallingRequest(string method, object[] param)
+        public CallingRequest(string method, params object[] param)
         {
             this.Method = method;
             this.Params = param;

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Net.Mail;
 using System.Net;
+using System.Configuration;
 using UserTrackService;
 
 namespace UpgradeTool
@@ -40,8 +41,8 @@ namespace UpgradeTool
             msgMail.Priority = MailPriority.Normal;
             // Plain SMTP on port 25 with explicit credentials.
             SmtpClient myServer = new SmtpClient();
-            myServer.Host = "smtp.mail.example";
-            myServer.Port = 25;
+            myServer.Host = ConfigurationManager.AppSettings["SmtpHost"] ?? "smtp.mail.example";
+            myServer.Port = int.Parse(ConfigurationManager.AppSettings["SmtpPort"] ?? "25");
             // This must come before Credentials, because setting UseDefaultCredentials replaces
             // the credentials already assigned.
             myServer.UseDefaultCredentials = false;

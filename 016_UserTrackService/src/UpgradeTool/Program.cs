@@ -1,5 +1,4 @@
 using System;
-using CommonUtils;
 using System.Configuration;
 using System.IO;
 using UserTrackService;

@@ -1,0 +1,24 @@
+CREATE TABLE IF NOT EXISTS Word (
+    Id INTEGER PRIMARY KEY,
+    Word NVARCHAR(128) NOT NULL,
+    Spell NVARCHAR(128),
+    Image NVARCHAR(256),
+    Audio NVARCHAR(128),
+    Flag INTEGER DEFAULT 0,
+    Remark1 NVARCHAR(256),
+    Remark2 NVARCHAR(256)
+);
+CREATE TABLE IF NOT EXISTS WordTranslation (
+    Id INTEGER NOT NULL,
+    Grammar NVARCHAR(64),
+    Translation NVARCHAR(512),
+    Remark1 NVARCHAR(256),
+    Remark2 NVARCHAR(256)
+);
+CREATE TABLE IF NOT EXISTS ExampleSentence (
+    Id INTEGER NOT NULL,
+    Text NVARCHAR(2048),
+    Translation NVARCHAR(2048),
+    Remark1 NVARCHAR(256),
+    Remark2 NVARCHAR(256)
+);

@@ -64,5 +64,13 @@ namespace GatewayProxy.Interface
         public static string THUMBNAIL_INFO_VIEW { get { return "resource/metadata"; } }
 
         public static string RESOURCE_YUN { get { return "api"; } }
+
+        public static string USER_LOGIN_RESOURCEVIEW { get { return "security/login"; } }
+
+        public static string USER_RESOURCEVIEW { get { return "users"; } }
+
+        public static string USER_EXIST_RESOURCEVIEW { get { return "users/exist"; } }
+
+        public static string USER_PASSWORD_RESOURCEVIEW { get { return "users/password"; } }
     }
 }

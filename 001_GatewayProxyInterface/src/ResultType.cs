@@ -6,6 +6,8 @@ namespace GatewayProxy.Interface
     public enum ResultType
     {
         Resource = 1,
-        Thumbnail = 2
+        Thumbnail = 2,
+        PACKAGE = 3,
+        KNOWLEDGE = 4
     }
 }

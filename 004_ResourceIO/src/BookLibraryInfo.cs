@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using Model;
-using Utils.LogUtil;
+using static Utils.LogUtil;
 
 namespace ResourceIO
 {

@@ -565,7 +565,7 @@ namespace ResourceIO
                 }
                 if (remoteBook != null)
                 {
-                    if (remoteBook.bookDirectoryState == Book.BookDirectoryState.Success)
+                    if (remoteBook.bookDirectoryState == Book.BookDirectoryState.published)
                     {
                         if (autoSyncWithServer)
                         {
@@ -589,7 +589,7 @@ namespace ResourceIO
                 // The path and thumbnail always come from the book code and the resource location,
                 // overriding any stored values.
                 book.FilePath = Path.Combine(GetEBookPath(), bookCode);
-                book.IndexInfo.Category = ResourceCategory.Ebook;
+                book.IndexInfo.Category = ResourceCategory.EBook;
                 book.IndexInfo.Thumbnail = Path.Combine(book.FilePath, bookCode + "_Thumbnail.jpg");
                 if (fillResStatistics)
                 {
@@ -633,7 +633,7 @@ namespace ResourceIO
             }
             if (remoteBook != null)
             {
-                if (remoteBook.bookDirectoryState == Book.BookDirectoryState.Success)
+                if (remoteBook.bookDirectoryState == Book.BookDirectoryState.published)
                 {
                     return remoteBook;
                 }
@@ -844,7 +844,7 @@ namespace ResourceIO
 
                                 //获取大的课本结构,标记课本结构获取的标志
                                 remoteBook = this._RemoteResouceProxy.GetBookInfo(index.Code);
-                                if (remoteBook != null && remoteBook.bookDirectoryState == Book.BookDirectoryState.Default)
+                                if (remoteBook != null && remoteBook.bookDirectoryState == Book.BookDirectoryState.none)
                                 {
                                     isSynced = false;
                                 }
@@ -852,7 +852,7 @@ namespace ResourceIO
                             }
 
                             //本地已经获取了课本结构，则这个部分不用更新了，直接不执行BookInfoAsyncCompletedHandler这个事件
-                            Model.Book localBook = ResourceAccess.GetBookInfo(ResourceCategory.Ebook, index.Code, false, true);
+                            Model.Book localBook = ResourceAccess.GetBookInfo(ResourceCategory.EBook, index.Code, false, true);
                             if (localBook != null)
                             {
                                 isSynced = false;

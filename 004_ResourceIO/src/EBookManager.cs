@@ -87,7 +87,7 @@ namespace ResourceIO
             string xml = File.ReadAllText(xmlfile);
             Book bookinfo = (Book)SerializeUtil.DeserializeFromXML(typeof(Book), xml);
             bookinfo.FilePath = mounthedPath;
-            bookinfo.IndexInfo.Category = ResourceCategory.RES_BOOK;
+            bookinfo.IndexInfo.Category = ResourceCategory.EBook;
             bookinfo.IndexInfo.Thumbnail = Path.Combine(mounthedPath, bookCode + "_Thumbnail.jpg");
             return bookinfo;
         }
@@ -134,7 +134,7 @@ namespace ResourceIO
             string xml = File.ReadAllText(xmlfile);
             Book bookinfo = (Book)SerializeUtil.DeserializeFromXML(typeof(Book), xml);
             bookinfo.FilePath = bookPath;
-            bookinfo.IndexInfo.Category = ResourceCategory.RES_BOOK;
+            bookinfo.IndexInfo.Category = ResourceCategory.EBook;
             bookinfo.IndexInfo.Thumbnail = Path.Combine(bookPath, bookCode + "_Thumbnail.jpg");
             return bookinfo;
 

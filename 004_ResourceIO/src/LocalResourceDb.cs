@@ -153,7 +153,7 @@ namespace ResourceIO
             // otherwise return. queryParams and its ExcludeFields are dereferenced without null
             // checks, so both must be non-null.
             StringBuilder queryStr = new StringBuilder(@"Select DISTINCT r.ID,r.Code,r.PackageCode,r.Version,r.CreateTime,r.LastModified,r.ResourceType,r.Category,r.Usage,r.Title,r.Keywords,r.Author,r.Grade,r.Subject,r.Volumn,r.Publisher,r.Book,r.Unit,r.Course,r.Size,r.Description,r.ResourceFile,r.Checksum From Resources As r, ResourceKeywords As k Where k.ID=r.ID ");
-            if (category != ResourceCategory.RES_CATEGORY_INVALID)
+            if (category != ResourceCategory.Undefined)
             {
                 // The category is written as its integer value inside quotes, matching the text
                 // form used by the other Category filters.
@@ -243,7 +243,7 @@ namespace ResourceIO
                 {
                     string keyWord = ReplaceQuotes(queryParams.Keyword).Replace("_", "/_").Replace("%", "/%");
                     //地址没有转译
-                    string replaceTitle = (category == ResourceCategory.RES_CATEGORY_AUDIO) ? ReplaceQuotes(queryParams.Title) : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%"); ;
+                    string replaceTitle = (category == ResourceCategory.Audio) ? ReplaceQuotes(queryParams.Title) : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%"); ;
 
                     // Both patterns use '/' as the escape character, so an escaped "_" or "%" in
                     // the input matches literally rather than as a wildcard. For example, "50%"
@@ -260,9 +260,9 @@ namespace ResourceIO
                 else
                 {
                     // Audio titles are not wildcard-escaped, so "_" and "%" in them act as Like
-                    // wildcards.
-                    string replaceTitle = (category == ResourceCategory.RES_CATEGORY_AUDIO) ? ReplaceQuotes(queryParams.Title) : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%");
-                    queryStr.Append(" And r.[Title] Like '%" + replaceTitle + "%'");
+                    // wildcards; in other titles '/' escapes them.
+                    string replaceTitle = (category == ResourceCategory.Audio) ? ReplaceQuotes(queryParams.Title) : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%");
+                    queryStr.Append(" And r.[Title] Like '%" + replaceTitle + "%' Escape '/'");
                 }
             }
             else if (!string.IsNullOrEmpty(queryParams.Keyword))
@@ -291,7 +291,7 @@ namespace ResourceIO
             // "1=1" lets every optional filter below start with " And ". There is no keyword join
             // here, so resources with no keyword rows are included.
             StringBuilder queryStr = new StringBuilder(@"Select r.ID,r.Code,r.PackageCode,r.Version,r.CreateTime,r.LastModified,r.ResourceType,r.Category,r.Usage,r.Title,r.Keywords,r.Author,r.Grade,r.Subject,r.Volumn,r.Publisher,r.Book,r.Unit,r.Course,r.Size,r.Description,r.ResourceFile,r.Checksum From Resources As r Where 1=1 ");
-            if (category != ResourceCategory.RES_CATEGORY_INVALID)
+            if (category != ResourceCategory.Undefined)
             {
                 queryStr.Append(" And r.[Category]='" + (int)category + "'");
             }
@@ -336,6 +336,28 @@ namespace ResourceIO
         #endregion
            
         #region helper methods
+
+        /// <summary>
+        /// Opens the database file. A file that does not exist yet is created with the tables of
+        /// localresources.sql, which ships inside this assembly.
+        /// </summary>
+        public static Utils.IDBAccess OpenDatabase(string dbFile, string password = "")
+        {
+            bool isNew = !System.IO.File.Exists(dbFile);
+            if (isNew)
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(dbFile)));
+            }
+            Utils.IDBAccess db = new Utils.DBAccess(dbFile, password);
+            if (isNew)
+            {
+                using (var reader = new System.IO.StreamReader(typeof(LocalResourceDb).Assembly.GetManifestResourceStream("ResourceIO.localresources.sql")))
+                {
+                    db.ExecuteSql(reader.ReadToEnd());
+                }
+            }
+            return db;
+        }
 
         /// <summary>
         /// Doubling a single quote is how SQL writes one inside a literal, so "O'Neil" becomes

@@ -32,7 +32,7 @@ namespace ResourceIO
             }
         }
 
-        public LocalResourceProxy GetResourceProxy(ResourceCategory category = ResourceCategory.local)
+        public LocalResourceProxy GetResourceProxy(ResourceCategory category = ResourceCategory.EBook)
         {
             // Proxies are kept one per category and built on first use, so the location passed by
             // whichever getter runs first for a category stays fixed. If
@@ -44,7 +44,7 @@ namespace ResourceIO
             return (LocalResourceProxy)htLocalResourceIO[category];
         }
 
-        public LocalResourceProxy GetEBookTreeResourceProxy(ResourceCategory category = ResourceCategory.ebooktree)
+        public LocalResourceProxy GetEBookTreeResourceProxy(ResourceCategory category = ResourceCategory.EBook)
         {
             // resLocation is used only when the proxy is first created.
             string resLocation = Path.Combine(resourcePath, "ebook");
@@ -141,7 +141,7 @@ namespace ResourceIO
             this.resBookLibraryInfo = new BookLibraryInfo();
 
             // Group By Book yields one row per book code that has local resources.
-            string sql = string.Format("Select Book From Resources Where [Category]='{0}' Group By Book", (int)ResourceCategory.local);
+            string sql = string.Format("Select Book From Resources Where [Category]='{0}' Group By Book", (int)ResourceCategory.EBook);
             SQLiteDataReader reader = dbConnection.QuerySql(sql);
             while (reader.Read())
             {
@@ -221,11 +221,11 @@ namespace ResourceIO
         {
             // E-book tree entries go first because they copy package folders before saving their
             // index. All other entries only save their index, in the second loop.
-            var ebookResouceList = resourceList.Where(item => item.ResourceType == ResourceType.EBookTree).ToList();
+            var ebookResouceList = resourceList.Where(item => item.ResourceType == ResourceType.EBook).ToList();
             foreach (ResourceIndex indexInfo in ebookResouceList)
             {
                 string resPath = importFrom.GetResourcePath(indexInfo);
-                if (!Directory.Exists(resPath) && indexInfo.ResourceType != ResourceType.EBookTree)
+                if (!Directory.Exists(resPath) && indexInfo.ResourceType != ResourceType.EBook)
                 {
                     LogUtil.Log.Error(string.Format("导入资源失败, ID: {0}, Title: {1}，源文件不存在: {2}", indexInfo.ID, indexInfo.Title, resPath));
                     continue;
@@ -237,7 +237,7 @@ namespace ResourceIO
                     string destPath = GetResourcePath(indexInfo);
                     if (!Directory.Exists(destPath))
                         Directory.CreateDirectory(destPath);
-                    if (indexInfo.ResourceType == ResourceType.EBookTree)
+                    if (indexInfo.ResourceType == ResourceType.EBook)
                     {
                         CopyDirectory(resPath, destPath);
                     }
@@ -255,7 +255,7 @@ namespace ResourceIO
             }
 
             {
-                var resouceList = resourceList.Where(item => !(item.ResourceType == ResourceType.EBookTree)).ToList();
+                var resouceList = resourceList.Where(item => !(item.ResourceType == ResourceType.EBook)).ToList();
                 foreach (ResourceIndex indexInfo in resouceList)
                 {
                     try
@@ -336,7 +336,7 @@ namespace ResourceIO
                     LocalResourceProxy resProxy = GetResourceProxy(book.Category);
                     // The tree JSON always comes from the source's local proxy, whatever
                     // book.Category is, and is stored under book.Category here.
-                    string jsonBookIndex = importFrom.GetResourceProxy(ResourceCategory.local).GetResourceTree(book.Code);
+                    string jsonBookIndex = importFrom.GetResourceProxy(ResourceCategory.EBook).GetResourceTree(book.Code);
                     resProxy.SaveResourceTree(book.Code, jsonBookIndex);
 
                     // Only books that were copied without an exception are added to the Ebooks
@@ -369,7 +369,7 @@ namespace ResourceIO
                         // sees it.
                         indexinfo.ResourceFile = string.Empty;
                     }
-                    if (indexinfo.ResourceType != ResourceType.EBookTree)
+                    if (indexinfo.ResourceType != ResourceType.EBook)
                     {
                         resProxy.DeleteResource(indexinfo);
                     }
@@ -385,7 +385,7 @@ namespace ResourceIO
             {
                 try
                 {
-                    if (item.ResourceType == ResourceType.EBookTree)
+                    if (item.ResourceType == ResourceType.EBook)
                     {
                         string dir = GetResourcePath(item);
                         if (Directory.Exists(dir))
@@ -433,7 +433,7 @@ namespace ResourceIO
 
         public string GetResourceBookPath(ResourceCategory category, string bookCode)
         {
-            if (category == ResourceCategory.local)
+            if (category == ResourceCategory.EBook)
             {
                 // The result ends in a separator, e.g. local and "b1" give resourcePath\local\b1\
                 return Path.Combine(resourcePath, string.Format(@"{0}\{1}\", "local", bookCode));
@@ -456,7 +456,7 @@ namespace ResourceIO
                 sb.Append(resourceIndex.Course).Append("\\");
             if (!string.IsNullOrEmpty(resourceIndex.PackageCode))
                 sb.Append(resourceIndex.PackageCode).Append("\\");
-            if (resourceIndex.ResourceType != ResourceType.EBookTree && !string.IsNullOrEmpty(resourceIndex.Code))
+            if (resourceIndex.ResourceType != ResourceType.EBook && !string.IsNullOrEmpty(resourceIndex.Code))
                 sb.Append(resourceIndex.Code).Append("\\");
 
             return Path.Combine(path, sb.ToString());
@@ -622,7 +622,7 @@ namespace ResourceIO
         /// </summary>
         private BookLibraryInfo GetFullBookLibrary()
         {
-            LocalResourceProxy resProxy = GetEBookTreeResourceProxy(ResourceCategory.ebooktree);
+            LocalResourceProxy resProxy = GetEBookTreeResourceProxy(ResourceCategory.EBook);
             string bookLibJson = resProxy.GetResourceTree("bbt20_bookstructure");
             try
             {
@@ -643,8 +643,8 @@ namespace ResourceIO
             string strCategory = ResourcePath.GetCategoryName(category);
             IResourceIO resIO = null;
 
-            LocalResourceProxy localResProxy = GetEBookTreeResourceProxy(ResourceCategory.ebooktree);
-            if (category != ResourceCategory.ebooktree)
+            LocalResourceProxy localResProxy = GetEBookTreeResourceProxy(ResourceCategory.EBook);
+            if (category != ResourceCategory.EBook)
             {
                 resIO = GetResourceProxy(category);
                 if (!(resIO is RemotalResourceProxy))
@@ -674,7 +674,7 @@ namespace ResourceIO
                         {
                             try
                             {
-                                Book book = GetBookLibManager(ResourceCategory.ebooktree).GetBookInfo(code, false, false);
+                                Book book = GetBookLibManager(ResourceCategory.EBook).GetBookInfo(code, false, false);
                                 bookLib.Books.Add(book.IndexInfo);
                             }
                             catch (Exception ex)
@@ -696,7 +696,7 @@ namespace ResourceIO
             List<string> codelist = new List<string>();
             try
             {
-                string resourcetreePath = Path.Combine(GetEBookTreeResourceProxy(ResourceCategory.ebooktree).ResourceLocation, "resourcetree");
+                string resourcetreePath = Path.Combine(GetEBookTreeResourceProxy(ResourceCategory.EBook).ResourceLocation, "resourcetree");
                 if (Directory.Exists(resourcetreePath))
                 {
                     DirectoryInfo di = new DirectoryInfo(resourcetreePath);

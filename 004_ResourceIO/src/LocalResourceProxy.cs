@@ -215,7 +215,7 @@ namespace ResourceIO
 
       }
 
-      string xml = SerializeUtil.SerializeToXML(configFile);
+      string xml = descriptorContent;
       using (StreamWriter streamWriter = new StreamWriter(resourceIndex.ResourceDescriptor, false, System.Text.UnicodeEncoding.Unicode))
       {
         streamWriter.Write(xml);
@@ -252,10 +252,10 @@ namespace ResourceIO
     /// <param name="onProgress"></param>
     /// <param name="userData"></param>
     /// <returns></returns>
-    public string SaveResource(string isoFileName, ResourceIndex resourceInfo, OnResourceProgress onProgress, object userData = null)
+    public string SaveResource(string isoFileName, ResourceIndex resourceInfo, OnResourceProgress onProgress = null, object userData = null)
     {
       //检查同名：目前仅对通用非公共使用资源类型进行同名资源管理
-      if (category == ResourceCategory.Common)
+      if (category == ResourceCategory.UserDiy)
         CheckRenameResource(resourceInfo);
 
       // The lock is reentrant, so SaveResourceIndexInfo taking the same lock inside it does not
@@ -1399,14 +1399,14 @@ namespace ResourceIO
           resourceObj.Xaml = flashXmlFile;
         }
         // Objects are always marked Interactive and packages Static, whatever the XML says.
-        resourceObj.IndexInfo.Usage = ResourceUsage.Interactive;
+        resourceObj.IndexInfo.Usage = ResourceUsage.Card;
         parentInfo = resourceObj.IndexInfo;
       }
       else if (type == typeof(ResourcePackage))
       {
         ResourcePackage package = child as ResourcePackage;
         package.LocalFilePath = resourcePath;
-        package.IndexInfo.Usage = ResourceUsage.Static;
+        package.IndexInfo.Usage = ResourceUsage.CardPackage;
         parentInfo = package.IndexInfo;
         // The loop walks backwards so RemoveAt does not shift entries that have not been visited
         // yet. Children whose folder is missing from the mounted tree are dropped.
@@ -1453,7 +1453,7 @@ namespace ResourceIO
           {
             resourceObj.Xaml = tempXamlFile;
           }
-          resourceObj.IndexInfo.Usage = ResourceUsage.Interactive;
+          resourceObj.IndexInfo.Usage = ResourceUsage.Card;
 
           SetResourcePathInfo(0, resourceObj.IndexInfo, resourceObj.LocalFilePath);
           resourceObj.IndexInfo.AutoFixInfor(0);

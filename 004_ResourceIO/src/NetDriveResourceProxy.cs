@@ -6,7 +6,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Model;
-using ResourceAccess;
 using System.Web.Script.Serialization;
 using System.Net;
 using System.Text;
@@ -68,7 +67,7 @@ namespace ResourceIO
                 if (string.IsNullOrEmpty(schoolServerNetDriveLocation))
                 {
                     // 当前查询的用户为当前登录用户
-                    string resKeys = string.Format("{0}{1}", ResourceCategory.localserver.ToString().ToLower(), ResourceCategory.netdrive.ToString().ToLower());
+                    string resKeys = string.Format("{0}{1}", ResourceCategory.School.ToString().ToLower(), ResourceCategory.NetDrive.ToString().ToLower());
                     string resUrl = ResourceAccess.ResourceConfig.GetResourceLocation(resKeys);
                     schoolServerNetDriveLocation = GetLocationHandlerUrl(resUrl);
                 }
@@ -87,7 +86,7 @@ namespace ResourceIO
             {
                 if (string.IsNullOrEmpty(cloudServerNetDriveLocation))
                 {
-                    string resKeys = string.Format("{0}", ResourceCategory.netdrive.ToString().ToLower());
+                    string resKeys = string.Format("{0}", ResourceCategory.NetDrive.ToString().ToLower());
                     string resUrl = ResourceAccess.ResourceConfig.GetResourceLocation(resKeys);
                     cloudServerNetDriveLocation = GetLocationHandlerUrl(resUrl);
                 }
@@ -484,7 +483,7 @@ namespace ResourceIO
                 {
                     resFile = localResource.ResourceFile;
                     if (onProgress != null)
-                        onProgress(id, (int)ResourceProgressType.Completed, 100, (int)ResourceProgressStatus.Ready, userData);
+                        onProgress(id, (int)ResourceAccessTask.DownloadTask, 100, (int)EnumResponseState.OK, userData);
 
                     return resFile;
                 }
@@ -497,7 +496,7 @@ namespace ResourceIO
                 LogUtil.Log.Error(("GetResourceFile, no resource index found: " + id));
 
                 if (onProgress != null)
-                    onProgress(id, (int)ResourceProgressType.Completed, 100, localResource != null && File.Exists(localResource.ResourceFile) ? (int)ResourceProgressStatus.Ready : (int)ResourceProgressStatus.Error, userData);
+                    onProgress(id, (int)ResourceAccessTask.DownloadTask, 100, localResource != null && File.Exists(localResource.ResourceFile) ? (int)EnumResponseState.OK : (int)EnumResponseState.Failed, userData);
 
                 if (localResource == null) return string.Empty;
 
@@ -512,12 +511,12 @@ namespace ResourceIO
                 {
                     if (localResource != null)
                     {
-                        onProgress(id, (int)ResourceProgressType.Completed, 100,
-                        File.Exists(localResource.ResourceFile) ? (int)ResourceProgressStatus.Ready : (int)ResourceProgressStatus.Error, userData);
+                        onProgress(id, (int)ResourceAccessTask.DownloadTask, 100,
+                        File.Exists(localResource.ResourceFile) ? (int)EnumResponseState.OK : (int)EnumResponseState.Failed, userData);
                     }
                     else
                     {
-                        onProgress(id, (int)ResourceProgressType.Completed, 100, (int)ResourceProgressStatus.Error, userData);
+                        onProgress(id, (int)ResourceAccessTask.DownloadTask, 100, (int)EnumResponseState.Failed, userData);
                     }
                 }
 
@@ -572,9 +571,9 @@ namespace ResourceIO
                     // Each card in a package is cached as its own resource. It inherits the
                     // package's id, author, book, unit and course, and is tagged with the package
                     // usage.
-                    if (serverResource.ResourceType == ResourceType.ResourcePackage)
+                    if (serverResource.ResourceType == ResourceType.Package)
                     {
-                        ResourcePackage package = ResourceAccess.ResourceAccess.GetResourcePackage(resFile, false);
+                        ResourcePackage package = ResourceAccess.GetResourcePackage(resFile, false);
 
                         if (package != null)
                         {
@@ -595,11 +594,11 @@ namespace ResourceIO
                                 {
                                     if (!File.Exists(packFilePath))
                                     {
-                                        packFilePath = ResourceAccess.ResourceAccess.PackResourceFiles("", card.IndexInfo, card.LocalFilePath, true);
+                                        packFilePath = ResourceAccess.PackResourceFiles("", card.IndexInfo, card.LocalFilePath, true);
                                         bNeedRemove = true;
                                     }
 
-                                    card.IndexInfo.Usage = ResourceUsage.ResourcePackage;
+                                    card.IndexInfo.Usage = ResourceUsage.CardPackage;
 
                                     string resFilePath = resourceCache.SaveResource(packFilePath, card.IndexInfo);
                                     card.IndexInfo.ResourceFile = resFilePath;
@@ -700,7 +699,7 @@ namespace ResourceIO
 
                 if (onProgress != null)
                 {
-                    onProgress(resourceInfo.ID, (int)ResourceProgressType.Upload, 100, (int)ResourceProgressStatus.Error, userData);
+                    onProgress(resourceInfo.ID, (int)ResourceAccessTask.SaveTask, 100, (int)EnumResponseState.Failed, userData);
                 }
 
                 return string.Empty;
@@ -873,9 +872,9 @@ namespace ResourceIO
                 {
                     // For normal resources and packages, the cards inside the package are also
                     // removed from the downloaded list. Errors are logged, not thrown.
-                    if (ri.Usage == ResourceUsage.Normal || ri.ResourceType == ResourceType.ResourcePackage)
+                    if (ri.Usage == ResourceUsage.CardPackage || ri.ResourceType == ResourceType.Package)
                     {
-                        ResourcePackage pkg = ResourceAccess.ResourceAccess.GetResourcePackage(ri, null, false);
+                        ResourcePackage pkg = ResourceAccess.GetResourcePackage(ri, null, false);
                         if (pkg != null)
                         {
                             foreach (ResourceObject ro in pkg.Resources)
@@ -905,6 +904,21 @@ namespace ResourceIO
         public string SaveResourceTree(string name, string treeJson)
         {
             return string.Empty;
+        }
+
+        public void DeleteResourceTree(string name)
+        {
+            this.resourceCache.DeleteResourceTree(name);
+        }
+
+        public Dictionary<string, int> GetBooksResourceStatistics()
+        {
+            return this.resourceCache.GetBooksResourceStatistics();
+        }
+
+        public Dictionary<string, Dictionary<string, int>> GetBookDirectoryResourceStatistics(string bookCode)
+        {
+            return this.resourceCache.GetBookDirectoryResourceStatistics(bookCode);
         }
 
         public bool CancelTaskByID(string id, int actionType)
@@ -955,7 +969,7 @@ namespace ResourceIO
 
             // Merges this category's cache with the "resource" category cache that shares the same
             // folder and database. For duplicate ids, the net drive entry comes first and wins.
-            RemoteResourceCache cache = new RemoteResourceCache(ResourceCategory.resource, cacheLocation, resDbFile);
+            RemoteResourceCache cache = new RemoteResourceCache(ResourceCategory.Remote, cacheLocation, resDbFile);
             // Clears User on the caller's query object, so the filter applies to all users. The
             // caller's queryParam stays changed after this call.
             queryParam.User = null;
@@ -1015,11 +1029,11 @@ namespace ResourceIO
             // drive, and from the resource server otherwise.
             if (CurrentServerLocation.Equals(SchoolServerNetDriveLocation))
             {
-                thumUrl = ResourceConfig.GetResourceLocation(ResourceCategory.localserver);
+                thumUrl = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.School);
             }
             else
             {
-                thumUrl = ResourceConfig.GetResourceLocation(ResourceCategory.resource);
+                thumUrl = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.Remote);
             }
 
 
@@ -1110,7 +1124,7 @@ namespace ResourceIO
 
             string thumbUrl;
 
-            thumbUrl = ResourceConfig.GetResourceLocation(ResourceCategory.netdrive);
+            thumbUrl = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.NetDrive);
             // This takes two requests: the handler returns the thumbnail's actual URL, and that
             // URL is then downloaded.
             string getReposityItemListUrl = string.Format("{0}/httphandler.php?method=getresourceurl&resid={1}&type=thumbnail", thumbUrl, resourceId);
@@ -1255,7 +1269,7 @@ namespace ResourceIO
             {
                 int total = 0;
                 List<ResourceIndex> resList = resourceCache.QueryResourceList(new ResourceQueryParams(), ref total, -1, 20);
-                RemoteResourceCache cache = new RemoteResourceCache(ResourceCategory.resource, cacheLocation, resDbFile);
+                RemoteResourceCache cache = new RemoteResourceCache(ResourceCategory.Remote, cacheLocation, resDbFile);
                 List<ResourceIndex> cacheList = cache.QueryResourceList(new ResourceQueryParams(), ref total, -1, 20);
                 downloadedResList = new Dictionary<string, ResourceIndex>();
                 foreach (ResourceIndex resource in resList)
@@ -1384,7 +1398,7 @@ namespace ResourceIO
                     case "shared":
                         if (kv.Value != null && kv.Value.ToString() == "0")
                         {
-                            res.ResourceType = ResourceType.Unknown;
+                            res.ResourceType = ResourceType.Other;
                         }
                         break;
                     case "size":
@@ -1462,7 +1476,7 @@ namespace ResourceIO
             }
 
             // 网盘文件名+扩展名构建出正确的文件名
-            if (res.ResourceFile != "" && res.ResourceType != ResourceType.Unknown)
+            if (res.ResourceFile != "" && res.ResourceType != ResourceType.Other)
             {
                 res.Title = res.Title + Path.GetExtension(res.ResourceFile);
             }
@@ -1483,7 +1497,7 @@ namespace ResourceIO
 
             // Unknown-type entries get the folder path plus title as ResourceFile. Typed entries
             // get the folder path plus the server file name.
-            if (res.ResourceType == ResourceType.Unknown)
+            if (res.ResourceType == ResourceType.Other)
             {
                 res.ResourceFile = visualFolder + res.Title;
             }

@@ -4,12 +4,9 @@ using System.IO;
 using System.Collections.Generic;
 using Utils;
 using GatewayProxy;
-using GatewayProxy.Proxy;
 using GatewayProxy.Interface;
 using Model;
-using Model.Serialization;
 using System.Runtime.InteropServices;
-using Resource;
 using System.Net;
 using System.Text;
 using System.Linq;
@@ -398,7 +395,7 @@ namespace ResourceIO
             {
                 // The callback is registered before the download starts, keyed by id and DOWNLOAD,
                 // so progress reaches the caller.
-                control.AddOnProcessCallBackId(id, (int)ActionType.DOWNLOAD, onProgress, userData);
+                control.AddOnProcessCallBackId(id, (int)ResourceAccessTask.DownloadTask, onProgress, userData);
             }
 
             // Non-empty only for network-drive tasks; otherwise the download is given an empty
@@ -442,7 +439,7 @@ namespace ResourceIO
 
 
             //2.4打卡包的情况下，保存资源包中的卡片为独立的scard卡片
-            if (remoteResourceInfo.ResourceType == ResourceType.ICP_PACKAGE)
+            if (remoteResourceInfo.ResourceType == ResourceType.Package)
             {
                 // The package is read from the downloaded temp file, so this must happen before
                 // the temp file is deleted below.
@@ -543,13 +540,13 @@ namespace ResourceIO
                 {
                     // Offline, the failure is reported through the callback and nothing is queued
                     // for a later upload.
-                    onProgress(resourceInfo.ID, (int)ProcessState.UPLOADING, 100, (int)ProcessState.FAILED, userData);
+                    onProgress(resourceInfo.ID, (int)ResourceAccessTask.SaveTask, 100, (int)EnumResponseState.Failed, userData);
                 }
                 return string.Empty;
             }
             if ( onProgress !=null)
             {
-                control.AddOnProcessCallBackId(tempResourceInfo.ID, (int)ActionType.UPLOAD, onProgress, userData);
+                control.AddOnProcessCallBackId(tempResourceInfo.ID, (int)ResourceAccessTask.SaveTask, onProgress, userData);
             }
 
             string ret = string.Empty;
@@ -557,7 +554,7 @@ namespace ResourceIO
             {
                 // If the server already holds data with the same MD5, only the metadata is
                 // updated, keeping the server's original upload time.
-                if (UADHelper.HasSameMD5(control.ServiceUri, tempResourceInfo.ID, (int)ResourceDataType.RESOURCEDATA, isoFileName))
+                if (UADHelper.HasSameMD5(control.ServiceUri, tempResourceInfo.ID, (int)ResultType.Resource, isoFileName))
                 {
                     tempResourceInfo.UploadTime = GetResourceUploadDate(tempResourceInfo.ID);
                     bool state = control.UpdateResourceDescriptor(tempResourceInfo);
@@ -812,7 +809,7 @@ namespace ResourceIO
 
             Hashtable temp = new Hashtable();
             
-            RemoteResourceCache resCache = new RemoteResourceCache(ResourceCategory.NETDRIVE, cacheLocation, resDbFile);
+            RemoteResourceCache resCache = new RemoteResourceCache(ResourceCategory.NetDrive, cacheLocation, resDbFile);
             
             List<ResourceIndex> lstCachedResources = this.resourceCache.QueryResourceList(queryParam, ref totalCount, page, pageSize);
 
@@ -844,7 +841,7 @@ namespace ResourceIO
         public string GetResourceDownloadUrl(string resourceId)
         {
             // No network check here, unlike most calls.
-            string downurl = control.GetResDownloadUrl(resourceId, ResultType.Json);
+            string downurl = control.GetResDownloadUrl(resourceId, ResultType.Resource);
             return downurl;
         }
         #endregion
@@ -865,7 +862,7 @@ namespace ResourceIO
                     return filePath;
                 }
                 
-                if (UADHelper.HasSameMD5(control.ServiceUri, resourceId, (int)ResourceDataType.RESOURCETHUMBNAILS, filePath))
+                if (UADHelper.HasSameMD5(control.ServiceUri, resourceId, (int)ResultType.Thumbnail, filePath))
                 {
                     return filePath;
                 }
@@ -910,8 +907,8 @@ namespace ResourceIO
             ResourceCategory category = (ResourceCategory)rsBaseformat[@"ResourceCategory"];
             // Only these four categories get per-category folders under Resources/thumb; all
             // others use the temp-folder method above.
-            if (category != ResourceCategory.FIELD && category != ResourceCategory.ICP &&
-                category != ResourceCategory.DISTRICT && category != ResourceCategory.NATION)
+            if (category != ResourceCategory.School && category != ResourceCategory.Remote &&
+                category != ResourceCategory.Regional && category != ResourceCategory.Provinces)
             {
                 return DownloadThumbnail(resourceId, width, height);
             }
@@ -923,7 +920,7 @@ namespace ResourceIO
             }
             switch (category)
             {
-                case ResourceCategory.ICP:
+                case ResourceCategory.Remote:
                     string remoteRootPath = Path.Combine(imgRootPath, "remote");
 
                     if (!Directory.Exists(remoteRootPath))
@@ -932,7 +929,7 @@ namespace ResourceIO
                     }
                     filePath = Path.Combine(remoteRootPath, resourceId);
                     break;
-                case ResourceCategory.DISTRICT:
+                case ResourceCategory.Regional:
                     string fieldRootPath = Path.Combine(imgRootPath, "region");
                     if (!Directory.Exists(fieldRootPath))
                     {
@@ -940,7 +937,7 @@ namespace ResourceIO
                     }
                     filePath = Path.Combine(fieldRootPath, resourceId);
                     break;
-                case ResourceCategory.NATION:
+                case ResourceCategory.Provinces:
                     string provinceRootPath = Path.Combine(imgRootPath, "province");
                     if (!Directory.Exists(provinceRootPath))
                     {
@@ -948,7 +945,7 @@ namespace ResourceIO
                     }
                     filePath = Path.Combine(provinceRootPath, resourceId);
                     break;
-                case ResourceCategory.FIELD:
+                case ResourceCategory.School:
                     string schoolRootPath = Path.Combine(imgRootPath, "school");
                     if (!Directory.Exists(schoolRootPath))
                     {
@@ -956,7 +953,7 @@ namespace ResourceIO
                     }
                     filePath = Path.Combine(schoolRootPath, resourceId);
                     break;
-                case ResourceCategory.NETDRIVE:
+                case ResourceCategory.NetDrive:
                     string netDriveRootPath = Path.Combine(imgRootPath, "netDrive");
                     if (!Directory.Exists(netDriveRootPath))
                     {
@@ -974,7 +971,7 @@ namespace ResourceIO
                     return filePath;
                 }
 
-                if (UADHelper.HasSameMD5(control.ServiceUri, resourceId, (int)ResourceDataType.RESOURCETHUMBNAILS, filePath))
+                if (UADHelper.HasSameMD5(control.ServiceUri, resourceId, (int)ResultType.Thumbnail, filePath))
                 {
                     return filePath;
                 }
@@ -1094,7 +1091,7 @@ namespace ResourceIO
                 {
                     // For textbooks and packages, the ids of every contained resource are removed
                     // too, since cards from a package are recorded separately on download.
-                    if (ri.Usage == ResourceUsage.Textbook || ri.ResourceType == ResourceType.ICP_PACKAGE)
+                    if (ri.Usage == ResourceUsage.EBook || ri.ResourceType == ResourceType.Package)
                     {
                         ResourcePackage rp = ResourceAccess.GetResourcePackage(ri, null, false);
                         if (rp != null)
@@ -1309,7 +1306,7 @@ namespace ResourceIO
                     }
                 }
             }
-            RemoteResourceCache resCache = new RemoteResourceCache(ResourceCategory.NETDRIVE, this.cacheLocation, this.resDbFile);
+            RemoteResourceCache resCache = new RemoteResourceCache(ResourceCategory.NetDrive, this.cacheLocation, this.resDbFile);
             List<ResourceIndex> listResCacheResource = resCache.QueryResourceList(new ResourceQueryParams(), ref count);
             foreach (ResourceIndex sourceIndex in listResCacheResource)
             {
@@ -1517,7 +1514,7 @@ namespace ResourceIO
                 //根据类型走不同的地址
 
                 //网盘
-                if (category == ResourceCategory.NETDRIVE)
+                if (category == ResourceCategory.NetDrive)
                 {
                     getFileDownUrl = hstpara[@"GetFileDownloadUrlInterfaceUrl"].ToString();
                     downloadUrl = Post(getFileDownUrl, "", Encoding.UTF8);
@@ -1557,7 +1554,7 @@ namespace ResourceIO
                     //根据类型走不同的地址
 
                     //网盘
-                    if (category == ResourceCategory.NETDRIVE)
+                    if (category == ResourceCategory.NetDrive)
                     {
                         if (hstpara.Contains(@"ResourceIndex") && hstpara[@"ResourceIndex"] is ResourceIndex)
                         {

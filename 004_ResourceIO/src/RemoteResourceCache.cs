@@ -41,7 +41,7 @@ namespace ResourceIO
             this.category = category;
 
             //缓存文件存放位置与普通资源在同一个目录下，创建数据库连接时设置为空目录
-            dbConnection = new DBAccess(dbFile, "");
+            dbConnection = ResourceAccess.ResourceConfig.GetDbConnection(dbFile);
         }
 
         /// <summary>
@@ -66,7 +66,15 @@ namespace ResourceIO
         internal List<ResourceIndex> GetResourceListQuery(ResourceQueryParams queryParams, ref int totalCount,
                                                          int page = -1, int pageSize = 20)
         {
-            return null;
+            // Kept as a tree file named after the query; a query never saved gives null.
+            string json = GetResourceTreeByTreeFile(GetResourceListQueryName(queryParams, page, pageSize));
+            if (string.IsNullOrEmpty(json))
+            {
+                return null;
+            }
+            KeyValuePair<int, List<ResourceIndex>> result = SerializeUtil.DeserializeFromJSON<KeyValuePair<int, List<ResourceIndex>>>(json);
+            totalCount = result.Key;
+            return result.Value;
         }
 
 
@@ -80,6 +88,16 @@ namespace ResourceIO
         /// <param name="resourceIndexs"></param>
         internal void SaveResourceListQuery(ResourceQueryParams queryParams, int totalCount, int page, int pageSize, List<ResourceIndex> resourceIndexs)
         {
+            SaveResourceTree(GetResourceListQueryName(queryParams, page, pageSize),
+                SerializeUtil.SerializeToJSON(new KeyValuePair<int, List<ResourceIndex>>(totalCount, resourceIndexs)));
+        }
+
+        /// <summary>
+        /// The same query, page and page size give the same name.
+        /// </summary>
+        private static string GetResourceListQueryName(ResourceQueryParams queryParams, int page, int pageSize)
+        {
+            return "query_" + MD5Helper.Encrypt(string.Format("{0}|{1}|{2}", SerializeUtil.SerializeToJSON(queryParams), page, pageSize));
         }
 
 
@@ -281,7 +299,7 @@ namespace ResourceIO
                 _parmList.Add("ID", this.id);
                 _parmList.Add("UriTo", this.uploadUrl);
                 _parmList.Add("Metajson",Newtonsoft.Json.JsonConvert.SerializeObject(this.resourceIndex));
-                _parmList.Add("TaskType", TaskType.UploadResourceTask);
+                _parmList.Add("TaskType", TaskType.UploadResource);
                 _uploadTask = new UploadResourceTask(_parmList);
                 // Handlers are attached before Start so events raised during Start are not missed.
                 _uploadTask.OnTaskCanceledEvent += uploadTask_OnTaskCanceledEvent;
@@ -486,7 +504,11 @@ namespace ResourceIO
 
             // A completed event alone does not mean success. The task's own status decides whether
             // 2 or 0 is reported.
-            bool success = (info.TaskStatus == TaskStatus.TaskSuccess);
+            bool success = (info.TaskStatus == TaskStatus.Completed);
+            if (success)
+            {
+                result = "1";
+            }
             if (onProgress != null)
             {
                 if (success)
@@ -578,11 +600,11 @@ namespace ResourceIO
                 _parmList.Add("FilePath", Path.GetDirectoryName(saveToFile));
                 _parmList.Add("FileName", Path.GetFileName(saveToFile));
                 _parmList.Add("ID", id);
-                _parmList.Add("DownloadType", ResultType.AppointPath);
+                _parmList.Add("DownloadType", ResultType.Resource);
                 _parmList.Add("Length", fileSize);
 
                 _parmList.Add("UriTo", downloadUrl);
-                _parmList.Add("IDType", IDType.CommonID);
+                _parmList.Add("IDType", IDType.ResourceId);
                 this.downloadTask = new DownloadResourceTask(_parmList);
                 this.downloadTask.OnTaskCanceledEvent += downloadTask_OnTaskCanceledEvent;
                 this.downloadTask.OnTaskCompletedEvent += downloadTask_OnTaskCompletedEvent;

@@ -71,7 +71,7 @@ namespace ResourceIO
                 resourceConfig = ResourceConfig.GetResourceConfig(value);
 
                 //通过本地图书库初始化EBOOK管理器
-                LocalResourceProxy localProxy = (LocalResourceProxy)GetResourceProxy(ResourceCategory.Local);
+                LocalResourceProxy localProxy = (LocalResourceProxy)GetResourceProxy(ResourceCategory.EBook);
                 ebookManager = new EBookManager(localProxy.ResourceLocation);
             }
         }
@@ -123,7 +123,7 @@ namespace ResourceIO
         /// <returns></returns>
         public static List<Book> GetInstalledBookList()
         {
-            return GetBookLibManager(ResourceCategory.Local).GetInstalledBookList();
+            return GetBookLibManager(ResourceCategory.EBook).GetInstalledBookList();
         }
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace ResourceIO
         /// <param name="bookInfo">图书信息</param>
         public static void SaveBookInfo(Book bookInfo)
         {
-            GetBookLibManager(ResourceCategory.Local).SaveBookInfo(bookInfo);
+            GetBookLibManager(ResourceCategory.EBook).SaveBookInfo(bookInfo);
         }
 
         /// <summary>
@@ -227,25 +227,25 @@ namespace ResourceIO
         /// <param name="id">id</param>
         public static void DeleteBookInfo(string id)
         {
-            GetBookLibManager(ResourceCategory.Local).DeleteBookInfo(id);
+            GetBookLibManager(ResourceCategory.EBook).DeleteBookInfo(id);
         }
 
         /// <summary>
         /// 获取图书大纲信息
         /// </summary>
         /// <param name="category">资源库类型</param>
-        public static BookLibraryInfo GetBookLibraryInfo(ResourceCategory category = ResourceCategory.None, bool calcResCount = true)
+        public static BookLibraryInfo GetBookLibraryInfo(ResourceCategory category = ResourceCategory.Undefined, bool calcResCount = true)
         {
-            if (category == ResourceCategory.None)
+            if (category == ResourceCategory.Undefined)
             {
 
                 category = ResourceConfig.PrimaryRemoteCategory;
                 // When no category is given, the primary remote category is used, but an
                 // organization store whose server address is empty or not a valid URI falls back
                 // to the cloud store.
-                if (category == ResourceCategory.OrganizationResource && !IsSchoolBasedResourcesAvailable())
+                if (category == ResourceCategory.School && !IsSchoolBasedResourcesAvailable())
                 {
-                    category = ResourceCategory.Cloud;
+                    category = ResourceCategory.YUN;
                 }
                 BookLibraryInfo bookLibraryInfo1 = GetBookLibManager(category).GetBookLibraryInfo(calcResCount);
                 return bookLibraryInfo1;
@@ -260,7 +260,7 @@ namespace ResourceIO
         /// <returns></returns>
         public static BookLibraryInfo GetLocalBookLibraryInfo()
         {
-            return GetBookLibManager(ResourceCategory.Local).GetLocalBookLibraryInfo();
+            return GetBookLibManager(ResourceCategory.EBook).GetLocalBookLibraryInfo();
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace ResourceIO
         /// <param name="bookLibraryInfo">图书大纲信息</param>
         public static void SaveBookLibraryInfo(BookLibraryInfo bookLibraryInfo)
         {
-            GetBookLibManager(ResourceCategory.Local).SaveBookLibraryInfo(bookLibraryInfo);
+            GetBookLibManager(ResourceCategory.EBook).SaveBookLibraryInfo(bookLibraryInfo);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace ResourceIO
         {
             bool isSchoolBaseAvailable = false;
 
-            string serverLocation = ResourceConfig.GetServerLocation(ResourceCategory.OrganizationResource);
+            string serverLocation = ResourceConfig.GetServerLocation(ResourceCategory.School);
             isSchoolBaseAvailable = !string.IsNullOrEmpty(serverLocation) && IsUriAvailable(serverLocation);
 
             return isSchoolBaseAvailable;
@@ -310,7 +310,7 @@ namespace ResourceIO
         {
             bool isTownBaseAvailable = false;
 
-            string serverLocation = ResourceConfig.GetServerLocation(ResourceCategory.RegionalResource);
+            string serverLocation = ResourceConfig.GetServerLocation(ResourceCategory.Regional);
             isTownBaseAvailable = !string.IsNullOrEmpty(serverLocation) && IsUriAvailable(serverLocation);
 
             return isTownBaseAvailable;
@@ -324,7 +324,7 @@ namespace ResourceIO
         {
             bool isProvinceBaseAvailable = false;
 
-            string serverLocation = ResourceConfig.GetServerLocation(ResourceCategory.ProvincesResource);
+            string serverLocation = ResourceConfig.GetServerLocation(ResourceCategory.Provinces);
             isProvinceBaseAvailable = !string.IsNullOrEmpty(serverLocation) && IsUriAvailable(serverLocation);
 
             return isProvinceBaseAvailable;
@@ -380,14 +380,14 @@ namespace ResourceIO
         /// <param name="category">资源操作件类型</param>
         /// <param name="title">资源名称</param>
         /// <returns>资源列表</returns>
-        public static List<ResourceIndex> QueryResourceList(ResourceCategory category, ResourceType resourceType = ResourceType.None,
+        public static List<ResourceIndex> QueryResourceList(ResourceCategory category, ResourceType resourceType = ResourceType.Undefined,
             string packageCode = "", string grade = "", string subject = "", string volumn = "", string publisher = "", string book = "",
             string unit = "", string course = "", string title = "", string keyword = "", bool matchKeyword = true)
         {
             ResourceQueryParams queryParams = new ResourceQueryParams();
-            // ResourceType.None adds no type filter. The ResourceType list is only created for a
+            // ResourceType.Undefined adds no type filter. The ResourceType list is only created for a
             // concrete type.
-            if (resourceType != ResourceType.None)
+            if (resourceType != ResourceType.Undefined)
             {
                 queryParams.ResourceType = new List<ResourceType>();
                 queryParams.ResourceType.Add(resourceType);
@@ -456,11 +456,11 @@ namespace ResourceIO
         /// <returns></returns>
         public static List<ResourceIndex> QueryResourceByPackage(ResourceCategory category, string packageCode)
         {
-            List<ResourceIndex> result = QueryResourceList(category, ResourceType.None, packageCode, "", "", "", "", "", "", "",
+            List<ResourceIndex> result = QueryResourceList(category, ResourceType.Undefined, packageCode, "", "", "", "", "", "", "",
                 "", "", true);
             // Package entries are removed so the result holds only the contents of the package,
             // not package indexes.
-            result.RemoveAll(item => item.ResourceType == ResourceType.ResourcePackage);
+            result.RemoveAll(item => item.ResourceType == ResourceType.Package);
 
             return result;
         }
@@ -476,7 +476,7 @@ namespace ResourceIO
             string unit, string course, string title, string keyword, bool matchKeyword, string status)
         {
             ResourceQueryParams queryParams = new ResourceQueryParams();
-            if (resourceType != ResourceType.None)
+            if (resourceType != ResourceType.Undefined)
             {
                 queryParams.ResourceType = new List<ResourceType>(new ResourceType[] { resourceType });
             }
@@ -590,7 +590,7 @@ namespace ResourceIO
         /// <returns></returns>
         public static ResourcePackage GetResourcePackage(ResourceIndex resourceIndex, OnResourceProgress onProgress, bool extractAllCards = false, object userData = null)
         {
-            if (resourceIndex.ResourceType != ResourceType.ResourcePackage)
+            if (resourceIndex.ResourceType != ResourceType.Package)
             {
                 throw new ArgumentException("指定的资源不是资源包！");
             }
@@ -627,7 +627,7 @@ namespace ResourceIO
 
         public static ResourceObject GetResourceObject(ResourceIndex resourceIndex, OnResourceProgress onProgress, bool extractAllFiles = true, object userData = null)
         {
-            if (resourceIndex.Usage != ResourceUsage.ResourceCard)
+            if (resourceIndex.Usage != ResourceUsage.Card)
             {
                 throw new ArgumentException("指定的资源不是资源卡片！");
             }
@@ -802,7 +802,7 @@ namespace ResourceIO
             // The ID is captured before MakeResourceID so the code can tell whether the package is
             // being imported under a different ID.
             string oldId = indexInfo.ID;
-            indexInfo.Usage = ResourceUsage.ResourcePackage;
+            indexInfo.Usage = ResourceUsage.CardPackage;
             indexInfo.MakeResourceID(false);
             IResourceIO saveToProxy = GetResourceProxy(toCategory);
             bool packageExists = saveToProxy.ResourceExists(resourcePackage.IndexInfo.ID);
@@ -834,7 +834,7 @@ namespace ResourceIO
                     {
                         res.IndexInfo.PackageCode = indexInfo.ID;
                         res.IndexInfo.Status = indexInfo.Status;
-                        res.IndexInfo.Usage = ResourceUsage.ResourceCard;
+                        res.IndexInfo.Usage = ResourceUsage.Card;
                         res.IndexInfo.UpdateIndexInfo(indexInfo, false);
                         // A card's existing .scard file in its folder is reused. Only cards
                         // without one are packed to a temporary file, which is deleted afterwards.
@@ -951,7 +951,7 @@ namespace ResourceIO
         /// <param name="descriptorContent">资源描述符内容</param>
         /// <param name="resourcePath">资源文件夹</param>
         /// <param name="saveToIsoFile">资源包ISO文件名称</param>
-        public static string PackResourceFiles(string isoFile, ResourceIndex indexInfo, string resourcePath, bool copyToTemp, OnResourceProgress onProgress)
+        public static string PackResourceFiles(string isoFile, ResourceIndex indexInfo, string resourcePath, bool copyToTemp, OnResourceProgress onProgress = null)
         {
             return ResourcePacker.PackResourceFiles(isoFile, indexInfo, resourcePath, copyToTemp);
         }
@@ -1016,8 +1016,8 @@ namespace ResourceIO
         public static void UploadResource(string resourceFile, ResourceIndex resourceIndex, ResourceCategory resourceCategory,
             bool ifReplaceOld, OnResourceProgress onProgress)
         {
-            // ResourceCategory.None is taken to mean the primary remote category.
-            if (resourceCategory == ResourceCategory.None)
+            // ResourceCategory.Undefined is taken to mean the primary remote category.
+            if (resourceCategory == ResourceCategory.Undefined)
             {
                 resourceCategory = ResourceConfig.PrimaryRemoteCategory;
             }
@@ -1135,7 +1135,7 @@ namespace ResourceIO
             IRemoteResourceIO remoteResourceIO;
             // With None, the primary remote store is used, but the hashtable below still carries
             // None as its category.
-            if (category == ResourceCategory.None)
+            if (category == ResourceCategory.Undefined)
             {
                 remoteResourceIO = GetPrimaryRemoteResource();
             }
@@ -1328,8 +1328,8 @@ namespace ResourceIO
                 IResourceIO iRemoteRess = null;
                 // The local proxy is always required. The remote proxy stays null for the local
                 // category.
-                LocalResourceProxy localResProxy = (LocalResourceProxy)GetResourceProxy(ResourceCategory.Local);
-                if (category != ResourceCategory.Local)
+                LocalResourceProxy localResProxy = (LocalResourceProxy)GetResourceProxy(ResourceCategory.EBook);
+                if (category != ResourceCategory.EBook)
                 {
                     iRemoteRess = GetResourceProxy(category);
                     // Every category other than Local must be backed by a RemotalResourceProxy.

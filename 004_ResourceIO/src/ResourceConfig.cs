@@ -121,7 +121,7 @@ namespace ResourceIO
                         switch (item.Category)
                         {
                             case Model.ResourceCategory.Remote:
-                            case Model.ResourceCategory.Public:
+                            case Model.ResourceCategory.mileFen:
                             case Model.ResourceCategory.School:
                             case Model.ResourceCategory.NetDrive:
                             case Model.ResourceCategory.Package:
@@ -177,16 +177,17 @@ namespace ResourceIO
         {
             ResourceConfig serInst = new ResourceConfig();            
             ResourceConfigItem item = new ResourceConfigItem();            
+            serInst.TempFolder = Path.GetFullPath(Path.Combine(resPath, @"..\resources\cache"));
             string location;
 
-            location = Path.GetFullPath(Path.Combine(resPath, @"..\resources", ResourcePath.GetCategoryName(Model.ResourceCategory.Local)));
-            serInst.CreateItem(location, Model.ResourceCategory.Local);
+            location = Path.GetFullPath(Path.Combine(resPath, @"..\resources", ResourcePath.GetCategoryName(Model.ResourceCategory.EBook)));
+            serInst.CreateItem(location, Model.ResourceCategory.EBook);
 
             location = Path.GetFullPath(Path.Combine(resPath, @"..\resources", ResourcePath.GetCategoryName(Model.ResourceCategory.Card)));
             serInst.CreateItem(location, Model.ResourceCategory.Card);
 
-            location = Path.GetFullPath(Path.Combine(resPath, @"..\resources", ResourcePath.GetCategoryName(Model.ResourceCategory.User)));
-            serInst.CreateItem(location, Model.ResourceCategory.User);
+            location = Path.GetFullPath(Path.Combine(resPath, @"..\resources", ResourcePath.GetCategoryName(Model.ResourceCategory.UserDiy)));
+            serInst.CreateItem(location, Model.ResourceCategory.UserDiy);
 
             serInst.CreateItem("", Model.ResourceCategory.Remote, true);
             serInst.CreateItem("", Model.ResourceCategory.NetDrive, true);
@@ -199,6 +200,7 @@ namespace ResourceIO
         {
             ResourceConfigItem item = new ResourceConfigItem(resPath, resourceCategory);
             item.IsPrimary = isPrimary;
+            item.DbFile = Path.GetFullPath(Path.Combine(string.IsNullOrEmpty(resPath) ? TempFolder : resPath, item.DbFile));
 
             // Add throws if the name is already present, so each category can be created only
             // once.
@@ -240,22 +242,20 @@ namespace ResourceIO
             {
                 switch (item.Category)
                 {
-                    case Model.ResourceCategory.Invalid:
-                    case Model.ResourceCategory.Local:
+                    case Model.ResourceCategory.Undefined:
+                    case Model.ResourceCategory.EBook:
                     case Model.ResourceCategory.Card:
-                    case Model.ResourceCategory.User:
+                    case Model.ResourceCategory.UserDiy:
                     case Model.ResourceCategory.Template:
-                        // GetDbConnection gives null when the database file is missing, and that
-                        // null is passed on to the proxy.
                         item.ResourceProxy = new LocalResourceProxy(item.Category, item.Location, GetDbConnection(item.DbFile));
                         break;
                     case Model.ResourceCategory.Remote:
                     case Model.ResourceCategory.School:
                     case Model.ResourceCategory.NetDrive:
-                    case Model.ResourceCategory.Public:
+                    case Model.ResourceCategory.mileFen:
                         item.ResourceProxy = new RemotalResourceProxy(item.Category, item.Location, TempFolder, item.DbFile);
                         break;
-                    case Model.ResourceCategory.Yun:
+                    case Model.ResourceCategory.YUN:
                         item.ResourceProxy = new YunResourceProxy(item.Category, item.Location, TempFolder, item.DbFile);
                         break;
                     case Model.ResourceCategory.Package:
@@ -263,7 +263,7 @@ namespace ResourceIO
                             // One proxy is shared by the "publicpackage" and "package" entries.
                             // The ResourceProxy returned below is set only if this entry's key is
                             // one of those two.
-                            string remoteCateKey = string.Format("{0}{1}", Model.ResourceCategory.Public.ToString().ToLower(), Model.ResourceCategory.Package.ToString().ToLower());
+                            string remoteCateKey = string.Format("{0}{1}", Model.ResourceCategory.mileFen.ToString().ToLower(), Model.ResourceCategory.Package.ToString().ToLower());
                             string publicResKey = string.Format("{0}", Model.ResourceCategory.Package.ToString().ToLower());
                             Model.IResourceIO pkgProxy = new NetDriveResourceProxy(item.Category, TempFolder, item.DbFile);
 
@@ -285,14 +285,12 @@ namespace ResourceIO
         }
 
         /// <summary>
-        /// Gives null for a missing file. Paths that differ only in case share one connection.
+        /// A missing file is created with the store's tables. Paths that differ only in case share
+        /// one connection.
         /// </summary>
         public IDBAccess GetDbConnection(string dbFile)
         {
-            if (!File.Exists(dbFile))
-            {
-                return null;
-            }
+            string dbPath = dbFile;
             dbFile = dbFile.ToLower();
 
             if (dbConenctions.ContainsKey(dbFile) && dbConenctions[dbFile] != null)
@@ -302,7 +300,7 @@ namespace ResourceIO
 
             lock (dbConenctions) 
             {
-                dbConenctions[dbFile] = new DBAccess(dbFile);
+                dbConenctions[dbFile] = LocalResourceDb.OpenDatabase(dbPath);
             }
             return dbConenctions[dbFile];
         }

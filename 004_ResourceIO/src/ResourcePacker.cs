@@ -24,7 +24,7 @@ namespace ResourceIO
                 string tempFolder = Path.Combine(DirectoryStructure.TempPath, Guid.NewGuid().ToString());
                 Directory.CreateDirectory(tempFolder);
 
-                String extName = indexInfo.ResourceType == Model.ResourceType.CARDPACKAGE ? ".card" : ".scard";
+                String extName = indexInfo.ResourceType == Model.ResourceType.Package ? ".card" : ".scard";
                 isoFile = Path.Combine(tempFolder, indexInfo.Code + extName);
             }
             else
@@ -77,7 +77,7 @@ namespace ResourceIO
             // The package ID must exist before the loop, because each child's PackageCode is set
             // to it.
             resourceInfo.IndexInfo.MakeResourceID();
-            resourceInfo.IndexInfo.AutoFixInfor(ResourceCategory.Invalid);                        
+            resourceInfo.IndexInfo.AutoFixInfor(ResourceCategory.Undefined);                        
 
             // Descriptors and thumbnails go into the source folders before packing so the image
             // contains them.
@@ -88,7 +88,7 @@ namespace ResourceIO
             {
                 childres.IndexInfo.PackageCode = resourceInfo.IndexInfo.ID;
                 childres.IndexInfo.MakeResourceID();
-                childres.IndexInfo.AutoFixInfor(ResourceCategory.Invalid);
+                childres.IndexInfo.AutoFixInfor(ResourceCategory.Undefined);
                 // Each child's files live in a subfolder named by its Code.
                 childResDir = Path.Combine(resourcePath, childres.IndexInfo.Code);
 
@@ -129,7 +129,7 @@ namespace ResourceIO
 
             // Unlike the package overload, no new resource ID is made here.
             ResourceIndex indexInfo = resourceInfo.IndexInfo;
-            indexInfo.AutoFixInfor(ResourceCategory.Invalid);
+            indexInfo.AutoFixInfor(ResourceCategory.Undefined);
 
             SaveResourceThumbnailFile(resourceInfo, resourcePath);            
             SaveResourceDescriptorFile(resourceInfo, resourcePath);

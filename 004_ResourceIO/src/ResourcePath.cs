@@ -41,7 +41,7 @@ namespace ResourceIO
             {
                 throw new ArgumentException("Book index information is null.");
             }
-            string resPath = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.User);
+            string resPath = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.UserDiy);
             string resBookPath = Path.Combine(resPath, index.Book.Code);            
             StringBuilder pathBuilder = new StringBuilder();
 
@@ -57,7 +57,7 @@ namespace ResourceIO
             {
                 pathBuilder.Append(index.PackageCode).Append("\\");
             }
-            if (index.ResourceType != ResourceType.CARDPACKAGE
+            if (index.ResourceType != ResourceType.Package
                 && !string.IsNullOrEmpty(index.Code))
             {
                 pathBuilder.Append(index.Code).Append("\\");

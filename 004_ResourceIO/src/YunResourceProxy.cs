@@ -428,7 +428,7 @@ namespace ResourceIO
 
             // A separate cache instance over the same folder and file, so downloaded e-books are
             // recognised whatever this proxy's category is.
-            RemoteResourceCache temp_resourceCache = new RemoteResourceCache(ResourceCategory.RES_EBOOK, cacheLocation, resDbFile);
+            RemoteResourceCache temp_resourceCache = new RemoteResourceCache(ResourceCategory.EBook, cacheLocation, resDbFile);
             {
                 List<ResourceIndex> list1 = temp_resourceCache.QueryResourceList(new ResourceQueryParams(), ref count, -1, 20);
                 foreach (var item in list1)

@@ -29,7 +29,7 @@ namespace GatewayProxy
         }
 
         /// <summary>
-        /// TaskType.Download resolves to "DownloadTask"; an unregistered name throws
+        /// TaskType.DownloadResource resolves to "DownloadResourceTask"; an unregistered name throws
         /// KeyNotFoundException. The caller's table gets TaskType and ServiceUrl added, so reusing
         /// a table throws on the duplicate key. NonPublic lets internal constructors be invoked.
         /// </summary>

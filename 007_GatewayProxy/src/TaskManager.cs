@@ -39,7 +39,7 @@ namespace GatewayProxy
                     while (j < maxExecTasks && index < taskList.Count)
                     {
                         TaskStatus linqObj = taskList[index].taskStatus;
-                        if (linqObj == TaskStatus.WaitToProcess || linqObj == TaskStatus.Suspend)
+                        if (linqObj == TaskStatus.Waited || linqObj == TaskStatus.Suspended)
                         {
                             ExecTask(taskList[index]);
                             j++;
@@ -146,9 +146,9 @@ namespace GatewayProxy
         public void AddTask(Task task)
         {
             int activedIndex = 0;
-            // Init runs before queuing; a task whose Init does not leave Success is never added.
+            // Init runs before queuing; a task whose Init does not leave Pretreatment_Ok is never added.
             task.Init();
-            if (task.errorCode != TaskErrorCode.Success)
+            if (task.errorCode != TaskErrorCode.Pretreatment_Ok)
             {
                 return;
             }
@@ -167,11 +167,11 @@ namespace GatewayProxy
                 {
                     var task1 = this.taskList[i];
                     TaskStatus taskStatus = task1.taskStatus;
-                    if (task1.taskType == TaskType.UnKnow)
+                    if (task1.taskType == (TaskType)0)
                     {
                         continue;
                     }
-                    else if (taskStatus == TaskStatus.Processing || taskStatus == TaskStatus.Idle)
+                    else if (taskStatus == TaskStatus.Started || taskStatus == TaskStatus.Starting)
                     {
                         activedIndex++;
                     }
@@ -179,7 +179,7 @@ namespace GatewayProxy
             }
             // Tasks other than download and upload always start at once. A download or upload over
             // the limit stays queued until RemoveTask or the MaxExecTasks setter picks it up.
-            if (activedIndex < maxExecTasks || task.taskType != TaskType.NormalDownload && task.taskType != TaskType.NormalUpLoad)
+            if (activedIndex < maxExecTasks || task.taskType != TaskType.DownloadResource && task.taskType != TaskType.UploadResource)
             {
                 ExecTask(task);
             }
@@ -244,7 +244,7 @@ namespace GatewayProxy
                 return null;
             }
             List<GatewayProxy.Interface.Task> list = this.activeTasksList.FindAll((Predicate<GatewayProxy.Interface.Task>) delegate (GatewayProxy.Interface.Task t) {
-                return ((t.taskType == TaskType.NormalDownload) || (t.taskType == TaskType.NormalUpLoad));
+                return ((t.taskType == TaskType.DownloadResource) || (t.taskType == TaskType.UploadResource));
             });
             if ((list != null) && (list.Count >= maxExecTasks))
             {
@@ -254,7 +254,7 @@ namespace GatewayProxy
             for (int i = 0, length = taskList.Count; i < length; i++)
             {
                 TaskStatus taskStatus = taskList[i].taskStatus;
-                if (taskStatus != TaskStatus.WaitToProcess && taskStatus != TaskStatus.Suspend)
+                if (taskStatus != TaskStatus.Waited && taskStatus != TaskStatus.Suspended)
                 {
                     continue;
                 }
@@ -404,8 +404,8 @@ namespace GatewayProxy
         }
 
         private List<TaskType> _needCallBackProcessTaskTypeList = new List<TaskType>(){ 
-            TaskType.NormalDownload,
-            TaskType.NormalUpLoad
+            TaskType.DownloadResource,
+            TaskType.UploadResource
         };
 
         private void TaskDaemon()
@@ -429,11 +429,11 @@ namespace GatewayProxy
                                 bool containsKey = this.deamonDict.ContainsKey(task);
                                 // Any non-idle pass resets the count, so only consecutive idle
                                 // passes lead to removal.
-                                if (task.taskStatus != TaskStatus.Idle && containsKey)
+                                if (task.taskStatus != TaskStatus.Starting && containsKey)
                                 {
                                     this.deamonDict.Remove(task);
                                 }
-                                if (this.activeTasksList[j].taskStatus == TaskStatus.Idle)
+                                if (this.activeTasksList[j].taskStatus == TaskStatus.Starting)
                                 {
                                     int idleCount = 1;
                                     if (containsKey)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Diagnostics;
 using GatewayProxy.Download;
-using Manage;
 using Utils;
 using GatewayProxy.Security;
 using System.Windows.Forms;
@@ -100,7 +99,7 @@ namespace GatewayProxy
 
             // Only uploads and downloads can be cancelled. "ID" must be a string; a null ID makes
             // the dictionary throw.
-            if (taskType == TaskType.Download || taskType == TaskType.Upload)
+            if (taskType == TaskType.DownloadResource || taskType == TaskType.UploadResource)
             {
                 sTaskCache.AddCacheTask((String)paramTable["ID"], task);
             } 
@@ -124,9 +123,9 @@ namespace GatewayProxy
         /// </summary>
         private void TaskStatusChanaged(Task task, TaskStatus status)
         {
-            if (task.errorCode != TaskErrorCode.Task_STATE_STOPPED && task.errorCode != TaskErrorCode.NET_TASK_STATE_DOWNLOADING)
+            if (task.errorCode != TaskErrorCode.Pretreatment_Ok && task.errorCode != TaskErrorCode.Start_Ok)
             {
-                if (task.errorCode != TaskErrorCode.NET_TASK_STATE_COMPLETED && task.errorCode != TaskErrorCode.NET_TASK_STATE_CANCELED && task.errorCode != TaskErrorCode.NET_TASK_STATE_SUSPEND && UADHelper.IsNetWorkAlive().Item1)
+                if (task.errorCode != TaskErrorCode.Success && task.errorCode != TaskErrorCode.Cancel && task.errorCode != TaskErrorCode.Suspend && UADHelper.IsNetWorkAlive().Item1)
                 {
                     if (task.MaxFailedTryAgain > 0 && task.FailedCount < task.MaxFailedTryAgain)
                     {
@@ -172,10 +171,10 @@ namespace GatewayProxy
             }
             switch (task.taskType)
             {
-                case TaskType.Upload:
+                case TaskType.UploadResource:
                     sTaskCache.RemoveCacheTask(((UploadTask)task).ID, 1);
                     break;
-                case TaskType.Download:
+                case TaskType.DownloadResource:
                     sTaskCache.RemoveCacheTask(((DownloadTask)task).ID, 2);
                     break;
             }
@@ -244,7 +243,7 @@ namespace GatewayProxy
                     {
                         return false;
                     }
-                    TaskType taskTypeCmp = (1 == taskType) ? TaskType.Upload : TaskType.Download;
+                    TaskType taskTypeCmp = (1 == taskType) ? TaskType.UploadResource : TaskType.DownloadResource;
                     List<Task> currTaskList = sCancelableTaskDict[id] as List<Task>;
                     for (int i = currTaskList.Count - 1; i > -1; i--)
                     {
@@ -275,7 +274,7 @@ namespace GatewayProxy
                     {
                         return;
                     }
-                    TaskType taskTypeCmp = (1 == taskType) ? TaskType.Upload : TaskType.Download;
+                    TaskType taskTypeCmp = (1 == taskType) ? TaskType.UploadResource : TaskType.DownloadResource;
                     List<Task> currTaskList = sCancelableTaskDict[id] as List<Task>;
                     for (int i = currTaskList.Count - 1; i > -1; i--)
                     {

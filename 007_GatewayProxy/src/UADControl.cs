@@ -5,7 +5,6 @@ using Model;
 using Utils;
 using System.Collections.Generic;
 using System.IO;
-using CommonUtils.Xml;
 using GatewayProxy.Interface;
 using System.Configuration;
 using System.Drawing;
@@ -343,20 +342,20 @@ namespace GatewayProxy
                 // leaves the task open for more reports.
                 switch (infos.TaskStatus)
                 {
-                    case TaskStatus.TS_COMPLETED:
+                    case TaskStatus.Completed:
                         {
                             infos.TaskFinished = true;
                             retcode = 0;
                         }
                         break;
-                    case TaskStatus.TS_CANCELED:
+                    case TaskStatus.Canceled:
                         {
                             infos.TaskFinished = true;
                             retcode = 2;
                         }
 
                         break;
-                    case TaskStatus.TS_FAILED:
+                    case TaskStatus.Failed:
                         {
                             infos.TaskFinished = true;
                             retcode = 3;
@@ -372,7 +371,7 @@ namespace GatewayProxy
                 // but they are still reported.
                 switch (infos.TaskType)
                 {
-                    case TaskType.TT_downloadResource:
+                    case TaskType.DownloadResource:
                         {
 
 
@@ -395,7 +394,7 @@ namespace GatewayProxy
                         }
 
                         break;
-                    case TaskType.TT_uploadResource:
+                    case TaskType.UploadResource:
                         {
 
                             UploadTaskInfos uploadInfo = (UploadTaskInfos)infos;
@@ -445,7 +444,7 @@ namespace GatewayProxy
             // them from being reported twice.
             foreach (TaskInfos info in infos)
             {
-                if (info.TaskStatus != TaskStatus.TS_CANCELED && info.TaskStatus != TaskStatus.TS_COMPLETED)
+                if (info.TaskStatus != TaskStatus.Canceled && info.TaskStatus != TaskStatus.Completed)
                 {
                     ProcessCallBack(info);
                 }
@@ -523,13 +522,13 @@ namespace GatewayProxy
             Hashtable objParam = new Hashtable();
             objParam.Add("FilePath", DataTempDirectory);
             objParam.Add("ID", resourceID);
-            objParam.Add("IDType", IDType.ID_Resource);
-            objParam.Add("DownloadType", ResultType.RT_ResourceData);
+            objParam.Add("IDType", IDType.ResourceId);
+            objParam.Add("DownloadType", ResultType.Resource);
             if (!string.IsNullOrEmpty(url))
             {
                 objParam.Add("UriTo", url);
             }
-            Task downloadTask = _pool.StartNewTask(objParam, TaskType.TT_downloadResource, ServiceUri);
+            Task downloadTask = _pool.StartNewTask(objParam, TaskType.DownloadResource, ServiceUri);
             if (null == downloadTask)
             {
                 return string.Empty;
@@ -538,7 +537,7 @@ namespace GatewayProxy
             // FileTo and FileName are joined without a separator, so FileTo is expected to end
             // with one.
             string filePath = taskInfo.FileTo + taskInfo.FileName;
-            if (taskInfo.ErrorCode == TaskErrorCode.TEC_SUCCESSFUL)
+            if (taskInfo.ErrorCode == TaskErrorCode.Success)
             {
                 return filePath;
             }
@@ -566,20 +565,20 @@ namespace GatewayProxy
             Hashtable objParam = new Hashtable();
             objParam.Add("FilePath", ThumbnailsTempDirectory);
             objParam.Add("ID", resourceID);
-            objParam.Add("IDType", IDType.ID_Resource);
-            objParam.Add("DownloadType", ResultType.RT_Thumbnail);
+            objParam.Add("IDType", IDType.ResourceId);
+            objParam.Add("DownloadType", ResultType.Thumbnail);
             objParam.Add("get_type", "thumbnail");
             // Size is sent as width_height, for example 120 and 90 become "120_90".
             objParam.Add("size", string.Format("{0}_{1}", width, height));
             objParam.Add("ResourceView", ResourceView.RESOURCE_DOWNLOAD_RESOURCEVIEW);
-            Task thumbNailsTask = _pool.StartNewTask(objParam, TaskType.TT_downloadThumbnail, ServiceUri);
+            Task thumbNailsTask = _pool.StartNewTask(objParam, TaskType.DownloadResourceThumbnail, ServiceUri);
             if (null == thumbNailsTask)
             {
                 return string.Empty;
             }
             DownloadTaskInfos taskInfo = (DownloadTaskInfos)thumbNailsTask.GetTaskInfos();
             string filePath = taskInfo.FileTo + taskInfo.FileName;
-            if (taskInfo.ErrorCode == TaskErrorCode.TEC_SUCCESSFUL)
+            if (taskInfo.ErrorCode == TaskErrorCode.Success)
             {
                 return filePath;
             }
@@ -601,25 +600,25 @@ namespace GatewayProxy
             // get_type.
             switch (resultType)
             {
-                case ResultType.RT_ResourceData:
+                case ResultType.Resource:
                     resourceView = ResourceView.RESOURCE_DOWNLOAD_RESOURCEVIEW;
                     objParam.Add("get_type", "file");
                     break;
-                case ResultType.RT_Thumbnail:
+                case ResultType.Thumbnail:
                     resourceView = ResourceView.RESOURCE_THUMBNAIL_RESOURCEVIEW;
                     objParam.Add("get_type", "thumbnail");
                     break;
             }
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", resourceView);
             objParam.Add("Resource", id);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_getResDownloadUrl, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.GetDownloadUrl, ServiceUri);
             TaskInfos taskInfos = task.GetTaskInfos();
             if (null != taskInfos)
             {
                 if (taskInfos.TaskResult != null)
                 {
-                    if (taskInfos.ErrorCode == TaskErrorCode.TEC_SUCCESSFUL)
+                    if (taskInfos.ErrorCode == TaskErrorCode.Success)
                     {
                         string resultUrl = (task == null) ? string.Empty : task.GetTaskInfos().TaskResult.ToString();
                         return resultUrl;
@@ -632,12 +631,12 @@ namespace GatewayProxy
         public bool AddPublisher(string name, string alias, string code)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.PUBLISHER_RESOURCEVIEW);
             objParam.Add("Resource", code);
             objParam.Add("name", name);
             objParam.Add("alias", alias);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_AddPubLisher, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.AddPublisher, ServiceUri);
             if (null == task)
             {
                 return false;
@@ -667,22 +666,22 @@ namespace GatewayProxy
                 return false;
             }
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.RESOURCE_DIRECTORY_RESOURCEVIEW);
             objParam.Add("FilePath", path);
             objParam.Add("lastmodifytime", timestamp);
             objParam.Add("data", "");
             objParam.Add("Metajson", resourceDir);
             objParam.Add("ID", "bbt20_bookstructure");
-            objParam.Add("IDType", IDType.ID_UNKNOWN);
+            objParam.Add("IDType", IDType.BookDirectory);
             // A "/" is inserted only when ServiceUri lacks one, so the view path is never joined
             // with a double or missing slash.
             string uriTo = ServiceUri.EndsWith("/") ? string.Format("{0}{1}", ServiceUri, ResourceView.RESOURCE_DIRECTORY_RESOURCEVIEW) : string.Format("{0}/{1}", ServiceUri, ResourceView.RESOURCE_DIRECTORY_RESOURCEVIEW);
             objParam.Add("UriTo", uriTo);
             TaskInfos info = null;
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_ModifyBookStructure, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.UploadBookDirectory, ServiceUri);
             info = task.GetTaskInfos();
-            bool uploadResult = (info.ErrorCode == TaskErrorCode.TEC_SUCCESSFUL);
+            bool uploadResult = (info.ErrorCode == TaskErrorCode.Success);
 
             return uploadResult;
         }
@@ -703,18 +702,18 @@ namespace GatewayProxy
             string resourceID = resourceIndex.ID;
             Hashtable objParam = new Hashtable();
             objParam.Add("ResourceView", ResourceView.REGIONPRESET_ITEMS_RESOURCEVIEW);
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("FilePath", path);
             ResourceMetaData metaData = ResourceConverter.ResourceIndexToResourceMetaData(resourceIndex);
             objParam.Add("Metajson", UADHelper.GetLowerMetaJson(metaData));
             objParam.Add("ID", resourceID);
-            objParam.Add("IDType", IDType.ID_Resource);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_uploadResource, ServiceUri);
+            objParam.Add("IDType", IDType.ResourceId);
+            Task task = _pool.StartNewTask(objParam, TaskType.UploadResource, ServiceUri);
             if (null == task)
             {
                 return false;
             }
-            if (task.GetTaskInfos().ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            if (task.GetTaskInfos().ErrorCode != TaskErrorCode.Success)
             {
                 return false;
             }
@@ -750,18 +749,18 @@ namespace GatewayProxy
 
             Hashtable objParam = new Hashtable();
             objParam.Add("ResourceView", ResourceView.RESOURCE_THUMBNAIL_RESOURCEVIEW);
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("FilePath", path);
             objParam.Add("Metajson", JsonConvert.SerializeObject(previewHashtable));
             objParam.Add("ID", resourceID);
-            objParam.Add("IDType", IDType.ID_Resource);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_UploadThumbNails, ServiceUri);
+            objParam.Add("IDType", IDType.ResourceId);
+            Task task = _pool.StartNewTask(objParam, TaskType.UploadResourceThumbnail, ServiceUri);
             if (null == task)
             {
                 return string.Empty;
             }
             // Returns the resource ID on success and an empty string on any failure.
-            if (task.GetTaskInfos().ErrorCode == TaskErrorCode.TEC_SUCCESSFUL)
+            if (task.GetTaskInfos().ErrorCode == TaskErrorCode.Success)
             {
                 return resourceID;
             }
@@ -777,7 +776,7 @@ namespace GatewayProxy
         public Hashtable GetMetaFields(string resourceID, params string[] fields)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.PRESET_ITEMS_RESOURCEVIEW);
             objParam.Add("Resource", resourceID);
             // Each non-empty field name goes into Qualification with the value 1. Names must be
@@ -793,13 +792,13 @@ namespace GatewayProxy
                 }
                 objParam.Add("Qualification", table);
             }
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_getMetaData, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.GetMetaFields, ServiceUri);
             if (null == task)
             {
                 return new Hashtable();
             }
             TaskInfos info = task.GetTaskInfos();
-            if (null == info || null == info.TaskResult || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            if (null == info || null == info.TaskResult || info.ErrorCode != TaskErrorCode.Success)
             {
                 return new Hashtable();
             }
@@ -828,8 +827,8 @@ namespace GatewayProxy
             }
 
             Hashtable objParam = new Hashtable();
-            objParam.Add("ResultType", ResultType.RT_ResourceData);
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("ResultType", ResultType.Resource);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.REGIONPRESET_ITEMS_RESOURCEVIEW);
             objParam.Add("pageno", pageNo);
             objParam.Add("pagesize", pageSize);
@@ -838,7 +837,7 @@ namespace GatewayProxy
             {
                 objParam.Add("qualification", qualification);
             }
-            Task searchTask = _pool.StartNewTask(objParam, TaskType.TT_SearchMetadata, ServiceUri);
+            Task searchTask = _pool.StartNewTask(objParam, TaskType.SearchByPage, ServiceUri);
 
             resultCount = 0;
             if (null == searchTask)
@@ -846,7 +845,7 @@ namespace GatewayProxy
                 return new List<ResourceIndex>();
             }
             TaskInfos info = searchTask.GetTaskInfos();
-            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.Success)
             {
                 return new List<ResourceIndex>();
             }
@@ -884,8 +883,8 @@ namespace GatewayProxy
             }
 
             Hashtable objParam = new Hashtable();
-            objParam.Add("ResultType", ResultType.RT_ResourceData);
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("ResultType", ResultType.Resource);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.REGIONPRESET_ITEMS_RESOURCEVIEW);
             objParam.Add("pageno", pageNo);
             objParam.Add("pagesize", pageSize);
@@ -895,7 +894,7 @@ namespace GatewayProxy
             {
                 objParam.Add("qualification", qualification);
             }
-            Task searchTask = _pool.StartNewTask(objParam, TaskType.TT_SearchMetadata, ServiceUri);
+            Task searchTask = _pool.StartNewTask(objParam, TaskType.SearchByPage, ServiceUri);
 
             resultCount = 0;
             if (null == searchTask)
@@ -903,7 +902,7 @@ namespace GatewayProxy
                 return new List<ResourceMetaData>();
             }
             TaskInfos info = searchTask.GetTaskInfos();
-            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.Success)
             {
                 return new List<ResourceMetaData>();
             }
@@ -924,8 +923,8 @@ namespace GatewayProxy
             totalCount = 0;
 
             Hashtable objParam = new Hashtable();
-            objParam.Add("ResultType", ResultType.RT_ResourceData);
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("ResultType", ResultType.Resource);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.RESOURCE_YUN);
             objParam.Add("pageno", pageNo);
             objParam.Add("pagesize", pageSize);
@@ -936,7 +935,7 @@ namespace GatewayProxy
             }
             // Goes to serviceHostUri, the base without the resource service path, and makes no
             // separate count request.
-            Task searchTask = _pool.StartNewTask(objParam, TaskType.TT_GetYunResource, serviceHostUri);
+            Task searchTask = _pool.StartNewTask(objParam, TaskType.YunSearchByPage, serviceHostUri);
 
             resultCount = 0;
             if (null == searchTask)
@@ -944,7 +943,7 @@ namespace GatewayProxy
                 return new List<ResourceIndex>();
             }
             TaskInfos info = searchTask.GetTaskInfos();
-            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.Success)
             {
                 return new List<ResourceIndex>();
             }
@@ -976,8 +975,8 @@ namespace GatewayProxy
                 totalCount = UADHelper.SearchResourceCount(queryParams, serviceUri);
             }
             Hashtable objParam = new Hashtable();
-            objParam.Add("ResultType", ResultType.RT_ResourceData);
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("ResultType", ResultType.Resource);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.REGIONPRESET_ITEMS_RESOURCEVIEW);
             objParam.Add("pageno", pageNo);
             objParam.Add("pagesize", pageSize);
@@ -987,7 +986,7 @@ namespace GatewayProxy
             {
                 objParam.Add("qualification", qualification);
             }
-            Task searchTask = _pool.StartNewTask(objParam, TaskType.TT_SearchMetadata, ServiceUri);
+            Task searchTask = _pool.StartNewTask(objParam, TaskType.SearchByPage, ServiceUri);
 
             resultCount = 0;
             if (null == searchTask)
@@ -995,7 +994,7 @@ namespace GatewayProxy
                 return new List<ResourceIndex>();
             }
             TaskInfos info = searchTask.GetTaskInfos();
-            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            if (info == null || null == info.TaskResult || info.ErrorCode != TaskErrorCode.Success)
             {
                 return new List<ResourceIndex>();
             }
@@ -1027,9 +1026,9 @@ namespace GatewayProxy
             List<ResourceUpdateInfo> updateInfoList = new List<ResourceUpdateInfo>();
             foreach (ResourceIndex ri in resList)
             {
-                // Entries with no BookCode, or with a type other than RES_NONE, are checked. An
-                // entry that has a book code and RES_NONE is skipped.
-                if (string.IsNullOrEmpty(ri.BookCode) || ri.ResourceType != ResourceType.RES_NONE)
+                // Entries with no BookCode, or with a type other than Undefined, are checked. An
+                // entry that has a book code and Undefined is skipped.
+                if (string.IsNullOrEmpty(ri.BookCode) || ri.ResourceType != ResourceType.Undefined)
                 {
                     ResourceQueryParams qp = new ResourceQueryParams();
                     qp.Book = ri.BookCode;
@@ -1061,10 +1060,10 @@ namespace GatewayProxy
         public bool DeleteResource(string id)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Delete);
+            objParam.Add("Method", HttpMethod.DELETE);
             objParam.Add("ResourceView", ResourceView.REGIONPRESET_ITEMS_RESOURCEVIEW);
             objParam.Add("Resource", id);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_DeleteResource, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.DeleteResource, ServiceUri);
             if (null == task)
             {
                 return false;
@@ -1096,14 +1095,16 @@ namespace GatewayProxy
             // means a space, keeps them as literal pluses. No other characters are escaped here.
             metaJson = metaJson.Replace("+", "%2b");
             objParam.Add("filemeta", metaJson);
+            objParam.Add("ResourceView", ResourceView.PRESET_ITEMS_RESOURCEVIEW);
+            objParam.Add("Resource", resourceIndex.ID);
 
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_UpdateResourceMetaData, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.UpdateResourceDescriptor, ServiceUri);
             if (null == task)
             {
                 return false;
             }
             TaskInfos info = task.GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("更新资源meta信息错误");
                 return false;
@@ -1126,17 +1127,17 @@ namespace GatewayProxy
         public ResourceIndexDescriptor GetResourceDescriptor(string resourceID)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.PRESET_ITEMS_RESOURCEVIEW);
             objParam.Add("Resource", resourceID);
             objParam.Add("get_type", "index");
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_GetResourceIndex, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.GetResourceDescriptor, ServiceUri);
             if (null == task)
             {
                 return null;
             }
             TaskInfos info = task.GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("查询资源meta信息错误");
                 return null;
@@ -1153,9 +1154,9 @@ namespace GatewayProxy
         public List<string> GetAllBookList()
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_GETBOOKINFOLIST, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.GetAllBookList, ServiceUri).GetTaskInfos();
             if ((info == null) || (info.TaskResult == null))
             {
                 LogUtil.Log.Error("查询所有课本列表错误");
@@ -1173,11 +1174,11 @@ namespace GatewayProxy
         public bool AddBookInfo(string bookCode, string bookInfo)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
             objParam.Add("Resource", bookCode);
             objParam.Add("indexinfo", bookInfo);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_ADDBOOKINFO, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.AddBookInfo, ServiceUri).GetTaskInfos();
             // Success is 201 Created. UpdateBookInfo sends the same POST and checks the same
             // status.
             if ((info.TaskResult == null) || (!info.TaskResult.Equals(HttpStatusCode.Created)))
@@ -1196,10 +1197,10 @@ namespace GatewayProxy
         public bool DeleteBookInfo(string bookCode)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Delete);
+            objParam.Add("Method", HttpMethod.DELETE);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
             objParam.Add("Resource", bookCode);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_DELETEBOOKINFO, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.DeleteBookInfo, ServiceUri).GetTaskInfos();
             if ((info.TaskResult == null) || (!info.TaskResult.Equals(HttpStatusCode.OK)))
             {
                 LogUtil.Log.Error(string.Format("删除课本信息错误,BookCode:{0}", bookCode));
@@ -1217,11 +1218,11 @@ namespace GatewayProxy
         public bool UpdateBookInfo(string bookCode, string bookIndex)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
             objParam.Add("Resource", bookCode);
             objParam.Add("indexinfo", bookIndex);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_UPDATEBOOKINFO, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.UpdateBookInfo, ServiceUri).GetTaskInfos();
             if ((info.TaskResult == null) || (!info.TaskResult.Equals(HttpStatusCode.Created)))
             {
                 LogUtil.Log.Error(string.Format("更新课本内结构信息错误,BookCode:{0}", bookCode));
@@ -1233,10 +1234,10 @@ namespace GatewayProxy
         public Book GetBookInfo(string bookCode, bool noCache = false)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
             objParam.Add("bookcode", bookCode);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_GETBOOKINFO, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.GetBookInfo, ServiceUri).GetTaskInfos();
             if ((info == null) || (info.TaskResult == null))
             {
                 LogUtil.Log.Error(string.Format("获得课本结构信息错误,BookCode:{0}", bookCode));
@@ -1250,7 +1251,7 @@ namespace GatewayProxy
             // below, so the catalogue search uses the caller's code.
             qparams.Book = retinfo.IndexInfo.Code;
             qparams.ResourceType = new List<ResourceType>();
-            qparams.ResourceType.Add(ResourceType.RES_BOOKCATALOG);
+            qparams.ResourceType.Add(ResourceType.EBook);
 
             qparams.Book = bookCode;
 
@@ -1282,7 +1283,7 @@ namespace GatewayProxy
             }
 
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
             string codes = "";
             foreach (string book in bookIds)
@@ -1294,7 +1295,7 @@ namespace GatewayProxy
             codes = "[" + codes.Substring(0, codes.Length - 1) + "]";
             objParam.Add("bookids", codes);
 
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_BATCH_GETBOOKINFO, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.GetBookInfosBatch, ServiceUri).GetTaskInfos();
             if ((info == null) || (info.TaskResult == null))
             {
                 LogUtil.Log.Error(string.Format("批量获取课本目录结构错误"));
@@ -1311,9 +1312,9 @@ namespace GatewayProxy
         public Dictionary<string, Book> GetAllBookInfoList()
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.BOOKINFO_RESOURCEVIEW);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_GET_BOOKINFO_LIST, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.GetAllBookInfoList, ServiceUri).GetTaskInfos();
             if ((info == null) || (info.TaskResult == null))
             {
                 LogUtil.Log.Error(string.Format("添获取所有课程结构列表错误"));
@@ -1329,11 +1330,11 @@ namespace GatewayProxy
         public bool UpdateResourceAuditStatus(string resourceID, string status)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.RESOURCE_AUDIT_RESOURCEVIEW);
             objParam.Add("Resource", resourceID);
             objParam.Add("status", status);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_UPDATERESOURCEAUDITSTATE, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.UpdateAuditStatus, ServiceUri);
             if (null == task)
             {
                 return false;
@@ -1356,10 +1357,10 @@ namespace GatewayProxy
         public bool UpdateBookResourceCount(string bookCode)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.BOOK_RESOURCE_COUNT_VIEW);
             objParam.Add("Resource", bookCode);
-            Task task = _pool.StartNewTask(objParam, TaskType.TT_UPDATE_RESCOUNT, ServiceUri);
+            Task task = _pool.StartNewTask(objParam, TaskType.UpdateBookResourceCount, ServiceUri);
             if (null == task)
             {
                 return false;
@@ -1409,12 +1410,12 @@ namespace GatewayProxy
         public string GetResourceDirectory(string timestamp, bool noCache = false)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.RESOURCE_DIRECTORY_RESOURCEVIEW);
             objParam.Add("treename", "booklibrary");
             objParam.Add("productid", "bbt");
             TaskInfos info = null;
-            info = _pool.StartNewTask(objParam, TaskType.TT_GetResourceDirectory, ServiceUri).GetTaskInfos();
+            info = _pool.StartNewTask(objParam, TaskType.GetResourceDirectory, ServiceUri).GetTaskInfos();
             string resDir = UADHelper.ResourceDirectory30to20(info.TaskResult as string, ServiceUri);
 
             if (string.IsNullOrEmpty(resDir))
@@ -1433,11 +1434,11 @@ namespace GatewayProxy
         public string GetResourceCategory(string category)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.RESOURCE_CATEGORY_RESOURCEVIEW);
             objParam.Add("enabbr", category);
             TaskInfos info = null;
-            info = _pool.StartNewTask(objParam, TaskType.TT_GetResourceDirectory, ServiceUri).GetTaskInfos();
+            info = _pool.StartNewTask(objParam, TaskType.GetResourceDirectory, ServiceUri).GetTaskInfos();
             string resDir = info.TaskResult as string;
 
             if (string.IsNullOrEmpty(resDir))
@@ -1457,11 +1458,11 @@ namespace GatewayProxy
         public string UpdateResourceDirectory(string timestamp, string resourceDir, bool noCache = false)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Put);
+            objParam.Add("Method", HttpMethod.PUT);
             objParam.Add("ResourceView", ResourceView.RESOURCE_DIRECTORY_RESOURCEVIEW);
             objParam.Add("productid", "bbt");
             TaskInfos info = null;
-            info = _pool.StartNewTask(objParam, TaskType.TT_GetResourceDirectory, ServiceUri).GetTaskInfos();
+            info = _pool.StartNewTask(objParam, TaskType.GetResourceDirectory, ServiceUri).GetTaskInfos();
             string resDir = info.TaskResult as string;
 
             if (string.IsNullOrEmpty(resDir))
@@ -1492,11 +1493,12 @@ namespace GatewayProxy
         {
             // If this ID and type are already registered, the call returns and the first callback
             // and userData stay in place.
+            TaskType taskType = (1 == type) ? TaskType.UploadResource : TaskType.DownloadResource;
             lock (addProgressLockObj)
             {
                 foreach (TaskIdAndType item in resourceIDList)
                 {
-                    if (ID == item.id && type == (int)item.type)
+                    if (ID == item.id && taskType == item.type)
                     {
                         return;
                     }
@@ -1507,7 +1509,7 @@ namespace GatewayProxy
             // and that is logged here rather than passed to the caller.
             try
             {
-                TaskIdAndType taskIdAndType = new TaskIdAndType(ID, (TaskType)type, userData);
+                TaskIdAndType taskIdAndType = new TaskIdAndType(ID, taskType, userData);
                 resourceIDList.Add(taskIdAndType);
                 progressEventDict.Add(taskIdAndType, progressEvent);
             }
@@ -1527,10 +1529,10 @@ namespace GatewayProxy
         {
             Hashtable objParam = new Hashtable();
             objParam.Add("Data", data);
-            objParam.Add("Method", HttpMethod.Put);
+            objParam.Add("Method", HttpMethod.PUT);
             objParam.Add("ResourceView", ResourceView.USERAUDIT_RESOURCEVIEW);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_AdduserAudit, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.AddUserAudit, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("上传用户行为过程中错误");
                 return false;
@@ -1573,8 +1575,10 @@ namespace GatewayProxy
             string sign = UADHelper.GetSign(totalStr);
 
             objParam.Add("Sign", sign);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_Login, ServiceUri).GetTaskInfos();
-            if (info == null || info.TaskResult == null || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            objParam.Add("Method", HttpMethod.POST);
+            objParam.Add("ResourceView", ResourceView.USER_LOGIN_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.Login, ServiceUri).GetTaskInfos();
+            if (info == null || info.TaskResult == null || info.ErrorCode != TaskErrorCode.Success)
             {
                 LogUtil.Log.Error("登录错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1600,8 +1604,9 @@ namespace GatewayProxy
             objParam.Add("lastmodifytime", "");
             objParam.Add("UserName", userName);
             objParam.Add("UserInfo", userInfo);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_UpdateProfile, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            objParam.Add("ResourceView", ResourceView.USER_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.UpdateUserProfile, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("更新用户信息错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1619,8 +1624,9 @@ namespace GatewayProxy
             Hashtable objParam = new Hashtable();
             objParam.Add("lastmodifytime", "");
             objParam.Add("UserName", userName);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_GetProfile, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            objParam.Add("ResourceView", ResourceView.USER_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.GetUserProfile, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("获取用户信息错误");
                 return new Tuple<string, string>("", "-1");
@@ -1642,8 +1648,10 @@ namespace GatewayProxy
             objParam.Add("lastmodifytime", "");
             objParam.Add("UserName", userName);
             objParam.Add("Email", email);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_CreateResetProfile, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            objParam.Add("Method", HttpMethod.POST);
+            objParam.Add("ResourceView", ResourceView.USER_PASSWORD_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.ResetUserPassword, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("请求重置用户密码错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1667,8 +1675,10 @@ namespace GatewayProxy
             // receives the same transformed form it stores.
             objParam.Add("OldPassword", UADHelper.GetSign(oldpassword));
             objParam.Add("NewPassword", UADHelper.GetSign(newpassword));
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_userchangepwd, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            objParam.Add("Method", HttpMethod.PUT);
+            objParam.Add("ResourceView", ResourceView.USER_PASSWORD_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.ChangeUserPassword, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("修改密码错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1690,8 +1700,10 @@ namespace GatewayProxy
             objParam.Add("UserName", userName);
             objParam.Add("Password", UADHelper.GetSign(password));
             objParam.Add("UserInfo", userData);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_RegisterUser, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            objParam.Add("Method", HttpMethod.POST);
+            objParam.Add("ResourceView", ResourceView.USER_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.RegisterUser, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("注册用户错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1709,8 +1721,10 @@ namespace GatewayProxy
             Hashtable objParam = new Hashtable();
             objParam.Add("lastmodifytime", "");
             objParam.Add("UserName", userName);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_QueryUserExist, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            objParam.Add("Method", HttpMethod.GET);
+            objParam.Add("ResourceView", ResourceView.USER_EXIST_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.CheckUserExist, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("查询用户是否存在错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1727,8 +1741,10 @@ namespace GatewayProxy
             Hashtable objParam = new Hashtable();
             objParam.Add("lastmodifytime", "");
             objParam.Add("EMail", email);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_QueryEMailExist, ServiceUri).GetTaskInfos();
-            if (info == null || info.TaskResult == null || info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL)
+            objParam.Add("Method", HttpMethod.GET);
+            objParam.Add("ResourceView", ResourceView.USER_EXIST_RESOURCEVIEW);
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.CheckEMailExist, ServiceUri).GetTaskInfos();
+            if (info == null || info.TaskResult == null || info.ErrorCode != TaskErrorCode.Success)
             {
                 LogUtil.Log.Error("查询邮件地址是否存在错误");
                 return new Tuple<bool, string>(false, "-1");
@@ -1743,10 +1759,10 @@ namespace GatewayProxy
         public bool AddResourceAuditLog(string data)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Post);
+            objParam.Add("Method", HttpMethod.POST);
             objParam.Add("ResourceView", ResourceView.RESOURCE_AUDIT_LOG_RESOURCEVIEW);
             objParam.Add("Data", data);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_ADD_AUDIT_LOG, ServiceUri).GetTaskInfos();
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.AddResourceAuditLog, ServiceUri).GetTaskInfos();
             if ((info.TaskResult == null) || (!info.TaskResult.Equals(HttpStatusCode.Created)))
             {
                 return false;
@@ -1762,11 +1778,11 @@ namespace GatewayProxy
         public string GetResourceAuditLog(string resourceId)
         {
             Hashtable objParam = new Hashtable();
-            objParam.Add("Method", HttpMethod.Get);
+            objParam.Add("Method", HttpMethod.GET);
             objParam.Add("ResourceView", ResourceView.RESOURCE_AUDIT_LOG_RESOURCEVIEW);
             objParam.Add("Resource", resourceId);
-            TaskInfos info = _pool.StartNewTask(objParam, TaskType.TT_GET_AUDIT_LOG, ServiceUri).GetTaskInfos();
-            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.TEC_SUCCESSFUL))
+            TaskInfos info = _pool.StartNewTask(objParam, TaskType.GetResourceAuditLogByID, ServiceUri).GetTaskInfos();
+            if ((info == null) || (info.TaskResult == null) || (info.ErrorCode != TaskErrorCode.Success))
             {
                 LogUtil.Log.Error("获取资源审核日志错误");
                 return string.Empty;

@@ -360,11 +360,11 @@ namespace GatewayProxy
         {
             Hashtable param = new Hashtable();
 
-            param.Add("Method", HttpMethod.HTTP_GET);
+            param.Add("Method", HttpMethod.GET);
             param.Add("ResourceView", ResourceView.PRESET_ITEMS_RESOURCEVIEW);
             param.Add("Resource", id);
             param.Add("get_type", "index");
-            param.Add("TaskType", TaskType.GetResourceMeta);
+            param.Add("TaskType", TaskType.GetMetaFields);
             param.Add("ServiceUrl", url);
             if (qualification != null)
             {
@@ -404,10 +404,10 @@ namespace GatewayProxy
         {
             Hashtable param = new Hashtable();
 
-            param.Add("Method", HttpMethod.HTTP_GET);
+            param.Add("Method", HttpMethod.GET);
             param.Add("ResourceView", ResourceView.THUMBNAIL_INFO_VIEW);
             param.Add("Resource", id);
-            param.Add("TaskType", TaskType.GetResourceMeta);
+            param.Add("TaskType", TaskType.GetMetaFields);
             param.Add("ServiceUrl", url);
             param.Add("get_type", "thumbnail");
             // With the defaults, size is sent as "120_90".
@@ -1267,10 +1267,10 @@ namespace GatewayProxy
             // Any other resultType leaves resoult null, which ends in the warning below and false.
             switch (resultType)
             {
-                case (int)ResultType.UADRESINFO:
+                case (int)ResultType.Resource:
                     resoult = GetResourceIndexSpecifiedProperty(resourceID, serviceUrl, "md5");
                     break;
-                case (int)ResultType.UADTHUMBNIAL:
+                case (int)ResultType.Thumbnail:
                     resoult = GetThumbnailSpecifiedProperty(resourceID, serviceUrl, "md5");
                     break;
             }
@@ -1719,13 +1719,13 @@ namespace GatewayProxy
 
         public static Hashtable GetResourceIndexSpecifiedProperty(string resourceID, string url, params string[] specifiedProperty)
         {
-            return GetSpecifiedProperty(resourceID, url, ResultType.UADRESINFO, specifiedProperty);
+            return GetSpecifiedProperty(resourceID, url, ResultType.Resource, specifiedProperty);
         }
 
         public static Hashtable GetThumbnailSpecifiedProperty(string resourceID, string url,
             params string[] specifiedProperty)
         {
-            return GetSpecifiedProperty(resourceID, url, ResultType.UADTHUMBNIAL, specifiedProperty);
+            return GetSpecifiedProperty(resourceID, url, ResultType.Thumbnail, specifiedProperty);
         }
 
         
@@ -2044,7 +2044,7 @@ namespace GatewayProxy
             GetResourceDirectoryTask task =
                 new GetResourceDirectoryTask(new Hashtable()
                 {
-                    {"Method", HttpMethod.HTTP_GET},
+                    {"Method", HttpMethod.GET},
                     {"ResourceView", ResourceView.RESOURCE_CATEGORY_RESOURCEVIEW},
                     {"enabbr", category},
                     {"productid", "bbt"},
@@ -2081,7 +2081,7 @@ namespace GatewayProxy
             GetResourceDirectoryTask task =
                 new GetResourceDirectoryTask(new Hashtable()
                 {
-                    {"Method", HttpMethod.HTTP_GET},
+                    {"Method", HttpMethod.GET},
                     {"ResourceView", ResourceView.RESOURCE_CATEGORY_RESOURCEVIEW},
                     {"ServiceUrl", url},
                     {"TaskType", TaskType.GetResourceDirectory},
@@ -2140,7 +2140,7 @@ namespace GatewayProxy
             GetAllBooksIndexTask task =
                 new GetAllBooksIndexTask(new Hashtable()
                 {
-                    {"Method", HttpMethod.HTTP_GET},
+                    {"Method", HttpMethod.GET},
                     {"ResourceView", ResourceView.RESOURCE_ALLBOOKS_INDEX},
                     {"ServiceUrl", url},
                     {"TaskType", TaskType.GetAllBooksIndex},
@@ -2228,7 +2228,7 @@ namespace GatewayProxy
                 serializer.Deserialize<List<BookDirectoryObject>>(jobj["general"]["resourcedescriptor"]["units"].
                     ToString());
             book.Status = "1";
-            book.bookDirectoryState = Book.BookDirectoryState.Parsed;
+            book.bookDirectoryState = Book.BookDirectoryState.published;
             return book;
         }
 
@@ -2313,12 +2313,12 @@ namespace GatewayProxy
         {
             SearchByPageTask task = new SearchByPageTask(new Hashtable()
                 {
-                    {"ResultType", ResultType.UADRESINFO},
-                    {"Method", HttpMethod.HTTP_GET},
+                    {"ResultType", ResultType.Resource},
+                    {"Method", HttpMethod.GET},
                     {"ResourceView", ResourceView.PRESET_COUNT_RESOURCEVIEW},
                     {"queryparams", queryParams},
                     {"ServiceUrl", url},
-                    {"TaskType", TaskType.SearchResource}
+                    {"TaskType", TaskType.SearchByPage}
                 });
             TaskResult result = task.ExecAsync();
 
@@ -2389,10 +2389,10 @@ namespace GatewayProxy
 
             switch (resultType)
             {
-                case ResultType.UADRESINFO:
+                case ResultType.Resource:
                     meta = GetResourceIndexMeta(resourceID, url, qualification);
                     break;
-                case ResultType.UADTHUMBNIAL:
+                case ResultType.Thumbnail:
                     break;
                 default:
                     break;

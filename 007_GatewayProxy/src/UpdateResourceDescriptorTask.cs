@@ -43,7 +43,7 @@ namespace GatewayProxy
                         }
                         else
                         {
-                            taskInfos.ErrorCode = TaskErrorCode.TASK_RESULT_OK;
+                            taskInfos.ErrorCode = TaskErrorCode.Success;
                             taskInfos.TaskResult = true;
                             threadWorker.Result = null;
                         }

@@ -19,6 +19,10 @@ namespace ComponentInterface
         Proc3rd=61,	//第三方功能组件
 		VirLab= 62,//虚拟试验组件
         Matts = 63, //说课组件
-		Note = 64 //记事本组件
+		Note = 64, //记事本组件
+        Unknown = 65,
+        Css = 66,
+        StandardCard = 67,
+        ModelPicture = 68
     }
 }

@@ -11,6 +11,8 @@ namespace ComponentInterface
         /// </summary>
         Normal,
         Pop,
-        MediaPort
+        MediaPort,
+        FlashPlayer,
+        InkPlayer
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MelroFen.Common.LogUtil;
+using MelroFen.Common;
 using MelroFen.EngineService.Model.EmbdEval;
 using System.Threading;
 using System.Runtime.ExceptionServices;
@@ -267,30 +267,30 @@ namespace MelroFen.AiETEngine
                             exitFlag = true;
                             break;
                         case 33:
-                            RaiseResult(EventType.EvetTypeEvalError, 33, "带读音质量不高!");
+                            RaiseResult(EventType.Error, 33, "带读音质量不高!");
                             exitFlag = true;
                             break;
                         case 2147483660L:
-                            RaiseResult(EventType.EvetTypeEvalError, 2147483660L, "带读音成功处理,带读音被拒识!");
+                            RaiseResult(EventType.Error, 2147483660L, "带读音成功处理,带读音被拒识!");
                             exitFlag = true;
                             break;
                         case 19:
                             Thread.Sleep(10);
                             break;
                         case 21://检测到开始说话
-                            RaiseResult(EventType.EvetTypeVadEvent, 21, "检测到开始语音了");
+                            RaiseResult(EventType.VAD, 21, "检测到开始语音了");
                             break;
                         case 22://检测到语音结束
-                            RaiseResult(EventType.EvetTypeVadEvent, 22, "检测到语音结束");
+                            RaiseResult(EventType.VAD, 22, "检测到语音结束");
                             break;
                         case 23://说话超时
-                            RaiseResult(EventType.EvetTypeEvalError, StatusCode.G_ET_ERR_TIMEOUT, "说话超时了");
+                            RaiseResult(EventType.Error, StatusCode.G_ET_ERR_TIMEOUT, "说话超时了");
                             break;
                         case 26://录音音量过大
-                            RaiseResult(EventType.EvetTypeEvalError, 26, "录音音量过大");
+                            RaiseResult(EventType.Error, 26, "录音音量过大");
                             break;
                         case 27://录音音量过小
-                            RaiseResult(EventType.EvetTypeEvalError, 27, "录音音量过小");
+                            RaiseResult(EventType.Error, 27, "录音音量过小");
                             break;
                         case 0://正常返回
                             break;
@@ -324,7 +324,7 @@ namespace MelroFen.AiETEngine
         private void RaisePitchResult()
         {
             EmbdEvalResultArgs evalResultArgs = new EmbdEvalResultArgs(this.evalID);
-            evalResultArgs.EventType = EventType.EvetTypeInfo;
+            evalResultArgs.EventType = EventType.Pitch;
             evalResultArgs.ErrCode = 0;
             evalResultArgs.ErrDetail = string.Empty;
             evalResultArgs.Pitch = this.pitchResult;
@@ -350,14 +350,14 @@ namespace MelroFen.AiETEngine
             // scoring.
             if (errCode == (long)StatusCode.G_ET_ERR_ENGINE)
             {
-                evalResultArgs.EventType = EventType.EvetTypeEngineError;
+                evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "引擎错误";
                 retValue = true;
             }
             else if (errCode == (long)StatusCode.G_ET_ERR_INVALID)
             {
-                evalResultArgs.EventType = EventType.EvetTypeEngineError;
+                evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "引擎无效";
                 retValue = true;
@@ -365,7 +365,7 @@ namespace MelroFen.AiETEngine
             }
             else if (errCode == (long)StatusCode.G_ET_MEM_ERR)
             {
-                evalResultArgs.EventType = EventType.EvetTypeEngineError;
+                evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "内存不足";
                 retValue = true;
@@ -373,14 +373,14 @@ namespace MelroFen.AiETEngine
             }
             else if (errCode == (long)StatusCode.G_ET_ERR_RATE)
             {
-                evalResultArgs.EventType = EventType.EvetTypeEngineError;
+                evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "响应超时";
                 retValue = true;
             }
             else if (errCode == (long)StatusCode.G_ET_ERR_TIMEOUT)
             {
-                evalResultArgs.EventType = EventType.EvetTypeEngineError;
+                evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "录音超时";
                 retValue = true;
@@ -673,7 +673,7 @@ namespace MelroFen.AiETEngine
                         }
                         else if (wParam == 1)
                         {
-                            Int32 indexOfBound = (Int32)lParam;
+                            IntPtr indexOfBound = lParam;
                             tagBoundInfo boundInfo = (tagBoundInfo)Marshal.PtrToStructure((IntPtr)indexOfBound, typeof(tagBoundInfo));
                             if (isUserPitch)
                                 pitchResult.UserBounds.Add(boundInfo);
@@ -725,7 +725,7 @@ namespace MelroFen.AiETEngine
                         case 3:
                             {
                                 LogUtil.Log.DebugFormat("MsgProc:MSG_VAD");
-                                this.RaiseResult(EventType.EvetTypeTimeout, 0, "Response Time out or Speaking OverTime");
+                                this.RaiseResult(EventType.VAD, 0, "Response Time out or Speaking OverTime");
                                 this.OnStop();
                             }
                             break;
@@ -764,7 +764,7 @@ namespace MelroFen.AiETEngine
                 errCode = SimpleAiETDllimport.GetAllScore(ref oReadLevel, ref oScore);
                 resultArgs.AllScore = oScore;
                 resultArgs.ErrCode = 0;
-                resultArgs.EventType = EventType.EvetTypeRecogResult;
+                resultArgs.EventType = EventType.EvalResult;
                 LogUtil.Log.Info("GetAllScore resulted,all score:" + oScore.ToString());
                 // The first call with the default level fetched the overall score. Each later call
                 // moves to the next word index, and the first nonzero status ends the list. If the
@@ -838,7 +838,7 @@ namespace MelroFen.AiETEngine
             {
                 // Any exception while collecting scores is reported as an engine error with code 0
                 // instead of a score result.
-                this.RaiseResult(EventType.EvetTypeEngineError, 0, "GetResultOfReadWord failed!");
+                this.RaiseResult(EventType.Error, 0, "GetResultOfReadWord failed!");
                 LogUtil.Log.Warn(ex.Message);
             }
         }
@@ -861,7 +861,7 @@ namespace MelroFen.AiETEngine
                 EmbdEvalResultArgs resultArgs = new EmbdEvalResultArgs(this.evalID);
                 resultArgs.AllScore = oScore;
                 resultArgs.ErrCode = 0;
-                resultArgs.EventType = EventType.EvetTypeRecogResult;
+                resultArgs.EventType = EventType.EvalResult;
                 this.EvalResulted(this, resultArgs);
             }
         }
@@ -880,7 +880,7 @@ namespace MelroFen.AiETEngine
                 EmbdEvalResultArgs resultArgs = new EmbdEvalResultArgs(this.evalID);
                 resultArgs.AllScore = oScore;
                 resultArgs.ErrCode = 0;
-                resultArgs.EventType = EventType.EvetTypeRecogResult;
+                resultArgs.EventType = EventType.EvalResult;
                 this.EvalResulted(this, resultArgs);
             }
         }
@@ -899,7 +899,7 @@ namespace MelroFen.AiETEngine
                 EmbdEvalResultArgs resultArgs = new EmbdEvalResultArgs(this.evalID);
                 resultArgs.AllScore = oScore;
                 resultArgs.ErrCode = 0;
-                resultArgs.EventType = EventType.EvetTypeRecogResult;
+                resultArgs.EventType = EventType.EvalResult;
                 this.EvalResulted(this, resultArgs);
             }
         }

@@ -204,7 +204,7 @@ namespace ResourcesUpgrade
             // DISTINCT turns those back into one row. A resource with no keyword rows is never
             // returned.
             StringBuilder buffSQL = new StringBuilder("Select DISTINCT r.ID,r.Code,r.PackageCode,r.Version,r.CreateTime,r.LastModified,r.ResourceType,r.Category,r.Usage,r.Title,r.Keywords,r.Author,r.Grade,r.Subject,r.Volumn,r.Publisher,r.Book,r.Unit,r.Course,r.Size,r.Description,r.ResourceFile,r.Checksum From Resources As r, ResourceKeywords As k Where k.ID=r.ID ");
-            if (category != ResourceCategory.none)
+            if (category != ResourceCategory.Undefined)
             {
                 buffSQL.Append(" And r.[Category]='" + (int)category + "'");
             }
@@ -291,7 +291,7 @@ namespace ResourcesUpgrade
                 else
                 {
                     // 搜索标题的内容需要屏蔽通配符.
-                    string tmpTitle = category == ResourceCategory.ZXK
+                    string tmpTitle = category == ResourceCategory.Audio
                         ? ReplaceQuotes(queryParams.Title)
                         : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%");
                     buffSQL.Append(" And r.[Title] Like '%" + tmpTitle + "%'");
@@ -326,7 +326,7 @@ namespace ResourcesUpgrade
                 + "r.LastModified,r.ResourceType,r.Category,r.Usage,r.Title,r.Keywords,r.Author,r.Grade,"
                 + "r.Subject,r.Volumn,r.Publisher,r.Book,r.Unit,r.Course,r.Size,r.Description,r.ResourceFile,"
                 + "r.Checksum From Resources As r Where 1=1 ");
-            if (category != ResourceCategory.none)
+            if (category != ResourceCategory.Undefined)
             {
                 buffSQL.Append(" And r.[Category]='" + (int)category + "'");
             }

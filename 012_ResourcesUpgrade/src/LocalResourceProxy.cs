@@ -13,7 +13,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Data.Common;
 using System.IO;
-using DBAccess;
 
 namespace ResourcesUpgrade
 {
@@ -126,7 +125,7 @@ namespace ResourcesUpgrade
                 dbConnection.AddParamter(paramsList, "@ID", resourceInfo.ID, DbType.AnsiStringFixedLength);
                 dbConnection.AddParamter(paramsList, "@Category", ((int)category).ToString(), DbType.AnsiStringFixedLength);
                 // Package updates always store Public usage, whatever usage the index has.
-                dbConnection.AddParamter(paramsList, "@Usage", ((int)ResourceUsage.Public).ToString(), DbType.AnsiStringFixedLength);
+                dbConnection.AddParamter(paramsList, "@Usage", ((int)ResourceUsage.CardPackage).ToString(), DbType.AnsiStringFixedLength);
                 dbConnection.AddParamter(paramsList, "@ResourceFile", resourceInfo.ResourceFile, DbType.String);
                 if (resourceInfo.ViewData != null && resourceInfo.ViewData.ContainsKey("checksum"))
                 {

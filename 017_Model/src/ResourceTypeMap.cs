@@ -30,7 +30,8 @@ namespace Model
             {ResourceUsage.TestQuestion,MivetroResourceType.TestQuestion},
             {ResourceUsage.TechingDesign,MivetroResourceType.TechingDesign},
             {ResourceUsage.TemplateAndNote,MivetroResourceType.Undefined},
-            {ResourceUsage.ICP,MivetroResourceType.Undefined}
+            {ResourceUsage.ICP,MivetroResourceType.Undefined},
+            {ResourceUsage.Software,MivetroResourceType.Undefined}
         };
 
         /// <summary>

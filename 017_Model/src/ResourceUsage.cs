@@ -18,6 +18,7 @@ namespace Model
         TestQuestion = 0x0007,  // 试题
         TechingDesign = 0x0008, // 教学设计
         TemplateAndNote = 0x0009,
-        ICP = 0x000A
+        ICP = 0x000A,
+        Software = 0x000B       // 软件
     }
 }

@@ -701,7 +701,7 @@ namespace WhiteboardModel
             string animationPropertyName = "Width";
             double size = 0;
 
-            if (ToolbarToggleMode.Horizontal == mode)
+            if (ToolbarToggleMode.Width == mode)
             {
                 animationPropertyName = "Width";
                 // ActualWidth is 0 before the first layout pass or while collapsed, so Width is
@@ -749,7 +749,7 @@ namespace WhiteboardModel
             string animationPropertyName = "Width";
             double size = 0;
 
-            if (ToolbarToggleMode.Horizontal == mode)
+            if (ToolbarToggleMode.Width == mode)
             {
                 animationPropertyName = "Width";
                 size = toolbar.ActualWidth == 0 ? toolbar.Width : toolbar.ActualWidth;
@@ -777,10 +777,10 @@ namespace WhiteboardModel
         {
             // Does nothing unless isVoice is true.
             if (!isVoice) return;
-            string animationPropertyName = mode == ToolbarToggleMode.Horizontal ? "Width" : "Height";
+            string animationPropertyName = mode == ToolbarToggleMode.Width ? "Width" : "Height";
             // There is no fallback to Width or Height. Before layout the size is 0, and the open
             // animation then runs from 0 to 0. The parent is not made visible here.
-            double size = mode == ToolbarToggleMode.Horizontal ? toolbar.ActualWidth : toolbar.ActualHeight;
+            double size = mode == ToolbarToggleMode.Width ? toolbar.ActualWidth : toolbar.ActualHeight;
             if (!isAning)
             {
                 if (toolbar.Visibility != Visibility.Visible)

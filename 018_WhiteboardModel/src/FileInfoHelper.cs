@@ -212,7 +212,7 @@ namespace WhiteboardModel
                 item = new FileItemInfo();
                 // If ResourceFile is missing, the path comes from ResourceAccess. The kind is
                 // still taken from ResourceFile's extension.
-                item.FilePath = File.Exists(indexInfo.ResourceFile) ? indexInfo.ResourceFile : ResourceAccess.GetResourceFile(indexInfo.Category, indexInfo.ID);
+                item.FilePath = File.Exists(indexInfo.ResourceFile) ? indexInfo.ResourceFile : ResourceAccess.GetResourceFile(indexInfo.Category, indexInfo.ID, "", null);
                 item.FileItemType = GetFileItemType(indexInfo.ResourceFile, indexInfo);
                 item.FileObject = data;
             }

@@ -22,6 +22,7 @@ namespace WhiteboardModel
         Zip,
         Rar,
         Exe,
-        Other//其他
+        Other,//其他
+        Software//软件
     }
 }

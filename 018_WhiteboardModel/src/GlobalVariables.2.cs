@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Model;
-using WhiteboardModel.Helper;
 
 namespace WhiteboardModel
 {

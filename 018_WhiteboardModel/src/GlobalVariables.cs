@@ -719,7 +719,21 @@ namespace WhiteboardModel
                     // database and returns a new list. Cache the result rather than reading the
                     // property in a loop.
                     _subjectTools = new List<SubjectTool>();
-                    var db = new DBAccess(Path.Combine(DirectoryStructure.SubjectToolPath, "SubjectTool.dat"), "");
+                    string dbFile = Path.Combine(DirectoryStructure.SubjectToolPath, "SubjectTool.dat");
+                    bool isNew = !File.Exists(dbFile);
+                    if (isNew)
+                    {
+                        Directory.CreateDirectory(DirectoryStructure.SubjectToolPath);
+                    }
+                    var db = new DBAccess(dbFile, "");
+                    if (isNew)
+                    {
+                        // A new file gets the table of SubjectTool.sql, which ships inside this assembly.
+                        using (var reader = new StreamReader(typeof(GlobalVariables).Assembly.GetManifestResourceStream("WhiteboardModel.SubjectTool.sql")))
+                        {
+                            db.ExecuteSql(reader.ReadToEnd());
+                        }
+                    }
                     if (_subjectTools == null || _subjectTools.Count == 0)
                     {
                         // Rows come sorted by subject, then by name.
@@ -917,11 +931,11 @@ namespace WhiteboardModel
                 // 1.
                 switch (TTSSpeed)
                 {
-                    case WordSpeed.VeryLow: return 0.5;
-                    case WordSpeed.Low: return 0.75;
+                    case WordSpeed.XSlow: return 0.5;
+                    case WordSpeed.Slow: return 0.75;
                     case WordSpeed.Medium: return 1;
                     case WordSpeed.Fast: return 1.25;
-                    case WordSpeed.VeryFast: return 1.5;
+                    case WordSpeed.XFast: return 1.5;
                     default: return 1;
                 }
             }
@@ -941,9 +955,9 @@ namespace WhiteboardModel
 
         public void TTSSpeedIn()
         {
-            if (TTSSpeed > WordSpeed.VeryLow)
+            if (TTSSpeed > WordSpeed.XSlow)
             {
-                // One step slower, stopping at VeryLow. Since v ≥ 1 here, (v + 5 - 1) % 5 is just
+                // One step slower, stopping at XSlow. Since v ≥ 1 here, (v + 5 - 1) % 5 is just
                 // v - 1 (e.g. 3 → 2), so the modulo never wraps.
                 TTSSpeed = (WordSpeed)(((int)TTSSpeed + TTSSpeedCount - 1) % TTSSpeedCount);
             }

@@ -18,7 +18,7 @@ namespace WhiteboardModel
             string mediaState = values[1] as string;
             // A null, empty or non-string state counts as Playing, so the pause style is shown.
             if(string.IsNullOrEmpty(mediaState))
-                mediaState = MediaPlayState.Playing.ToString();
+                mediaState = MediaPlayState.Play.ToString();
 
             // Enum.Parse is case-sensitive and throws ArgumentException for a name that is not in
             // MediaPlayState.
@@ -31,11 +31,11 @@ namespace WhiteboardModel
             style = (Style)f.TryFindResource("playStyle");
             switch (curState)
             {
-                case MediaPlayState.Playing:
+                case MediaPlayState.Play:
                     style = (Style)f.TryFindResource("pauseStyle");
                     break;
-                case MediaPlayState.Paused:
-                case MediaPlayState.Stopped:
+                case MediaPlayState.Pause:
+                case MediaPlayState.Stop:
                     style = (Style)f.TryFindResource("playStyle");
                     break;
                 default:

@@ -22,10 +22,37 @@ namespace CatalogThumbnail
     [TemplatePart(Name = "PART_UnitList", Type = typeof(WrapPanel))]
     [TemplatePart(Name = "PART_BtnUp", Type = typeof(Button))]
     [TemplatePart(Name = "PART_BtnNext", Type = typeof(Button))]
-    public class BookMenu
+    public class BookMenu : Control
     {
         public static RoutedCommand ShowUnitItems = new RoutedCommand();
         public static RoutedCommand GetPageIndex = new RoutedCommand();
+
+        /// <summary>
+        /// 选中单元：BookCode 与该单元首页的下标
+        /// </summary>
+        public event EventHandler<BookChangedArgs> UnitSelected;
+
+        static BookMenu()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(BookMenu), new FrameworkPropertyMetadata(typeof(BookMenu)));
+        }
+
+        public BookMenu()
+        {
+            Loaded += BookMenu_Loaded;
+            CommandBindings.Add(new CommandBinding(GetPageIndex, GetPageIndex_Execute, GetPageIndex_CanExecute));
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            unitList = GetTemplateChild("PART_UnitList") as WrapPanel;
+            btnUp = GetTemplateChild("PART_BtnUp") as Button;
+            btnNext = GetTemplateChild("PART_BtnNext") as Button;
+            AddHandleToButton();
+        }
+
+        public int CurrentBookPageIndex { get { return currentBookPageIndex; } set { SetCurrentBookPageIndex(value); } }
 
         private Book book;
         private WrapPanel unitList;
@@ -119,6 +146,8 @@ namespace CatalogThumbnail
             currentUnitItem.IsSelect = true;
 
             #endregion
+            if (UnitSelected != null)
+                UnitSelected(this, new BookChangedArgs(bookCode, currentBookPageIndex));
         }
 
         private void ctx_BookChanged(object sender, BookChangedArgs e)
@@ -165,7 +194,7 @@ namespace CatalogThumbnail
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log.Error( "bookmenu setSelectedItem Error[{0}}", ex.Message);
+                    Logger.Log.Error( "bookmenu setSelectedItem Error[{0}]", ex.Message);
                 }
             }
         }
@@ -290,7 +319,7 @@ namespace CatalogThumbnail
             try
             {
                 // If the load fails, the error is only logged and book keeps its previous value.
-                book = ResourceAccess.GetBookInfo(ResourceCategory.Ebook, bookCode, false, false);
+                book = ResourceAccess.GetBookInfo(ResourceCategory.EBook, bookCode, false, false);
             }
             catch (Exception ex)
             {
@@ -300,7 +329,35 @@ namespace CatalogThumbnail
             if (book != null)
             {
                 GlobalVariables.Instance.CurrentBook = book;
+                LoadUnitItems();
             }
+        }
+
+        /// <summary>
+        /// One UnitItem per shown unit; its PageIndex is the index of the unit's first page in the
+        /// book's page list.
+        /// </summary>
+        private void LoadUnitItems()
+        {
+            if (unitList == null)
+                return;
+            unitList.Children.Clear();
+            unitItems.Clear();
+            currentUnitItem = null;
+            int pageIndex = 0;
+            foreach (Unit unit in book.Units)
+            {
+                if (!unit.Hide)
+                {
+                    UnitItem item = new UnitItem { UnitName = unit.Name, UnitIndex = (unitItems.Count + 1).ToString(), UnitCode = unit.Code, BookUnit = unit, PageIndex = pageIndex, Command = GetPageIndex };
+                    item.CommandParameter = item;
+                    unitItems.Add(item);
+                    unitList.Children.Add(item);
+                }
+                pageIndex += unit.Pages.Count;
+            }
+            setSelectedItem(null, null);
+            SetCurrentPosition();
         }
 
         public string CurrentBookResDir

@@ -8,6 +8,11 @@ namespace CatalogThumbnail
 {
     public class UnitItem : Button
     {
+        static UnitItem()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(UnitItem), new FrameworkPropertyMetadata(typeof(UnitItem)));
+        }
+
         private string unitName = "Unit Name";
         public string UnitName
         {

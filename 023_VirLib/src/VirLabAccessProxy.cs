@@ -146,8 +146,8 @@ namespace VirLib
             }
 
             Resource oldRes = queryResult[0];
-            // Throws only when both Package and StartFile differ from the stored record.
-            if (newRes.Package != oldRes.Package && newRes.StartFile != oldRes.StartFile)
+            // Throws when Package or StartFile differs from the stored record.
+            if (newRes.Package != oldRes.Package || newRes.StartFile != oldRes.StartFile)
             {
                 throw new Exception("Can not modify data File or StartFile");
             }

@@ -178,6 +178,19 @@ namespace VirLib
         }
 
         /// <summary>
+        /// One page of QueryRes: page 3 with pageSize 15 gives rows 31 to 45. totalCount is the
+        /// number of all matches; a page of 0 or less returns them all.
+        /// </summary>
+        public List<Model.Resource> QueryResByPage(QueryParam param, ref int totalCount, int page = -1, int pageSize = 15)
+        {
+            List<Model.Resource> lstRes = QueryRes(param);
+            totalCount = lstRes.Count;
+            if (page > 0)
+                lstRes = lstRes.Skip((page - 1) * pageSize).Take(pageSize).ToList();
+            return lstRes;
+        }
+
+        /// <summary>
         /// 查询库中含有多少满足查询参数的资源对象
         /// </summary>
         public int QueryCount(Model.QueryParam param)

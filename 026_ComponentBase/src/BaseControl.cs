@@ -59,6 +59,12 @@ namespace ComponentBase
         /// 用于加载控件的主界面。当为null时，主界面为当前页面。
         /// </summary>
         protected IBookPageLoader mLoader;
+
+        static BaseControl()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(BaseControl), new FrameworkPropertyMetadata(typeof(BaseControl)));
+        }
+
         /// <summary>
         /// Only this constructor binds the commands, adds the Delete key gesture and hooks Loaded
         /// for page registration and Init. The loader constructor does none of these.
@@ -133,7 +139,7 @@ namespace ComponentBase
 
             // After a closed pop-up view unloads, IsDelete is restored, so a later unload releases
             // Content again.
-            if (this.mIsClosed && this.GetViewType() == ViewPlayType.InPopView)
+            if (this.mIsClosed && this.GetViewType() == ViewPlayType.Card)
             {
                 IsDelete = true;
             }
@@ -174,7 +180,7 @@ namespace ComponentBase
             // Any Target that is not a BaseControl, including null, counts as a pop-up view.
             if (!(this.Target is BaseControl))
             {
-                return ViewPlayType.InPopView;
+                return ViewPlayType.Card;
             }
 
             return (this.Target as BaseControl).GetViewType();
@@ -310,7 +316,7 @@ namespace ComponentBase
                 return ctrl.GetUIType();
             }
 
-            return GroupUIType.UnKnow;
+            return GroupUIType.Unknown;
         }
 
         public IBaseControl Target { get; set; }
@@ -422,7 +428,7 @@ namespace ComponentBase
 
             // When the inside control is already a pop-up view, IsDelete is cleared so that its
             // Unloaded keeps Content instead of releasing it.
-            if (inside.GetViewType() == ViewPlayType.InPopView)
+            if (inside.GetViewType() == ViewPlayType.Card)
             {
                 IsDelete = false;
             }
@@ -440,7 +446,7 @@ namespace ComponentBase
                 (view as BaseControl).mId = id;
             }
 
-            EventInfo evt = ctrlCreator.GetControlInfo().GetEventInfo(ActionType.Animation);
+            EventInfo evt = ctrlCreator.GetControlInfo().GetEventInfo(ActionType.Opened);
 
             // When there is no animation event or no action, AnimMaxEnd is called directly. The
             // maximized flag is still set and Play still runs, without any animation.
@@ -483,7 +489,7 @@ namespace ComponentBase
                 }
             }
 
-            EventInfo evt = ctrlCreator.GetControlInfo().GetEventInfo(ActionType.AnimationRestore);
+            EventInfo evt = ctrlCreator.GetControlInfo().GetEventInfo(ActionType.Closed);
 
             if (null == evt)
             {
@@ -789,7 +795,7 @@ namespace ComponentBase
 
         public virtual ViewPlayType GetViewType()
         {
-            return ViewPlayType.InBook;
+            return ViewPlayType.Inside;
         }
     }
 

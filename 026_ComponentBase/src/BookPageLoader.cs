@@ -46,7 +46,7 @@ namespace ComponentBase
                 PositionHelper.SetBound(bs as FrameworkElement, group.Bound, false);
             }
             // Only Default controls are added to the generator; others are positioned only.
-            if (bs.CreatorType == ViewCreatorType.Default)
+            if (bs.CreatorType == ViewCreatorType.Normal)
             {
                 pageGenerator.AddInsideCtrl(bs);
             }

@@ -78,7 +78,12 @@ namespace ComponentBase
         private Image _img = null;
 
         private bool _isMiniButton;
-        private MediaViewType _mediaType = MediaViewType.Click;
+        private MediaViewType _mediaType = MediaViewType.Unknown;
+
+        static PopButton()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(PopButton), new FrameworkPropertyMetadata(typeof(PopButton)));
+        }
 
         /// <summary>
         /// _uitype must be set before InitData, which switches on it. LoadStyle runs after InitData
@@ -106,7 +111,7 @@ namespace ComponentBase
             InitData(group);
             LoadStyle(group, styles);
 
-            if (iconType == ViewIconType.MiniButton)
+            if (iconType == ViewIconType.Mini)
             {
                 _isMiniButton = true;
             }
@@ -249,43 +254,43 @@ namespace ComponentBase
             switch (_uitype)
             {
                 //T_Image
-                case GroupUIType.Process_Image:
+                case GroupUIType.ImageCtrl:
                     _btnStyle = STYLE_GREEN;
                     _imgSourceStr = IMAGE_IMG;
                     break;
 
                 //T_Audio
-                case GroupUIType.Process_Audio:
+                case GroupUIType.Audio:
                     _btnStyle = STYLE_1;
                     _imgSourceStr = AUDIO_PLAY_IMG;
                     break;
 
                 //T_Video
-                case GroupUIType.Process_Video:
+                case GroupUIType.Video:
                     _btnStyle = STYLE_1;
                     _imgSourceStr = VIDEO_IMG;
                     break;
 
                 //T_Flash
-                case GroupUIType.Process_Flash:
+                case GroupUIType.Flash:
                     _btnStyle = STYLE_1;
                     _imgSourceStr = FLASH_IMG;
                     break;
 
                 //T_Geopad
-                case GroupUIType.Process_GeoPad:
+                case GroupUIType.GeoPad:
                     _btnStyle = STYLE_OFFICE;
                     _imgSourceStr = GEOPAD_IMG;
                     break;
 
                 //T_WhiteBoard
-                case GroupUIType.Process_WhiteBoard:
+                case GroupUIType.Note:
                     _btnStyle = STYLE_OFFICE;
                     _imgSourceStr = NOTE_IMG;
                     break;
 
                 //T_EvaluateCard
-                case GroupUIType.Process_EvaluateCard:
+                case GroupUIType.Evaluate:
 
                     // uiInfo must be an EvaluateControlInfo here. Card types are matched ignoring
                     // case. Every card shares STYLE_2 and only the icon differs. An unknown type
@@ -325,19 +330,19 @@ namespace ComponentBase
                     break;
 
                 //T_StandardCard
-                case GroupUIType.Process_StandarCard:
+                case GroupUIType.StandardCard:
                     _btnStyle = STYLE_2;
                     _imgSourceStr = EVALUATE_IMG;
                     break;
 
                 //T_Gallery
-                case GroupUIType.Process_Gallery:
+                case GroupUIType.Gallery:
                     _btnStyle = STYLE_GREEN;
                     _imgSourceStr = GALLERY_IMG;
                     break;
 
                 //T_Attachment
-                case GroupUIType.Process_File:
+                case GroupUIType.Proc3rd:
 
                     // A null or non-Process3rdInfo info, or a source without an extension, leaves
                     // style and icon unset.
@@ -446,7 +451,7 @@ namespace ComponentBase
                     break;
 
                 //JH Button
-                case MediaViewType.JuhuaView:
+                case MediaViewType.Polymer:
                     _btnStyle = STYLE_5;
                     _imgSourceStr = JH_OFF_IMG;
                     break;
@@ -466,7 +471,7 @@ namespace ComponentBase
                 switch (_uitype)
                 {
                     //T_Audio
-                    case GroupUIType.Process_Audio:
+                    case GroupUIType.Audio:
                         _imgSourceStr = AUDIO_STOP_IMG;
                         isUpdated = true;
                         break;
@@ -474,7 +479,7 @@ namespace ComponentBase
 
                 switch (_mediaType)
                 {
-                    case MediaViewType.JuhuaView:
+                    case MediaViewType.Polymer:
                         _imgSourceStr = JH_ON_IMG;
                         isUpdated = true;
                         break;
@@ -485,7 +490,7 @@ namespace ComponentBase
                 switch (_uitype)
                 {
                     //T_Audio
-                    case GroupUIType.Process_Audio:
+                    case GroupUIType.Audio:
                         _imgSourceStr = AUDIO_PLAY_IMG;
                         isUpdated = true;
                         break;
@@ -493,7 +498,7 @@ namespace ComponentBase
 
                 switch (_mediaType)
                 {
-                    case MediaViewType.JuhuaView:
+                    case MediaViewType.Polymer:
                         _imgSourceStr = JH_OFF_IMG;
                         isUpdated = true;
                         break;
@@ -530,7 +535,7 @@ namespace ComponentBase
         public void UpdateVideoStyle(ViewPlayType playtype,GroupUIType uitype)
         {
             //inside
-            if (playtype == ViewPlayType.Press)
+            if (playtype == ViewPlayType.Inside)
             {
                 _btnStyle = STYLE_2_1;
                 _imgSourceStr = string.Empty;
@@ -545,7 +550,7 @@ namespace ComponentBase
                 this.Width = 58;
 
                 _btnStyle = STYLE_1;
-                _imgSourceStr = uitype == GroupUIType.Process_Video ? VIDEO_IMG : FLASH_IMG;
+                _imgSourceStr = uitype == GroupUIType.Video ? VIDEO_IMG : FLASH_IMG;
 
                 _img.Source = new BitmapImage(new Uri("pack://application:,,,/ComponentBase;component/" + _imgSourceStr, UriKind.RelativeOrAbsolute));
 

@@ -1,7 +1,6 @@
 using System.Xml;
 using System;
 using MelroFen.Common;
-using Evaluater.Model;
 using System.Collections.Generic;
 
 namespace Evaluater
@@ -130,7 +129,7 @@ namespace Evaluater
                     {
                         // A missing sentence keeps its total_score in S, but its fluency, phone
                         // and tone scores are zeroed.
-                        sentenceEvalResult.EC = ErrorCodes.WholeSentenceMiss.ToString();
+                        sentenceEvalResult.EC = ((int)ErrorCodes.ErrorMiss).ToString();
                         sentenceEvalResult.FS = 0;
                         sentenceEvalResult.PS = 0;
                         sentenceEvalResult.TS = 0;           
@@ -176,7 +175,7 @@ namespace Evaluater
                 {
                     if (dpMessage == 16)  //missing word
                     {
-                        resultWord.EC = ErrorCodes.WholeWordMiss.ToString();
+                        resultWord.EC = ((int)ErrorCodes.ErrorMiss).ToString();
                     }
 
                     //to store the visual result
@@ -226,7 +225,7 @@ namespace Evaluater
                         if (dpMessage == 16)  //wrong syll
                         {
                             // A missing syllable is marked with the whole-word-miss code.
-                            resultSyll.EC = ErrorCodes.WholeWordMiss.ToString();
+                            resultSyll.EC = ((int)ErrorCodes.ErrorMiss).ToString();
                         }
 
                         //to store the visual result

@@ -1,6 +1,5 @@
 using System;
 using MelroFen.Common;
-using Evaluater.Model;
 
 
 namespace Evaluater

@@ -117,7 +117,7 @@ namespace MelroFen.EmbdEvalService
 
                 // Only RECORD_COMPLETE copies the recording and writes result.txt; other event
                 // types go straight to the handlers.
-                if (e.EventType == EventType.RECORD_COMPLETE)
+                if (e.EventType == EventType.EvalResult)
                 {
                     e.GetAdditionalInfo()["HistoryFilePath"] = evalTmpDir;
                     // The session's rec.wav is copied over the caller's RecordFile; SafeCopy only
@@ -181,7 +181,7 @@ namespace MelroFen.EmbdEvalService
                 // the method returns false and nothing is recorded.
                 if (engine.Start(param))
                 {
-                    speech.Record(SpeechFileFormat.WAV, recfile, 2000);
+                    speech.Record(SpeechFileFormat.SFFT_1616, recfile, 2000);
                     return true;
                 }
             }

@@ -17,7 +17,7 @@ namespace MelroFen.EmbdEvalService
         public static EmbdEvalResultArgs ParseWord(string result)
         {
             var arg = new EmbdEvalResultArgs(Guid.Empty);
-            arg.EventType = EventType.Done;
+            arg.EventType = EventType.EvalResult;
             arg.Pitch = new PitchResult();
             arg.WordScoreList=new List<tagScore>();
 
@@ -65,7 +65,7 @@ namespace MelroFen.EmbdEvalService
         public static EmbdEvalResultArgs ParseSentence(string result)
         {
             var arg = new EmbdEvalResultArgs(Guid.Empty);
-            arg.EventType = EventType.Done;
+            arg.EventType = EventType.EvalResult;
             arg.Pitch = new PitchResult();
             arg.WordScoreList = new List<tagScore>();
 
@@ -86,7 +86,7 @@ namespace MelroFen.EmbdEvalService
         public static EmbdEvalResultArgs ParseImitation(string result)
         {
             var arg = new EmbdEvalResultArgs(Guid.Empty);
-            arg.EventType = EventType.InProgress;//模仿跟读，单句bounds，分数,和单句评测不同的事件类型
+            arg.EventType = EventType.Pitch;//模仿跟读，单句bounds，分数,和单句评测不同的事件类型
             arg.Pitch = new PitchResult();
 
             XDocument doc = XDocument.Parse(result);
@@ -146,7 +146,7 @@ namespace MelroFen.EmbdEvalService
         public static EmbdEvalResultArgs ParseStdSentence(string result)
         {
             var arg = new EmbdEvalResultArgs(Guid.Empty);
-            arg.EventType = EventType.InProgress;//生成句子参考bounds，bounds值存放在StdBounds变量
+            arg.EventType = EventType.Pitch;//生成句子参考bounds，bounds值存放在StdBounds变量
             arg.Pitch = new PitchResult();
 
             XDocument doc = XDocument.Parse(result);

@@ -30,7 +30,7 @@ namespace MelroFen.EmbdEvalService
         /// </summary>
         private EmbdEvalResultArgs imiResultArgs = new EmbdEvalResultArgs(Guid.Empty)
         {
-            EventType = EventType.InProgress,
+            EventType = EventType.Pitch,
             Pitch = new PitchResult()
         };
 
@@ -279,7 +279,7 @@ namespace MelroFen.EmbdEvalService
         
                 // Only Done results save audio and XML. ParseImitation returns InProgress, so
                 // imitation results are never copied or saved here.
-                if (arg.EventType == EventType.Done)
+                if (arg.EventType == EventType.EvalResult)
                 {
                     arg.GetAdditionalInfo()["HistoryFilePath"] = evalTmpDir; //结果保存路径传给外部
                     //拷贝录音文件到外部指定的路径
@@ -324,7 +324,7 @@ namespace MelroFen.EmbdEvalService
             {
                 if (EvalResulted == null)
                     return;
-                if (arg.EventType == EventType.Done)
+                if (arg.EventType == EventType.EvalResult)
                 {
                     arg.GetAdditionalInfo()["HistoryFilePath"] = evalTmpDir; //结果保存路径传给外部
                     SaveEvalResult(GetEvalResultFile(evalTmpDir), data);

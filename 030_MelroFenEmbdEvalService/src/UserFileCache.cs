@@ -26,9 +26,9 @@ namespace MelroFen.EmbdEvalService
 
         public static string GenerateDataDir(DateTime timeStamp,string evalId)
         {
-            // Gives <userDataDir>yyyy-MM-dd\<evalId>. The backslash is written literally, and
-            // CreateDirectory also creates the day folder when it is missing.
-            string dir = string.Format("{0}\\{1}", timeStamp.ToString("yyyy-MM-dd"), evalId);
+            // Gives <userDataDir>yyyy-MM-dd\<evalId>. CreateDirectory also creates the day folder
+            // when it is missing.
+            string dir = Path.Combine(timeStamp.ToString("yyyy-MM-dd"), evalId);
             dir = Path.Combine(userDataDir, dir);
             if (!Directory.Exists(dir))
             {

@@ -71,7 +71,7 @@ namespace GatewayProxy.BookIndexManager
 										Book book = SerializeUtil.DeserializeFromJSON<Book>(indexInfo);
 
 										// 列表只有课本信息
-										book.IndexInfo.Category = ResourceCategory.Textbook;
+										book.IndexInfo.Category = ResourceCategory.EBook;
                                         // A repeated code makes Add throw ArgumentException out of
                                         // GetTaskInfos.
                                         codeBookInfoDic.Add(code, book);

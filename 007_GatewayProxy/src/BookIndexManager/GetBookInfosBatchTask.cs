@@ -67,7 +67,7 @@ namespace GatewayProxy.BookIndexManager
 										Book book = SerializeUtil.DeserializeFromJSON<Book>(indexInfo);
 
 										// 列表只有课本信息
-										book.IndexInfo.Category = ResourceCategory.Textbook;
+										book.IndexInfo.Category = ResourceCategory.EBook;
                                         codeBookInfoDic.Add(code, book);
 									}
 								}

@@ -2,12 +2,11 @@ namespace GatewayProxy.BookIndexManager
 {
     using GatewayProxy.Interface;
     using GatewayProxy.PostData;
-    using GatewayProxy.setting;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Net;
-    using Utils.LogUtil;
+    using static Utils.LogUtil;
 
     /// <summary>
     /// Posts a book's index information and stores the HTTP status code as the task result.

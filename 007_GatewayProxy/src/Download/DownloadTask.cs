@@ -310,7 +310,7 @@ namespace GatewayProxy.Download
             {
                 // Downloads go into a subfolder named after the IDType under FilePath. With IDType
                 // none, FileTo stays empty and Pretreatment reports ParamError.
-                if (string.IsNullOrEmpty(FileTo) && IDType != IDType.none)
+                if (string.IsNullOrEmpty(FileTo) && IDType != IDType.Unused)
                 {
                     FileTo = System.IO.Path.Combine(fileToo, IDType.ToString());
                 }
@@ -323,7 +323,7 @@ namespace GatewayProxy.Download
             this.ThreadSize = UADControl.SingleTaskThreads;
             // Start treats deleted as the fresh-start state and splits the whole file into new
             // ranges.
-            TaskStateCode = TaskStatus.deleted;
+            TaskStateCode = TaskStatus.Waited;
             taskInfos = new DownloadTaskInfos();
             threadList = new List<DownloadThread>(UADControl.SingleTaskThreads);
 
@@ -345,7 +345,7 @@ namespace GatewayProxy.Download
                 UriTo = this.GetDownloadUri(this.DownloadType);
                 if (null == UriTo)
                 {
-                    TaskErrorCode = TaskErrorCode.LoadUrlError;
+                    TaskErrorCode = TaskErrorCode.Pretreatment_ServiceNoFile_Error;
                     return;
                 } 
             }
@@ -486,7 +486,7 @@ namespace GatewayProxy.Download
             lock (lockObject)
             {
                 if (ThreadSize == 0) return false;
-                if (TaskStateCode != TaskStatus.failed) return false;
+                if (TaskStateCode != TaskStatus.Failed) return false;
                 // With range support, only unfinished ranges (from < to) are kept, and the task
                 // becomes suspended so that Start resumes them. Without range support, the state
                 // goes back to deleted and the file starts over.
@@ -508,14 +508,14 @@ namespace GatewayProxy.Download
                     ranges = temRanges.ToArray();
                     //因为下载的线程可能会少于传入创建下载任务时指定的线程数,这里需要处理一下.
                     ThreadSize = ranges.Length;
-                    TaskStateCode = TaskStatus.suspended;
+                    TaskStateCode = TaskStatus.Suspended;
                 }
                 else
                 {
-                    TaskStateCode = TaskStatus.deleted;
+                    TaskStateCode = TaskStatus.Waited;
                 }
                 threadList.Clear();
-                TaskErrorCode = TaskErrorCode.Prepared;
+                TaskErrorCode = TaskErrorCode.Pretreatment_Ok;
                 return true;
             }
         }
@@ -531,7 +531,7 @@ namespace GatewayProxy.Download
                 switch (TaskStateCode)
                 {
                     //说明当前下载的文件可能是1.上次没有下载完成而退出但是文件已经存在;2.有一个新的相同的任务进入下载列表,但是当前具有一样的文件名称存在.
-                    case TaskStatus.deleted:
+                    case TaskStatus.Waited:
                         // A fresh start rebuilds the ranges from the whole file; the suspended
                         // case below reuses the ranges saved by Suspend or RetryClear.
                         ranges = GetSingleThreadSize(ThreadSize, FileSize);
@@ -539,10 +539,10 @@ namespace GatewayProxy.Download
                         //开始记录时间
                         taskStartTime = DateTime.Now.Ticks;
                         break;
-                    case TaskStatus.suspended:
+                    case TaskStatus.Suspended:
                         RunThreads();
                         break;
-                    case TaskStatus.failed:
+                    case TaskStatus.Failed:
                         break;
                     default:
                         break;
@@ -563,7 +563,7 @@ namespace GatewayProxy.Download
             try
             {
                 System.Threading.Monitor.Enter(this.lockObject, ref lockTaken);
-                if (TaskStateCode == TaskStatus.canceled)
+                if (TaskStateCode == TaskStatus.Canceled)
                 {
                     return;
                 }
@@ -571,7 +571,7 @@ namespace GatewayProxy.Download
                 {
                     // The state is set directly, without StateChange, so no event is raised here.
                     // The branch with no threads raises canceled at once.
-                    TaskStateCode = TaskStatus.canceled;
+                    TaskStateCode = TaskStatus.Canceled;
                     for (int i = 0; i < threadList.Count; i++)
                     {
                         threadList[i].ThreadCancel();
@@ -581,8 +581,8 @@ namespace GatewayProxy.Download
                 else
                 {
                     // No threads have started yet, so the canceled event is raised here.
-                    TaskErrorCode = TaskErrorCode.TaskCancel;
-                    StateChange(TaskStatus.canceled);
+                    TaskErrorCode = TaskErrorCode.Cancel;
+                    StateChange(TaskStatus.Canceled);
                 }
             }
             finally
@@ -600,7 +600,7 @@ namespace GatewayProxy.Download
             try
             {
                 System.Threading.Monitor.Enter(this.lockObject, ref lockTaken);
-                if (TaskStateCode == TaskStatus.suspended)
+                if (TaskStateCode == TaskStatus.Suspended)
                 {
                     return;
                 }
@@ -636,7 +636,7 @@ namespace GatewayProxy.Download
             try
             {
                 System.Threading.Monitor.Enter(this.lockObject, ref lockTaken);
-                if (TaskStateCode == TaskStatus.suspended || TaskStateCode == TaskStatus.canceled)
+                if (TaskStateCode == TaskStatus.Suspended || TaskStateCode == TaskStatus.Canceled)
                 {
                     taskSuspendLastTime += DateTime.Now.Ticks - taskSuspendStartTime;
                     // Start takes lockObject again. Monitor is reentrant, so calling Start while
@@ -667,11 +667,11 @@ namespace GatewayProxy.Download
                     // The task completes only when every thread reports Other. Earlier finishers
                     // return here without changing state, so the last one to finish raises
                     // completion.
-                    case TaskErrorCode.Other:
+                    case TaskErrorCode.Success:
                         int i = 0, size = threadList.Count;
                         for (int j = 0; j < size; j++)
                         {
-                            if (threadList[j].ThreadStateCode == TaskErrorCode.Other)
+                            if (threadList[j].ThreadStateCode == TaskErrorCode.Success)
                             {
                                 i++;
                             }
@@ -680,35 +680,35 @@ namespace GatewayProxy.Download
                                 return;
                             }
                         }
-                        TaskErrorCode = TaskErrorCode.Other;
-                        StateChange(TaskStatus.completed);
+                        TaskErrorCode = TaskErrorCode.Success;
+                        StateChange(TaskStatus.Completed);
                         if (taskCompltedDelegate != null)
                         {
                             taskCompltedDelegate(this);
                         }
                         break;
-                    case TaskErrorCode.FileStreamError:
-                        TaskErrorCode = TaskErrorCode.FileStreamError;
-                        StateChange(TaskStatus.failed);
+                    case TaskErrorCode.IO_Error:
+                        TaskErrorCode = TaskErrorCode.IO_Error;
+                        StateChange(TaskStatus.Failed);
                         break;
-                    case TaskErrorCode.NetworkException:
-                        TaskErrorCode = TaskErrorCode.NetworkException;
-                        StateChange(TaskStatus.failed);
+                    case TaskErrorCode.Net_Error:
+                        TaskErrorCode = TaskErrorCode.Net_Error;
+                        StateChange(TaskStatus.Failed);
                         break;
-                    case TaskErrorCode.ThreadAbort:
-                        TaskErrorCode = TaskErrorCode.ThreadAbort;
-                        StateChange(TaskStatus.failed);
+                    case TaskErrorCode.Thread_Abort_Error:
+                        TaskErrorCode = TaskErrorCode.Thread_Abort_Error;
+                        StateChange(TaskStatus.Failed);
                         break;
-                    case TaskErrorCode.TaskCancel:
-                        TaskErrorCode = TaskErrorCode.TaskCancel;
-                        StateChange(TaskStatus.canceled);
+                    case TaskErrorCode.Cancel:
+                        TaskErrorCode = TaskErrorCode.Cancel;
+                        StateChange(TaskStatus.Canceled);
                         break;
                     case TaskErrorCode.Suspend:
                         // The pause start is stamped when a thread reports the suspend, and Resume
                         // later adds the gap to taskSuspendLastTime.
                         taskSuspendStartTime = DateTime.Now.Ticks;
                         TaskErrorCode = TaskErrorCode.Suspend;
-                        StateChange(TaskStatus.suspended);
+                        StateChange(TaskStatus.Suspended);
                         break;
                 }
             }
@@ -742,10 +742,10 @@ namespace GatewayProxy.Download
                 if (taskStatusChaneged != null) taskStatusChaneged(this, TaskStateCode);
                 switch (statu)
                 {
-                    case TaskStatus.canceled:
+                    case TaskStatus.Canceled:
                         if (taskCanceledDelegate != null) taskCanceledDelegate(this);
                         break;
-                    case TaskStatus.failed:
+                    case TaskStatus.Failed:
                         if (taskFailedDelegate != null) taskFailedDelegate(this);
                         break;
                 }
@@ -808,8 +808,8 @@ namespace GatewayProxy.Download
                     requests.Remove(requests[i]);
                 }
                 streams.Clear();
-                TaskErrorCode = TaskErrorCode.ThreadAbort;
-                StateChange(TaskStatus.failed);
+                TaskErrorCode = TaskErrorCode.Thread_Abort_Error;
+                StateChange(TaskStatus.Failed);
                 // Returns null after the ThreadAbort failure has been reported here.
                 return null;
             }
@@ -918,16 +918,16 @@ namespace GatewayProxy.Download
             // creation. The first one that fails decides the code.
             if (string.IsNullOrEmpty(FileTo) || string.IsNullOrEmpty(ID) || null == UriTo)
             {
-                return TaskErrorCode.ParamError;
+                return TaskErrorCode.Pretreatment_Params_Error;
             }
 
             if (FileSize == 0 || string.IsNullOrEmpty(FileName))
             {
-                return TaskErrorCode.LoadUrlError;
+                return TaskErrorCode.Pretreatment_ServiceNoFile_Error;
             }
             if (FileSize > UADHelper.GetFreeSpace(FileTo))
             {
-                return TaskErrorCode.HardDiskFreeSpaceNotEnough;
+                return TaskErrorCode.Pretreatment_No_Space;
             }
             FileStream fileStream = null;
             try
@@ -945,7 +945,7 @@ namespace GatewayProxy.Download
             catch (Exception ioEx)
             {
                 Utils.LogUtil.Log.Error(ioEx.StackTrace, ioEx);
-                return TaskErrorCode.DownloadPathIllegal;
+                return TaskErrorCode.Pretreatment_IO_Error;
             }
             finally
             {
@@ -955,7 +955,7 @@ namespace GatewayProxy.Download
                     fileStream.Close();
                 }
             }
-            return TaskErrorCode.Prepared;
+            return TaskErrorCode.Pretreatment_Ok;
         }
         /// <summary>
         /// 执行下载任务
@@ -964,13 +964,13 @@ namespace GatewayProxy.Download
         {
             // Marked active before the connections are opened, so listeners see active even when
             // opening fails.
-            StateChange(TaskStatus.active);
+            StateChange(TaskStatus.Starting);
             Dictionary<HttpWebResponse, Stream> downloadStream = null;
             downloadStream = GetDownloadStreamsDirectory(UriTo, ref ranges);
             if (downloadStream == null || downloadStream.Count == 0)
             {
-                TaskErrorCode = TaskErrorCode.NetworkException;
-                StateChange(TaskStatus.failed);
+                TaskErrorCode = TaskErrorCode.Net_Error;
+                StateChange(TaskStatus.Failed);
                 return;
             }
             int k = 0;
@@ -1003,16 +1003,16 @@ namespace GatewayProxy.Download
                 // started.
                 if (fileStream == null || resList[i] == null || streamList[i] == null)
                 {
-                    TaskErrorCode = TaskErrorCode.FileStreamError;
-                    StateChange(TaskStatus.failed);
+                    TaskErrorCode = TaskErrorCode.IO_Error;
+                    StateChange(TaskStatus.Failed);
                     return;
                 }
                 DownloadThread threadPart = new DownloadThread(resList[i], fileStream, streamList[i], ref ranges[i]);
                 threadList.Add(threadPart);
                 threadPart.ThreadFinished += AThreadFinished;
                 threadPart.ThreadStart();
-                TaskErrorCode = TaskErrorCode.InProgress;
-                StateChange(TaskStatus.prepared);
+                TaskErrorCode = TaskErrorCode.Start_Ok;
+                StateChange(TaskStatus.Started);
             }
         }
         /// <summary>
@@ -1026,11 +1026,11 @@ namespace GatewayProxy.Download
             Hashtable paramTable = new Hashtable();
             switch (resultType)
             {
-                case ResultType.file:
+                case ResultType.Resource:
                     resourceView = ResourceView.RESOURCE_DOWNLOAD_RESOURCEVIEW;
                     paramTable.Add("get_type", "file");
                     break;
-                case ResultType.thumbnail:
+                case ResultType.Thumbnail:
                     resourceView = ResourceView.RESOURCE_THUMBNAIL_RESOURCEVIEW;
                     paramTable.Add("get_type", "thumbnail");
                     // The size is sent only for thumbnails, and only when one was given. Result
@@ -1041,14 +1041,14 @@ namespace GatewayProxy.Download
                     }
                     break;
             }
-            paramTable.Add("Method", HttpMethod.post);
+            paramTable.Add("Method", HttpMethod.POST);
             paramTable.Add("ResourceView", resourceView);
             paramTable.Add("Resource", ID);
-            paramTable.Add("TaskType", TaskType.uploadmodeldata);
+            paramTable.Add("TaskType", TaskType.GetDownloadUrl);
             //添加服务器路径属性到参数表中
             paramTable.Add("ServiceUrl", base.ServiceUrl);
 
-            PostTask postTask = new GetDownloadUrlTask(paramTable);
+            PostData.TransportDataTask postTask = new GetDownloadUrlTask(paramTable);
 
             TaskResult taskResult = postTask.ExecAsync();
 

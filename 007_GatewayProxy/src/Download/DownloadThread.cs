@@ -60,7 +60,7 @@ namespace GatewayProxy.Download
 
         public void ThreadDownLoad()
         {
-            this.ThreadStateCode = TaskErrorCode.NET_TASK_STATE_DOWNLOADING;
+            this.ThreadStateCode = TaskErrorCode.Start_Ok;
             byte[] downBuffer = new byte[4096];
             try
             {
@@ -76,7 +76,7 @@ namespace GatewayProxy.Download
                 fileStream.Flush();
                 // Suspend or cancel changes the state, so the length check and completion only
                 // happen for an uninterrupted read.
-                if (this.ThreadStateCode == TaskErrorCode.NET_TASK_STATE_DOWNLOADING)
+                if (this.ThreadStateCode == TaskErrorCode.Start_Ok)
                 {
                     // Starting at 0 with to 1000 expects 1000 bytes. For a nonzero start, from
                     // equals StartedRange here, so the expected count comes out as range.to.
@@ -93,34 +93,34 @@ namespace GatewayProxy.Download
                     }
                     if (IsStarting)
                     {
-                        this.ThreadStateCode = TaskErrorCode.NET_TASK_STATE_COMPLETED;                        
+                        this.ThreadStateCode = TaskErrorCode.Success;                        
                     }
                 }
             }
             catch (InvalidOperationException ex)
             {                
                 LogUtil.Log.Error(ex.StackTrace, ex);
-                this.ThreadStateCode = TaskErrorCode.NET_DOWNLOAD_THREAD_OPERATION_ERROR;
+                this.ThreadStateCode = TaskErrorCode.IO_Error;
             }
             catch (ThreadAbortException ex)
             {
                 LogUtil.Log.Error(ex.StackTrace, ex);
-                this.ThreadStateCode = TaskErrorCode.NET_DOWNLOAD_TASK_TIMEOUT_ABORT;
+                this.ThreadStateCode = TaskErrorCode.TimeOut;
             }
             catch (System.Net.Sockets.SocketException ex)
             {                
                 LogUtil.Log.Error(ex.StackTrace, ex);
-                this.ThreadStateCode = TaskErrorCode.NetWork_ERROR;
+                this.ThreadStateCode = TaskErrorCode.Net_Error;
             }
             catch (IOException ex)
             {                
                 LogUtil.Log.Error(ex.StackTrace, ex);
-                this.ThreadStateCode = TaskErrorCode.NET_EXCEPTION;
+                this.ThreadStateCode = TaskErrorCode.Net_Error;
             }
             catch (Exception ex)
             {                
                 LogUtil.Log.Error(ex.StackTrace, ex);
-                this.ThreadStateCode = TaskErrorCode.NET_EXCEPTION;
+                this.ThreadStateCode = TaskErrorCode.Net_Error;
             }
             finally
             {
@@ -157,13 +157,13 @@ namespace GatewayProxy.Download
         public override void ThreadSuspend()
         {
             this.IsStarting = false;
-            this.ThreadStateCode = TaskErrorCode.NET_TASK_STATE_SUSPEND;
+            this.ThreadStateCode = TaskErrorCode.Suspend;
         }
 
         public override void ThreadCancel()
         {
             this.IsStarting = false;
-            this.ThreadStateCode = TaskErrorCode.NET_TASK_STATE_CANCELED;
+            this.ThreadStateCode = TaskErrorCode.Cancel;
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace GatewayProxy.Download
                     // timeout code, which wins over the code set when the aborted thread unwinds.
                     this.StopTimer();
                     thisThread.Abort();
-                    this.unInit(TaskErrorCode.NET_DOWNLOAD_TASK_TIMEOUT_ABORT);
+                    this.unInit(TaskErrorCode.TimeOut);
                 }
             }
         }

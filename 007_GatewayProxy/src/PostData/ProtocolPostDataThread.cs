@@ -173,7 +173,7 @@ namespace GatewayProxy.PostData
         /// </summary>
         private void SendPostRequest()
         {
-            ThreadStateCode = TaskErrorCode.TaskDoing;
+            ThreadStateCode = TaskErrorCode.Start_Ok;
             // The body is built before the try, so an error here escapes without setting TaskError
             // or raising ThreadFinished.
             string postData = GetPostData(paras);
@@ -221,13 +221,13 @@ namespace GatewayProxy.PostData
                     Utils.LogUtil.Log.Warn("从服务端获取数据为空");
 
                 }
-                ThreadStateCode = TaskErrorCode.TaskDone;
+                ThreadStateCode = TaskErrorCode.Success;
 
             }
             catch (Exception ex)
             {
                 Utils.LogUtil.Log.Error(ex.StackTrace, ex);
-                ThreadStateCode = TaskErrorCode.TaskError;
+                ThreadStateCode = TaskErrorCode.Net_Error;
             }
             finally
             {

@@ -141,7 +141,7 @@ namespace GatewayProxy.PostData
         /// None means the method is not decided yet. The getter derives it from the task type until
         /// a real value is stored.
         /// </summary>
-        private HttpMethod httpMethod = GatewayProxy.Interface.HttpMethod.None;
+        private HttpMethod httpMethod = GatewayProxy.Interface.HttpMethod.NULL;
         public string ResourceView
         {
             get;
@@ -162,17 +162,17 @@ namespace GatewayProxy.PostData
                 // gives Delete, UpdateX gives Put and AddX gives Post. A "Method" entry in the
                 // constructor's table is stored first and wins. If no prefix matches, the value
                 // stays None and is worked out again on every read.
-                if (httpMethod == GatewayProxy.Interface.HttpMethod.None)
+                if (httpMethod == GatewayProxy.Interface.HttpMethod.NULL)
                 {
                     string type = this.TaskTypeCode.ToString();
                     if (type.StartsWith("Get"))
-                        httpMethod = HttpMethod.Get;
+                        httpMethod = HttpMethod.GET;
                     else if (type.StartsWith("Delete"))
-                        httpMethod = HttpMethod.Delete;
+                        httpMethod = HttpMethod.DELETE;
                     else if (type.StartsWith("Update"))
-                        httpMethod = HttpMethod.Put;
+                        httpMethod = HttpMethod.PUT;
                     else if (type.StartsWith("Add"))
-                        httpMethod = HttpMethod.Post;
+                        httpMethod = HttpMethod.POST;
                 }
                 return httpMethod;
             }
@@ -193,7 +193,7 @@ namespace GatewayProxy.PostData
                 Hashtable requestParams = GetPostParamsTable(GetRequestParameter(paramsTable));
                 // YunUploadFile always carries appkey and a token in the query, whatever the
                 // method. Its URL has no slash after ResourceView and leaves Resource out.
-                if (this.TaskTypeCode == GatewayProxy.Interface.TaskType.YunUploadFile)
+                if (this.TaskTypeCode == GatewayProxy.Interface.TaskType.YunSearchByPage)
                 {
                     requestParams.Add("appkey", HttpWebResponseUtility.YunAppkey);
                     requestParams.Add("access_token", HttpWebResponseUtility.GetYunToken(this.ServiceUrl));
@@ -202,7 +202,7 @@ namespace GatewayProxy.PostData
                 }
                 // Only GET and DELETE put parameters in the query. With an empty table they fall
                 // through to the plain path form below.
-                if (this.HttpMethod == HttpMethod.Get || this.HttpMethod == HttpMethod.Delete)
+                if (this.HttpMethod == HttpMethod.GET || this.HttpMethod == HttpMethod.DELETE)
                 {
                     if (requestParams != null && requestParams.Count > 0)
                         if (string.IsNullOrEmpty(Resource))
@@ -392,7 +392,7 @@ namespace GatewayProxy.PostData
                 HttpMethod = (GatewayProxy.Interface.HttpMethod)paramsTable["Method"];
             
             taskInfos = new TaskInfos();
-            TaskStateCode = GatewayProxy.Interface.TaskStatus.Created;           
+            TaskStateCode = GatewayProxy.Interface.TaskStatus.Waited;           
             taskInfos.TaskType = TaskTypeCode;
         }
 
@@ -422,16 +422,18 @@ namespace GatewayProxy.PostData
         }
 
         /// <summary>
-        /// Status goes to Running first, then to Starting once ThreadStart has returned. A failure
-        /// to start leaves Failed with ThreadStartError.
+        /// Status goes to Starting first, then to Started before ThreadStart, so a fast reply's
+        /// final state is not overwritten. A failure to start leaves Failed with Start_Error.
         /// </summary>
         public void Start()
         {
-            StateChange(GatewayProxy.Interface.TaskStatus.Running);
+            StateChange(GatewayProxy.Interface.TaskStatus.Starting);
             threadWorker = new TransportDataThread(LinkUrl, HttpMethod, GetPostParamsTable(GetRequestParameter(paramsTable)), PingTimeOut);
             // Attached before the start, so a completion raised during ThreadStart is still
             // handled.
             threadWorker.ThreadFinished += AThreadFinished;
+            TaskErrorCode = GatewayProxy.Interface.TaskErrorCode.Start_Ok;
+            StateChange(GatewayProxy.Interface.TaskStatus.Started);
             try
             {
                 threadWorker.ThreadStart();
@@ -439,12 +441,10 @@ namespace GatewayProxy.PostData
             catch (Exception)
             {
                 Utils.LogUtil.Log.Error("TransportDataTask ThreadStart Error");
-                TaskErrorCode = GatewayProxy.Interface.TaskErrorCode.ThreadStartError;
+                TaskErrorCode = GatewayProxy.Interface.TaskErrorCode.Start_Error;
                 StateChange(GatewayProxy.Interface.TaskStatus.Failed);
                 return;
             }
-            TaskErrorCode = GatewayProxy.Interface.TaskErrorCode.Run;
-            StateChange(GatewayProxy.Interface.TaskStatus.Starting);
         }
 
         public void Cancel()
@@ -467,9 +467,9 @@ namespace GatewayProxy.PostData
         {
             //参数检测
             if (taskInfos == null || string.IsNullOrEmpty(ResourceView))
-                return TaskErrorCode.MissingParameter;
+                return TaskErrorCode.Pretreatment_Params_Error;
             else
-                return TaskErrorCode.TheInitializationSucceeded;
+                return TaskErrorCode.Pretreatment_Ok;
         }
 
         /// <summary>
@@ -480,12 +480,12 @@ namespace GatewayProxy.PostData
         {
             switch (thread.ThreadStateCode)
             {
-                case TaskErrorCode.ConnectRequestSucceeded:
-                    TaskErrorCode = TaskErrorCode.ConnectRequestSucceeded;
-                    StateChange(GatewayProxy.Interface.TaskStatus.Successful);
+                case TaskErrorCode.Success:
+                    TaskErrorCode = TaskErrorCode.Success;
+                    StateChange(GatewayProxy.Interface.TaskStatus.Completed);
                     break;
-                case TaskErrorCode.ConnectSucceededRequestDataFailure:
-                    TaskErrorCode = TaskErrorCode.ConnectSucceededRequestDataFailure;
+                case TaskErrorCode.Net_Error:
+                    TaskErrorCode = TaskErrorCode.Net_Error;
                     StateChange(GatewayProxy.Interface.TaskStatus.Failed);
                     break;
             }

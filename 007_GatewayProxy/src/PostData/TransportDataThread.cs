@@ -30,7 +30,7 @@ namespace GatewayProxy.PostData
         public event Action<TaskThread> ThreadFinished;
 
         string url = string.Empty;
-        HttpMethod httpMethod = HttpMethod.Post;
+        HttpMethod httpMethod = HttpMethod.POST;
         Hashtable paras = null;
         #endregion
 
@@ -77,7 +77,7 @@ namespace GatewayProxy.PostData
         /// </summary>
         private void SendPostRequest(object state)
         {
-            ThreadStateCode = TaskErrorCode.TaskDoing;
+            ThreadStateCode = TaskErrorCode.Start_Ok;
             MemoryStream buf = null;
             Stream reqStream = null;
             Stream streamResponse = null;
@@ -94,7 +94,7 @@ namespace GatewayProxy.PostData
                 string secretKey;  //密钥
                 // Every task type except LoginTask gets the APPKEY and Authorization headers. A
                 // missing TaskType key also counts as signed.
-                if (!paras.Contains("TaskType") || (TaskType)paras["TaskType"] != TaskType.LoginTask)
+                if (!paras.Contains("TaskType") || (TaskType)paras["TaskType"] != TaskType.Login)
                 {
                     secretKey = HttpWebResponseUtility.GetSecretKey(url);
                     request.Headers.Add("APPKEY", HttpWebResponseUtility.AppKey);
@@ -117,7 +117,7 @@ namespace GatewayProxy.PostData
                 request.ContentLength = 0;
                 request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 
-                if (httpMethod == HttpMethod.Post)
+                if (httpMethod == HttpMethod.POST)
                 {
                     string postData = GetPostData(paras);
                     // An empty or null parameter table sends no body and no content type.
@@ -162,13 +162,13 @@ namespace GatewayProxy.PostData
                 // GetResourceDirectoryTask can check for OK.
                 Result = new TaskResult(loWebResponse.StatusCode, contentReceived);
 
-                ThreadStateCode = TaskErrorCode.TaskDone;
+                ThreadStateCode = TaskErrorCode.Success;
 
             }
             catch (Exception ex)
             {
                 Utils.LogUtil.Log.Error(ex.StackTrace, ex);
-                ThreadStateCode = TaskErrorCode.TaskError;
+                ThreadStateCode = TaskErrorCode.Net_Error;
             }
             finally
             {

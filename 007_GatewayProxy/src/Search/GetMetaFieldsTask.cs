@@ -13,7 +13,7 @@ namespace GatewayProxy.Search
         internal GetMetaFieldsTask(System.Collections.Hashtable table)
             : base(table)
         {
-
+            fieldsTable = table["Qualification"] as Hashtable;
         }
 
         public override string GetRequestParameter(System.Collections.Hashtable paras)

@@ -67,8 +67,8 @@ namespace GatewayProxy.Upload
         {
             get
             {
-                // Falls back to the lower-cased task type name, e.g. TaskType.UADTAIL gives
-                // "uadtail".
+                // Falls back to the lower-cased task type name, e.g. TaskType.UploadResourceThumbnail gives
+                // "uploadresourcethumbnail".
                 if (string.IsNullOrEmpty(method))
                     method = TaskTypeCode.ToString().ToLower();
                 return method;
@@ -232,7 +232,7 @@ namespace GatewayProxy.Upload
             // therefore always comes from the "Method" key, or PUT if that key is absent.
             this.UriTo = GetUploadUri(paramTable);
             this.HttpMethod = GetUploadMethod(paramTable);
-            this.TaskStateCode = TaskStatus.TASK_STATUS_PREPARE;
+            this.TaskStateCode = TaskStatus.Waited;
             taskInfos = new UploadTaskInfos();
             taskInfos.ID = ID;
             taskInfos.TaskType = TaskTypeCode;
@@ -243,9 +243,9 @@ namespace GatewayProxy.Upload
         {
             // A null URI or a NONE method stops setup here, leaving FileName, Boundary and the
             // body bytes unset.
-            if (null == this.UriTo || this.HttpMethod == HttpMethod.NONE)
+            if (null == this.UriTo || this.HttpMethod == HttpMethod.NULL)
             {
-                this.TaskErrorCode = TaskErrorCode.TASK_ONLY_INIT;
+                this.TaskErrorCode = TaskErrorCode.Pretreatment_Params_Error;
                 return;
             }
 
@@ -272,10 +272,10 @@ namespace GatewayProxy.Upload
         {
             lock (lockObject)
             {
-                if (TaskStateCode == TaskStatus.TASK_STATUS_FAILED)
+                if (TaskStateCode == TaskStatus.Failed)
                 {
-                    TaskStateCode = TaskStatus.TASK_STATUS_PREPARE;
-                    TaskErrorCode = TaskErrorCode.TASK_RETRYING;
+                    TaskStateCode = TaskStatus.Waited;
+                    TaskErrorCode = TaskErrorCode.Pretreatment_Ok;
                     uploadThread = null;
                     return true;
                 }
@@ -288,8 +288,8 @@ namespace GatewayProxy.Upload
             lock (lockObject)
             {
                 // Start acts only from PREPARE; calls in any other state do nothing.
-                if (TaskStateCode != TaskStatus.TASK_STATUS_PREPARE) return ;
-                StateChange(TaskStatus.TASK_STATUS_UPLOADIMG);
+                if (TaskStateCode != TaskStatus.Waited) return ;
+                StateChange(TaskStatus.Starting);
                 FileStream fs = null;
                 // An empty filePath leaves fs null, and the request is still built.
                 if (!String.IsNullOrEmpty(filePath))
@@ -300,12 +300,12 @@ namespace GatewayProxy.Upload
                         // with TASK_CREATE_FS.
                         fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite);
                     }
-                    catch (Exception e) { LogUtil.Log.Error(e.StackTrace, e);this.TaskErrorCode = TaskErrorCode.TASK_CREATE_FS;StateChange(TaskStatus.TASK_STATUS_FAILED);return; }
+                    catch (Exception e) { LogUtil.Log.Error(e.StackTrace, e);this.TaskErrorCode = TaskErrorCode.IO_Error;StateChange(TaskStatus.Failed);return; }
                 }
 
                 HttpWebRequest request = GetWebRequest(this.UriTo);
 
-                if (request == null) { this.TaskErrorCode = TaskErrorCode.TASK_CREATE_WEBRESPONSE ;StateChange(TaskStatus.TASK_STATUS_FAILED);return; }
+                if (request == null) { this.TaskErrorCode = TaskErrorCode.Net_Error ;StateChange(TaskStatus.Failed);return; }
                 // The whole file is sent, from byte 0 to FileSize.
                 Range range = new Range() { from = 0, to = this.FileSize };
 
@@ -319,15 +319,15 @@ namespace GatewayProxy.Upload
                     request.Abort();
                     fs = null;
                     request = null;
-                    this.TaskErrorCode = TaskErrorCode.TASK_CREATE_WEBRESPONSE;StateChange(TaskStatus.TASK_STATUS_FAILED);
+                    this.TaskErrorCode = TaskErrorCode.Net_Error;StateChange(TaskStatus.Failed);
                 }
                 else
                 {
                     this.uploadThread = new UploadThread(request, stream, fs, contentHeaderBytes, contentEndBytes, ref range);
                     this.uploadThread.ThreadFinished += AThreadFinished;
                     this.uploadThread.ThreadStart();
-                    this.TaskErrorCode = TaskErrorCode.TASK_START_UPLOADIMG;
-                    StateChange(TaskStatus.TASK_STATUS_RUNNING);
+                    this.TaskErrorCode = TaskErrorCode.Start_Ok;
+                    StateChange(TaskStatus.Started);
                 }
             }
             // UploadedTime is measured from here.
@@ -342,18 +342,18 @@ namespace GatewayProxy.Upload
         {
             lock (lockObject)
             {
-                if (TaskStateCode == TaskStatus.TASK_STATUS_CANCEL) return;
+                if (TaskStateCode == TaskStatus.Canceled) return;
                 if (this.uploadThread != null)
                 {
                     // Set directly, not via StateChange, so the canceled event is raised once,
                     // from the thread's report.
-                    this.TaskStateCode = TaskStatus.TASK_STATUS_CANCEL;
+                    this.TaskStateCode = TaskStatus.Canceled;
                     this.uploadThread.ThreadCancel();
                 }
                 else
                 {
-                    this.TaskErrorCode = TaskErrorCode.TASK_CANCEL_UPLOADIMG;
-                    StateChange(TaskStatus.TASK_STATUS_CANCEL);
+                    this.TaskErrorCode = TaskErrorCode.Cancel;
+                    StateChange(TaskStatus.Canceled);
                 }
             }
         }
@@ -365,7 +365,7 @@ namespace GatewayProxy.Upload
         {
             lock (lockObject)
             {
-                if (TaskStateCode == TaskStatus.TASK_STATUS_SUSPEND) return;
+                if (TaskStateCode == TaskStatus.Suspended) return;
                 this.uploadThread.ThreadSuspend();
             }
         }
@@ -414,7 +414,7 @@ namespace GatewayProxy.Upload
             catch (Exception)
             {
                 LogUtil.Log.Error("生成上传URI错误！");
-                return HttpMethod.NONE;
+                return HttpMethod.NULL;
             }
         }
 
@@ -424,11 +424,11 @@ namespace GatewayProxy.Upload
             // Without Meta or ID the header is never built and contentHeaderBytes stays null.
             if (string.IsNullOrEmpty(Meta)||string.IsNullOrEmpty(ID))
             {
-                return TaskErrorCode.TASK_ONLY_INIT;
+                return TaskErrorCode.Pretreatment_Params_Error;
             }
             this.contentHeaderBytes = GetHttpContentHeader(this.FileSize);
-            if (null == contentHeaderBytes) return TaskErrorCode.TASK_CREATE_HTTPCONTENTHEADER_FAILED;
-            return TaskErrorCode.TASK_RETRYING;
+            if (null == contentHeaderBytes) return TaskErrorCode.Pretreatment_Params_Error;
+            return TaskErrorCode.Pretreatment_Ok;
         }
 
         private HttpWebRequest GetWebRequest(Uri uri)
@@ -443,7 +443,7 @@ namespace GatewayProxy.Upload
             {
                 case HttpMethod.POST:
                     {
-                        if (IDType == IDType.RESOURCEID)
+                        if (IDType == IDType.ResourceId)
                         {
                             if (requestParaTable!=null && requestParaTable.Count > 0)
                                 UADHelper.AddHttpHeader(request.Headers, requestParaTable);
@@ -503,7 +503,7 @@ namespace GatewayProxy.Upload
             if (jsonObj == null) return null;
             StringBuilder sb = null;
             // Revision files send only the file part, with no form fields.
-            if (TaskTypeCode == TaskType.UADREVISIONFILE)
+            if (TaskTypeCode == TaskType.UploadBookDirectory)
             {
                 sb = new StringBuilder();
                 sb.Append("\r\n--");
@@ -518,7 +518,7 @@ namespace GatewayProxy.Upload
                 sb.Append("Content-Type: application/octet-stream");
                 sb.Append("\r\n\r\n");
             }
-            else if (TaskTypeCode == TaskType.UADTAIL)
+            else if (TaskTypeCode == TaskType.UploadResourceThumbnail)
             {
                 // Each of these keys must be in Meta. A missing one gives null here, and ToString
                 // then throws outside the try.
@@ -589,8 +589,8 @@ namespace GatewayProxy.Upload
                 TaskStateCode = statu;
                 if (taskStatusChangedHandler != null) taskStatusChangedHandler(this, this.TaskStateCode);
                 // The specific failed or canceled event fires after the general status event.
-                if (statu == TaskStatus.TASK_STATUS_FAILED && taskFailedHandler != null) taskFailedHandler(this);
-                if (statu == TaskStatus.TASK_STATUS_CANCEL && taskCanceledHandler != null) taskCanceledHandler(this);
+                if (statu == TaskStatus.Failed && taskFailedHandler != null) taskFailedHandler(this);
+                if (statu == TaskStatus.Canceled && taskCanceledHandler != null) taskCanceledHandler(this);
             }
         }
 
@@ -601,34 +601,34 @@ namespace GatewayProxy.Upload
             {
                 switch (thread.ThreadStateCode)
                 {
-                    case (TaskErrorCode.TASK_RESULT_OK):
-                        this.TaskErrorCode = TaskErrorCode.TASK_RESULT_OK;
-                        StateChange(TaskStatus.TASK_STATUS_FINISHED);
+                    case (TaskErrorCode.Success):
+                        this.TaskErrorCode = TaskErrorCode.Success;
+                        StateChange(TaskStatus.Completed);
                         // Completed fires after the FINISHED status event.
                         if (taskCompletedHandler != null) taskCompletedHandler(this);
                         break;
-                    case (TaskErrorCode.TASK_CREATE_FS):
-                        this.TaskErrorCode = TaskErrorCode.TASK_CREATE_FS;
-                        StateChange(TaskStatus.TASK_STATUS_FAILED);
+                    case (TaskErrorCode.IO_Error):
+                        this.TaskErrorCode = TaskErrorCode.IO_Error;
+                        StateChange(TaskStatus.Failed);
                         break;
-                    case (TaskErrorCode.TASK_FLUSH_UPLOADIMG):
-                        this.TaskErrorCode = TaskErrorCode.TASK_FLUSH_UPLOADIMG;
-                        StateChange(TaskStatus.TASK_STATUS_FAILED);
+                    case (TaskErrorCode.Net_Error):
+                        this.TaskErrorCode = TaskErrorCode.Net_Error;
+                        StateChange(TaskStatus.Failed);
                         break;
-                    case (TaskErrorCode.TASK_READ_UPLOADIMG):
-                        this.TaskErrorCode = TaskErrorCode.TASK_READ_UPLOADIMG;
-                        StateChange(TaskStatus.TASK_STATUS_FAILED);
+                    case (TaskErrorCode.SerializeObject_Error):
+                        this.TaskErrorCode = TaskErrorCode.SerializeObject_Error;
+                        StateChange(TaskStatus.Failed);
                         break;
-                    case (TaskErrorCode.TASK_CANCEL_UPLOADIMG):
-                        this.TaskErrorCode = TaskErrorCode.TASK_CANCEL_UPLOADIMG;
-                        StateChange(TaskStatus.TASK_STATUS_CANCEL);
+                    case (TaskErrorCode.Cancel):
+                        this.TaskErrorCode = TaskErrorCode.Cancel;
+                        StateChange(TaskStatus.Canceled);
                         break;
-                    case (TaskErrorCode.TASK_SUSPEND_UPLOADIMG):
+                    case (TaskErrorCode.Suspend):
                         // The suspend span starts when the thread confirms it, not when Suspend
                         // was called.
                         this.taskSuspendStartTime = DateTime.Now.Ticks;
-                        this.TaskErrorCode = TaskErrorCode.TASK_SUSPEND_UPLOADIMG;
-                        StateChange(TaskStatus.TASK_STATUS_SUSPEND);
+                        this.TaskErrorCode = TaskErrorCode.Suspend;
+                        StateChange(TaskStatus.Suspended);
                         break;
                 }
             }

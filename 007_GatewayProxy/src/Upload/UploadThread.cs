@@ -54,7 +54,7 @@ namespace GatewayProxy.Upload
 
         private void ThreadUpload()
         {
-            ThreadStateCode = TaskErrorCode.Thread_running;
+            ThreadStateCode = TaskErrorCode.Start_Ok;
             StreamReader requestReader = null;
             Stream responseStream = null;
             HttpWebResponse response = null;
@@ -75,7 +75,7 @@ namespace GatewayProxy.Upload
                 }
                 // A pause or cancel changes the state code, so the closing bytes are not sent and
                 // no response is awaited.
-                if (ThreadStateCode == TaskErrorCode.Thread_running)
+                if (ThreadStateCode == TaskErrorCode.Start_Ok)
                 {
                     requestStream.Write(contentEndBytes, 0, contentEndBytes.Length);
                     requestStream.Flush();
@@ -99,7 +99,7 @@ namespace GatewayProxy.Upload
                             break;
                     }
                     if (isUploaded)
-                        ThreadStateCode = TaskErrorCode.Thread_finished_but_not_quit;
+                        ThreadStateCode = TaskErrorCode.Success;
                     else
                         throw new Exception("服务端返回协议无效，上传失败");
                 }
@@ -107,17 +107,17 @@ namespace GatewayProxy.Upload
             catch (System.InvalidOperationException e)
             {
                 LogUtil.Log.Error(e.StackTrace, e);
-                ThreadStateCode = TaskErrorCode.Upload_serverReturnProtocol_error;
+                ThreadStateCode = TaskErrorCode.SerializeObject_Error;
             }
             catch (System.Threading.ThreadAbortException e)
             {
                 LogUtil.Log.Error(e.StackTrace, e);
-                ThreadStateCode = TaskErrorCode.Thread_abort;
+                ThreadStateCode = TaskErrorCode.Thread_Abort_Error;
             }
             catch (Exception e)
             {
                 LogUtil.Log.Error(e.StackTrace, e);
-                ThreadStateCode = TaskErrorCode.Upload_fail;
+                ThreadStateCode = TaskErrorCode.Net_Error;
             }
             finally
             {
@@ -146,13 +146,13 @@ namespace GatewayProxy.Upload
         public override void ThreadSuspend()
         {
             IsStarting = false;
-            ThreadStateCode = TaskErrorCode.Thread_suspend;
+            ThreadStateCode = TaskErrorCode.Suspend;
         }
 
         public override void ThreadCancel()
         {
             IsStarting = false;
-            ThreadStateCode = TaskErrorCode.Thread_cancel;
+            ThreadStateCode = TaskErrorCode.Cancel;
         }
 
         public Range getNewRange()

@@ -310,7 +310,7 @@ namespace lanmeNo
             if (op != null)
             {
                 EvaluatingResultArgs arg = new EvaluatingResultArgs();
-                arg.EventType = EventType.VADTimeout;
+                arg.EventType = EventType.VAD;
                 arg.Result = new EvaluatingResult();
                 arg.Result.EvalOptions = op;
 
@@ -331,7 +331,7 @@ namespace lanmeNo
             if (op != null)
             {
                 EvaluatingResultArgs arg = new EvaluatingResultArgs();
-                arg.EventType = EventType.EvalPogress;
+                arg.EventType = EventType.Track;
                 arg.Tracking = info;
                 arg.Result = new EvaluatingResult();
                 arg.Result.EvalOptions = op;
@@ -471,6 +471,7 @@ namespace lanmeNo
             // The interval is in milliseconds: 100000 is 100 seconds.
             watcherTimer.Interval = 100000;
             watcherTimer.Elapsed += new System.Timers.ElapsedEventHandler(watcherTimer_Elapsed);
+            watcherTimer.Start();
         }
 
         protected void watcherTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)

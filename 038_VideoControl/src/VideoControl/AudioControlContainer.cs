@@ -20,7 +20,7 @@ namespace VideoControl
         /// <summary>
         /// 播放模式
         /// </summary>
-        private ViewPlayType mViewPlayType = ViewPlayType.Popup;
+        private ViewPlayType mViewPlayType = ViewPlayType.Pop;
         /// <summary>
         /// 图片显示按钮
         /// </summary>
@@ -139,7 +139,7 @@ namespace VideoControl
         /// </summary>
         public void CreatePopButton(AudioControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
-            mViewPlayType = ViewPlayType.Popup;
+            mViewPlayType = ViewPlayType.Pop;
             string audioPath = info.GetMediaPath(info.Source);
             if (!File.Exists(audioPath))
             {
@@ -267,14 +267,14 @@ namespace VideoControl
             {
                 return;
             }
-            switch (ctrlCreator.GetPageGenerator().GetSubject().Message.GetMsgType())
+            switch ((MsgType)ctrlCreator.GetPageGenerator().GetSubject().Message.GetMsgType())
             {
-                case MsgType.EditDeleteLeave:
+                case MsgType.CloseMediaCtrl:
                 case MsgType.SwitchPage:
-                case MsgType.TurnPage:
+                case MsgType.ChangePage:
                     StopAudio();
                     break;
-                case MsgType.BookExit:
+                case MsgType.Stop:
                     RemoveMedia();
                     break;
 
@@ -310,13 +310,13 @@ namespace VideoControl
         private void InitIconType()
         {
             // Defaults to Big. Tiny is used only when the "tiny" style is exactly "true".
-            ViewIconType iconType = ViewIconType.Big;
+            ViewIconType iconType = ViewIconType.Normal;
             AudioControlInfo audioControlInfo = GetControlInfo() as AudioControlInfo;
             if (audioControlInfo != null)
             {
                 if (audioControlInfo.StylesCollection.ContainsKey("tiny"))
                 {
-                    iconType = audioControlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Tiny : ViewIconType.Big;
+                    iconType = audioControlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal;
                 }
             }
             IconType = iconType;
@@ -330,7 +330,7 @@ namespace VideoControl
         /// <summary>
         /// Setting IconType writes the "tiny" style and rebuilds the button.
         /// </summary>
-        private static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(AudioControlContainer), new UIPropertyMetadata(ViewIconType.Big, new PropertyChangedCallback(IconTypePropertyChanged)));
+        private static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(AudioControlContainer), new UIPropertyMetadata(ViewIconType.Normal, new PropertyChangedCallback(IconTypePropertyChanged)));
         private static void IconTypePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var audioContainer = (AudioControlContainer)sender;
@@ -340,7 +340,7 @@ namespace VideoControl
         private void SetIconMode(ViewIconType iconType)
         {
             AudioControlInfo info = GetControlInfo() as AudioControlInfo;
-            if (iconType == ViewIconType.Tiny)//选择了小图标
+            if (iconType == ViewIconType.Mini)//选择了小图标
             {
                 if (info.StylesCollection.ContainsKey("tiny"))
                 {
@@ -369,13 +369,13 @@ namespace VideoControl
         //菜单切换
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (IconType == ViewIconType.Big)//大
+            if (IconType == ViewIconType.Normal)//大
             {
-                IconType = ViewIconType.Tiny;//切换为小
+                IconType = ViewIconType.Mini;//切换为小
             }
             else//小（目前电子书控件的小图标大小为20*20）
             {
-                IconType = ViewIconType.Big;//切换为大 
+                IconType = ViewIconType.Normal;//切换为大 
             }
         }
         #endregion

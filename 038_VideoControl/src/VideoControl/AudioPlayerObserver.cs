@@ -55,13 +55,13 @@ namespace VideoControl
 
         public void Update()
         {
-            MsgType msg = mSubject.Message.GetMsgType();
+            MsgType msg = (MsgType)mSubject.Message.GetMsgType();
 
             switch (msg)
             {
-                case MsgType.EditDeleteLeave:
+                case MsgType.CloseMediaCtrl:
                 case MsgType.SwitchPage:
-                case MsgType.TurnPage:
+                case MsgType.ChangePage:
                     if (mPlayer != null)
                     {
                         mPlayer.Stop();

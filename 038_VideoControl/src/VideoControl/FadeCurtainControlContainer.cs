@@ -16,6 +16,11 @@ namespace VideoControl
     {
         private const double INSIDEVIEW_INITWIDTH = 200;
         private const double INSIDEVIEW_INITHEIGHT = 200;
+
+        static FadeCurtainControlContainer()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(FadeCurtainControlContainer), new FrameworkPropertyMetadata(typeof(FadeCurtainControlContainer)));
+        }
         /// <summary>
         /// 存放背景的Canvas
         /// </summary>
@@ -92,9 +97,9 @@ namespace VideoControl
             // Size follows the stored bound, which has been updated in place.
             Width = info.Bound.Width;
             Height = info.Bound.Height;
-            info.Layout.Type = LayoutType.Fixed;
+            info.Layout.Type = LayoutType.Absolute;
             info.Layout.ResetStyle("inside");
-            this.CreatorType = ViewCreatorType.EditController;
+            this.CreatorType = ViewCreatorType.Normal;
         }
         /// <summary>
         /// mouseup event for canvas

@@ -20,8 +20,8 @@ namespace VideoControl
         private const double INSIDEVIEW_INITHEIGHT = 150d;
 
         #region 属性依赖
-        static DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewPlayType), typeof(FlashControlContainer), new UIPropertyMetadata(ViewPlayType.PopView, new PropertyChangedCallback(ViewTypePropertyChanged)));
-        static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(FlashControlContainer), new UIPropertyMetadata(ViewIconType.FullView, new PropertyChangedCallback(IconTypePropertyChanged)));
+        static DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewPlayType), typeof(FlashControlContainer), new UIPropertyMetadata(ViewPlayType.Pop, new PropertyChangedCallback(ViewTypePropertyChanged)));
+        static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(FlashControlContainer), new UIPropertyMetadata(ViewIconType.Normal, new PropertyChangedCallback(IconTypePropertyChanged)));
         #endregion
 
 
@@ -58,7 +58,7 @@ namespace VideoControl
         }
         public void CreateCardView(FlashControlInfo info)
         {
-            CreatBookView(ViewPlayType.CardView, info);
+            CreatBookView(ViewPlayType.Card, info);
         }
         /// <summary>
         /// 创建内部显示形式
@@ -66,7 +66,7 @@ namespace VideoControl
         /// <param name="info"></param>
         public void CreateInsideView(FlashControlInfo info)
         {
-            this.CreatBookView(ViewPlayType.InsideView, info);
+            this.CreatBookView(ViewPlayType.Inside, info);
             this.flash.IsMax = false;///打开gallery的时候就隐藏最大化按钮
         }
         /// <summary>
@@ -110,7 +110,7 @@ namespace VideoControl
         /// </summary>
         public void CreatePopButton(FlashControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
-            this.mViewPlayType = ViewPlayType.PopView;
+            this.mViewPlayType = ViewPlayType.Pop;
             GroupUIInfo ctrlInfo = GetControlInfo();
             PopButton btn = new PopButton(ctrlInfo, styles, iconType);
             btn.Click += new RoutedEventHandler(MaxBtn_Click);
@@ -144,16 +144,16 @@ namespace VideoControl
             {
                 return;
             }
-            switch (ctrlCreator.GetPageGenerator().GetSubject().Message.GetMsgType())
+            switch ((MsgType)ctrlCreator.GetPageGenerator().GetSubject().Message.GetMsgType())
             {
-                case MsgType.ClickAction:
-                case MsgType.InsideAction:
+                case MsgType.Pause:
+                case MsgType.PauseMediaCtrl:
                     if (flash != null)
                     {
                         flash.RemoveAxShockwaveFlash();
                     }
                     break;
-                case MsgType.NaviAction:
+                case MsgType.ChangePage:
                     if (flash != null)
                     {
                         flash.RemoveAxShockwaveFlash();
@@ -184,11 +184,11 @@ namespace VideoControl
         /// </summary>
         private void InitViewType()
         {
-            ViewPlayType viewType = ViewPlayType.PopView;
+            ViewPlayType viewType = ViewPlayType.Pop;
             FlashControlInfo info = GetControlInfo() as FlashControlInfo;
             if (info != null && info.Layout != null)
             {
-                viewType = (info.IsPopControl ? ViewPlayType.PopView : ViewPlayType.InsideView);
+                viewType = (info.IsPopControl ? ViewPlayType.Pop : ViewPlayType.Inside);
             }
             this.ViewType = viewType;
         }
@@ -214,7 +214,7 @@ namespace VideoControl
                 ctrlInfo.Layout = new LayoutInfo();
             }
             ctrlInfo.GetInfo();
-            if (viewType == ViewPlayType.InsideView)
+            if (viewType == ViewPlayType.Inside)
             {
                 if (ctrlInfo.Bound.Width == 0)
                 {
@@ -227,10 +227,10 @@ namespace VideoControl
 
                 this.Width = ctrlInfo.Bound.Width;
                 this.Height = ctrlInfo.Bound.Height;
-                ctrlInfo.Layout.Type = LayoutType.Inside;
+                ctrlInfo.Layout.Type = LayoutType.Absolute;
                 ctrlInfo.Layout.ResetStyle("inside");
 
-                this.CreatorType = ViewCreatorType.Inside;
+                this.CreatorType = ViewCreatorType.Normal;
                 this.CreateInsideView(ctrlInfo);
             }
             else
@@ -238,7 +238,7 @@ namespace VideoControl
                 ///如果+ 0会变成0.0000035这个有细微差别的东西，这样后面会判断错误
                 this.Width = double.NaN;
                 this.Height = double.NaN;
-                ctrlInfo.Layout.Type = LayoutType.Pop;
+                ctrlInfo.Layout.Type = LayoutType.Grid;
                 ctrlInfo.Layout.ResetStyle("pop");
 
                 CreatorType = ViewCreatorType.Pop;
@@ -247,14 +247,14 @@ namespace VideoControl
         }
         protected override void ChangePlayType_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            if (this.ViewType == ViewPlayType.PopView)
+            if (this.ViewType == ViewPlayType.Pop)
             {
-                this.ViewType = ViewPlayType.InsideView;
+                this.ViewType = ViewPlayType.Inside;
 
             }
             else
             {
-                this.ViewType = ViewPlayType.PopView;
+                this.ViewType = ViewPlayType.Pop;
             }
         }
         #endregion
@@ -265,11 +265,11 @@ namespace VideoControl
         /// </summary>
         private void InitIconType()
         {
-            ViewIconType iconType = ViewIconType.FullView;
+            ViewIconType iconType = ViewIconType.Normal;
             FlashControlInfo ctrlInfo = GetControlInfo() as FlashControlInfo;
             if (ctrlInfo != null && ctrlInfo.StylesCollection.ContainsKey("tiny"))
             {
-                iconType = (ctrlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Min : ViewIconType.FullView);
+                iconType = (ctrlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal);
             }
             this.IconType = iconType;
         }
@@ -290,7 +290,7 @@ namespace VideoControl
         private void SetIconMode(ViewIconType iconType)
         {
             FlashControlInfo ctrlInfo = GetControlInfo() as FlashControlInfo;
-            if (iconType == ViewIconType.Min)
+            if (iconType == ViewIconType.Mini)
             {
                 if (ctrlInfo.StylesCollection.ContainsKey("tiny"))
                 {
@@ -316,13 +316,13 @@ namespace VideoControl
         }
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (this.IconType == ViewIconType.FullView)
+            if (this.IconType == ViewIconType.Normal)
             {
-                this.IconType = ViewIconType.Min;
+                this.IconType = ViewIconType.Mini;
             }
             else
             {
-                this.IconType = ViewIconType.FullView;
+                this.IconType = ViewIconType.Normal;
             }
         }
         #endregion

@@ -14,8 +14,8 @@ namespace VideoControl
 {
     public class GeoPadControlContainer : BaseControl
     {
-        static DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewPlayType), typeof(GeoPadControlContainer), new UIPropertyMetadata(ViewPlayType.PopView, new PropertyChangedCallback(ViewTypePropertyChanged)));
-        static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(GeoPadControlContainer), new UIPropertyMetadata(ViewIconType.FullView, new PropertyChangedCallback(IconTypePropertyChanged)));
+        static DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewPlayType), typeof(GeoPadControlContainer), new UIPropertyMetadata(ViewPlayType.Pop, new PropertyChangedCallback(ViewTypePropertyChanged)));
+        static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(GeoPadControlContainer), new UIPropertyMetadata(ViewIconType.Normal, new PropertyChangedCallback(IconTypePropertyChanged)));
 
         public GeoPadControlContainer(IControlCreator creator) : base(creator)
         {
@@ -89,7 +89,7 @@ namespace VideoControl
         /// </summary>
         private void InitViewType()
         {
-            this.ViewType = ViewPlayType.PopView;
+            this.ViewType = ViewPlayType.Pop;
         }
         /// <summary>
         /// 当前显示形式
@@ -108,12 +108,12 @@ namespace VideoControl
         private void SetViewMode(ViewPlayType viewType)
         {
             GeoPadControlInfo ctrlInfo = GetControlInfo() as GeoPadControlInfo;
-            ViewIconType ico = ctrlInfo.IsMiniIconType ? ViewIconType.Min : ViewIconType.FullView;
+            ViewIconType ico = ctrlInfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             CreatePopButton(ctrlInfo, ctrlInfo.StylesCollection, ico);
         }
         protected override void ChangePlayType_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            this.ViewType = ViewPlayType.PopView;
+            this.ViewType = ViewPlayType.Pop;
         }
 
         /// <summary>
@@ -121,11 +121,11 @@ namespace VideoControl
         /// </summary>
         private void InitIconType()
         {
-            ViewIconType iconType = ViewIconType.FullView;
+            ViewIconType iconType = ViewIconType.Normal;
             GeoPadControlInfo ctrlInfo = GetControlInfo() as GeoPadControlInfo;
             if (ctrlInfo != null && ctrlInfo.StylesCollection.ContainsKey("tiny"))
             {
-                iconType = (ctrlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Min : ViewIconType.FullView);
+                iconType = (ctrlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal);
             }
             this.IconType = iconType;
         }
@@ -146,7 +146,7 @@ namespace VideoControl
         private void SetIconMode(ViewIconType iconType)
         {
             GeoPadControlInfo ctrlInfo = GetControlInfo() as GeoPadControlInfo;
-            if (iconType == ViewIconType.Min)
+            if (iconType == ViewIconType.Mini)
             {
                 if (ctrlInfo.StylesCollection.ContainsKey("tiny"))
                 {
@@ -172,13 +172,13 @@ namespace VideoControl
         }
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (this.IconType == ViewIconType.FullView)
+            if (this.IconType == ViewIconType.Normal)
             {
-                this.IconType = ViewIconType.Min;
+                this.IconType = ViewIconType.Mini;
             }
             else
             {
-                this.IconType = ViewIconType.FullView;
+                this.IconType = ViewIconType.Normal;
             }
         }
         protected override void Preview_Execute(object sender, ExecutedRoutedEventArgs e)

@@ -45,12 +45,12 @@ namespace VideoControl
             {
                 switch (item.GetUIType())
                 {
-                    case BasicUIType.btImage:
+                    case BasicUIType.Img:
                         ImageInfo iminfo = item as ImageInfo;
                         string c1 = info.GetMediaPath(iminfo.Source);
                         CreateImage(c1);
                         break;
-                    case BasicUIType.btLabel:
+                    case BasicUIType.Lable:
                         LabelInfo labelinfo = item as LabelInfo; break;
                     default:
                         break;

@@ -61,7 +61,7 @@ namespace VideoControl
         /// <param name="info"></param>
         public void CreateCardView(ImageControlInfo info)
         {
-            CreateBookView(ViewPlayType.vptCardView, info);
+            CreateBookView(ViewPlayType.Card, info);
         }
         /// <summary>
         /// 页内显示
@@ -69,7 +69,7 @@ namespace VideoControl
         /// <param name="info"></param>
         public void CreateInsideView(ImageControlInfo info)
         {
-            CreateBookView(ViewPlayType.vptInside, info);
+            CreateBookView(ViewPlayType.Inside, info);
             // The inside view always starts not maximised, overriding what CreateBookView set.
             mImageCtrl.IsMax = false;
         }
@@ -101,7 +101,7 @@ namespace VideoControl
         //图片控件弹层创建
         public void CreatePopButton(ImageControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
-            this.mViewPlayType = ViewPlayType.vptWidget;
+            this.mViewPlayType = ViewPlayType.Pop;
             GroupUIInfo groupInfo = this.GetControlInfo();
             PopButton popCtrl = new PopButton(groupInfo, styles, iconType);
             popCtrl.Click += this.MaxBtn_Click;
@@ -131,12 +131,12 @@ namespace VideoControl
         //图片弹层类型
         private void InitIconType()
         {
-            ViewIconType type = ViewIconType.vitBig;
+            ViewIconType type = ViewIconType.Normal;
             ImageControlInfo info = this.GetControlInfo() as ImageControlInfo;
             // A missing "tiny" key, or any value other than "true", gives the big icon.
             if (info != null && info.StylesCollection.ContainsKey("tiny"))
             {
-                type = info.StylesCollection["tiny"] == "true" ? ViewIconType.vitTiny : ViewIconType.vitBig;
+                type = info.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal;
 
             }
             // The change callback runs only when the value differs from the current one. Because
@@ -155,7 +155,7 @@ namespace VideoControl
         /// Every change of IconType writes the "tiny" style and rebuilds the pop button.
         /// </summary>
         private static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType),
-                 typeof(ImageControlContainer), new UIPropertyMetadata(ViewIconType.vitBig, IconTypePropertyChanged));
+                 typeof(ImageControlContainer), new UIPropertyMetadata(ViewIconType.Normal, IconTypePropertyChanged));
 
         private static void IconTypePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -171,7 +171,7 @@ namespace VideoControl
         private void SetIconMode(ViewIconType iconType)
         {
             ImageControlInfo info = this.GetControlInfo() as ImageControlInfo;
-            if (iconType == ViewIconType.vitTiny)
+            if (iconType == ViewIconType.Mini)
             {
                 if (info.StylesCollection.ContainsKey("tiny"))
                     info.StylesCollection["tiny"] = "true";
@@ -190,12 +190,12 @@ namespace VideoControl
         // 大小图标的转换命令
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (IconType == ViewIconType.vitBig)
+            if (IconType == ViewIconType.Normal)
             {
-                IconType = ViewIconType.vitTiny;
+                IconType = ViewIconType.Mini;
             }
             else
-                IconType = ViewIconType.vitBig;
+                IconType = ViewIconType.Normal;
         }
         #endregion
         //图片编辑状态下双击显示
@@ -210,7 +210,7 @@ namespace VideoControl
                 BasicUIType uiType = item.GetUIType();
                 switch (uiType)
                 {
-                    case BasicUIType.btImage:
+                    case BasicUIType.Img:
                         ImageInfo iminfo = item as ImageInfo;
                         string c1 = info.GetMediaPath(iminfo.Source);
                         WindowImage win = new WindowImage() { FileSource = c1, Owner = BaseControl.GetParentObject<Window>(this, "EBookWin") };

@@ -12,6 +12,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Model;
 using Utils;
+using WhiteboardModel;
 
 namespace VideoControl
 {
@@ -728,7 +729,7 @@ namespace VideoControl
             close_btn.Visibility = System.Windows.Visibility.Collapsed;
             // In an embedded eConsignment view, the video or thumbnail background is cleared and
             // the toolbar collapsed. Every other case fades the toolbar back in.
-            if (IsMax || PlayType != ComponentInterface.ViewPlayType.eConsignment)
+            if (IsMax || PlayType != ComponentInterface.ViewPlayType.Inside)
             {
                 this.ShowProgress();
             }

@@ -45,7 +45,7 @@ namespace VideoControl
         /// </summary>
         private static DependencyProperty ViewTypeProperty =
             DependencyProperty.Register("ViewType", typeof(ViewPlayType), typeof(MediaControlContainer),
-            new UIPropertyMetadata(ViewPlayType.ShowPanel, new PropertyChangedCallback(ViewTypePropertyChanged)));
+            new UIPropertyMetadata(ViewPlayType.Pop, new PropertyChangedCallback(ViewTypePropertyChanged)));
 
         //显示类型
         public ViewIconType IconType
@@ -57,7 +57,7 @@ namespace VideoControl
         //显示类型属性依赖
         private static DependencyProperty IconTypeProperty =
             DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(MediaControlContainer),
-            new UIPropertyMetadata(ViewIconType.BigIcon, new PropertyChangedCallback(IconTypePropertyChanged)));
+            new UIPropertyMetadata(ViewIconType.Normal, new PropertyChangedCallback(IconTypePropertyChanged)));
 
         //显示类型改变
         private static void IconTypePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -137,7 +137,7 @@ namespace VideoControl
         /// </summary>
         public void CreateCardView(VideoControlInfo info)
         {
-            CreateBookView(ViewPlayType.CardView, info);
+            CreateBookView(ViewPlayType.Card, info);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace VideoControl
             // One above GlobalVariables.ControlIndex, so the inline player draws above controls at
             // that index.
             Panel.SetZIndex(this, GlobalVariables.ControlIndex + 1);
-            CreateBookView(ViewPlayType.InsideView, info);
+            CreateBookView(ViewPlayType.Inside, info);
             //禁用最大化
             mMedia.IsMax = false;
         }
@@ -187,7 +187,7 @@ namespace VideoControl
         public void CreatePopButton(VideoControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
             // Always records ShowPanel, whichever view type called it.
-            mViewPlayType = ViewPlayType.ShowPanel;
+            mViewPlayType = ViewPlayType.Pop;
 
             GroupUIInfo uiInfo = GetControlInfo();
             PopButton popButton = new PopButton(uiInfo, styles, iconType);
@@ -254,8 +254,8 @@ namespace VideoControl
             {
                 temp.mMedia.Reset(); //重设位置
                 //内嵌播放结束
-                if (temp.mMedia.PlayType == ViewPlayType.InsideView 
-                    && temp.mMedia.State == MediaState.Play_Stop)
+                if (temp.mMedia.PlayType == ViewPlayType.Inside 
+                    && temp.mMedia.State == Model.MediaPlayState.Stop)
                 {
                     temp.mMedia.ClearBg(); //清空背景
                 }
@@ -275,24 +275,24 @@ namespace VideoControl
             {
                 return;
             }
-            switch (ctrlCreator.GetPageGenerator().GetSubject().Message.GetMsgType())
+            switch ((MsgType)ctrlCreator.GetPageGenerator().GetSubject().Message.GetMsgType())
             {
-                case MessageTypeEnum.PauseAll: //暂停全部
-                case MessageTypeEnum.PauseOne: //暂停一个
+                case MsgType.PauseMediaCtrl: //暂停全部
+                case MsgType.Pause: //暂停一个
                     //暂停播放
                     if (mMedia != null)
                     {
                         mMedia.Pause(null, null);
                     }
                     break;
-                case MessageTypeEnum.StopAll: //停止全部
-                case MessageTypeEnum.StopOne: //停止某一个 
+                case MsgType.ChangePage: //停止全部
+                case MsgType.CloseMediaCtrl: //停止某一个 
                     if (mMedia != null)
                     {
                         mMedia.mediaElement_Stoped(null, null);
                     }
                     break;
-                case MessageTypeEnum.DeleteAll: //删除所有
+                case MsgType.Stop: //删除所有
                     // Playback is stopped before the media is released.
                     if (mMedia != null)
                     {
@@ -323,7 +323,7 @@ namespace VideoControl
  
         #region 私有属性
 
-        private ViewPlayType mViewPlayType = ViewPlayType.ShowPanel;
+        private ViewPlayType mViewPlayType = ViewPlayType.Pop;
 
         private bool isMax = false;
 
@@ -340,13 +340,13 @@ namespace VideoControl
         /// </summary>
         private void InitViewType()
         {
-            ViewPlayType type = ViewPlayType.ShowPanel;
+            ViewPlayType type = ViewPlayType.Pop;
             VideoControlInfo uiInfo = GetControlInfo() as VideoControlInfo;
             if (uiInfo != null && uiInfo.Layout != null)
             {
                 // Missing info or layout gives ShowPanel. Otherwise pop-up controls get ShowPanel
                 // and the rest get InsideView.
-                type = uiInfo.IsPopControl ? ViewPlayType.ShowPanel : ViewPlayType.InsideView;
+                type = uiInfo.IsPopControl ? ViewPlayType.Pop : ViewPlayType.Inside;
             }
             //初始化方式
             ViewType = type;
@@ -370,7 +370,7 @@ namespace VideoControl
             // Refreshes the info before Bound is read.
             uiInfo.GetInfo();
             //判断是否为内嵌视图
-            if (viewType == ViewPlayType.InsideView)
+            if (viewType == ViewPlayType.Inside)
             {
                 //需要修改大小
                 Rect bound = uiInfo.Bound;
@@ -392,9 +392,9 @@ namespace VideoControl
 
                 // Inline views use fixed positioning with the "inside" style; pop-ups use table
                 // layout with the "pop" style.
-                uiInfo.Layout.Type = LayoutType.Fixed;  //更改摆放方式为绝对定位
+                uiInfo.Layout.Type = LayoutType.Absolute;  //更改摆放方式为绝对定位
                 uiInfo.Layout.ResetStyle("inside");
-                CreatorType = ViewCreatorType.FormControl;
+                CreatorType = ViewCreatorType.Normal;
                 CreateInsideView(uiInfo); //创建内嵌视图
             }
             else
@@ -403,22 +403,22 @@ namespace VideoControl
                 Width = Double.NaN;
                 Height = Double.NaN;
 
-                uiInfo.Layout.Type = LayoutType.Table;  //更改摆放方式为表格统一
+                uiInfo.Layout.Type = LayoutType.Grid;  //更改摆放方式为表格统一
                 uiInfo.Layout.ResetStyle("pop");
-                CreatorType = ViewCreatorType.Button;
+                CreatorType = ViewCreatorType.Pop;
                 CreatePopButton(uiInfo, uiInfo.StylesCollection, IconType);
             }
         }
 
         protected override void ChangePlayType_Execute(object sender, ExecutedRoutedEventArgs e)
         {
-            if (ViewType == ViewPlayType.ShowPanel)
+            if (ViewType == ViewPlayType.Pop)
             {
-                ViewType = ViewPlayType.InsideView;
+                ViewType = ViewPlayType.Inside;
             }
             else
             {
-                ViewType = ViewPlayType.ShowPanel;
+                ViewType = ViewPlayType.Pop;
             }
         }
 
@@ -428,13 +428,13 @@ namespace VideoControl
         /// </summary>
         private void InitIconType()
         {
-            ViewIconType type = ViewIconType.BigIcon;
+            ViewIconType type = ViewIconType.Normal;
             VideoControlInfo uiInfo = GetControlInfo() as VideoControlInfo;
             if (uiInfo != null)
             {
                 // Only an exact "true" under "tiny" gives SmallIcon. A missing key or any other
                 // value gives BigIcon.
-                type = uiInfo.StylesCollection.ContainsKey("tiny") ? uiInfo.StylesCollection["tiny"] == "true" ? ViewIconType.SmallIcon : ViewIconType.BigIcon : ViewIconType.BigIcon;
+                type = uiInfo.StylesCollection.ContainsKey("tiny") ? uiInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal : ViewIconType.Normal;
             }
             //初始化方式
             IconType = type;
@@ -446,7 +446,7 @@ namespace VideoControl
         private void SetIconMode(ViewIconType iconType)
         {
             VideoControlInfo uiInfo = GetControlInfo() as VideoControlInfo;
-            if (iconType == ViewIconType.SmallIcon)
+            if (iconType == ViewIconType.Mini)
             {
                 // Writes "true" or "false" back, the form InitIconType reads. Add is used only
                 // when the key is absent.
@@ -477,13 +477,13 @@ namespace VideoControl
 
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (IconType == ViewIconType.BigIcon)
+            if (IconType == ViewIconType.Normal)
             {
-                IconType = ViewIconType.SmallIcon;
+                IconType = ViewIconType.Mini;
             }
             else
             {
-                IconType = ViewIconType.BigIcon;
+                IconType = ViewIconType.Normal;
             }
         }
 
@@ -502,7 +502,7 @@ namespace VideoControl
             {
                 //当前类型
                 BasicUIType controlType = info.GetUIType();
-                if (controlType == BasicUIType.MediaElement)
+                if (controlType == BasicUIType.Video)
                 {
                     VideoInfo temp = (VideoInfo)info;
                     string source = uiInfo.GetMediaPath(temp.Source);

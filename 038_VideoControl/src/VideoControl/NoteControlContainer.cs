@@ -20,6 +20,11 @@ namespace VideoControl
         private NoteControlInfo ctrlInfo;
         private string _fileName;
 
+        static NoteControlContainer()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(NoteControlContainer), new FrameworkPropertyMetadata(typeof(NoteControlContainer)));
+        }
+
         /// <summary>
         /// Note路径
         /// </summary>
@@ -138,12 +143,12 @@ namespace VideoControl
 
         public void CreateCardView(NoteControlInfo info)
         {
-            CreateBookView(ViewPlayType.vptCardView, info);
+            CreateBookView(ViewPlayType.Card, info);
         }
 
         public void CreateInsideView(NoteControlInfo info)
         {
-            CreateBookView(ViewPlayType.vptInside, info);
+            CreateBookView(ViewPlayType.Inside, info);
         }
 
         private void CreateBookView(ViewPlayType viewType, NoteControlInfo info)
@@ -151,7 +156,7 @@ namespace VideoControl
         }
         public void CreatePopButton(NoteControlInfo info, StyleCollection styles)
         {
-            mViewPlayType = ViewPlayType.vptWidget;
+            mViewPlayType = ViewPlayType.Pop;
             ctrlInfo = info;
             InitNoteCtrl(info);
             GroupUIInfo groupInfo = this.GetControlInfo();

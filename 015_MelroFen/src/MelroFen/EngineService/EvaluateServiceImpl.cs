@@ -183,7 +183,7 @@ namespace MelroFen.EngineService
                     = _engineService.EvaluateBegin(param.EvalOptions, param.Paper);
 
                 // start record
-                speech.Record(SpeechFileFormat.Speex, param.RecordFile, 2000);
+                speech.Record(SpeechFileFormat.SFFT_1616, param.RecordFile, 2000);
 
                 isRecording = true;
                 return true;
@@ -237,7 +237,7 @@ namespace MelroFen.EngineService
 
                 // A VAD timeout finishes the session as if the user had stopped. Stop then raises
                 // a second event of type EvalResulted after this VADTimeout one.
-                if (arg.EventType == EventType.VADTimeout)
+                if (arg.EventType == EventType.VAD)
                 {
                     Stop();
                 }
@@ -271,7 +271,7 @@ namespace MelroFen.EngineService
                     EvaluatingResult result = (EvaluatingResult)Newtonsoft.Json.JsonConvert.DeserializeObject(str, typeof(EvaluatingResult));
 
                     EvaluatingResultArgs arg = new EvaluatingResultArgs();
-                    arg.EventType = EventType.EvalResulted;
+                    arg.EventType = EventType.EvalResult;
                     arg.Result = result;
 
                     if (result != null)

@@ -1,7 +1,7 @@
 using System;
 
 using Utils;
-using Utils.LogUtil;
+using static Utils.LogUtil;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using GatewayProxy;

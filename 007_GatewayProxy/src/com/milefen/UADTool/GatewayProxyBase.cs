@@ -5,7 +5,6 @@ using System.Net;
 using System.IO;
 using System.Security.Cryptography;
 using GatewayProxy;
-using GatewayProxy.setting;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
 using Utils;

@@ -1,0 +1,36 @@
+using System;
+using System.Configuration;
+using System.Runtime.Remoting;
+using MelroFen.EmbdEvalService;
+using MelroFen.EngineService.Interface;
+using MelroFen.EngineService.Model;
+using MelroFen.RemotingBase;
+
+namespace MelroFen.EmbdEvalHost
+{
+    /// <summary>
+    /// The word/sentence evaluation engine's host program (RemotingConstant.EmbdEval.HostName).
+    /// EngineServiceManager starts it with the client's process id; it publishes the service of the
+    /// engine named by the EnEvalType setting (MSP: MspEvalServiceImpl, AIET: EmbdEvalServiceImpl)
+    /// over IPC and runs until the client's heartbeat goes stale.
+    /// </summary>
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            ServerVariable svr = RemotingConstant.EmbdEval;
+            RegisterChannel channel = new RegisterChannel();
+            channel.IpcPort = svr.Port;
+            channel.ChannelRegister(ChannelRegisterType.Server, ChannelType.IPC, svr.Channel);
+            EnEvalType evalType;
+            Enum.TryParse(ConfigurationManager.AppSettings["EnEvalType"], out evalType);
+            HostService service = evalType == EnEvalType.AIET ? (HostService)new EmbdEvalServiceImpl() : new MspEvalServiceImpl();
+            RemotingServices.Marshal(service, svr.ServerName);
+            Console.WriteLine(evalType + " evaluation service started: " + channel.GetServerUri(svr.ServerName));
+            service.Connect(args.Length > 0 ? int.Parse(args[0].Trim('"')) : 0);
+            service.WaitForExit();
+            ((IDisposable)service).Dispose();
+            channel.Dispose();
+        }
+    }
+}

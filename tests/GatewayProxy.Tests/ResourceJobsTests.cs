@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using GatewayProxy.Interface;
+using Model;
+using Xunit;
+
+namespace GatewayProxy.Tests
+{
+    [Collection("gateway")]
+    public class ResourceJobsTests
+    {
+        private readonly GatewayFixture f;
+        public ResourceJobsTests(GatewayFixture fixture) { f = fixture; }
+
+        internal static ResourceIndex Upload(GatewayFixture f, string id, string book, int size, ResourceType type = ResourceType.Image)
+        {
+            var index = new ResourceIndex { ID = id, Title = "Lesson " + id, BookCode = book, ResourceType = type, Thumbnail = f.NewImage(id + ".png") };
+            Assert.True(f.Control.UploadResource(index, f.NewFile(id + ".dat", size)));
+            return index;
+        }
+
+        [Fact]
+        public void UploadSearchDescribeDownloadDelete()
+        {
+            Assert.True(f.Control.IsGatewayProxyAvailable());
+            Upload(f, "res-1", "book-a", 10000);
+            Upload(f, "res-2", "book-b", 300);
+
+            int total, count;
+            List<ResourceIndex> found = f.Control.SearchByPage(new ResourceQueryParams { Book = "book-a" }, 1, 10, out total, out count);
+            Assert.Equal(new[] { "res-1" }, found.ConvertAll(r => r.ID));
+            Assert.Equal(1, total);
+            Assert.Equal(10000, f.Control.GetResourceDescriptor("res-1").Length);
+            Assert.Equal("Lesson res-1", f.Control.GetMetaFields("res-1", "general.title")["general.title"]);
+
+            string file = f.Control.DownloadResource("res-1");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(f.Dir, "res-1.dat")), File.ReadAllBytes(file));
+            Assert.True(File.Exists(f.Control.DownloadResourceThumbnail("res-1", 120, 90)));
+            Assert.Contains("/files/res-1/", f.Control.GetResDownloadUrl("res-1", ResultType.Resource));
+
+            Assert.True(f.Control.DeleteResource("res-1"));
+            Assert.False(f.Control.DeleteResource("res-1"));
+        }
+
+        [Fact]
+        public void OtherSearchesAndDescriptorUpdate()
+        {
+            ResourceIndex index = Upload(f, "res-3", "book-c", 500);
+            int total, count;
+            var query = new ResourceQueryParams { Book = "book-c" };
+            Assert.Contains("/files/res-3/", f.Control.SearchByPageFromMivetro(query, 0, 0, out total, out count)[0].File_url);
+            Assert.Equal("res-3", f.Control.SearchByPageFromYun(query, 1, 5, out total, out count)[0].ID);
+            Assert.Equal("res-3", f.Control.SearchByPage(new ResourceQueryParams { Keyword = "res-3" }, 1, 5, out total, out count)[0].ID);
+            Assert.Equal(1, total);
+
+            index.Title = "Renamed";
+            Assert.True(f.Control.UpdateResourceDescriptor(index));
+            Assert.Equal("Renamed", f.Control.GetMetaFields("res-3", "general.title")["general.title"]);
+            var local = new ResourceIndex { ID = "old-3", BookCode = "book-c", ResourceType = ResourceType.Image };
+            Assert.StartsWith("{\"total\":1,", f.Control.SearchResourceUpdate(new List<ResourceIndex> { local }));
+        }
+
+        [Fact]
+        public void MissingFilesAndIdsFail()
+        {
+            Assert.False(f.Control.UploadResource(new ResourceIndex { ID = "x" }, Path.Combine(f.Dir, "none.dat")));
+            Assert.Equal("", f.Control.DownloadResource("no-such-id"));
+            Assert.Null(f.Control.GetResourceDescriptor("no-such-id"));
+            Assert.False(f.Control.UpdateResourceAuditStatus("no-such-id", "2"));
+        }
+
+        [Fact]
+        public void CancelMidDownloadReportsProgressThenCancel()
+        {
+            Upload(f, "big", "book-d", 200000);
+            var reports = new List<int[]>();
+            f.Control.AddOnProcessCallBackId("big", 2, (id, action, percent, status, data) => { lock (reports) reports.Add(new[] { action, percent, status }); }, null);
+            f.Server.BytesPerSecond = 40000;
+            string result = null;
+            var download = new Thread(() => result = f.Control.DownloadResource("big"));
+            download.Start();
+            WaitFor(() => reports.Exists(r => r[1] > 0));
+            Assert.True(f.Control.CancelTaskById("big", 2));
+            Assert.True(download.Join(20000));
+            f.Server.BytesPerSecond = 0;
+            Assert.Equal("", result);
+            Assert.Contains(reports, r => r[0] == 2 && r[1] > 0 && r[2] == 1);
+            // The canceled report follows the release of the waiting caller.
+            WaitFor(() => reports.Exists(r => r[2] == 2));
+        }
+
+        private static void WaitFor(System.Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);
+            Assert.True(done());
+        }
+    }
+}

@@ -1,0 +1,265 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Model;
+using ResourceIO;
+using Xunit;
+
+namespace ResourceIO.Tests
+{
+    [Collection("store")]
+    public class ResourceAccessTests
+    {
+        private readonly StoreFixture f;
+
+        public ResourceAccessTests(StoreFixture fixture)
+        {
+            f = fixture;
+        }
+
+        [Fact]
+        public void ImportsQueriesFetchesAndDeletesALocalResource()
+        {
+            string file = f.NewFile("lesson.txt", "hello");
+            ResourceIndex index = StoreFixture.NewIndex("lesson.txt", "L1", "B1");
+            index.Keywords = "math,read";
+            ResourceAccess.ImportResource(file, index, ResourceCategory.EBook, false, null);
+
+            int total = -1;
+            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.EBook, new ResourceQueryParams { Keyword = "math", Book = "B1" }, ref total, 1, 10);
+            Assert.Equal(index.ID, found.Single().ID);
+            Assert.Equal(1, total);
+            Assert.True(ResourceAccess.ResourceExist(ResourceCategory.EBook, index.ID));
+            string stored = ResourceAccess.GetResourceFile(ResourceCategory.EBook, index.ID, "", null);
+            Assert.NotEqual(file, stored);
+            Assert.Equal("hello", File.ReadAllText(stored));
+            Assert.Equal(MD5(file), ResourceAccess.GetResourceIndex(ResourceCategory.EBook, index.ID).ViewData["checksum"]);
+
+            ResourceAccess.DeleteResource(index.ID, ResourceCategory.EBook);
+            Assert.False(ResourceAccess.ResourceExist(ResourceCategory.EBook, index.ID));
+            Assert.False(File.Exists(stored));
+        }
+
+        [Fact]
+        public void QueryMatchesKeywordsExactlyAndTitlesWithEscapedWildcards()
+        {
+            foreach (string title in new[] { "a_b.txt", "axb.txt" })
+            {
+                ResourceIndex index = StoreFixture.NewIndex(title, title, "B3");
+                index.Keywords = "k" + title;
+                ResourceAccess.ImportResource(f.NewFile(title, title), index, ResourceCategory.EBook, false, null);
+            }
+            Assert.Equal(new[] { "a_b.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", title: "a_b", matchKeyword: false).Select(r => r.Title));
+            Assert.Equal(new[] { "axb.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", keyword: "kaxb.txt").Select(r => r.Title));
+            Assert.Empty(ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", keyword: "kaxb"));
+        }
+
+        [Fact]
+        public void PacksAPackageMountsItAndImportsItWithItsCards()
+        {
+            string dir = f.NewDir();
+            Directory.CreateDirectory(Path.Combine(dir, "C1"));
+            File.WriteAllText(Path.Combine(dir, "C1", "C1.xaml"), "<Canvas/>");
+            var package = new ResourcePackage { IndexInfo = StoreFixture.NewIndex("pack", "P1", "B2") };
+            package.IndexInfo.ResourceType = ResourceType.Package;
+            package.Resources.Add(new ResourceObject { IndexInfo = StoreFixture.NewIndex("card", "C1", "B2") });
+
+            string cardFile = ResourceAccess.MakeResourcePackageFile("", package, dir, null);
+            Assert.Equal(package.IndexInfo.ID + ".card", Path.GetFileName(cardFile));
+            string mounted = ResourceAccess.MountResourcePackageFile(cardFile);
+            Assert.True(File.Exists(Path.Combine(mounted, "C1", "C1.xaml")));
+            ResourceAccess.UnmountFile(cardFile);
+            Assert.False(Directory.Exists(mounted));
+
+            ResourceAccess.ImportResourcePackage(cardFile, null, ResourceCategory.EBook, true, true, null);
+            ResourceIndex card = ResourceAccess.QueryResourceByPackage(ResourceCategory.EBook, package.IndexInfo.ID).Single();
+            Assert.Equal("C1", card.Code);
+            ResourcePackage read = ResourceAccess.GetResourcePackage(ResourceAccess.GetResourceIndex(ResourceCategory.EBook, package.IndexInfo.ID), null);
+            Assert.Equal("card", read.Resources.Single().IndexInfo.Title);
+            ResourceObject obj = ResourceAccess.GetResourceObject(card, null);
+            Assert.Equal("<Canvas/>", File.ReadAllText(obj.Xaml));
+        }
+
+        [Fact]
+        public void PackageIndexPrefersXmlxAndDropsCardsWithoutFolder()
+        {
+            string dir = f.NewDir();
+            var package = new ResourcePackage { IndexInfo = StoreFixture.NewIndex("new", "P2", "B2") };
+            package.Resources.Add(new ResourceObject { IndexInfo = StoreFixture.NewIndex("gone", "C9", "B2") });
+            File.WriteAllText(Path.Combine(dir, "index.xmlx"), Utils.SerializeUtil.SerializeToXML(package), System.Text.Encoding.Unicode);
+            package.IndexInfo.Title = "old";
+            File.WriteAllText(Path.Combine(dir, "index.xml"), Utils.SerializeUtil.SerializeToXML(package), System.Text.Encoding.Unicode);
+
+            ResourcePackage read = ResourceAccess.GetResourcePackageFromPath(dir);
+            Assert.Equal("new", read.IndexInfo.Title);
+            Assert.Empty(read.Resources);
+        }
+
+        [Fact]
+        public void ConfigMapsEachCategoryToItsProxy()
+        {
+            Assert.IsType<LocalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.EBook));
+            Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Remote));
+            Assert.IsType<NetDriveResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Package));
+            Assert.Null(ResourceAccess.GetResourceProxy(ResourceCategory.Card));
+        }
+
+        [Fact]
+        public void AMissingConfigGivesLocalStoresOnANewDatabase()
+        {
+            string dir = f.NewDir();
+            ResourceConfig config = ResourceConfig.GetResourceConfig(Path.Combine(dir, "Config", "ResourceConfig.xml"));
+            Assert.False(((LocalResourceProxy)config.GetResourceProxy("ebook")).ResourceExist());
+            Assert.True(File.Exists(Path.Combine(dir, "resources", "localresources.dat")));
+        }
+
+        [Fact]
+        public void ReadsEBookDescriptionPlainAndFromAMountedBook()
+        {
+            string ebooks = ((LocalResourceProxy)ResourceAccess.GetResourceProxy(ResourceCategory.EBook)).ResourceLocation;
+            var book = new Book { IndexInfo = { Code = "EB1", Title = "Plain" } };
+            Directory.CreateDirectory(Path.Combine(ebooks, "EB1"));
+            File.WriteAllText(Path.Combine(ebooks, "EB1", "EB1.xml"), Utils.SerializeUtil.SerializeToXML(book));
+            string packed = f.NewDir();
+            book.IndexInfo.Code = "EB2";
+            book.IndexInfo.Title = "Packed";
+            File.WriteAllText(Path.Combine(packed, "EB2.xml"), Utils.SerializeUtil.SerializeToXML(book));
+            Directory.CreateDirectory(Path.Combine(ebooks, "EB2"));
+            new DokanLib.DokanFile(Path.Combine(ebooks, "EB2", "EB2.book"), packed, true).Save();
+
+            Assert.Equal("Plain", ResourceAccess.GetEBookInfo("EB1").IndexInfo.Title);
+            Book mounted = ResourceAccess.GetEBookInfo("EB2");
+            Assert.Equal("Packed", mounted.IndexInfo.Title);
+            Assert.NotEqual(Path.Combine(ebooks, "EB2"), mounted.FilePath);
+            ResourceAccess.UnmountBook("EB2");
+            Assert.False(Directory.Exists(mounted.FilePath));
+        }
+
+        [Fact]
+        public void ListsAUDiskFolderDirectoriesFirstThenAcceptedFiles()
+        {
+            string dir = f.NewDir();
+            File.WriteAllText(Path.Combine(dir, "a.pdf"), "");
+            File.WriteAllText(Path.Combine(dir, "b.txt"), "");
+            Directory.CreateDirectory(Path.Combine(dir, "z"));
+            var items = LocalDriveResourceProxy.GetFileSystemInfos(new DirectoryInfo(dir), false, new Regex(@"^\.pdf$"));
+            Assert.Equal(new[] { "z", "a.pdf" }, items.Select(i => i.Name));
+        }
+
+        [Fact]
+        public void SavesReadsAndSyncsTheBookCatalogue()
+        {
+            ResourceIndex index = StoreFixture.NewIndex("count.txt", "K1", "BK");
+            ResourceAccess.ImportResource(f.NewFile("count.txt", "1"), index, ResourceCategory.EBook, false, null);
+            var library = new BookLibraryInfo();
+            library.Books.Add(new BookIndex { Code = "BK" });
+            var publisher = new BookDirectoryPublisher { ID = "p" };
+            publisher.Books.Add("BK");
+            var volumn = new BookDirectoryVolumn { ID = "v" };
+            volumn.Publishers.Add(publisher);
+            var subject = new BookDirectorySubject { ID = "s" };
+            subject.Volumns.Add(volumn);
+            var grade = new BookDirectoryGrade { ID = "g" };
+            grade.Subjects.Add(subject);
+            library.BookDirectory.Add(grade);
+            ResourceAccess.SaveBookLibraryInfo(library);
+            ResourceAccess.SaveBookInfo(new Book { IndexInfo = { Code = "BK" }, Units = { new Unit() } });
+
+            BookLibraryInfo read = ResourceAccess.GetBookLibraryInfo(ResourceCategory.EBook);
+            Assert.Equal(1, read.Books.Single().ResourceCount);
+            Assert.Equal(1, read.BookDirectory.Single().ResCount);
+            Assert.Single(ResourceAccess.GetBookInfo(ResourceCategory.EBook, "BK").Units);
+
+            File.WriteAllText(Path.Combine(f.Root, "gateway", "tree.json"), "{\"nodes\":[{\"categoryvalue\":{\"code\":\"g1\",\"name\":\"G1\"},\"nodes\":[{\"categoryvalue\":{\"code\":\"s1\",\"name\":\"S1\"},\"nodes\":[{\"categoryvalue\":{\"code\":\"v1\",\"name\":\"V1\"},\"nodes\":[{\"categoryvalue\":{\"code\":\"p1\",\"name\":\"P1\"},\"nodes\":[{\"categoryvalue\":{\"code\":\"SY\",\"name\":\"Sync\"}}]}]}]}]}]}");
+            Directory.CreateDirectory(Path.Combine(f.Root, "gateway", "res", "sy1"));
+            File.WriteAllText(Path.Combine(f.Root, "gateway", "res", "sy1", "meta.json"), "{\"general\":{\"id\":\"sy1\",\"title\":\"Sync\"},\"properties\":{\"type\":[\"1402\"],\"book\":[\"SY\"],\"grade\":[\"g1\"],\"subject\":[\"s1\"],\"volumn\":[\"v1\"],\"publisher\":[\"p1\"]}}");
+            ResourceAccess.SyncBookLibraryInfo(true);
+            BookLibraryInfo synced = ResourceAccess.GetLocalBookLibraryInfo();
+            Assert.Equal("g1", synced.BookDirectory.Single().ID);
+            Assert.Equal("G1", synced.Grades.Single().Name);
+            Assert.Equal("SY", synced.Books.Single().Code);
+        }
+
+        [Fact]
+        public void RemoteCacheAnswersAnOfflineQueryFromTheSavedOne()
+        {
+            var cache = new RemoteResourceCache(ResourceCategory.Remote, Path.Combine(f.Root, "cache"), Path.Combine(f.Root, "cache.dat"));
+            var query = new ResourceQueryParams { Keyword = "x" };
+            int total = 0;
+            Assert.Null(cache.GetResourceListQuery(query, ref total, 1, 20));
+            cache.SaveResourceListQuery(query, 7, 1, 20, new System.Collections.Generic.List<ResourceIndex> { StoreFixture.NewIndex("t", "c", "b") });
+            Assert.Equal("t", cache.GetResourceListQuery(query, ref total, 1, 20).Single().Title);
+            Assert.Equal(7, total);
+            Assert.Null(cache.GetResourceListQuery(query, ref total, 2, 20));
+        }
+
+        [Fact]
+        public void UploadsSearchesAndDownloadsThroughTheGateway()
+        {
+            string file = f.NewFile("remote.txt", "from server");
+            ResourceIndex index = StoreFixture.NewIndex("remote.txt", "R1", "BR");
+            ResourceAccess.UploadResource(file, index, ResourceCategory.Undefined, true, null);
+            Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.Remote));
+            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Remote);
+
+            int total = 0;
+            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.Remote, new ResourceQueryParams { Title = "remote" }, ref total, 1, 20);
+            Assert.Equal(index.ID, found.Single().ID);
+            Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
+            string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "", null);
+            Assert.Equal("from server", File.ReadAllText(local));
+            Assert.True(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
+            File.WriteAllText(Path.Combine(f.Root, "gateway", "res", index.ID, "thumbnail.jpg"), "thumb");
+            Assert.Equal("thumb", File.ReadAllText(ResourceAccess.GetRemotalThumbnailAddress(index.ID, ResourceCategory.Remote)));
+        }
+
+        [Fact]
+        public void CancelsADownloadInProgress()
+        {
+            ResourceIndex index = StoreFixture.NewIndex("big.bin", "G1", "BG");
+            ResourceAccess.UploadResource(f.NewFile("big.bin", new string('x', 100000)), index, ResourceCategory.Remote, true, null);
+            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Remote);
+            f.Gateway.BytesPerSecond = 10000;
+            try
+            {
+                string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "",
+                    (id, action, progress, status, data) => ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote));
+                Assert.Equal("", local);
+            }
+            finally
+            {
+                f.Gateway.BytesPerSecond = 0;
+            }
+            Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
+        }
+
+        [Fact]
+        public void UploadsQueriesAndDownloadsThroughTheNetworkDisk()
+        {
+            string file = f.NewFile("disk.txt", "on the disk");
+            ResourceIndex index = StoreFixture.NewIndex("disk.txt", "D1", "BD");
+            index.Author = "teacher";
+            ResourceAccess.UploadResource(file, index, ResourceCategory.Package, true, null);
+            Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.Package));
+
+            int total = 0;
+            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.Package, new ResourceQueryParams { User = "teacher", Keyword = "disk.txt" }, ref total, 1, 20);
+            Assert.Equal(index.ID, found.Single().ID);
+            Assert.Equal(1, total);
+            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Package);
+            var user = new System.Collections.Hashtable { { "UserName", "teacher" }, { "ResourceServerLocation", f.NetDisk.Url + "httphandler.php" } };
+            string local = ResourceAccess.GetResourceFile(ResourceCategory.Package, index.ID, "", null, user);
+            Assert.Equal("on the disk", File.ReadAllText(local));
+            Assert.True(ResourceAccess.GetUploadSizeLimit(ResourceCategory.Package) > 0);
+            ResourceAccess.DeleteResource(index.ID, ResourceCategory.Package);
+            Assert.Empty(ResourceAccess.QueryResourceListByPage(ResourceCategory.Package, new ResourceQueryParams { User = "teacher" }, ref total, 1, 20));
+        }
+
+        private static string MD5(string file)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return string.Concat(md5.ComputeHash(File.ReadAllBytes(file)).Select(b => b.ToString("x2")));
+        }
+    }
+}

@@ -12,18 +12,14 @@ using CommonUtils;
 using Model;
 using Dictionary;
 using MelroFen.EngineService.Interface;
-using AdvancedCard.Poem;
 using AdvancedCard.ClassTest;
-using AdvancedCard.Situ;
 using AdvancedCard.ImitateRead;
 
 using EngineServiceClient;
 using ResourceElementCtl;
 using System.IO.Compression;
-using AdvancedCard.StandardCard;
 using MelroFen.Localization;
 using MelroFen.Common;
-using AdvancedCard.EngineAdapter;
 
 
 

@@ -12,12 +12,7 @@ using ComponentFactory.Style;
 using MediaPortControl;
 using ResourceElementCtl;
 using BaseMediaControl;
-using ResourceIO.CourseWare.Exam;
 using ComponentFactory.Control;
-using Model.PageElement;
-using Model.MediaElement;
-using Model.PageElement.ResourceElement;
-using Model.PageElement.ObjectElement;
 using System.IO;
 
 namespace ComponentFactory

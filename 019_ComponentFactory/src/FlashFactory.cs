@@ -1,7 +1,6 @@
 using VideoControl;
 using ComponentInterface;
 using ComponentBase;
-using ComponentInterface.XamlPeer;
 
 namespace ComponentFactory
 {

@@ -1,6 +1,5 @@
 using ComponentInterface;
 using ComponentBase;
-using ComponentInterface.XamlPeer;
 using MediaPortControl;
 
 namespace ComponentFactory

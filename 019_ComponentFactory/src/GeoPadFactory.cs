@@ -1,6 +1,5 @@
 using ComponentInterface;
 using ComponentBase;
-using ComponentInterface.XamlPeer;
 using VideoControl;
 
 namespace ComponentFactory

@@ -2,7 +2,6 @@ using ComponentInterface;
 using VideoControl;
 using MediaPortControl;
 using ComponentBase;
-using ComponentInterface.XamlPeer;
 
 namespace ComponentFactory
 {

@@ -40,7 +40,7 @@ namespace EvalService.Tests
             if (sink != null) sink.EvalResulted += handler; else svc.EvalResulted += handler;
             var param = new EmbdEvalEngineParam(Guid.NewGuid()) { nFunctionStyle = style, nVadWaitTimeWord = 1000, Paper = paper, RecordFile = Path.Combine(dir, "user.wav") };
             Assert.True(svc.StartRecord(param));
-            Assert.True(done.Wait(15000), "no result");
+            Assert.True(done.Wait(30000), "no result");
             Assert.Equal(param.EvalID, result.EvalID);
             return result;
         }

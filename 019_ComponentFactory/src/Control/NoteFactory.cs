@@ -1,7 +1,6 @@
 using VideoControl;
 using ComponentInterface;
 using ComponentBase;
-using ComponentInterface.XamlPeer;
 using ComponentFactory;
 
 namespace ComponentFactory.Control

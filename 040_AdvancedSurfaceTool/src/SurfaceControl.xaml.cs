@@ -14,6 +14,7 @@ using System.Windows.Media.Animation;
 using System.Threading;
 using System.Windows.Shapes;
 using Path = System.Windows.Shapes.Path;
+using AnimationHelper = VideoControl.AnimationHelper;
 
 
 namespace AdvancedSurfaceTool

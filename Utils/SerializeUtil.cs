@@ -75,7 +75,8 @@ namespace Utils
 
         public static string SerializeToXaml(object obj)
         {
-            return XamlWriter.Save(obj);
+            // XamlWriter refuses generic types, so a generic list is written as an ArrayList of its items.
+            return XamlWriter.Save(obj is System.Collections.IList && obj.GetType().IsGenericType ? new System.Collections.ArrayList((System.Collections.IList)obj) : obj);
         }
     }
 }

@@ -12,6 +12,7 @@ namespace ComponentInterface
         ChangePage = ObserverMsg.ChangePageMessageId,
         CloseMediaCtrl = ObserverMsg.CloseMediaCtrlId,
         SwitchPage,
-        ChangedPageSize
+        ChangedPageSize,
+        HotspotChanged
     }
 }

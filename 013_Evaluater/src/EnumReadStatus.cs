@@ -20,7 +20,8 @@ namespace Evaluater
     {
         Track = 0,
         EvalResult = 1,
-        VAD = 2
+        VAD = 2,
+        ServerError = 3
     }
     // The attribute applies to ISE_UNIT_INFO below; the region directive does not separate them.
     [Serializable]

@@ -6,6 +6,7 @@ namespace Model
     public enum CnEvalMode
     {
         Syllable,
-        Word
+        Word,
+        WholeSentenceByWord
     }
 }

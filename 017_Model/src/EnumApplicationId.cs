@@ -78,6 +78,14 @@ namespace Model
         /// <summary>
         /// 黑板课件
         /// </summary>
-        BlackboardCourseware = 14
+        BlackboardCourseware = 14,
+        AssistantApp,
+        Edit,
+        Recognition,
+        ResourceDownLoad,
+        School,
+        SecondaryBoard,
+        SynchronousResource,
+        Teach
     }
 }

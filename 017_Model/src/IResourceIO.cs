@@ -26,7 +26,20 @@ namespace Model
         Card = 0x0400,
         Template = 0x0800,
         Package = 0x1000,
-        Audio = 0x2000
+        Audio = 0x2000,
+        Video = 0x4000,
+        Picture = 0x8000,
+        Courseware = 0x10000,
+        Animation = 0x20000,
+        Document = 0x40000,
+        Mobilecoursware = 0x80000,
+        Local = 0x100000,
+        ResCategory_Radar = 0x200000,
+        TeacherCourseWare = 0x400000,
+        UserDataManage = 0x800000,
+        AdvancedPPT = 0x1000000,
+        Application = 0x2000000,
+        PlatForm = 0x4000000
     }
 
     /// <summary>

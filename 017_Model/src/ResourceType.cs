@@ -45,6 +45,21 @@ namespace Model
         Rec_TeachingPlan = 0x002B,
         Rec_Material = 0x002C,
         Rec_Exercises = 0x002D,
-        Rec_CourseWare = 0x002E
+        Rec_CourseWare = 0x002E,
+
+        // 标准卡片 (v2)
+        CARD = 0x0030,
+        LESSON_MEMO = 0x0031,
+        BASICCARD = 0x0032,
+        CUSTOMIZECARD = 0x0033,
+
+        Dir,
+        LocalDir,
+        ApparatusLibrary,
+        AssessmentResource,
+        CaseCourseware,
+        CoursewarePackage,
+        Npp,
+        ZBP
     }
 }

@@ -36,8 +36,8 @@ namespace Model
 
         /// <summary>
         /// This map is many-to-one. Doc, PPT, Excel, Pdf and Document all give Document (800), and
-        /// Other gives Undefined, so it cannot be inverted by key. All 31 ResourceType values are
-        /// present.
+        /// Other gives Undefined, so it cannot be inverted by key. Every ResourceType value up to
+        /// CUSTOMIZECARD is present.
         /// </summary>
         public static Dictionary<ResourceType, MivetroResourceType> ResourceTypesMap = new Dictionary<ResourceType, MivetroResourceType>()
         {
@@ -71,7 +71,11 @@ namespace Model
             {ResourceType.Rec_TeachingPlan, MivetroResourceType.TechingDesign},
             {ResourceType.Rec_Material, MivetroResourceType.Media},
             {ResourceType.Rec_Exercises, MivetroResourceType.TestQuestion},
-            {ResourceType.Rec_CourseWare, MivetroResourceType.CourseWare}
+            {ResourceType.Rec_CourseWare, MivetroResourceType.CourseWare},
+            {ResourceType.CARD, MivetroResourceType.VoiceApp_Card},
+            {ResourceType.LESSON_MEMO, MivetroResourceType.Document_Manuscript},
+            {ResourceType.BASICCARD, MivetroResourceType.VoiceApp_Card},
+            {ResourceType.CUSTOMIZECARD, MivetroResourceType.VoiceApp_Card}
         };
     }
 }

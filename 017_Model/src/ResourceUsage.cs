@@ -19,6 +19,27 @@ namespace Model
         TechingDesign = 0x0008, // 教学设计
         TemplateAndNote = 0x0009,
         ICP = 0x000A,
-        Software = 0x000B       // 软件
+        Software = 0x000B,      // 软件
+        Default,
+        Normal,
+        Apply,
+        CurrBook,
+        Download,
+        EduPage,
+        Media,
+        Background,
+        Blackboard,
+        Screenshot,
+        Doxccam,
+        MicroLesson,
+        ClassRoom,
+        CaseCourseware,
+        Entertainment,
+        WebPage,
+        OpenSigle,
+        PersonalOffice,
+        互动讲评,
+        新课讲授,
+        课堂总结
     }
 }

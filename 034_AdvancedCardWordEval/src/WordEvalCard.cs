@@ -166,7 +166,7 @@ namespace AdvancedCard.WordEval
                 return ;
             }
 
-            SendCardMessage(MessageKeyType.PageCmd_BeforeStdReadVoice);
+            SendCardMessage(MessageKeyType.StartPlay);
 
             State = WordEvalCardState.AllStdReadVoicePlaying;
             WordIndex = 0;
@@ -193,7 +193,7 @@ namespace AdvancedCard.WordEval
                 return ;
             }
 
-            SendCardMessage(MessageKeyType.PageCmd_BeforeStdReadVoice);
+            SendCardMessage(MessageKeyType.StartPlay);
 
             State = WordEvalCardState.AllMyReadVoicePlaying;
             WordIndex = 0;
@@ -214,7 +214,7 @@ namespace AdvancedCard.WordEval
 
         private void AllWordsCompareReadExecute(object sender, ExecutedRoutedEventArgs e)
         {
-            SendCardMessage(MessageKeyType.PageCmd_BeforeStdReadVoice);
+            SendCardMessage(MessageKeyType.StartPlay);
 
             // The parameter is a word button, either directly or as the context menu's
             // PlacementTarget. The toolbar button sends none and starts the comparison from the
@@ -375,7 +375,7 @@ namespace AdvancedCard.WordEval
                 return ;
             }
 
-            SendCardMessage(MessageKeyType.PageCmd_BeforeStdReadVoice);
+            SendCardMessage(MessageKeyType.StartPlay);
 
             State = WordEvalCardState.SingleStdReadVoicePlaying;
             WordStdRead(stdTempFolder, WordIndex);
@@ -400,7 +400,7 @@ namespace AdvancedCard.WordEval
                 return ;
             }
 
-            SendCardMessage(MessageKeyType.PageCmd_BeforeStdReadVoice);
+            SendCardMessage(MessageKeyType.StartPlay);
 
             State = WordEvalCardState.SingleMyReadVoicePlaying;
             WordUserRead(WordIndex);
@@ -416,8 +416,9 @@ namespace AdvancedCard.WordEval
             else
             {
                 // Without a per-word file, the word's BeginPos..EndPos range of the all-words
-                // recording is played. Those bounds come from the Pitch result.
-                AudioPlayer.PlayRange(allWordsRecordFile, Words[wordIndex].BeginPos, Words[wordIndex].EndPos);
+                // recording is played. Those bounds come from the Pitch result in 10 ms frames;
+                // the player takes milliseconds.
+                AudioPlayer.PlayRange(allWordsRecordFile, Words[wordIndex].BeginPos * 10, Words[wordIndex].EndPos * 10);
             }
         }
 
@@ -440,7 +441,7 @@ namespace AdvancedCard.WordEval
                 return ;
             }
 
-            SendCardMessage(MessageKeyType.PageCmd_BeforeStdReadVoice);
+            SendCardMessage(MessageKeyType.StartPlay);
 
             CompareReadStart(WordIndex, WordCompare.ChkAutoPlay.IsChecked.GetValueOrDefault());
         }
@@ -846,6 +847,7 @@ namespace AdvancedCard.WordEval
         {
             evalCardId = Guid.NewGuid();
             LogUtil.Log.InfoFormat("WordEvalCard::Construct Begin, poemCardId:{0}", evalCardId);
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("/AdvancedCard.WordEval;component/WordEvalCardStyles.xaml", UriKind.Relative) });
             InitializeComponent();
 
             // The parameterless constructor passes null. A manager must be supplied through
@@ -1129,7 +1131,7 @@ namespace AdvancedCard.WordEval
                 new Action(
                     () =>
                         {
-                            if (e.EventType == EventType.WordScore)
+                            if (e.EventType == EventType.EvalResult)
                             {
                                 bool needSendTrackData=false;
                                 // SingleWordNormal is accepted as well because StopRecording moves
@@ -1432,7 +1434,7 @@ namespace AdvancedCard.WordEval
             {
                 // Listeners reset their playback or recording on this message (see
                 // OnMessageReceived) before the engine starts.
-                SendCardMessage(MessageKeyType.PageCmd_BeforeEvalRecord);
+                SendCardMessage(MessageKeyType.StartRecord);
                 if (engineMgr.IsReady(EngineType.EmbdEval))
                 {
                     LogUtil.Log.Debug("WordEvalCard::StartRecord this.engineMgr.IsReady(EngineType.EmbdEval) is true");
@@ -1691,8 +1693,8 @@ namespace AdvancedCard.WordEval
                 // 合成单词mp3文件
                 SynthParams param = new SynthParams
                 {
-                    Speecher = VoiceSpeecher.Doinb,
-                    Speed = WordSpeed.Normal,
+                    Speecher = VoiceSpeecher.SpeakerHenry,
+                    Speed = WordSpeed.Medium,
                     WordsType = 3,
                     SynthText = wordText,
                     AudioPath = wordMp3,
@@ -1888,9 +1890,9 @@ namespace AdvancedCard.WordEval
 
             switch (messageKeyType)
             {
-                case MessageKeyType.PageCmd_PauseMediaVoice:
-                case MessageKeyType.PageCmd_BeforeEvalRecord:
-                case MessageKeyType.PageCmd_BeforeStdReadVoice:
+                case MessageKeyType.StopCardOperation:
+                case MessageKeyType.StartRecord:
+                case MessageKeyType.StartPlay:
                     ResetCardState();
                     // SendCardMessage raises the event synchronously, so this pause delays the
                     // sending card's next step by 500 ms for each card that receives it.

@@ -202,6 +202,11 @@ namespace AdvancedCard.ClassTest
                         };
                         designCard.CreateCard = (testInfor) =>
                         {
+                            // The finished test goes to the preview card, which Save and
+                            // DesignSave write out.
+                            if (previewCard == null)
+                                previewCard = new TestBoxPreview();
+                            previewCard.Init(testInfor);
                             CreateCard(testInfor);
                         };
                         // Init runs on every switch to Design, not only when the card is created.
@@ -215,7 +220,7 @@ namespace AdvancedCard.ClassTest
                         break;
                     // Runtime shares the preview card instance, so anything loaded into it in
                     // Preview is still shown in Runtime, and the reverse.
-                    case AdvancedCardModel.Runtime:
+                    case AdvancedCardModel.RunTime:
                         if (previewCard == null)
                             previewCard = new TestBoxPreview();
                         this.Content = previewCard;
@@ -280,6 +285,11 @@ namespace AdvancedCard.ClassTest
         /// <returns></returns>
         public string DesignSave(string savePath)
         {
+            // Writes savePath\guid\guid.cxml with its images and returns the guid, as Save does.
+            if (previewCard != null)
+            {
+                return previewCard.Sava(savePath, this.SaveID);
+            }
             return string.Empty;
         }
     }

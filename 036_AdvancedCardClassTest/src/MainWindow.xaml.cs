@@ -13,7 +13,7 @@ namespace AdvancedCard.ClassTest
         {
             InitializeComponent();
             container = new ClassTestCardContainer();
-            container.CardModel = global::Model.AdvancedCardModel.AnliMode;
+            container.CardModel = global::Model.AdvancedCardModel.Design;
             // Replacing Content drops the empty Grid from the XAML; the container fills the whole
             // window.
             this.Content = container;

@@ -20,11 +20,11 @@ namespace AdvancedCard.ClassTest
         /// <summary>
         /// 四个选项时的默认图片
         /// </summary>
-       public const string BIMG_DEFAULT = "images/default4.png";
+       public const string BIMG_DEFAULT = "pack://application:,,,/AdvancedCard.ClassTest;component/images/default4.png";
        /// <summary>
        /// 五个或者六个选项时的默认先图片
        /// </summary>
-       public const string SIMG_DEFAULT = "images/default6.png";
+       public const string SIMG_DEFAULT = "pack://application:,,,/AdvancedCard.ClassTest;component/images/default6.png";
 
         /// <summary>
         /// i is the slot index, and answer is the chosen file path, or "" when the slot is cleared.
@@ -116,7 +116,7 @@ namespace AdvancedCard.ClassTest
             if (btn.Tag.ToString() == "0")
             {
                 btn.Tag = "1";
-                ((Image)btn.Content).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                ((Image)btn.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                 // The Border Tag is the slot index reported to the host. The mark button's own
                 // Tag, "0" or "1", holds only its marked state.
                 int i = int.Parse(((Border)((Grid)btn.Parent).Parent).Tag.ToString());
@@ -125,7 +125,7 @@ namespace AdvancedCard.ClassTest
             else
             {
                 btn.Tag = "0";
-                ((Image)btn.Content).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                ((Image)btn.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
         }
         #endregion
@@ -173,14 +173,14 @@ namespace AdvancedCard.ClassTest
                 // button, and Children[0] is the picture button.
                 Button btn = (Button)((Grid)((Border)this.region.Children[i]).Child).Children[1];
                 btn.Tag = "0";
-                ((Image)btn.Content).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                ((Image)btn.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
             int count2 = this.region2.Children.Count;
             for (int i = 0; i < count2; i++)
             {
                 Button btn = (Button)((Grid)((Border)this.region2.Children[i]).Child).Children[1];
                 btn.Tag = "0";
-                ((Image)btn.Content).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                ((Image)btn.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
         }
         #endregion
@@ -236,7 +236,7 @@ namespace AdvancedCard.ClassTest
                             {
                                 Button btn2 = (Button)((Grid)border.Child).Children[1];
                                 btn2.Tag = "1";
-                                ((Image)btn2.Content).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                                ((Image)btn2.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                             }
                         }
                         else
@@ -264,7 +264,7 @@ namespace AdvancedCard.ClassTest
                             {
                                 Button btn2 = (Button)((Grid)border.Child).Children[1];
                                 btn2.Tag = "1";
-                                ((Image)btn2.Content).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                                ((Image)btn2.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                             }
                         }
                         else

@@ -20,7 +20,7 @@ namespace AdvancedCard.ClassTest
         /// <summary>
         /// Used in place of an option whose image path is an empty string.
         /// </summary>
-        public const string KIMG_DEFAULT = "images/kongbai.png";
+        public const string KIMG_DEFAULT = "pack://application:,,,/AdvancedCard.ClassTest;component/images/kongbai.png";
         private int _userAnswer = -1;
         public PictureTestCardPreview()
         {

@@ -15,7 +15,7 @@ namespace AdvancedCard.ClassTest
     public partial class PictureTextTestCard : UserControl
     {
         public const string VALUE_DEFAULT = "点击此处添加答案";
-        private const string IMG_DEFAULT = "images/default.png";
+        private const string IMG_DEFAULT = "pack://application:,,,/AdvancedCard.ClassTest;component/images/default.png";
         public PictureTextTestCard()
         {
             InitializeComponent();
@@ -89,7 +89,7 @@ namespace AdvancedCard.ClassTest
 
                             Button btn = ele.Children[0] as Button;
                             btn.Tag = "1";
-                            ((Image)btn.Content).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                            ((Image)btn.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                         }
                     }
                     else
@@ -186,7 +186,7 @@ namespace AdvancedCard.ClassTest
             if (bnt.Tag.ToString() == "0")
             {
                 bnt.Tag = "1";
-                ((Image)bnt.Content).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                ((Image)bnt.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                 StackPanel stackPanel = bnt.Parent as StackPanel;
                 int i = int.Parse(stackPanel.Tag.ToString());
                 //正确答案出来
@@ -195,7 +195,7 @@ namespace AdvancedCard.ClassTest
             else
             {
                 bnt.Tag = "0";
-                ((Image)bnt.Content).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                ((Image)bnt.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
         }
 
@@ -239,7 +239,7 @@ namespace AdvancedCard.ClassTest
             {
                 Button bnt = (this.region.Children[i] as StackPanel).Children[0] as Button;
                 bnt.Tag = "0";
-                ((Image)bnt.Content).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                ((Image)bnt.Content).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
         }
     }

@@ -14,7 +14,7 @@ namespace AdvancedCard.ClassTest
     /// </summary>
     public partial class PictureTextTestCardPreview : UserControl
     {
-        private const string KIMG_DEFAULT = "images/kongbai.png";
+        private const string KIMG_DEFAULT = "pack://application:,,,/AdvancedCard.ClassTest;component/images/kongbai.png";
         private int _userAnswer = -1;   //用户选项,-1 表示没有选择
         public PictureTextTestCardPreview()
         {

@@ -55,7 +55,7 @@ namespace AdvancedCard.ClassTest
         /// 初始化测试项
         /// </summary>
         /// <param name="type">测试题类型</param>
-        public void Init(TestType type = TestType.textTest)
+        public void Init(TestType type = TestType.TextTest)
         {
             this.cardNametxt.Text = CARDNAME_DEFAULT;
             this.contenttxt.Text = CONTENT_DEFAULT;
@@ -581,16 +581,16 @@ namespace AdvancedCard.ClassTest
         {
             // Used for questions that already exist (loading, paging, deleting), while
             // CreateAnswerTemplate is used for freshly created ones. The default branch covers
-            // textTest and any other type value.
+            // TextTest and any other type value.
             switch (item.Type)
             {
-                case TestType.picTest:
+                case TestType.PicTest:
                     this.textTest.Visibility = Visibility.Collapsed;
                     this.picTest.Visibility = Visibility.Visible;
                     this.pictextTest.Visibility = Visibility.Collapsed;
                     picTest.PagingShow(item);
                     break;
-                case TestType.picTextTest:
+                case TestType.PicTextTest:
                     this.picTest.Visibility = Visibility.Collapsed;
                     this.pictextTest.Visibility = Visibility.Visible;
                     this.textTest.Visibility = Visibility.Collapsed;
@@ -612,10 +612,10 @@ namespace AdvancedCard.ClassTest
         {
             switch (item.Type)
             {
-                case TestType.picTest:
+                case TestType.PicTest:
                     AnimationElement(picTest, from, to, TimeSpan.FromSeconds(0.35), FillBehavior.Stop, null);
                     break;
-                case TestType.picTextTest:
+                case TestType.PicTextTest:
                     AnimationElement(pictextTest, from, to, TimeSpan.FromSeconds(0.35), FillBehavior.Stop, null);
                     break;
                 default:
@@ -650,13 +650,13 @@ namespace AdvancedCard.ClassTest
             // switching in the two must stay in step.
             switch (item.Type)
             {
-                case TestType.picTest:
+                case TestType.PicTest:
                     this.textTest.Visibility = Visibility.Collapsed;
                     this.picTest.Visibility = Visibility.Visible;
                     this.pictextTest.Visibility = Visibility.Collapsed;
                     picTest.AddOption(item);
                     break;
-                case TestType.picTextTest:
+                case TestType.PicTextTest:
                     this.picTest.Visibility = Visibility.Collapsed;
                     this.pictextTest.Visibility = Visibility.Visible;
                     this.textTest.Visibility = Visibility.Collapsed;

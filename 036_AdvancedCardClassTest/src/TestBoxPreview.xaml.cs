@@ -32,9 +32,19 @@ namespace AdvancedCard.ClassTest
         /// </summary>
         public void Init(string xmlfile)
         {
-            currentIndex = 1;
             _testInfor = Utils.SerializeUtil.DeserializeFromXml<TestInfor>(xmlfile);
             _testInfor.FilePath = xmlfile;
+            Init(_testInfor);
+        }
+
+        /// <summary>
+        /// Shows a test from its first question, as loaded from a file or as handed over by the
+        /// designer.
+        /// </summary>
+        public void Init(TestInfor testInfor)
+        {
+            currentIndex = 1;
+            _testInfor = testInfor;
             currentItem = _testInfor.Items[currentIndex - 1];
             ShowCurrentTestItem(currentItem);
 
@@ -138,20 +148,20 @@ namespace AdvancedCard.ClassTest
             }
         }
         /// <summary>
-        /// Exactly one of the three previews is visible. Any type other than PICTURE or PICTEXT
+        /// Exactly one of the three previews is visible. Any type other than PicTest or PicTextTest
         /// falls back to the text preview.
         /// </summary>
         private void ShowAnswerTemplate(TestItem item)
         {
             switch (item.Type)
             {
-                case TestType.PICTURE:
+                case TestType.PicTest:
                     this.textTestPreview.Visibility = Visibility.Hidden;
                     this.picTestPreview.Visibility = Visibility.Visible;
                     this.pictextTestPreview.Visibility = Visibility.Hidden;
                     this.picTestPreview.ShowAnswer(item);
                     break;
-                case TestType.PICTEXT:
+                case TestType.PicTextTest:
                     this.textTestPreview.Visibility = Visibility.Hidden;
                     this.picTestPreview.Visibility = Visibility.Hidden;
                     this.pictextTestPreview.Visibility = Visibility.Visible;
@@ -175,11 +185,11 @@ namespace AdvancedCard.ClassTest
         {
             switch (item.Type)
             {
-                case TestType.PICTURE:
+                case TestType.PicTest:
                     AnimationElement(picTestPreview, from, to,
                     TimeSpan.FromSeconds(0.35), FillBehavior.Stop, null);
                     break;
-                case TestType.PICTEXT:
+                case TestType.PicTextTest:
                     AnimationElement(pictextTestPreview, from, to,
                     TimeSpan.FromSeconds(0.35), FillBehavior.Stop, null);
                     break;
@@ -213,10 +223,10 @@ namespace AdvancedCard.ClassTest
         {
             switch (currentItem.Type)
             {
-                case TestType.PICTURE:
+                case TestType.PicTest:
                     this.picTestPreview.GetUserAnswer(currentItem);
                     break;
-                case TestType.PICTEXT:
+                case TestType.PicTextTest:
                     this.pictextTestPreview.GetUserAnswer(currentItem);
                     break;
                 default:
@@ -263,7 +273,7 @@ namespace AdvancedCard.ClassTest
                 //保存相关资源
                 foreach (var item in _testInfor.Items)
                 {
-                    if (item.Type == TestType.PICTURE)
+                    if (item.Type == TestType.PicTest)
                     {
                         // For PICTURE items each option is an image path; PICTEXT items keep
                         // theirs in ImgUrl. Copies are named by file name only, so two images with
@@ -276,7 +286,7 @@ namespace AdvancedCard.ClassTest
                             }
                         }
                     }
-                    else if (item.Type == TestType.PICTEXT)
+                    else if (item.Type == TestType.PicTextTest)
                     {
                         if (!string.IsNullOrEmpty(item.ImgUrl))
                         {

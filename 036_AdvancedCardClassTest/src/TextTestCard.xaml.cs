@@ -78,7 +78,7 @@ namespace AdvancedCard.ClassTest
             if (button.Tag.ToString() == "0")
             {
                 button.Tag = "1";
-                (button.Content as Image).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                (button.Content as Image).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                 // The index comes from the row panel's Tag, 0 to 5, so the button must stay a
                 // direct child of its row.
                 var index = int.Parse((button.Parent as StackPanel).Tag.ToString());
@@ -87,7 +87,7 @@ namespace AdvancedCard.ClassTest
             else
             {
                 button.Tag = "0";
-                (button.Content as Image).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                (button.Content as Image).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
         }
 
@@ -135,7 +135,7 @@ namespace AdvancedCard.ClassTest
                 // ClearAnswer and PagingShow rely on the same positions.
                 var button = (((region.Children[i] as StackPanel).Children[0]) as Button);
                 button.Tag = "0";
-                (button.Content as Image).Source = new BitmapImage(new Uri("images/unselect.png", UriKind.RelativeOrAbsolute));
+                (button.Content as Image).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/unselect.png", UriKind.RelativeOrAbsolute));
             }
         }
 
@@ -183,7 +183,7 @@ namespace AdvancedCard.ClassTest
                         {
                             var button = ((stk.Children[0]) as Button);
                             button.Tag = "1";
-                            (button.Content as Image).Source = new BitmapImage(new Uri("images/right.png", UriKind.RelativeOrAbsolute));
+                            (button.Content as Image).Source = new BitmapImage(new Uri("pack://application:,,,/AdvancedCard.ClassTest;component/images/right.png", UriKind.RelativeOrAbsolute));
                         }
                     }
                     else

@@ -84,6 +84,7 @@ namespace AdvancedCard.Song
             {
                 this.GradeInfo = "1A";
                 this.BookVer = "人教版";
+                this.IhouSource = BASE_SOURCE;
                 // The network check runs a ping process and blocks until it ends, so it runs on a
                 // separate thread to keep the UI thread free.
                 thread = new Thread(this.InitProperty);
@@ -447,7 +448,7 @@ namespace AdvancedCard.Song
                 double pageZoomValue = 100;
                 if (this.mes != null)
                 {
-                    object result = this.mes(this, Model.MessageKeyType.SvrGetZoom.ToString(), 0);
+                    object result = this.mes(this, Model.MessageKeyType.GetPageZoomValue.ToString(), 0);
                     // The reply must be a number. If it cannot be parsed, the exception reaches
                     // the caller, which catches it in BrowserFocusInStandardEvent.
                     pageZoomValue = double.Parse(result.ToString());
@@ -567,7 +568,7 @@ namespace AdvancedCard.Song
                 {
                     // While the page has focus, any zoom above 100 is reset to 100. Lower zoom
                     // values are left unchanged.
-                    this.mes(this, Model.MessageKeyType.SvrSetZoom.ToString(), 100);
+                    this.mes(this, Model.MessageKeyType.SetPageZoomValue.ToString(), 100);
                 }
             }
             catch (Exception ex)

@@ -2,7 +2,7 @@ namespace AdvancedCard.CnWordEval
 {
     using MelroFen.EngineService.Interface;
     using MelroFen.EngineService.Model;
-    using MelroFen.Common.LogUtil;
+    using static MelroFen.Common.LogUtil;
     using Evaluater;
     using Microsoft.Win32;
     using ComponentBox;
@@ -396,14 +396,14 @@ namespace AdvancedCard.CnWordEval
         private IList<TTSPhrase> GenerateTTSSentences(string value, Model.CnEvalMode evalMode)
         {
             List<TTSPhrase> phrases = new List<TTSPhrase>();
-            if (!engineMgr.IsReady(EngineType.TTSEngine))
+            if (!engineMgr.IsReady(EngineType.TTS))
             {
                 return phrases;
             }
 
             SynthParams param = new SynthParams();
             param.AudioPath = CombinePath(@"tts.wav");
-            param.Speecher = VoiceSpeecher.XIAOYU;
+            param.Speecher = VoiceSpeecher.SpeakerXiaoYu;
 
             if (IsCSSMLText(value))
                 param.SynthText = value;
@@ -471,7 +471,7 @@ namespace AdvancedCard.CnWordEval
         {
             // Multi-syllable pinyin is joined with "|" for the evaluation paper; a single syllable
             // is returned unchanged.
-            IList<string> subpys = AdvanceCard.CnWordEvalCard.PinyinHelper.SplitPinyin(py);
+            IList<string> subpys = PinYinUtil.ConvertToSplitPy(py).Split(',');
             if (subpys.Count > 1)
                 return subpys.Aggregate((a, b) => a + "|" + b);
             else
@@ -715,7 +715,7 @@ namespace AdvancedCard.CnWordEval
         {
             get
             {
-                return AdvancedCardType.CnWordEval;
+                return AdvancedCardType.CnWordEvalCard;
             }
         }
 
@@ -932,7 +932,7 @@ namespace AdvancedCard.CnWordEval
 
         public object OnMessageReceived(object sender, string key, object value)
         {
-            // Skips messages this card sent itself, so its own CardRecordStarted broadcast does
+            // Skips messages this card sent itself, so its own StartRecord broadcast does
             // not stop its own recording.
             if (sender == this)
                 return 0;
@@ -941,9 +941,8 @@ namespace AdvancedCard.CnWordEval
             MessageKeyType type = (MessageKeyType)Enum.Parse(typeof(MessageKeyType), key, true);
             switch (type)
             {
-                case MessageKeyType.RecordStarted:
-                case MessageKeyType.CardRecordStarted:
-                case MessageKeyType.CloseCardStarted:
+                case MessageKeyType.StartRecord:
+                case MessageKeyType.StopCardOperation:
                     // Another card starting to record, or a card closing, stops whatever this card
                     // is playing or recording.
                     ResetCardState();
@@ -965,7 +964,7 @@ namespace AdvancedCard.CnWordEval
         {
             // Sent before recording starts so other cards stop their audio and recording first.
             if (this.MessageNofiying != null)
-                this.MessageNofiying(this, MessageKeyType.CardRecordStarted.ToString(), 0);
+                this.MessageNofiying(this, MessageKeyType.StartRecord.ToString(), 0);
         }
 
         //卡片退出，进行相关操作
@@ -993,8 +992,8 @@ namespace AdvancedCard.CnWordEval
 
         /// <summary>
         /// Writes savePath\id\id.xml with EvalId, CSSMLWords (the content last passed to SetWords),
-        /// Words (the word texts run together) and EvalMode by name. LoadFromXml reads the last
-        /// three.
+        /// Words (the word texts run together, in one Word, which the host's CardReader reads) and
+        /// EvalMode by name. LoadFromXml reads the last three.
         /// </summary>
         private void CreateCardXml(string id, string savePath, IEnumerable<WordInfo> words, Model.CnEvalMode evalMode)
         {
@@ -1023,7 +1022,7 @@ namespace AdvancedCard.CnWordEval
                 wordsBuilder.Append(Words[0].Txt);
             }
 
-            XElement wordsEle = new XElement("Words", wordsBuilder.ToString());
+            XElement wordsEle = new XElement("Words", new XElement("Word", wordsBuilder.ToString()));
             cnWordEvalCardEle.Add(idEle, cssmlEle, wordsEle);
 
             XElement modeEle = new XElement("EvalMode", evalMode);

@@ -13,7 +13,7 @@ namespace AdvancedCard.CnWordEval
     using Evaluater;
     using MelroFen.EngineService.Interface;
     using MelroFen.EngineService.Model;
-    using MelroFen.Common.LogUtil;
+    using static MelroFen.Common.LogUtil;
     using Microsoft.Win32;
     using Model;
     using System.Collections.Generic;
@@ -331,7 +331,7 @@ namespace AdvancedCard.CnWordEval
             // Handling moves to the UI thread because it updates bound properties.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (e.EventType == Evaluater.EventType.RecordEnd)
+                if (e.EventType == Evaluater.EventType.EvalResult)
                 {
                     ProcessEvalResult(e.Result);
                     SendUserTrackData(e.Result);
@@ -508,7 +508,7 @@ namespace AdvancedCard.CnWordEval
             this.RecordingNotify();
             this.recordMode = mode;
 
-            if (!this.engineMgr.IsReady(EngineType.EvalEngine))
+            if (!this.engineMgr.IsReady(EngineType.Eval))
             {
                 if (!this.engineMgr.CheckDongleExist())
                 {
@@ -573,7 +573,7 @@ namespace AdvancedCard.CnWordEval
         private void StopRecording()
         {
             // With the engine not ready, the state is left unchanged.
-            if (!this.engineMgr.IsReady(EngineType.EvalEngine))
+            if (!this.engineMgr.IsReady(EngineType.Eval))
             {
                 return;
             }
@@ -606,12 +606,12 @@ namespace AdvancedCard.CnWordEval
             option.EngineVersion = "SEE41_cn";
             // Timestamp id, matched against results in EvalSvcResulted.
             option.Id = GetCurTimeStr();
-            // Modes other than Syllable and Word leave EvalType unset.
+            // Word and WholeSentenceByWord (the host's mode) both send a paper of words.
             if (evalCate == CnEvalMode.Syllable)
             {
                 option.EvalType = "read_syllable";
             }
-            else if (evalCate == CnEvalMode.Word)
+            else if (evalCate == CnEvalMode.Word || evalCate == CnEvalMode.WholeSentenceByWord)
             {
                 option.EvalType = "read_word";
             }
@@ -905,12 +905,12 @@ namespace AdvancedCard.CnWordEval
                 return path;
             }
 
-            if (this.engineMgr.IsReady(EngineType.TTSEngine))
+            if (this.engineMgr.IsReady(EngineType.TTS))
             {
                 SynthParams synParam = new SynthParams
                 {
-                    Speecher = VoiceSpeecher.XIAOYAN,
-                    Speed = WordSpeed.mid,
+                    Speecher = VoiceSpeecher.SpeakerXiaoYan,
+                    Speed = WordSpeed.Medium,
                     WordsType = 1,
                     SynthText = txtCSSML,
                     UseCSSML = true,
@@ -918,7 +918,7 @@ namespace AdvancedCard.CnWordEval
                 };
 
                 if (this.evalMode == CnEvalMode.Syllable)
-                    synParam.Speecher = VoiceSpeecher.XIAOMEI;
+                    synParam.Speecher = VoiceSpeecher.SpeakerWangRu;
                 else
                     synParam.WordsType = 2;
 

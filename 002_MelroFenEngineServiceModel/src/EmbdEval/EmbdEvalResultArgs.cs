@@ -13,7 +13,8 @@ public enum EventType
     VAD,
     Tip,
     Warning,
-    Error
+    Error,
+    MeterChanged
 }
 
 //VAD专用记录状态

@@ -1,0 +1,60 @@
+using System.ComponentModel;
+using Evaluater;
+
+namespace AdvancedCard.CnWordEval
+{
+    /// <summary>
+    /// One word (or syllable) of the card: its text, its pinyin and its last evaluation. BeginPos
+    /// and EndPos are its place in the all-words recording, in seconds.
+    /// </summary>
+    public class WordInfo : INotifyPropertyChanged
+    {
+        private bool isSelected;
+        private bool isEvaluated;
+
+        public WordInfo(string txt, string pinyin)
+        {
+            Txt = txt;
+            Pinyin = pinyin;
+        }
+
+        public int Index { get; set; }
+
+        public string Txt { get; private set; }
+
+        public string Pinyin { get; private set; }
+
+        public bool IsSelected
+        {
+            get { return isSelected; }
+            set { isSelected = value; OnPropertyChanged("IsSelected"); }
+        }
+
+        public bool IsEvaluated
+        {
+            get { return isEvaluated; }
+            set { isEvaluated = value; OnPropertyChanged("IsEvaluated"); }
+        }
+
+        public WordEvalResult EvalResult { get; set; }
+
+        /// <summary>
+        /// The word's own recording; empty once an all-words result replaces it.
+        /// </summary>
+        public string RecFile { get; set; }
+
+        public double BeginPos { get; set; }
+
+        public double EndPos { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string name)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(name));
+            }
+        }
+    }
+}

@@ -65,6 +65,38 @@ namespace ResourceIO
         {
             return;
         }
+        /// <summary>
+        /// Everything on the ready removable drives (U disks), walked through every folder.
+        /// </summary>
+        public static List<FileSystemInfo> SearchFileSystemInfos(bool onlySearchFile, Regex acceptableFile)
+        {
+            List<FileSystemInfo> list = new List<FileSystemInfo>();
+            Stack<DirectoryInfo> dirs = new Stack<DirectoryInfo>();
+            foreach (DriveInfo drive in DriveInfo.GetDrives())
+            {
+                if (drive.DriveType == DriveType.Removable && drive.IsReady)
+                    dirs.Push(drive.RootDirectory);
+            }
+            while (dirs.Count > 0)
+            {
+                foreach (FileSystemInfo info in GetFileSystemInfos(dirs.Pop(), onlySearchFile, acceptableFile))
+                {
+                    if (info is DirectoryInfo)
+                        dirs.Push((DirectoryInfo)info);
+                    if (!onlySearchFile || info is FileInfo)
+                        list.Add(info);
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Nothing is held between searches.
+        /// </summary>
+        public static void Dispose()
+        {
+        }
+
         public static List<FileInfo> SearchFile(DirectoryInfo dir, string keyword, bool match = true, bool recursive = false)
         {
             List<FileInfo> results = new List<FileInfo>();

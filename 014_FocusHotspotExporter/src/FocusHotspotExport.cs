@@ -8,6 +8,7 @@ using Model;
 using ResourceElementCtl;
 using ResourceIO;
 using Utils;
+using WhiteboardModel;
 using System.Windows;
 using ResourceElementCtl.Interface;
 using System.Windows.Media;
@@ -248,7 +249,7 @@ namespace FocusHotspotExporter
     /// <summary>
     /// 获取截卡片资源包
     /// </summary>
-    private static ResourcePackage GetFoucsResPackage(string imagePath, ResourceType resType = ResourceType.Focus, string title = "新建课件资源包")
+    private static ResourcePackage GetFoucsResPackage(string imagePath, ResourceType resType = ResourceType.EBookSlice, string title = "新建课件资源包")
     {
       ResourcePackage package = new ResourcePackage();
       ResourceIndex info = new ResourceIndex();
@@ -257,7 +258,7 @@ namespace FocusHotspotExporter
       info.Code = "00";
       info.CreateTime = DateTime.Now.ToString();
       info.Author = "匿名";
-      info.Category = ResourceCategory.Focus;
+      info.Category = ResourceCategory.Card;
       info.PackageCode = info.ID;
       info.Book = bookIndex;
       info.Unit = "00";
@@ -272,14 +273,14 @@ namespace FocusHotspotExporter
       ResourceIndex resInfo = new ResourceIndex();
       resInfo.Code = "00";
       resInfo.Thumbnail = imagePath;
-      resInfo.ResourceType = ResourceType.ThumbnailImage;
+      resInfo.ResourceType = ResourceType.Image;
       resInfo.ID = Guid.NewGuid().ToString();
       resInfo.CreateTime = DateTime.Now.ToString();
       resInfo.PackageCode = package.IndexInfo.ID;
       resInfo.Book = bookIndex;
       resInfo.Unit = package.IndexInfo.Unit;
       resInfo.Course = package.IndexInfo.Course;
-      resInfo.Category = ResourceCategory.Focus;
+      resInfo.Category = ResourceCategory.Card;
       resInfo.Author = "匿名";
       resInfo.Title = package.IndexInfo.Title;
       resInfo.Keywords = resInfo.Title;

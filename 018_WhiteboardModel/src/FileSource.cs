@@ -20,6 +20,15 @@ namespace WhiteboardModel
         /// <summary>
         /// 来源于本地磁盘
         /// </summary>
-        LocalResources
+        LocalResources,
+        LocalDrive,
+        LocalFolder,
+        LocalImport,
+        SourcePath,
+        Zip,
+        Net,
+        NetworkDrive,
+        Phytium,
+        CustomCourse
     }
 }

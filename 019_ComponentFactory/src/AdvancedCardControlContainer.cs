@@ -109,7 +109,7 @@ namespace ComponentFactory
                                 {
                                     Text = c.Key,
                                     AudioFile = c.Value, 
-                                    Language=ImitateReadLanguage.Chinese
+                                    Language=ImitateReadLanguage.CN
                                 };
                             });
                             // ToList runs the lazy Select now, so the items are built before the
@@ -289,7 +289,7 @@ namespace ComponentFactory
 
             // Set before branching, so GetViewType reports Outer for every non-empty type, known
             // or not.
-            mViewPlayType = ViewPlayType.Outer;
+            mViewPlayType = ViewPlayType.Card;
 
             // Card types are matched here ignoring case, but evalBtn_Click, IsEngineReady and
             // CheckIsEvalCard match exactly. A type in other casing, such as "Poem", still opens a
@@ -387,7 +387,7 @@ namespace ComponentFactory
         /// </summary>
         public void CreateInsideView(EvaluateControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
-            mViewPlayType = ViewPlayType.Inner;
+            mViewPlayType = ViewPlayType.Pop;
             GroupUIInfo uiInfo = GetControlInfo();
             PopButton instance = new PopButton(uiInfo, styles, iconType);
             instance.Click += new RoutedEventHandler(evalBtn_Click);
@@ -532,13 +532,13 @@ namespace ComponentFactory
         #region 图标大小切换
         private void InitIconType()
         {
-            ViewIconType type = ViewIconType.line;
+            ViewIconType type = ViewIconType.Normal;
             EvaluateControlInfo ctlInfo = GetControlInfo() as EvaluateControlInfo;
             // Only the exact value "true" gives tinyRect. Any other value, or a missing key, gives
             // line.
             if (ctlInfo != null && ctlInfo.StylesCollection.ContainsKey("tiny"))
             {
-                type = ctlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.tinyRect : ViewIconType.line;
+                type = ctlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal;
             }
 
             // A dependency property calls its change callback only when the value actually
@@ -556,7 +556,7 @@ namespace ComponentFactory
                                     DependencyProperty.Register("IconType",
                                     typeof(ViewIconType),
                                     typeof(AdvancedCardControlContainer),
-                                    new UIPropertyMetadata(ViewIconType.line, IconTypePropertyChanged));
+                                    new UIPropertyMetadata(ViewIconType.Normal, IconTypePropertyChanged));
 
         private static void IconTypePropertyChanged(DependencyObject sender,
                                         DependencyPropertyChangedEventArgs e)
@@ -576,7 +576,7 @@ namespace ComponentFactory
             // null check.
             EvaluateControlInfo info = GetControlInfo() as EvaluateControlInfo;
             //tiny true为缩小 false为放大
-            if (iconType == ViewIconType.tinyRect)
+            if (iconType == ViewIconType.Mini)
             {
                 if (info.StylesCollection.ContainsKey("tiny"))
                 {
@@ -608,13 +608,13 @@ namespace ComponentFactory
         /// </summary>
         protected override void ChangeIconType_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            if (IconType == ViewIconType.line)
+            if (IconType == ViewIconType.Normal)
             {
-                IconType = ViewIconType.tinyRect;
+                IconType = ViewIconType.Mini;
             }
             else
             {
-                IconType = ViewIconType.line;
+                IconType = ViewIconType.Normal;
             }
         }
         #endregion    

@@ -61,8 +61,8 @@ namespace ComponentFactory
         /// </summary>
         private void RegisterAllAction(IBaseActionStyle zoomIn, IBaseActionStyle zoomOut)
         {
-            RegisterBaseAction(GroupUIType.Image, zoomIn);
-            RegisterBaseAction(GroupUIType.Image, zoomOut);
+            RegisterBaseAction(GroupUIType.ImageCtrl, zoomIn);
+            RegisterBaseAction(GroupUIType.ImageCtrl, zoomOut);
             RegisterBaseAction(GroupUIType.Gallery, zoomIn);
             RegisterBaseAction(GroupUIType.Gallery, zoomOut);
             RegisterBaseAction(GroupUIType.Video, zoomIn);
@@ -75,8 +75,8 @@ namespace ComponentFactory
             RegisterBaseAction(GroupUIType.Note, zoomOut);
             RegisterBaseAction(GroupUIType.MediaPort, zoomIn);
             RegisterBaseAction(GroupUIType.MediaPort, zoomOut);
-            RegisterBaseAction(GroupUIType.Process3rd, zoomIn);
-            RegisterBaseAction(GroupUIType.Process3rd, zoomOut);
+            RegisterBaseAction(GroupUIType.Proc3rd, zoomIn);
+            RegisterBaseAction(GroupUIType.Proc3rd, zoomOut);
         }
 
         public IBaseActionStyle GetBaseAction(EventInfo evt)

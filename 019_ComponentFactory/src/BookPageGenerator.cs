@@ -27,7 +27,7 @@ namespace ComponentFactory
         {
             foreach (IBaseControl c in mCtrls)
             {
-                BookSubject.GetSubject().RegisterObserver(c);
+                BookSubject.GetSubject().RemoveObserver(c);
             }
         }
         public void SetPage(BookPageInfo info)
@@ -128,7 +128,7 @@ namespace ComponentFactory
             if (null == pageInfo.LayoutInfo)
             {
                 pageInfo.LayoutInfo = new LayoutControlInfo();
-                pageInfo.LayoutInfo.Type = LayoutType.ThreePart;
+                pageInfo.LayoutInfo.Type = LayoutType.Absolute;
                 pageInfo.LayoutInfo.GroupUIInfos = new List<GroupUIInfo>();
             }
             pageInfo.LayoutInfo.GroupUIInfos.Add(value);

@@ -103,12 +103,12 @@ namespace ComponentFactory
                 int count = resObj.ExtendInfo.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    if (resObj.ExtendInfo[i].ExtendInfoType == ExtendInfoType.Evaluation && resObj.ExtendInfo[i].Properties != null)
+                    if (resObj.ExtendInfo[i].ExtendInfoType == ExtendInfoType.SpeakEvaluation && resObj.ExtendInfo[i].Properties != null)
                     {
                         int count2 = resObj.ExtendInfo[i].Properties.Count;
                         for (int j = 0; j < count2; j++)
                         {
-                            if (resObj.ExtendInfo[i].Properties[j].Key == KeyProperty.Path)
+                            if (resObj.ExtendInfo[i].Properties[j].Key == KeyProperty.WordEvalResource)
                             {
                                 resObj.ExtendInfo[i].Properties[0].Value =
                                     System.IO.File.Exists(resObj.ExtendInfo[i].Properties[0].Value.ToString())
@@ -220,20 +220,20 @@ namespace ComponentFactory
                 return string.Empty;
             if (IsClassNameEqual(advCardClass, "en_word"))
             {
-                string evalCardXml = GetResourceObjectExtendInfoPropertyValue(resourceObject, ExtendInfoType.Evaluation,
-                                                                              KeyProperty.Path);
+                string evalCardXml = GetResourceObjectExtendInfoPropertyValue(resourceObject, ExtendInfoType.SpeakEvaluation,
+                                                                              KeyProperty.WordEvalResource);
                 return ReadEnEvalFromXml(evalCardXml);
             }
             else if (IsClassNameEqual(advCardClass, "cn_word"))
             {
-                string xmlFile = GetResourceObjectExtendInfoPropertyValue(resourceObject, ExtendInfoType.Evaluation,
-                                                                          KeyProperty.Path);
+                string xmlFile = GetResourceObjectExtendInfoPropertyValue(resourceObject, ExtendInfoType.SpeakEvaluation,
+                                                                          KeyProperty.WordEvalResource);
                 return ReadCnEvalFromXml(xmlFile);
             }
             else if (IsClassNameEqual(advCardClass, "poem"))
             {
-                string poemName = GetResourceObjectExtendInfoPropertyValue(resourceObject, ExtendInfoType.PoemCard,
-                                                                           KeyProperty.Name);
+                string poemName = GetResourceObjectExtendInfoPropertyValue(resourceObject, ExtendInfoType.Poem,
+                                                                           KeyProperty.PoemResource);
                 return GetPoemRes(poemName);
             }
             else if (IsClassNameEqual(advCardClass, "situ"))
@@ -252,14 +252,14 @@ namespace ComponentFactory
             {
                 string galleryResFile = GetResourceObjectExtendInfoPropertyValue(resourceObject,
                                                                                  ExtendInfoType.Gallery,
-                                                                                 KeyProperty.Url);
+                                                                                 KeyProperty.GalleryResource);
                 return galleryResFile;
             }
             else if (IsClassNameEqual(advCardClass, "classtest"))
             {
                 string strClassTestFile = GetResourceObjectExtendInfoPropertyValue(resourceObject,
                                                                                    ExtendInfoType.ClassTest,
-                                                                                   KeyProperty.MediaName);
+                                                                                   KeyProperty.ClassTestResource);
                 return strClassTestFile;
             }
 
@@ -325,12 +325,12 @@ namespace ComponentFactory
                         {
                             switch (keyProperty)
                             {
-                                case KeyProperty.Path:
-                                case KeyProperty.Name:
+                                case KeyProperty.WordEvalResource:
+                                case KeyProperty.PoemResource:
                                     returnValue = resourceExtendInfo.Properties[index].Value.ToString();
                                     return returnValue;
-                                case KeyProperty.Url:
-                                case KeyProperty.MediaName:
+                                case KeyProperty.GalleryResource:
+                                case KeyProperty.ClassTestResource:
                                     returnValue = resourceExtendInfo.Properties[index].Value.ToString();
                                     return returnValue;
                             }

@@ -24,7 +24,7 @@ namespace ComponentFactory
 
         public virtual GroupUIType GetControlType()
         {
-            return GroupUIType.NONE;
+            return GroupUIType.Unknown;
         }
 
         public IControlCreator GetCreator()
@@ -66,7 +66,7 @@ namespace ComponentFactory
             }
             if (control != null)
             {
-                if ((info.GetUIType() != GroupUIType.CARD) && (control.GetControlType() == GroupUIType.CARD))
+                if ((info.GetUIType() != GroupUIType.Evaluate) && (control.GetControlType() == GroupUIType.Evaluate))
                 {
                     return null;
                 }

@@ -33,10 +33,10 @@ namespace ComponentFactory
             EvaluateControlInfo ctrlinfo = info as EvaluateControlInfo;
             AdvancedCardControlContainer card = null;
             AdvancedCardControlContainer iscard = ctrl as AdvancedCardControlContainer;
-            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.MainPage)
+            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {
                 card = new AdvancedCardControlContainer(mCreator.clone(), ctrl.GetLoader(info));
-                card.CreatorType = ViewCreatorType.CardView;
+                card.CreatorType = ViewCreatorType.Pop;
                 card.Target = iscard;
                 bool is_create_evaluate_card = card.CreateCardView(ctrlinfo);
                 if (is_create_evaluate_card == false)
@@ -68,8 +68,8 @@ namespace ComponentFactory
             EvaluateControlInfo ctrlinfo = info as EvaluateControlInfo;
 
             AdvancedCardControlContainer ctrl = new AdvancedCardControlContainer(mCreator.clone());
-            ctrl.CreatorType = ViewCreatorType.CardView;
-            ViewIconType iconType = ctrlinfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.No;
+            ctrl.CreatorType = ViewCreatorType.Pop;
+            ViewIconType iconType = ctrlinfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             ctrl.CreateInsideView(ctrlinfo, styles, iconType);
             ctrl.GetLoader(info).LoadInsideCtrl(info, ctrl);
             return ctrl;

@@ -22,7 +22,7 @@ namespace ComponentFactory
         {
             FadeCurtainControlInfo ctrlinfo = info as FadeCurtainControlInfo;
             FadeCurtainControlContainer ctrl = new FadeCurtainControlContainer(mCreator.clone());
-            ctrl.CreatorType = ViewCreatorType.Inside;
+            ctrl.CreatorType = ViewCreatorType.Normal;
             ctrl.CreateInsideView(ctrlinfo, styles);
             ctrl.GetLoader(info).LoadInsideCtrl(info, ctrl);
             return ctrl;

@@ -12,7 +12,7 @@ namespace ComponentFactory
         //获取本工厂支持的控件类型
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.FLASH;
+            return GroupUIType.Flash;
         }
 
         public override IBaseControl CreateCardView(GroupUIInfo info, IBaseControl ctrl)
@@ -33,10 +33,10 @@ namespace ComponentFactory
             FlashControlContainer tagetCtr = ctrl as FlashControlContainer;
             // A new pop card is built only for a pop control playing as POP_PLAY; otherwise the
             // passed control itself is used as the card.
-            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.POP_PLAY)
+            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {
                 container = new FlashControlContainer(mCreator.clone(), ctrl.GetLoader(info));
-                container.CreatorType = ViewCreatorType.POP_CREATOR;
+                container.CreatorType = ViewCreatorType.Pop;
                 container.Target = tagetCtr;
                 container.CreateCardView(mediaInfo);
             }
@@ -58,8 +58,8 @@ namespace ComponentFactory
         {
             FlashControlInfo mediaInfo = info as FlashControlInfo;
             FlashControlContainer container = new FlashControlContainer(mCreator.clone());
-            container.CreatorType = mediaInfo.IsPopControl ? ViewCreatorType.POP_CREATOR : ViewCreatorType.INSIDE_CREATOR;
-            ViewIconType iconType = mediaInfo.IsMiniIconType ? ViewIconType.MEDIABG_ICON : ViewIconType.COMMON_ICON;
+            container.CreatorType = mediaInfo.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
+            ViewIconType iconType = mediaInfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             // A pop Flash control shows only a button with the chosen icon; an inline one builds
             // its full inside view.
             if (mediaInfo.IsPopControl)

@@ -15,7 +15,7 @@ namespace ComponentFactory
         /// The default is BIG_ICON. WPF calls IconTypePropertyChanged only when the value actually
         /// changes, so setting BIG_ICON on a fresh instance does not rebuild the button.
         /// </summary>
-        private static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(GalleryControlContainer), new UIPropertyMetadata(ViewIconType.BIG_ICON, new PropertyChangedCallback(GalleryControlContainer.IconTypePropertyChanged)));
+        private static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(GalleryControlContainer), new UIPropertyMetadata(ViewIconType.Normal, new PropertyChangedCallback(GalleryControlContainer.IconTypePropertyChanged)));
 
         public GalleryControlContainer(IControlCreator creator) : base(creator)
         {
@@ -32,7 +32,7 @@ namespace ComponentFactory
             base.Init();
             if (base.TB_WidgetName != null)
             {
-                base.TB_WidgetName.Text = BaseControl.GetWidgetName(base.GetControlInfo(), this);
+                base.TB_WidgetName.Text = this.GetWidgetName(base.GetControlInfo(), this);
             }
             this.InitIconType();
         }
@@ -48,12 +48,12 @@ namespace ComponentFactory
 
         public void CreateCardView(GalleryControlInfo info)
         {
-            this.CreateBookView(ViewPlayType.BOOK_VIEW, info);
+            this.CreateBookView(ViewPlayType.Card, info);
         }
 
         public void CreateInsideView(GalleryControlInfo info)
         {
-            this.CreateBookView(ViewPlayType.INSIDE, info);
+            this.CreateBookView(ViewPlayType.Inside, info);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace ComponentFactory
         /// </summary>
         public void CreatePopButton(GalleryControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
-            this.mViewPlayType = ViewPlayType.WINDOWED;
+            this.mViewPlayType = ViewPlayType.Pop;
             GroupUIInfo controlInfo = base.GetControlInfo();
             PopButton button = new PopButton(controlInfo, styles, iconType);
             button.Click += new RoutedEventHandler(this.Button_Click);
@@ -120,13 +120,13 @@ namespace ComponentFactory
 
         private void InitIconType()
         {
-            ViewIconType type = ViewIconType.BIG_ICON;
+            ViewIconType type = ViewIconType.Normal;
             GalleryControlInfo info = base.GetControlInfo() as GalleryControlInfo;
             if ((info != null) && info.StylesCollection.ContainsKey("tiny"))
             {
                 // Only the exact, case-sensitive value "true" selects the small icon. Any other
                 // value, or a missing key, gives the big icon.
-                type = info.StylesCollection["tiny"] == "true" ? ViewIconType.SMALL_ICON : ViewIconType.BIG_ICON;
+                type = info.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal;
             }
             this.IconType = type;
         }
@@ -155,7 +155,7 @@ namespace ComponentFactory
             // The control info must be a GalleryControlInfo. The choice is written back to "tiny"
             // so that InitIconType restores the same size later.
             GalleryControlInfo controlInfo = base.GetControlInfo() as GalleryControlInfo;
-            if (iconType == ViewIconType.SMALL_ICON)
+            if (iconType == ViewIconType.Mini)
             {
                 if (controlInfo.StylesCollection.ContainsKey("tiny"))
                 {
@@ -185,13 +185,13 @@ namespace ComponentFactory
         /// </summary>
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (this.IconType == ViewIconType.BIG_ICON)
+            if (this.IconType == ViewIconType.Normal)
             {
-                this.IconType = ViewIconType.SMALL_ICON;
+                this.IconType = ViewIconType.Mini;
             }
             else
             {
-                this.IconType = ViewIconType.BIG_ICON;
+                this.IconType = ViewIconType.Normal;
             }
         }
     }

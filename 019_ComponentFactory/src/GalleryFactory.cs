@@ -8,7 +8,7 @@ namespace ComponentFactory
     {
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.GALLERY;
+            return GroupUIType.Gallery;
         }
 
         public override IBaseControl CreateCardView(GroupUIInfo info, IBaseControl ctrl)
@@ -29,10 +29,10 @@ namespace ComponentFactory
             GalleryControlContainer tagetCtr = ctrl as GalleryControlContainer;
             // A new pop card is built only when the info is a pop control and the control is
             // playing as POP_PLAY; otherwise the passed control is reused.
-            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.POP_PLAY)
+            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {
                 container = new GalleryControlContainer(mCreator.clone(), ctrl.GetLoader(info));
-                container.CreatorType = ViewCreatorType.POP_CREATOR;
+                container.CreatorType = ViewCreatorType.Pop;
                 // Target takes ctrl itself, not the cast result, so it is set even when ctrl is
                 // not a GalleryControlContainer.
                 container.Target = ctrl;
@@ -57,8 +57,8 @@ namespace ComponentFactory
         {
             GalleryControlInfo popInfo = info as GalleryControlInfo;
             GalleryControlContainer container = new GalleryControlContainer(mCreator.clone());
-            container.CreatorType = info.IsPopControl ? ViewCreatorType.POP_CREATOR : ViewCreatorType.INSIDE_CREATOR;
-            ViewIconType iconType = popInfo.IsMiniIconType ? ViewIconType.MEDIABG_ICON : ViewIconType.COMMON_ICON;
+            container.CreatorType = info.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
+            ViewIconType iconType = popInfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             // A pop gallery shows only a button with the chosen icon, while an inline gallery
             // builds its full inside view.
             if (popInfo.IsPopControl)

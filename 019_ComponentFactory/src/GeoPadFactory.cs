@@ -14,7 +14,7 @@ namespace ComponentFactory
 
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.GEOPAD;
+            return GroupUIType.GeoPad;
         }
 
         public override IBaseControl CreateInsideView(GroupUIInfo info, StyleCollection styles)
@@ -23,10 +23,10 @@ namespace ComponentFactory
             GeoPadControlContainer container = new GeoPadControlContainer(mCreator.clone());
             
             // Always INSIDE_CREATOR, whatever IsPopControl says.
-            container.CreatorType = ViewCreatorType.INSIDE_CREATOR;
+            container.CreatorType = ViewCreatorType.Normal;
             // Mini icon mode shows the media background icon on the pop button; otherwise the
             // common icon is used.
-            ViewIconType iconType = videoInfo.IsMiniIconType ? ViewIconType.MEDIABG_ICON : ViewIconType.COMMON_ICON;
+            ViewIconType iconType = videoInfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
 
             container.CreatePopButton(videoInfo, styles, iconType);
 

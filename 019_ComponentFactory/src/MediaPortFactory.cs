@@ -25,7 +25,7 @@ namespace ComponentFactory
 
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.MEDIAPALYPORT;
+            return GroupUIType.MediaPort;
         }
 
         public override IBaseControl CreateCardView(GroupUIInfo info, IBaseControl ctrl)
@@ -49,7 +49,7 @@ namespace ComponentFactory
             if(mediaInfo.IsPopControl)
             {
                 container = new MediaPageControlContainer(mCreator.clone(), ctrl.GetLoader(info));
-                container.CreatorType = ViewCreatorType.POP_CREATOR;
+                container.CreatorType = ViewCreatorType.Pop;
                 container.Target = tagetCtr;
                 container.CreateCardView(mediaInfo);
             }
@@ -68,7 +68,7 @@ namespace ComponentFactory
         {
             MediaPortInfo mediaInfo = info as MediaPortInfo;
             MediaPageControlContainer container = new MediaPageControlContainer(mCreator.clone());
-            container.CreatorType = mediaInfo.IsPopControl ? ViewCreatorType.POP_CREATOR : ViewCreatorType.INSIDE_CREATOR;
+            container.CreatorType = mediaInfo.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
 
             // Both branches build the same inside view; only CreatorType differs between pop and
             // inline.

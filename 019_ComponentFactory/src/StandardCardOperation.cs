@@ -78,7 +78,7 @@ namespace ComponentFactory
 
                         m.IsPlayingFullScreen = true;
                         m.StartPlay();
-                        if (oldMediaBox.VideoCtrl.State == MediaPlayState.PAUSED || oldMediaBox.VideoCtrl.State == MediaPlayState.STOPPED)
+                        if (oldMediaBox.VideoCtrl.State == MediaPlayState.Pause || oldMediaBox.VideoCtrl.State == MediaPlayState.Stop)
                         {
                             m.Pause();
                         }
@@ -101,9 +101,9 @@ namespace ComponentFactory
             if (null != oldMediaBox)
             {
                 oldMediaBox.VideoCtrl.CurrentTime = (sender as ResourceElementCtl.MediaControl).CurrentTime;
-                if ((sender as ResourceElementCtl.MediaControl).State == MediaPlayState.PLAYING)
+                if ((sender as ResourceElementCtl.MediaControl).State == MediaPlayState.Play)
                     oldMediaBox.StartPlay();
-                else if ((sender as ResourceElementCtl.MediaControl).State == MediaPlayState.STOPPED)
+                else if ((sender as ResourceElementCtl.MediaControl).State == MediaPlayState.Stop)
                     oldMediaBox.Stop();
                 else
                     oldMediaBox.Pause();
@@ -134,7 +134,7 @@ namespace ComponentFactory
         private void OpenVideoOut(object sender, EventArgs e)
         {
             mMedia = new VideoControl.MediaControl();
-            mMedia.PlayType = ComponentInterface.ViewPlayType.OuterLink;
+            mMedia.PlayType = ComponentInterface.ViewPlayType.Card;
             CurrentCard = sender as CardControl;            
             mMedia.FileName = CurrentCard.ShowOutVideoFile;
             mMedia.IsMax = true;
@@ -270,14 +270,14 @@ namespace ComponentFactory
         /// </summary>
         public static bool IsResourceCard(ResourceObject resObj)
         {
-            if (resObj.IndexInfo.ResourceType == ResourceType.MATERIAL_PACKAGE
-                 || resObj.IndexInfo.ResourceType == ResourceType.FLASH
-                 || resObj.IndexInfo.ResourceType == ResourceType.SOUND
-                 || resObj.IndexInfo.ResourceType == ResourceType.VIDEO
-                 || resObj.IndexInfo.ResourceType == ResourceType.PICTURE
-                 || resObj.IndexInfo.ResourceType == ResourceType.DOCUMENT
-                 || resObj.IndexInfo.ResourceType == ResourceType.DOCUMENT_EBOOK
-                 || resObj.IndexInfo.ResourceType == ResourceType.DOCUMENT_PPT)
+            if (resObj.IndexInfo.ResourceType == ResourceType.Package
+                 || resObj.IndexInfo.ResourceType == ResourceType.Flash
+                 || resObj.IndexInfo.ResourceType == ResourceType.Audio
+                 || resObj.IndexInfo.ResourceType == ResourceType.Video
+                 || resObj.IndexInfo.ResourceType == ResourceType.Image
+                 || resObj.IndexInfo.ResourceType == ResourceType.Document
+                 || resObj.IndexInfo.ResourceType == ResourceType.EBook
+                 || resObj.IndexInfo.ResourceType == ResourceType.PPT)
             {
                 return true;
             }

@@ -33,10 +33,10 @@ namespace ComponentFactory
             VideoControlInfo ctrlinfo = info as VideoControlInfo;
             MediaControlContainer card = null;
             MediaControlContainer iscard = ctrl as MediaControlContainer;
-            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.MainPage)
+            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {
                 card = new MediaControlContainer(mCreator.clone(), ctrl.GetLoader(info));
-                card.CreatorType = ViewCreatorType.CardView;
+                card.CreatorType = ViewCreatorType.Pop;
                 card.Target = iscard;
                 card.CreateCardView(ctrlinfo);
             }
@@ -60,8 +60,8 @@ namespace ComponentFactory
             MediaControlContainer ctrl = new MediaControlContainer(mCreator.clone());
             // Pop videos are shown inline only as a button, with a mini icon when the info asks
             // for one.
-            ctrl.CreatorType = info.IsPopControl ? ViewCreatorType.CardView : ViewCreatorType.Inside;
-            ViewIconType iconType = ctrlinfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.No;
+            ctrl.CreatorType = info.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
+            ViewIconType iconType = ctrlinfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             if (ctrlinfo.IsPopControl)
             {
                 ctrl.CreatePopButton(ctrlinfo, styles, iconType);

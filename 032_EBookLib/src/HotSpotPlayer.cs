@@ -178,6 +178,7 @@ namespace EBookLib
         {
             // Subscribed in Loaded, so failures before loading are not handled. If Loaded fires
             // again after re-adding to the tree, the handlers run once per subscription.
+            BookSubject.GetSubject().RegisterObserver(this);
             this.MediaEnded += new RoutedEventHandler(AudioPlayerMediaEnded);
             this.MediaFailed +=
                 new EventHandler<ExceptionRoutedEventArgs>(AudioPlayerMediaFailed);
@@ -415,8 +416,8 @@ namespace EBookLib
             switch (msg.GetMsgType())
             {
                 case (int)MsgType.HotspotChanged:
-                case (int)MsgType.PageChanged:
-                case (int)MsgType.MainVideoMediaProc:
+                case (int)MsgType.ChangePage:
+                case (int)MsgType.Pause:
                 case (int)MsgType.PauseMediaCtrl:
                     {
                         // Messages about this player's own hotspot never pause it.

@@ -101,7 +101,7 @@ namespace EBookLib
 
 
         /// <summary>
-        /// Plays from code as the toolbar buttons do. Any value but ReadLanguage.Second sets the
+        /// Plays from code as the toolbar buttons do. Any value but ReadLanguage.Multi sets the
         /// toolbar to main-language play, though the event still carries the value given.
         /// </summary>
         public void RaisePlayEvent(Model.ReadLanguage languageID)
@@ -121,7 +121,7 @@ namespace EBookLib
             }
             currPlayLanguageID = (int)languageID;
 
-            if (languageID == ReadLanguage.Second)
+            if (languageID == ReadLanguage.Multi)
             {
                 this.Toolbar.IsPlaySecondLanguage = true;
             }
@@ -448,6 +448,7 @@ namespace EBookLib
                 {
                     hotspotToolbar.BtnPlay.MouseLeftButtonUp += this.BtnPlayMouseLeftButtonUp;
                     hotspotToolbar.BtnSecondPlay.MouseLeftButtonUp += this.BtnSecondPlayMouseLeftButtonUp;
+                    hotspotToolbar.BtnMaximize.MouseLeftButtonUp += this.BtnMaximizeMouseLeftButtonUp;
                 }
                 catch (Exception ex)
                 {
@@ -464,9 +465,9 @@ namespace EBookLib
         private void BtnPlayMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             bool isSwitchAudio = false;
-            if (currPlayLanguageID != (int)ReadLanguage.Main)
+            if (currPlayLanguageID != (int)ReadLanguage.Single)
             {
-                currPlayLanguageID = (int)ReadLanguage.Main;
+                currPlayLanguageID = (int)ReadLanguage.Single;
                 isSwitchAudio = true;
             }
             this.Toolbar.IsPlaySecondLanguage = false;
@@ -474,7 +475,7 @@ namespace EBookLib
             e.Handled = true;
         }
         /// <summary>
-        /// The language id comes from the toolbar's SecondLanguage, not ReadLanguage.Second.
+        /// The language id comes from the toolbar's SecondLanguage, not ReadLanguage.Multi.
         /// </summary>
         private void BtnSecondPlayMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {

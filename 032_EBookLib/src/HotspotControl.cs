@@ -11,7 +11,6 @@ using System.Windows.Input;
 using EBookLib;
 using Model;
 using ComponentInterface;
-using ComponentInterface.Status;
 
 namespace EBookLib
 {

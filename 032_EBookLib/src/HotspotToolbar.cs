@@ -60,7 +60,7 @@ namespace EBookLib
         /// 播放的音频的语言
         /// </summary>
         public static readonly DependencyProperty SecondLanguageProperty = DependencyProperty.Register(
-            "SecondLanguage", typeof(ReadLanguage), typeof(HotspotToolbar), new PropertyMetadata(ReadLanguage.Origin));
+            "SecondLanguage", typeof(ReadLanguage), typeof(HotspotToolbar), new PropertyMetadata(ReadLanguage.Single));
 
         /// <summary>
         /// 保存是否播放属性
@@ -142,9 +142,9 @@ namespace EBookLib
                 // 没有音频，需要去掉默认的两个音频按钮
                 if (!mIsHasAudio)
                 {
-                    // Removes the width of the default audio buttons: one for Origin, two
+                    // Removes the width of the default audio buttons: one for Single, two
                     // otherwise. For example, two languages give -64.
-                    toolbarAddWidth -= BTN_STYLE_WIDTH * (SecondLanguage == ReadLanguage.Origin ? 1 : 2);
+                    toolbarAddWidth -= BTN_STYLE_WIDTH * (SecondLanguage == ReadLanguage.Single ? 1 : 2);
                     mainPanel.Children.Clear();
                 }
 

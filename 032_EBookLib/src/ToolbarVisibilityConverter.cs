@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Globalization;
 
-using ComponentInterface.Status;
-
 namespace EBookLib
 {
     /// <summary>
@@ -32,9 +30,9 @@ namespace EBookLib
 
             bool showToolbarFlag = (bool)value[1];
 
-            // A true flag hides the toolbar in any state. Otherwise only Idle and Finish hide it.
+            // A true flag hides the toolbar in any state. Otherwise only Normal and Finish hide it.
             if ((showToolbarFlag == true)
-                || currentHotspotState == HotspotState.Idle
+                || currentHotspotState == HotspotState.Normal
                 || currentHotspotState == HotspotState.Finish)
             {
                 return Visibility.Hidden;

@@ -194,16 +194,16 @@ namespace EBookLib
                 flash.Source = file1;
                 flash.Title = file2;
                 //数据处理
-                EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+                EventInfo opendEvent = new EventInfo(GroupUIType.Flash);
                 opendEvent.Action = "opened";
                 opendEvent.Style = "zoomin_anim";
 
-                EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+                EventInfo closedEvent = new EventInfo(GroupUIType.Flash);
                 closedEvent.Action = "closed";
                 closedEvent.Style = "zoomout_anim";
 
                 //布局方式
-                LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+                LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
                 pop.SetStyle("pop");
 
                 //组件集合添加组建
@@ -233,7 +233,7 @@ namespace EBookLib
                 MediaFileInfo flash = new MediaFileInfo();
                 flash.Source = file1;
                 flash.Title = file2;
-                LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+                LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
                 pop.SetStyle("pop");
 
                 //组件集合添加组建
@@ -266,16 +266,16 @@ namespace EBookLib
             flash.Source = string.Empty;
             flash.Title = word;
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.Flash);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.Flash);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //组件集合添加组建
@@ -314,16 +314,16 @@ namespace EBookLib
             // from the generated name.
             image.Title = Path.GetFileName(img);
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.ImageCtrl);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.ImageCtrl);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //组件集合添加组建
@@ -361,7 +361,7 @@ namespace EBookLib
             audio.Title = Path.GetFileName(fileName);
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //组件集合添加组建
@@ -393,15 +393,15 @@ namespace EBookLib
             video.Source = this.MakeRelativePath(fileName);
             video.Title = Path.GetFileName(fileName);
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.Video);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.Video);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
             //组件集合添加组建
             videoController.ControlInfos.Add(video);
@@ -437,16 +437,16 @@ namespace EBookLib
             flash.Source = this.MakeRelativePath(fileName);
             flash.Title = Path.GetFileName(fileName);
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.Flash);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.Flash);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //组件集合添加组建
@@ -480,20 +480,20 @@ namespace EBookLib
             }
             NoteInfo notePad = new NoteInfo();
             notePad.Source = this.MakeRelativePath(fileName);
-            // The title drops the extension. Notes use NoteEvent rather than BasicEvent for their
-            // open and close events.
+            // The title drops the extension. As in every widget, the open and close events carry
+            // the widget's own type, the one its animation styles are registered under.
             notePad.Title = Path.GetFileNameWithoutExtension(fileName);
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.NoteEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.Note);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.NoteEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.Note);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //组件集合添加组建
@@ -537,7 +537,7 @@ namespace EBookLib
                 fadeCurtain.StylesCollection.Add("isShow", "true");
             }
             //布局方式
-            LayoutInfo innersize = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo innersize = new LayoutInfo(LayoutType.Absolute);
             innersize.SetStyle("inside");
 
             //组件集合添加组建
@@ -570,7 +570,7 @@ namespace EBookLib
             geoPad.Source = this.MakeRelativePath(fileName);
             geoPad.Title = Path.GetFileName(fileName);
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
             //组件集合添加组建
             geoPadController.ControlInfos.Add(geoPad);
@@ -604,7 +604,7 @@ namespace EBookLib
             process.Source = this.MakeRelativePath(fileName);
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
             //组件集合添加组建
             proc.ControlInfos.Add(process);
@@ -638,15 +638,15 @@ namespace EBookLib
             gallery.Title = ResourceAccess.GetResourceObject(fileName, true).IndexInfo.Title;
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.Gallery);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.Gallery);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
 
@@ -686,16 +686,16 @@ namespace EBookLib
             else
                 eval.Title = title;
             //数据处理
-            EventInfo opendEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo opendEvent = new EventInfo(GroupUIType.Evaluate);
             opendEvent.Action = "opened";
             opendEvent.Style = "zoomin_anim";
 
-            EventInfo closedEvent = new EventInfo(GroupUIType.BasicEvent);
+            EventInfo closedEvent = new EventInfo(GroupUIType.Evaluate);
             closedEvent.Action = "closed";
             closedEvent.Style = "zoomout_anim";
 
             //布局方式
-            LayoutInfo pop = new LayoutInfo(LayoutType.PopLayout);
+            LayoutInfo pop = new LayoutInfo(LayoutType.Absolute);
             pop.SetStyle("pop");
 
             //组件集合添加组建

@@ -7,7 +7,7 @@ namespace ComponentFactory.Control
     {
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.IMAGE_NODES;
+            return GroupUIType.ImageCtrl;
         }
 
         /// <summary>
@@ -30,10 +30,10 @@ namespace ComponentFactory.Control
             // A windowed pop button gets a new CLONE card whose Target points back at the button's
             // container. Otherwise ctrl itself becomes the card, so it must then be an
             // ImageControlContainer.
-            if (info.IsPopControl && (ctrl.GetViewType() == ViewPlayType.WINDOWED))
+            if (info.IsPopControl && (ctrl.GetViewType() == ViewPlayType.Pop))
             {
                 target = new ImageControlContainer(this.mCreator.clone(), ctrl.GetLoader(info));
-                target.CreatorType = ViewCreatorType.CLONE;
+                target.CreatorType = ViewCreatorType.Pop;
                 target.Target = container3;
                 target.CreateCardView(info2);
             }
@@ -57,9 +57,9 @@ namespace ComponentFactory.Control
             ImageControlInfo info2 = info as ImageControlInfo;
             ImageControlContainer container = new ImageControlContainer(this.mCreator.clone());
             // Pop controls are created as CLONE, and inline controls as COMMON.
-            container.CreatorType = info.IsPopControl ? ViewCreatorType.CLONE : ViewCreatorType.COMMON;
+            container.CreatorType = info.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
             // info must be an ImageControlInfo, because info2 is dereferenced with no check.
-            ViewIconType bigIcon = info2.IsMiniIconType ? ViewIconType.SMALL_ICON : ViewIconType.BIG_ICON;
+            ViewIconType bigIcon = info2.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             if (info2.IsPopControl)
             {
                 container.CreatePopButton(info2, styles, bigIcon);

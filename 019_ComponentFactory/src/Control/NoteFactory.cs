@@ -13,7 +13,7 @@ namespace ComponentFactory.Control
         //获取本工厂支持的控件类型
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.NOTE;
+            return GroupUIType.Note;
         }
 
         public override IBaseControl CreateCardView(GroupUIInfo info, IBaseControl ctrl)
@@ -34,10 +34,10 @@ namespace ComponentFactory.Control
             NoteControlContainer tagetCtr = ctrl as NoteControlContainer;
             // A new pop card is made only for a pop control playing as POP_PLAY; in every other
             // case the passed control is used as the card.
-            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.POP_PLAY)
+            if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {
                 container = new NoteControlContainer(mCreator.clone(), ctrl.GetLoader(info));
-                container.CreatorType = ViewCreatorType.POP_CREATOR;
+                container.CreatorType = ViewCreatorType.Pop;
                 container.Target = tagetCtr;
                 container.CreateCardView(noteInfo);
             }
@@ -59,7 +59,7 @@ namespace ComponentFactory.Control
         {
             NoteControlInfo noteInfo = info as NoteControlInfo;
             NoteControlContainer container = new NoteControlContainer(mCreator.clone());
-            container.CreatorType = info.IsPopControl ? ViewCreatorType.POP_CREATOR : ViewCreatorType.INSIDE_CREATOR;
+            container.CreatorType = info.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
 
             // A note always gets a pop button with no icon type passed, whether or not it is a pop
             // control; only CreatorType follows the flag.

@@ -22,7 +22,7 @@ namespace ComponentFactory.Control
         }
         public override GroupUIType GetControlType()
         {
-            return GroupUIType.eProcess3rdControl;
+            return GroupUIType.Proc3rd;
         }
 
         public override IBaseControl CreateCardView(GroupUIInfo info, IBaseControl ctrl)
@@ -38,8 +38,8 @@ namespace ComponentFactory.Control
         {
             Process3rdInfo vInfo = info as Process3rdInfo;
             Process3rdControl container = new Process3rdControl(mCreator.clone());
-            container.CreatorType = ViewCreatorType.BasePageCreator;
-            ViewIconType viewIconType = vInfo.IsMiniIconType ? ViewIconType.Min : ViewIconType.Max;
+            container.CreatorType = ViewCreatorType.Normal;
+            ViewIconType viewIconType = vInfo.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;
             container.CreatePopButton(vInfo, styles,viewIconType);
 
             container.GetLoader(info).LoadInsideCtrl(info, container);

@@ -215,7 +215,7 @@ namespace EBookLib.NAudioPlayer
                 return;
             }
             // Nothing to stop if playback never started or has already stopped.
-            if (_audioPlayer.State == AudioState.Stopped || _audioPlayer.State == AudioState.Initial)
+            if (_audioPlayer.State == AudioState.Stopped || _audioPlayer.State == AudioState.Uninitialized)
             {
                 return;
             }

@@ -3,7 +3,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Globalization;
 
-using ComponentInterface.Status;
 using System.Windows;
 
 namespace EBookLib.Hotsopt.Resource
@@ -21,9 +20,9 @@ namespace EBookLib.Hotsopt.Resource
             // supply a HotspotState.
             HotspotState hotspotState = (HotspotState)value;
 
-            // Every state other than Idle gives blue, Finish included. Each call creates a new
+            // Every state other than Normal gives blue, Finish included. Each call creates a new
             // brush.
-            if (hotspotState != HotspotState.Idle)
+            if (hotspotState != HotspotState.Normal)
             {
                 return new SolidColorBrush(Colors.Blue);
             }

@@ -122,7 +122,7 @@ namespace NewResourceThumbnail
             WhiteboardModel.WaitingUIArgs uiArgs = new WhiteboardModel.WaitingUIArgs();
             uiArgs.IsVisible = true;
             WhiteboardModel.GlobalVariables.Instance.SendToolBarMessage(this,
-                   WhiteboardModel.ToolBarNotifyKey.ShowWaitingUI.ToString(), uiArgs);
+                   WhiteboardModel.ToolBarNotifyKey.SetWaitingUI.ToString(), uiArgs);
             System.Collections.Generic.List<ResourceItem> items =
                 ResourceItemsView.SelectedItems.Cast<ResourceItem>().ToList();
             try
@@ -135,7 +135,7 @@ namespace NewResourceThumbnail
                 uiArgs = new WhiteboardModel.WaitingUIArgs();
                 uiArgs.IsVisible = false;
                 WhiteboardModel.GlobalVariables.Instance.SendToolBarMessage(this,
-                             WhiteboardModel.ToolBarNotifyKey.ShowWaitingUI.ToString(), uiArgs);
+                             WhiteboardModel.ToolBarNotifyKey.SetWaitingUI.ToString(), uiArgs);
             }
         }
 
@@ -153,7 +153,7 @@ namespace NewResourceThumbnail
                 WhiteboardModel.WaitingUIArgs uiArgs = new WhiteboardModel.WaitingUIArgs();
                 uiArgs.IsVisible = false;
                 WhiteboardModel.GlobalVariables.Instance.SendToolBarMessage(this,
-                             WhiteboardModel.ToolBarNotifyKey.ShowWaitingUI.ToString(), uiArgs);
+                             WhiteboardModel.ToolBarNotifyKey.SetWaitingUI.ToString(), uiArgs);
             }
         }
 

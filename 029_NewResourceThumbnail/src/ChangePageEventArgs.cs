@@ -9,7 +9,7 @@ namespace NewResourceThumbnail
    public class ChangePageEventArgs:EventArgs
    {
        // 切换画面 的命令类型
-       public ChangePageCmdType ChangePageCmd { get; set; }
+       public WhiteboardModel.ChangePageCmdType ChangePageCmd { get; set; }
 
        /// <summary>
        /// 如果ChangePageCmd为OpenJumpChild (打开跳转子窗口)

@@ -363,7 +363,7 @@ namespace NewResourceThumbnail
             {
                 if (_provinceLibrary == null)
                 {
-                    _provinceLibrary = ResourceAccess.GetBookLibraryInfo(ResourceCategory.Province, true);
+                    _provinceLibrary = ResourceAccess.GetBookLibraryInfo(ResourceCategory.Provinces, true);
                 }
                 return _provinceLibrary;
             }
@@ -452,13 +452,13 @@ namespace NewResourceThumbnail
             {
                 // Private school drive thumbnails are stored in the netDrive folder, the same as
                 // in DownloadThumbnail.
-                case ResourceCategory.SchoolNetDrive:
+                case ResourceCategory.NetDrive:
                     imageFile = Path.Combine(nPath, index.ID);
                     break;
                 case ResourceCategory.Remote:
                     imageFile = Path.Combine(rPath, index.ID);
                     break;
-                case ResourceCategory.Province:
+                case ResourceCategory.Provinces:
                     imageFile = Path.Combine(pPath, index.ID);
                     break;
                 case ResourceCategory.Regional:
@@ -493,7 +493,7 @@ namespace NewResourceThumbnail
             try
             {
                 string url = string.Empty;
-                if (index.Category == ResourceCategory.SchoolNetDrive)
+                if (index.Category == ResourceCategory.NetDrive)
                 {
                     // The thumbnail address for SchoolNetDrive items is requested as School, but
                     // the file is saved under netDrive below.
@@ -538,7 +538,7 @@ namespace NewResourceThumbnail
                 string imageFile = string.Empty;
                 switch (index.Category)
                 {
-                    case ResourceCategory.SchoolNetDrive:
+                    case ResourceCategory.NetDrive:
                         imageFile = Path.Combine(nPath, index.ID);
                         break;
                     case ResourceCategory.Remote:
@@ -547,7 +547,7 @@ namespace NewResourceThumbnail
                     case ResourceCategory.Regional:
                         imageFile = Path.Combine(regionPath, index.ID);
                         break;
-                    case ResourceCategory.Province:
+                    case ResourceCategory.Provinces:
                         imageFile = Path.Combine(pPath, index.ID);
                         break;
                     case ResourceCategory.School:
@@ -623,7 +623,7 @@ namespace NewResourceThumbnail
                         return _isRegionalResorucesDisplay;
                     }
 
-                case ResourceCategory.Province:
+                case ResourceCategory.Provinces:
                     {
                         return _isProvinceResourceDisplay;
                     }
@@ -663,7 +663,7 @@ namespace NewResourceThumbnail
                 case ResourceCategory.Regional:
                 // Regional, Remote and Province all read the books of RemoteLibrary.
                 case ResourceCategory.Remote:
-                case ResourceCategory.Province:
+                case ResourceCategory.Provinces:
                     {
                         filterBooksCopy = Instance.RemoteLibrary.Books;
                         break;
@@ -779,7 +779,7 @@ namespace NewResourceThumbnail
                 // from the given category. Failures are logged and not rethrown.
                 switch (indexInfo.ResourceType)
                 {
-                    case ResourceType.Card:
+                    case ResourceType.CARD:
                         ResourceAccess.GetResourceObject(indexInfo, new OnResourceProgress(OnResourceProgressHandler), true, null);
                         break;
                     default:
@@ -830,31 +830,31 @@ namespace NewResourceThumbnail
             // string.
             switch (resType)
             {
-                case ResourceType.None:
+                case ResourceType.Undefined:
                     return string.Empty;
                 case ResourceType.Audio:
                     return ".mp3";
-                case ResourceType.Word:
+                case ResourceType.Doc:
                     return ".doc";
-                case ResourceType.Docement:
+                case ResourceType.Document:
                     return ".doc";
-                case ResourceType.Execl:
+                case ResourceType.Excel:
                     return ".xls";
                 case ResourceType.Flash:
                     return ".swf";
-                case ResourceType.Picture:
+                case ResourceType.Image:
                     return ".jpg";
-                case ResourceType.Card:
+                case ResourceType.CARD:
                     return ".card";
-                case ResourceType.Page:
+                case ResourceType.Pages:
                     return ".page";
-                case ResourceType.PDF:
+                case ResourceType.Pdf:
                     return ".pdf";
                 case ResourceType.PPT:
                     return ".ppt";
-                case ResourceType.Txt:
+                case ResourceType.Text:
                     return ".txt";
-                case ResourceType.Vedio:
+                case ResourceType.Video:
                     return ".avi";
                 default:
                     return string.Empty;
@@ -901,7 +901,7 @@ namespace NewResourceThumbnail
                 case ".png":
                 case ".gif":
                     {
-                        return FileItemType.Picture;
+                        return FileItemType.Image;
                     }
                 case ".txt":
                 case ".xls":
@@ -912,26 +912,26 @@ namespace NewResourceThumbnail
                 case ".ppsx":
                 case ".gsp":
                     {
-                        return FileItemType.Txt;
+                        return FileItemType.Doc;
                     }
                 case ".ppt":
                 case ".pptx":
                 case ".pdf":
                     {
-                        return FileItemType.PPT;
+                        return FileItemType.DocPPT;
                     }
 
                 case ".doc":
                 case ".docx":
                     {
-                        return FileItemType.Word;
+                        return FileItemType.DocWord;
                     }
 
                 case ".html":
                 case ".mht":
                 case ".htm":
                     {
-                        return FileItemType.Html;
+                        return FileItemType.DocHTML;
                     }
                 case ".avi":
                 case ".wmv":
@@ -947,7 +947,7 @@ namespace NewResourceThumbnail
                 case ".vob":
                 case ".mkv":
                     {
-                        return FileItemType.Vedio;
+                        return FileItemType.Video;
                     }
                 case ".flv":
                 case ".swf":
@@ -966,7 +966,7 @@ namespace NewResourceThumbnail
                     }
                 case ".card":
                     {
-                        return FileItemType.Card;
+                        return FileItemType.StandardCard;
                     }
                 case ".page":
                     {
@@ -982,11 +982,11 @@ namespace NewResourceThumbnail
                     }
                 case ".iso":
                     {
-                        return FileItemType.ISO;
+                        return FileItemType.StandardCardPackage;
                     }
                 default:
                     {
-                        return FileItemType.None;
+                        return FileItemType.Other;
                     }
             }
         }

@@ -5,12 +5,6 @@ using Model;
 using System.Windows;
 using System.Windows.Media.Animation;
 using WhiteboardModel;
-using ResourceIO.Resources.Helper.Transaction;
-using ResourceIO.Resources;
-using ResourceIO.Resources.Operation;
-using ResourceIO.Resources.Operation.Delete;
-using ResourceIO.Resources.Operation.Opens;
-using ResourceIO.__Packaging;
 
 namespace NewResourceThumbnail
 {

@@ -10,7 +10,7 @@ namespace NewResourceThumbnail
     /// Lays out children in a grid of fixed ChildWidth by ChildHeight cells and shows one page of
     /// them. Children outside the page are arranged into an empty rect.
     /// </summary>
-    public class PagerPanel : Panel
+    public class VirtualizingPagerPanel : Panel
     {
 
         /// <summary>
@@ -18,25 +18,25 @@ namespace NewResourceThumbnail
         /// are private.
         /// </summary>
         public static readonly DependencyProperty ChildrenCountProperty =
-          DependencyProperty.Register("ChildrenCount", typeof(int), typeof(PagerPanel)
+          DependencyProperty.Register("ChildrenCount", typeof(int), typeof(VirtualizingPagerPanel)
             );
 
         public static readonly DependencyProperty PageSizeProperty =
-          DependencyProperty.Register("PageSize", typeof(int), typeof(PagerPanel)
+          DependencyProperty.Register("PageSize", typeof(int), typeof(VirtualizingPagerPanel)
             );
 
         public static readonly DependencyProperty PageIndexProperty =
-          DependencyProperty.Register("PageIndex", typeof(int), typeof(PagerPanel),
+          DependencyProperty.Register("PageIndex", typeof(int), typeof(VirtualizingPagerPanel),
             new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsArrange)
             );
 
         public static readonly DependencyProperty ChildWidthProperty =
-          DependencyProperty.Register("ChildWidth", typeof(double), typeof(PagerPanel),
+          DependencyProperty.Register("ChildWidth", typeof(double), typeof(VirtualizingPagerPanel),
             new FrameworkPropertyMetadata(30.0, FrameworkPropertyMetadataOptions.AffectsArrange),
             new ValidateValueCallback(IsWidthHeightValid));
 
         public static readonly DependencyProperty ChildHeightProperty =
-          DependencyProperty.Register("ChildHeight", typeof(double), typeof(PagerPanel),
+          DependencyProperty.Register("ChildHeight", typeof(double), typeof(VirtualizingPagerPanel),
             new FrameworkPropertyMetadata(30.0, FrameworkPropertyMetadataOptions.AffectsArrange),
             new ValidateValueCallback(IsWidthHeightValid));
 
@@ -45,7 +45,7 @@ namespace NewResourceThumbnail
         /// are then shown and PageIndex is ignored.
         /// </summary>
         public static readonly DependencyProperty RemotePagerProperty =
-         DependencyProperty.Register("RemotePager", typeof(bool), typeof(PagerPanel),
+         DependencyProperty.Register("RemotePager", typeof(bool), typeof(VirtualizingPagerPanel),
            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsArrange)
            );
 
@@ -173,7 +173,10 @@ namespace NewResourceThumbnail
                     element.Arrange(new Rect());
                 }
             }
+            EventArgExtensions.Raise(new CurrentShowChildrenChangedEventArgs(CurrentShowChildren.AsReadOnly()), this, ref CurrentShowChildrenChanged);
         }
+
+        public event System.EventHandler<CurrentShowChildrenChangedEventArgs> CurrentShowChildrenChanged;
 
 
 

@@ -78,7 +78,7 @@ namespace NewResourceThumbnail
                 List<ResourceItem> fileItems = new List<ResourceItem>();
                 foreach (var localItem in localResourceItem)
                 {
-                    if (localItem.Type == ResourceType.File)
+                    if (localItem.Type == ResourceItemType.File)
                     {
                         fileItems.Add(localItem);
                     }

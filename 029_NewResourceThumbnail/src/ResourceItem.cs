@@ -321,7 +321,7 @@ namespace NewResourceThumbnail
 			// resource with zero usage, and is not yet downloaded.
 			IsNetworkResource = (resIndex.Category != ResourceCategory.ResCategory_Radar && resIndex.Category != ResourceCategory.Local && ((resIndex.ResourceType != ResourceType.Other) || resIndex.Usage != 0) && !ResourceIO.ResourceAccess.IsResourceDownloaded(resIndex.ID, resIndex.Category));
 			Extension = resIndex.GetResourceExt();
-			if (resIndex.ResourceType == ResourceType.CardPack)
+			if (resIndex.ResourceType == ResourceType.Package)
 			{
 				Name = $"(卡包){resIndex.Title}";
 			}
@@ -342,7 +342,7 @@ namespace NewResourceThumbnail
 				string extension = Path.GetExtension(resIndex.Title);
 				string empty = string.Empty;
 				empty = ((!(extension == Extension)) ? Extension : string.Empty);
-				Name = ((resIndex.Category == ResourceCategory.CourseWare) ? resIndex.Title : $"{resIndex.Title}{empty}");
+				Name = ((resIndex.Category == ResourceCategory.Courseware) ? resIndex.Title : $"{resIndex.Title}{empty}");
 			}
 			Size = resIndex.Size;
 			// A time that cannot be parsed leaves the earlier value unchanged.

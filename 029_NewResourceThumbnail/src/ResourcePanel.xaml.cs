@@ -16,8 +16,6 @@ using System.Windows.Media.Animation;
 using UserTrackService;
 using VirLib.Model;
 using WhiteboardModel;
-using WhiteboardModel.Common;
-using Helper = WhiteboardModel.UserControlHelper.UserControlHelper;
 
 namespace NewResourceThumbnail
 {
@@ -246,7 +244,7 @@ namespace NewResourceThumbnail
 			//打开资源加载动画
 			var data = new WaitingUIArgs();
 			data.IsVisible = true;
-			GlobalVariables.Instance.SendToolBarMessage(this, ToolBarNotifyKey.ToolBarWaitingUI.ToString(), data);
+			GlobalVariables.Instance.SendToolBarMessage(this, ToolBarNotifyKey.SetWaitingUI.ToString(), data);
 
 			OnResourceItemsSelected(e);
 		}
@@ -449,10 +447,10 @@ namespace NewResourceThumbnail
 				// A data-access failure is logged and leaves those buttons visible.
 				try
 				{
-					if (!DataAccess.Instance.ResourceExist(ResourceCategory.Preset)) rbtnPresetResources.Visibility = Visibility.Collapsed;
+					if (!DataAccess.Instance.ResourceExist(ResourceCategory.mileFen)) rbtnPresetResources.Visibility = Visibility.Collapsed;
 					if (!DataAccess.Instance.ResourceExist(ResourceCategory.School)) rbtnSchoolResources.Visibility = Visibility.Collapsed;
-					if (!DataAccess.Instance.ResourceExist(ResourceCategory.County)) rbtnRegionalResources.Visibility = Visibility.Collapsed;
-					if (!DataAccess.Instance.ResourceExist(ResourceCategory.Province)) rbtnProvinceResources.Visibility = Visibility.Collapsed;
+					if (!DataAccess.Instance.ResourceExist(ResourceCategory.Regional)) rbtnRegionalResources.Visibility = Visibility.Collapsed;
+					if (!DataAccess.Instance.ResourceExist(ResourceCategory.Provinces)) rbtnProvinceResources.Visibility = Visibility.Collapsed;
 				}
 				catch (System.Exception e)
 				{
@@ -616,7 +614,7 @@ namespace NewResourceThumbnail
 
 		private void BtnDownloadingList_Click(object sender, RoutedEventArgs e)
 		{
-			AnimationHelper.AniToggleToolbar(this.downloadingListCtrl, ToolbarToggleMode.ExpandCollapse);
+			AnimationHelper.AniToggleToolbar(this.downloadingListCtrl, ToolbarToggleMode.Height);
 		}
 		//u盘磁盘列表选择改变
 		private void DriveListSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1049,7 +1047,7 @@ namespace NewResourceThumbnail
 						{
 							resources.Remove(item);
 						}
-						OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources, WhiteboardModel.FileSource._Local));
+						OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources, WhiteboardModel.FileSource.LocalResources));
 					}
 					OpenedFileRecorder.Instance.RecordOpenedFiles(resources);
 				}
@@ -1060,7 +1058,7 @@ namespace NewResourceThumbnail
 				//隐藏等待窗口
 				WaitingUIArgs data = new WaitingUIArgs();
 				data.IsVisible = false;
-				GlobalVariables.Instance.SendToolBarMessage(this, ToolBarNotifyKey.ToolBarWaitingUI.ToString(), data);
+				GlobalVariables.Instance.SendToolBarMessage(this, ToolBarNotifyKey.SetWaitingUI.ToString(), data);
 			}
 		}
 
@@ -1088,7 +1086,7 @@ namespace NewResourceThumbnail
 				// When the passage link was the only selection, nothing is opened.
 				if (resources.Count > 0)
 				{
-					OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources, WhiteboardModel.FileSource._Local));
+					OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources, WhiteboardModel.FileSource.LocalResources));
 				}
 
 			}

@@ -152,7 +152,7 @@ namespace NewResourceThumbnail
 
         private void SynchEbookCatalogCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            ResourceIO.CourseCatalogManager.CourseCatalog.SynthToEbookCatalog();
+            CourseCatalogManager.CourseCatalog.SynthToEbookCatalog();
         }
 
         protected virtual void DisplayDownloadedResoucesCmdExecuted(object sender, ExecutedRoutedEventArgs e)
@@ -331,7 +331,14 @@ namespace NewResourceThumbnail
 
         private ExListView InitResourceItemsView()
         {
-            return FindName("PART_ResourceItemsView") as ExListView;
+            ExListView view = FindName("PART_ResourceItemsView") as ExListView;
+            if (view != null)
+            {
+                view.DragSelected += ResourceItemsViewDragSelected;
+                view.StartThumbDragDelta += StartThumbDragDelta;
+                view.ListViewDragDrop += ListViewDragDrop;
+            }
+            return view;
         }
 
         private ResourcePager InitResourcePager()
@@ -864,19 +871,19 @@ namespace NewResourceThumbnail
                 case ResourceCategory.School:
                     action = UserTrackAction.OpenSchoolResources;
                     break;
-                case ResourceCategory.DFCity:
+                case ResourceCategory.Remote:
                     action = UserTrackAction.OpenRemoteResources;
                     break;
-                case ResourceCategory.Region:
+                case ResourceCategory.Regional:
                     action = UserTrackAction.OpenRegionResources;
                     break;
-                case ResourceCategory.Province:
+                case ResourceCategory.Provinces:
                     action = UserTrackAction.OpenProvinceResources;
                     break;
-                case ResourceCategory.PublicResource:
+                case ResourceCategory.mileFen:
                     action = UserTrackAction.OpenMilefenResources;
                     break;
-                case ResourceCategory.Sample:
+                case ResourceCategory.Demo:
                     action = UserTrackAction.UseDemoSample;
                     break;
             }
@@ -896,13 +903,13 @@ namespace NewResourceThumbnail
                 case ResourceCategory.School:
                     action = UserTrackAction.DownloadSchoolResources;
                     break;
-                case ResourceCategory.Region:
+                case ResourceCategory.Regional:
                     action = UserTrackAction.DownloadRegionResources;
                     break;
-                case ResourceCategory.Province:
+                case ResourceCategory.Provinces:
                     action = UserTrackAction.DownloadProvinceResources;
                     break;
-                case ResourceCategory.DFCity:
+                case ResourceCategory.Remote:
                     action = UserTrackAction.DownloadRemoteResources;
                     break;
             }

@@ -272,7 +272,7 @@ namespace NewResourceThumbnail
             }
             // Re-queries only when the chosen filter differs from the current one, so re-selecting
             // the same entry does not search again.
-            if (e.AddedItems.Count > 0 && _searchView.Filter != (ResourceItemFilter)e.AddedItems[0])
+            if (e.AddedItems.Count > 0 && !Equals(_searchView.Filter, e.AddedItems[0]))
             {
                 _searchView.CmbFilterSelectionChanged(e.AddedItems[0]);
                 _searchView.QueryResource(_searchView.OriginalKeyword);
@@ -338,7 +338,7 @@ namespace NewResourceThumbnail
             // files are recorded.
             if (resources.Count > 0)
             {              
-                OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources,FileSource.WordSearch));
+                OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources,FileSource.WordSearchProgram));
                 OpenedFileRecorder.Instance.RecordOpenedFiles(resources);
             }
         }

@@ -480,7 +480,7 @@ namespace NewResourceThumbnail
             // opened files are recorded.
             if (resources.Count > 0)
             {
-                OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources, FileSource.Search));
+                OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(resources, FileSource.WordSearchProgram));
                 OpenedFileRecorder.Instance.RecordOpenedFiles(resources);
             }
         }
@@ -549,7 +549,7 @@ namespace NewResourceThumbnail
                                                     UserTrackAction.WordSearch_UsePoemCard,
                                                     poem.PoemName);
 
-                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "诗歌对答", ".poem");
+                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "诗歌对答", ".poem", ResourceUsage.PersonalOffice, 3);
                         }
                     }
                     else if (resItem.BaseResourceType == BaseResourceType.Matts)
@@ -562,7 +562,7 @@ namespace NewResourceThumbnail
                                                     UserTrackAction.WordSearch_UseMatts,
                                                     fi.Name);
 
-                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "笔顺库", ".swf");
+                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "笔顺库", ".swf", ResourceUsage.PersonalOffice, 3);
                         }
                     }
                     else if (resItem.BaseResourceType == BaseResourceType.EnWord)
@@ -575,7 +575,7 @@ namespace NewResourceThumbnail
                                                     UserTrackAction.WordSearch_UseEnWord,
                                                     enWordItem.Word);
 
-                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "英文词典", string.Empty);
+                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "英文词典", string.Empty, ResourceUsage.PersonalOffice, 3);
                         }
                     }
                     else if (resItem.SourceData is FileSystemInfo)
@@ -589,7 +589,7 @@ namespace NewResourceThumbnail
                                                     UserTrackAction.WordSearch_UseUDiskResources,
                                                     fileSystemInfo.Extension);
 
-                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "U盘资源", fileSystemInfo.Extension);
+                            UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, string.Empty, "U盘资源", fileSystemInfo.Extension, ResourceUsage.PersonalOffice, 3);
                         }
                     }
                     else if (resItem.SourceData is Resource)
@@ -603,7 +603,7 @@ namespace NewResourceThumbnail
                                                 UserTrackAction.UseVirLabResources,
                                                 resource.Title);
 
-                        UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, resource.Title, "虚拟实验", extension);
+                        UserTrackService.UserTracking.Instance.FileUsage2(enumAppID, UserTrackMoodule.WordSearch, resource.Title, "虚拟实验", extension, ResourceUsage.PersonalOffice, 3);
                     }
                 }
             }

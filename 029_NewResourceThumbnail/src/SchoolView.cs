@@ -3,7 +3,6 @@ using IconUtil;
 using Model;
 using NewResourceThumbnail.Common;
 using NewResourceThumbnail.ViewModel;
-using NewResourceThumbnail.Views;
 using ResourceIO;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 using WhiteboardModel;
-using WhiteboardModel.Elements.Interface;
 namespace NewResourceThumbnail
 {
 	internal sealed class SchoolView : ResourceViewBase
@@ -112,7 +110,7 @@ namespace NewResourceThumbnail
 			OnSortDesRefreshed(new System.EventArgs());
 			RefleshCurrentPath();
 			IsBusy = true;
-			base.ViewThread = new Thread(delegate
+			base.ViewThread = new Thread(delegate ()
 			{
 				try
 				{
@@ -245,7 +243,7 @@ namespace NewResourceThumbnail
 			RemotePager = false;
 			Book book = null;
 			IsBusy = true;
-			base.ViewThread = new Thread(delegate
+			base.ViewThread = new Thread(delegate ()
 			{
 				try
 				{
@@ -305,7 +303,7 @@ namespace NewResourceThumbnail
 			// drive the remote pager.
 			int totlaCount = 0;
 			IsBusy = true;
-			base.ViewThread = new Thread(delegate
+			base.ViewThread = new Thread(delegate ()
 			{
 				List<ResourceIndex> list = null;
 				try
@@ -376,7 +374,7 @@ namespace NewResourceThumbnail
 			}
 			List<ResourceUsage> list = new List<ResourceUsage>();
 			// Anything other than Ascending sorts descending.
-			if (base.SortDirection == SortDirection.Ascending)
+			if (base.SortDirection == SortDirection.ASC)
 			{
 				paras.OrderBy = "asc";
 			}
@@ -511,7 +509,7 @@ namespace NewResourceThumbnail
 				ResourceItemsSelectedEventArgs e = new ResourceItemsSelectedEventArgs(new List<ResourceItem>
 				{
 					item
-				});
+				}, FileSource.LocalResources);
 				OnResourceItemsSelected(e);
 				UnSelectedResourceItemEventArgs e2 = new UnSelectedResourceItemEventArgs(item);
 				// The item is handed on through the selected event and then released, so it does
@@ -564,7 +562,7 @@ namespace NewResourceThumbnail
 					ResourceItemsSelectedEventArgs e = new ResourceItemsSelectedEventArgs(new List<ResourceItem>
 					{
 						item
-					});
+					}, FileSource.LocalResources);
 					OnResourceItemsSelected(e);
 					UnSelectedResourceItemEventArgs e2 = new UnSelectedResourceItemEventArgs(item);
 					OnUnSelectedResourceItem(e2);
@@ -597,14 +595,14 @@ namespace NewResourceThumbnail
 			HistoryDirManager.PushDir(item);
 			OnSortDesRefreshed(new System.EventArgs());
 			RefleshCurrentPath();
-			base.ViewThread = new Thread(delegate
+			base.ViewThread = new Thread(delegate ()
 			{
 				try
 				{
 					// Package contents are paged locally, not by the server.
 					RemotePager = false;
 					ObservableCollection<ResourceItem> resourceItems = new ObservableCollection<ResourceItem>();
-					ResourcePackage resourcePackage = ResourceAccess.GetResourcePackage(indexInfo, null, resourceUpdate: true);
+					ResourcePackage resourcePackage = ResourceAccess.GetResourcePackage(indexInfo, null);
 					if (resourcePackage != null)
 					{
 						foreach (ResourceObject current in resourcePackage.Resources)
@@ -696,7 +694,7 @@ namespace NewResourceThumbnail
 				ResourceQueryParams paras = GetQueryParas();
 				int totalCount = 0;
 				IsBusy = true;
-				base.ViewThread = new Thread(delegate
+				base.ViewThread = new Thread(delegate ()
 				{
 					List<ResourceIndex> downloadedResource = null;
 					try
@@ -779,7 +777,7 @@ namespace NewResourceThumbnail
 			}
 			// Runs on its own thread rather than ViewThread. Only ResourceIndex items are deleted,
 			// and items still in use are reported and kept.
-			Thread thread = new Thread(delegate
+			Thread thread = new Thread(delegate ()
 			{
 				try
 				{

@@ -73,7 +73,7 @@ namespace NewResourceThumbnail
 		{
 			// Each refresh runs on a new thread. The static lock makes overlapping refreshes run
 			// one after another.
-			new Thread(delegate
+			new Thread(delegate ()
 			{
 				lock (_locker)
 				{

@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Data;
-using NewResourceThumbnail.Navigation;
-using NewResourceThumbnail.Singleton;
 using Model;
 
 namespace NewResourceThumbnail

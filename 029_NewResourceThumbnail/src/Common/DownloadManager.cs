@@ -258,7 +258,7 @@ namespace NewResourceThumbnail.Common
             ResourceIndex resIndex = item.ResourceItem.SourceData as ResourceIndex;
             switch (resIndex.ResourceType)
             {
-                case ResourceType.MediaPackage://扩展包资源，下载文件包
+                case ResourceType.Package://扩展包资源，下载文件包
                     ThreadStart extendsThreadStart = () =>
                     {
                         ResourcePackage resPackage = null;
@@ -570,8 +570,8 @@ namespace NewResourceThumbnail.Common
         /// <param name="userData"></param>
         private void OnResourceProgress(string id, int action, int progress, int status, object userData)
         {
-            // userData must be a boxed ResourceCategory; anything else makes .Value throw.
-            var category = (userData as ResourceCategory?).Value;
+            // userData is the Hashtable from GetDownloadUserData; its "ResourceCategory" names the item.
+            var category = (ResourceCategory)((Hashtable)userData)["ResourceCategory"];
             // Callbacks for items no longer in the list, such as ones removed by CancelDownload,
             // are dropped here.
             var downloadItem = _downloadList.Where(item => item.ResourceID == id && item.Category == category).SingleOrDefault();
@@ -631,7 +631,8 @@ namespace NewResourceThumbnail.Common
             }).Start();
             // Listeners are told before removal, so the item is still in DownloadList inside their
             // handler.
-            DownloadStateChanged(downloadItem, new RoutedEventArgs(null, DownloadState.Cancel));
+            downloadItem.State = DownloadState.Cancel;
+            DownloadStateChanged?.Invoke(downloadItem, new RoutedEventArgs(null, DownloadState.Cancel));
             DeleteDownload(downloadItem);
             TryDownload();
         }

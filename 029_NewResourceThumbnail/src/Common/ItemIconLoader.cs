@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
-using LoaderData.ImageLoad;
 using Logger;
 
 namespace NewResourceThumbnail.Common
@@ -98,6 +97,7 @@ namespace NewResourceThumbnail.Common
             };
             rotateTransform.BeginAnimation(RotateTransform.AngleProperty, animation);
             _loadingAnimationTransform = transformGroup;
+            loaderThread.Start();
         }
 
         /// <summary>

@@ -173,10 +173,10 @@ namespace NewResourceThumbnail.Common
                         // User data items always use the stored thumbnail path.
                         icon = ItemIconHelper.GetBitmapImageFromPath(info.Thumbnail);
                     }
-                    else if (info.Category == ResourceCategory.Remote || info.Category == ResourceCategory.NetDrive || info.Category == ResourceCategory.Provincial || info.Category == ResourceCategory.Region || info.Category == ResourceCategory.SchoolBuild)
+                    else if (info.Category == ResourceCategory.Remote || info.Category == ResourceCategory.NetDrive || info.Category == ResourceCategory.Provinces || info.Category == ResourceCategory.Regional || info.Category == ResourceCategory.School)
                     {
                         //远程url资源特殊处理
-                        if (info.ResourceType == ResourceType.Url)
+                        if (info.ResourceType == ResourceType.WebPage)
                         {
                             // URL resources never fetch a thumbnail; they always show the web page
                             // icon.
@@ -202,7 +202,7 @@ namespace NewResourceThumbnail.Common
                                 }
                                 else
                                 {
-                                    if (info.ResourceType != ResourceType.Url && info.ResourceType != ((ResourceType)41))
+                                    if (info.ResourceType != ResourceType.WebPage && info.ResourceType != ((ResourceType)41))
                                     {
                                         info.Thumbnail = ResourceAccess.GetRemotalThumbnailAddress(info.ID,info.Category, true, 120, 90);
                                         icon = ItemIconHelper.GetBitImageFromPath(info.Thumbnail);
@@ -308,13 +308,13 @@ namespace NewResourceThumbnail.Common
                 case ResourceCategory.Remote:
                     path = System.IO.Path.Combine(remoteDir, index.ID);
                     break;
-                case ResourceCategory.Provincial:
+                case ResourceCategory.Provinces:
                     path = System.IO.Path.Combine(provinceDir, index.ID);
                     break;
-                case ResourceCategory.Region:
+                case ResourceCategory.Regional:
                     path = System.IO.Path.Combine(regionDir, index.ID);
                     break;
-                case ResourceCategory.SchoolBuild:
+                case ResourceCategory.School:
                     path = System.IO.Path.Combine(schoolDir, index.ID);
                     break;
             }
@@ -355,13 +355,13 @@ namespace NewResourceThumbnail.Common
                 case ResourceCategory.Remote:
                     path = System.IO.Path.Combine(remoteDir, index.ID);
                     break;
-                case ResourceCategory.Region:
+                case ResourceCategory.Regional:
                     path = System.IO.Path.Combine(regionDir, index.ID);
                     break;
-                case ResourceCategory.Provincial:
+                case ResourceCategory.Provinces:
                     path = System.IO.Path.Combine(provinceDir, index.ID);
                     break;
-                case ResourceCategory.SchoolBuild:
+                case ResourceCategory.School:
                     path = System.IO.Path.Combine(schoolDir, index.ID);
                     break;
             }
@@ -436,13 +436,13 @@ namespace NewResourceThumbnail.Common
                     case ResourceCategory.Remote:
                         path = System.IO.Path.Combine(remoteDir, index.ID);
                         break;
-                    case ResourceCategory.Region:
+                    case ResourceCategory.Regional:
                         path = System.IO.Path.Combine(regionDir, index.ID);
                         break;
-                    case ResourceCategory.Provincial:
+                    case ResourceCategory.Provinces:
                         path = System.IO.Path.Combine(provinceDir, index.ID);
                         break;
-                    case ResourceCategory.SchoolBuild:
+                    case ResourceCategory.School:
                         path = System.IO.Path.Combine(schoolDir, index.ID);
                         break;
                 }

@@ -14,7 +14,7 @@ namespace NewResourceThumbnail.Common
             if (resourceItem != null)
             {
                 //根据范围条件。此处没有解析TreeItem，用于图书馆客户端。不能直接使用临床
-                if (resourceItem.Type == ResourcePanel.TreeItemType.book && (resourceItem.SourceData is BookIndex || resourceItem.SourceData is Unit))
+                if (resourceItem.Type == ResourceItemType.Directory && (resourceItem.SourceData is BookIndex || resourceItem.SourceData is Unit))
                 {
                     // Book entries backed by a BookIndex or Unit are never shown.
                     return false;

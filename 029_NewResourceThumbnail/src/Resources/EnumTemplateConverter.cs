@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Data;
-using NewResourceThumbnail.Singleton;
-using NewResourceThumbnail.Utils;
 using System.Windows;
 using System.ComponentModel;
-using NewResourceThumbnail.Navigation;
-using NewResourceThumbnail.Sort;
 using Model;
-using NewResourceThumbnail.Filter;
 using WhiteboardModel;
 
 namespace NewResourceThumbnail.Resources
@@ -104,7 +99,7 @@ namespace NewResourceThumbnail.Resources
                     case ResourceItemFilter.Dictionary:
                         // The Dictionary label depends on the owning application: Rxplorer reads
                         // "Dict2_txt" and every other owner reads "Dict_txt".
-                        if (WhiteboardModel.GlobalVariables._resExlporerOwner == EnumApplicationId.Rxplorer)
+                        if (WhiteboardModel.GlobalVariables._resExlporerOwner == EnumApplicationId.ResExploer)
                         {
                             text = WhiteboardModel.GlobalVariables.GetResourceByConfig("ResourceThumbnail", "Dict2_txt").ToString();
                         }

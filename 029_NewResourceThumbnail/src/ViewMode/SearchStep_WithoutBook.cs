@@ -5,9 +5,8 @@ using System.Text;
 using System.Reflection;
 using System.Windows;
 using NewResourceThumbnail.ViewModel;
-using ReportManager;
 using CommonUtils;
-using ReportManager.Resource;
+using Model;
 using WhiteboardModel;
 
 namespace NewResourceThumbnail.ViewMode
@@ -123,7 +122,7 @@ namespace NewResourceThumbnail.ViewMode
 
             // A source is dropped when its resource category does not exist. The downloaded remote
             // and remote searches are always kept.
-            if (!(DataAccess.Instance.ResourceExist(ResourceCategory.ZenvoBex)))
+            if (!(DataAccess.Instance.ResourceExist(ResourceCategory.mileFen)))
             {
                 SearchElementKeys.Remove(typeof(SearchMilefenView).Name);
             }
@@ -159,7 +158,7 @@ namespace NewResourceThumbnail.ViewMode
                 }
             }
 
-            if (!(DataAccess.Instance.ResourceExist(ResourceCategory.Province)))
+            if (!(DataAccess.Instance.ResourceExist(ResourceCategory.Provinces)))
             {
                 SearchElementKeys.Remove(typeof(SearchDownloadedProvinceView).Name);
                 SearchElementKeys.Remove(typeof(SearchProvinceView).Name);

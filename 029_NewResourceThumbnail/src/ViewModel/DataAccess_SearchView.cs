@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Model;
 using ResourceIO;
-using ResourceIO.ExceptionResource;
 using Dictionary;
 using WhiteboardModel;
 using System.IO;
@@ -54,7 +53,7 @@ namespace NewResourceThumbnail.ViewModel
 				var count = 0;
 				// Demo cases are read from index -1 with a limit of 20. The keyword is not
 				// applied.
-				var resourceItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.DemoCase, queryParams, ref count, -1, 20);
+				var resourceItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.Demo, queryParams, ref count, -1, 20);
 				if (resourceItems == null) return new List<ResourceIndex>(); ;
 				return resourceItems;
 			}
@@ -393,7 +392,7 @@ namespace NewResourceThumbnail.ViewModel
 
 			try
 			{
-                var files = LocalDriveResourcePro.SearchFileSystemInfos(false,null);
+                var files = LocalDriveResourceProxy.SearchFileSystemInfos(false,null);
                 // Name.Contains is ordinal and case-sensitive, and a null keyword throws. The
                 // regex then filters by extension.
                 var UDiskMatchedFiles = files.Where((@file) => @file.Name.Contains(originalKeyword)).ToList();
@@ -409,7 +408,7 @@ namespace NewResourceThumbnail.ViewModel
 				{
 					resources.Add(new ResourceItem(resource));
 				}
-				LocalDriveResourcePro.Dispose();
+				LocalDriveResourceProxy.Dispose();
 				return resources;
 			}
 			catch (Exception exp)

@@ -154,7 +154,7 @@ namespace NewResourceThumbnail.ViewModel
 
             // These three usages match the three non-All entries in FilterSource.
             usages.Add(ResourceUsage.Courseware);
-            usages.Add(ResourceUsage.Material);
+            usages.Add(ResourceUsage.TeachMaterial);
             usages.Add(ResourceUsage.CardPackage);
 
             queryParams.Usages = usages;
@@ -870,7 +870,7 @@ namespace NewResourceThumbnail.ViewModel
                         // appended to filterResources, and FilterItems refers to that same list.
                         return (object f) =>
                         {
-                            isFilter = ((ResourceItem)f).Type != ResourceItemType.Folder && !((ResourceItem)f).IsNetworkResource && filterFunc(filter, (ResourceItem)f);
+                            isFilter = ((ResourceItem)f).Type != ResourceItemType.Directory && !((ResourceItem)f).IsNetworkResource && filterFunc(filter, (ResourceItem)f);
                             if (isFilter)
                             {
                                 filterResources.Add((ResourceItem)f);
@@ -884,7 +884,7 @@ namespace NewResourceThumbnail.ViewModel
                         // Download mode is the mirror case: only network non-folder items pass.
                         return (object f) =>
                         {
-                            isFilter = ((ResourceItem)f).Type != ResourceItemType.Folder && ((ResourceItem)f).IsNetworkResource && filterFunc(filter, (ResourceItem)f);
+                            isFilter = ((ResourceItem)f).Type != ResourceItemType.Directory && ((ResourceItem)f).IsNetworkResource && filterFunc(filter, (ResourceItem)f);
                             if (isFilter)
                             {
                                 filterResources.Add((ResourceItem)f);
@@ -899,7 +899,7 @@ namespace NewResourceThumbnail.ViewModel
                         {
                             // Folders always pass in Single mode, so navigation stays possible
                             // under any filter.
-                            isFilter = ((ResourceItem)f).Type == ResourceItemType.Folder || filterFunc(filter, (ResourceItem)f);
+                            isFilter = ((ResourceItem)f).Type == ResourceItemType.Directory || filterFunc(filter, (ResourceItem)f);
                             if (isFilter)
                             {
                                 filterResources.Add((ResourceItem)f);

@@ -8,7 +8,6 @@ using System.IO;
 using DirectoryStructure = Model.DirectoryStructure;
 using WhiteboardModel;
 using NewResourceThumbnail.Common;
-using ResourceIO.ExceptionResource;
 using UserTrackService;
 using ComponentBox;
 using System.Threading;
@@ -198,7 +197,7 @@ namespace NewResourceThumbnail.ViewModel
 
                         // A card packet opens as a folder of its resources instead of being handed
                         // to the caller.
-                        if (indexInfo.ResourceType == ResourceType.CardPacket) //卡片包
+                        if (indexInfo.ResourceType == ResourceType.Package) //卡片包
                         {
                             ExpandCardPackage(indexInfo);
                         }

@@ -270,7 +270,7 @@ namespace NewResourceThumbnail.ViewModel
             List<ResourceUsage> resUsages = new List<ResourceUsage>();
 
             // Anything other than Ascending is sent as "desc".
-            if (SortDirection == SortDirection.Ascending)
+            if (SortDirection == SortDirection.ASC)
             {
                 paras.OrderBy = "asc";
             }
@@ -307,13 +307,13 @@ namespace NewResourceThumbnail.ViewModel
                 case ResourceItemFilter.All:
                     resUsages.Add(ResourceUsage.CardPackage);
                     resUsages.Add(ResourceUsage.Courseware);
-                    resUsages.Add(ResourceUsage.Material);
+                    resUsages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.CardPackage:
                     resUsages.Add(ResourceUsage.CardPackage);
                     break;
                 case ResourceItemFilter.Material:
-                    resUsages.Add(ResourceUsage.Material);
+                    resUsages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.Courseware:
                     resUsages.Add(ResourceUsage.Courseware);
@@ -394,7 +394,7 @@ namespace NewResourceThumbnail.ViewModel
                 // 如果文件已经下载,那么获取到本地文件返回
                 if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, indexInfo.Category))
                 {
-                    string filePath = ResourceAccess.GetResourceFile(indexInfo.Category, indexInfo.ID, string.Empty);
+                    string filePath = ResourceAccess.GetResourceFile(indexInfo.Category, indexInfo.ID, string.Empty, null);
 
                     if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
                     {
@@ -495,7 +495,7 @@ namespace NewResourceThumbnail.ViewModel
                     ObservableCollection<ResourceItem> resourceItems = new ObservableCollection<ResourceItem>();
                     // A null package and a thrown exception both end with IsBusy cleared and the
                     // open-failed message.
-                    ResourcePackage pak = ResourceAccess.GetResourcePackage(indexInfo);
+                    ResourcePackage pak = ResourceAccess.GetResourcePackage(indexInfo, null);
 
                     if (null != pak)
                     {

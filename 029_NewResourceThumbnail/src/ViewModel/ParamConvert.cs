@@ -99,9 +99,9 @@ namespace NewResourceThumbnail.ViewModel
         {
             //Determine which kind of the ResourceQueryParams
             ResourceBound bound = paraData.SearchingBound;
-            // Bound NULL means the search is scoped by position, and pos is ignored for any other
+            // Bound Undefined means the search is scoped by position, and pos is ignored for any other
             // bound.
-            if (bound == ResourceBound.NULL)
+            if (bound == ResourceBound.Undefined)
             {
                 return GetResourceQueryParamsWithPos(paraData, pos);
             }
@@ -186,9 +186,9 @@ namespace NewResourceThumbnail.ViewModel
             ResourceQueryParams newParam = null;
 
             List<ResourceType> excludeType = new List<ResourceType>();
-            // ResourceType.NULL is always excluded. The SecondaryBoard owner also hides apparatus
+            // ResourceType.Undefined is always excluded. The SecondaryBoard owner also hides apparatus
             // library and case courseware resources.
-            excludeType.Add(ResourceType.NULL);
+            excludeType.Add(ResourceType.Undefined);
             if (GlobalVariables._resExlporerOwner == EnumApplicationId.SecondaryBoard)
             {
                 excludeType.Add(ResourceType.ApparatusLibrary);
@@ -268,7 +268,7 @@ namespace NewResourceThumbnail.ViewModel
             ResourceQueryParams newParam = null;
 
             List<ResourceType> excludeType = new List<ResourceType>();
-            excludeType.Add(ResourceType.NULL);
+            excludeType.Add(ResourceType.Undefined);
             if (GlobalVariables._resExlporerOwner == EnumApplicationId.SecondaryBoard)
             {
                 excludeType.Add(ResourceType.ApparatusLibrary);
@@ -356,24 +356,24 @@ namespace NewResourceThumbnail.ViewModel
                 case ResourceItemFilter.CardPackage:
                     // Resources whose usage is NULL count as card packages, and All includes them
                     // too.
-                    usages.Add(ResourceUsage.NULL);
+                    usages.Add(ResourceUsage.Undefined);
                     usages.Add(ResourceUsage.ClassRoom);
                     break;
                 case ResourceItemFilter.Courseware:
                     usages.Add(ResourceUsage.CaseCourseware);
                     break;
                 case ResourceItemFilter.Material:
-                    usages.Add(ResourceUsage.Material);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 // Virtual experiments are queried with the same usage as Material.
                 case ResourceItemFilter.VirExpriment:
-                    usages.Add(ResourceUsage.Material);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.All:
                     usages.Add(ResourceUsage.ClassRoom);
-                    usages.Add(ResourceUsage.NULL);
+                    usages.Add(ResourceUsage.Undefined);
                     usages.Add(ResourceUsage.CaseCourseware);
-                    usages.Add(ResourceUsage.Material);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     usages.Add(ResourceUsage.Entertainment);
                     usages.Add(ResourceUsage.WebPage);
                     break;

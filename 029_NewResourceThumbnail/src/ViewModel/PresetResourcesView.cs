@@ -6,8 +6,6 @@ using System.Threading;
 using System.Windows.Controls;
 using System.IO;
 using NewModel = Model;
-using ReceiveService;
-using lorriRoKRCLib;
 using WhiteboardModel;
 using System.Collections;
 using System.Windows;
@@ -16,8 +14,6 @@ using ComponentBox;
 using IconUtil;
 using System.ComponentModel;
 using System.Windows.Media.Animation;
-using CommonUtils.Config;
-using LorriRoUpdateUtility;
 using System.Windows.Input;
 using System.Windows.Documents;
 
@@ -421,7 +417,7 @@ namespace NewResourceThumbnail.ViewModel
             }
 
             List<NewModel.ResourceUsage> usages = new List<Model.ResourceUsage>();
-            if (SortDirection == ListSortDirection.Ascending)
+            if (SortDirection == SortDirection.ASC)
             {
                 paras.OrderBy = "asc";
             }
@@ -584,7 +580,7 @@ namespace NewResourceThumbnail.ViewModel
             if (!string.IsNullOrEmpty(resourceFile) && File.Exists(resourceFile))
             {
                 FileInfo fileInfo = new FileInfo(resourceFile);
-                if (index.ResourceType == Model.ResourceType.Card)
+                if (index.ResourceType == Model.ResourceType.CARD)
                 {
                     //卡包展开卡包下的资源条目显示
                     ExpandCardPackage(index);

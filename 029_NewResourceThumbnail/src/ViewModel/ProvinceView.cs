@@ -9,7 +9,7 @@ using System.Windows.Input;
 using ComponentBox;
 using Model;
 using NewResourceThumbnail.Common;
-using NewResourceThumbnail.View;
+using ResourceIO;
 using WhiteboardModel;
 
 namespace NewResourceThumbnail.ViewModel
@@ -125,7 +125,7 @@ namespace NewResourceThumbnail.ViewModel
 
                                                 else
                                                 {
-                                                    var books = DataAccess.Instance.GetBooks(ResourceCategory.Province,
+                                                    var books = DataAccess.Instance.GetBooks(ResourceCategory.Provinces,
                                                                                          catalogInfo.Grade.ID,
                                                                                          catalogInfo.Subject.ID,
                                                                                          catalogInfo.Volumn.ID);
@@ -249,7 +249,7 @@ namespace NewResourceThumbnail.ViewModel
                                          {
                                              try
                                              {
-                                                 book = ResourceAccess.GetBookInfo(ResourceCategory.Province, bookIndexInfo.Code);
+                                                 book = ResourceAccess.GetBookInfo(ResourceCategory.Provinces, bookIndexInfo.Code);
                                              }
                                              catch (Exception e)
                                              {
@@ -310,7 +310,7 @@ namespace NewResourceThumbnail.ViewModel
                 {
                     // Query errors are swallowed; a null result leaves the list empty, and the
                     // final dispatch below still runs.
-                    indexInfos = ResourceAccess.QueryResourceListByPage(ResourceCategory.Province, paras, ref totlaCount, pageIndex, pageSize);
+                    indexInfos = ResourceAccess.QueryResourceListByPage(ResourceCategory.Provinces, paras, ref totlaCount, pageIndex, pageSize);
 
                 }
                 catch (Exception)
@@ -384,7 +384,7 @@ namespace NewResourceThumbnail.ViewModel
             //使用类型
             var usages = new List<ResourceUsage>();
             
-            if (SortDirection == SortDirection.Ascending)
+            if (SortDirection == SortDirection.ASC)
             {
                 paras.OrderBy = "asc";
             }
@@ -572,9 +572,9 @@ namespace NewResourceThumbnail.ViewModel
         {
             var indexInfo = item.SourceData as ResourceIndex;
             //如果下载过
-            if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.Province))
+            if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.Provinces))
             {
-                string filePath = ResourceAccess.GetResourceFile(ResourceCategory.Province, indexInfo.ID, string.Empty, null, null);
+                string filePath = ResourceAccess.GetResourceFile(ResourceCategory.Provinces, indexInfo.ID, string.Empty, null, null);
                 var fileInfo = new FileInfo(filePath);
                 if (!string.IsNullOrEmpty(filePath) && File.Exists(filePath))
                 {
@@ -599,7 +599,7 @@ namespace NewResourceThumbnail.ViewModel
                 {
                     // Reported as downloaded but the path is empty or the file is gone, so opening
                     // fails and the item is deselected.
-                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LanguageTypeConfig.MessageBoxTip, "openFailed").ToString());
+                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
                     UnSelectedResourceItemEventArgs paras = new UnSelectedResourceItemEventArgs(item);
                     OnUnSelectedResourceItem(paras);
                 }
@@ -657,7 +657,7 @@ namespace NewResourceThumbnail.ViewModel
                                                 }
                                                 else
                                                 {
-                                                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LanguageTypeConfig.MessageBoxTip, "openFailed").ToString());
+                                                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
                                                     UIDispatcher.Invoke(new Action(() =>
                                                     {
                                                         IsBusy = false;
@@ -671,7 +671,7 @@ namespace NewResourceThumbnail.ViewModel
                                                     IsBusy = false;
                                                 }));
                                                 Logger.Log.Error("展开卡包错误 private void ExpandCardPackage(ResourceIndex indexInfo) Error[{0}].", ex.Message);
-                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LanguageTypeConfig.MessageBoxTip, "openFailed").ToString());
+                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
                                             }
                                         });
             ViewThread.Start();
@@ -712,7 +712,7 @@ namespace NewResourceThumbnail.ViewModel
             // The busy state is cleared before the generic server access failure message is shown.
             IsBusy = false;
             MessageBoxEx.Show(
-                GlobalVariables.GetResourceByConfig(LanguageTypeConfig.MessageBoxTip, "accessServerResFailed").
+                GlobalVariables.GetResourceByConfig("MessageBoxTip", "accessServerResFailed").
                     ToString());
         }
 
@@ -741,12 +741,12 @@ namespace NewResourceThumbnail.ViewModel
                                             List<ResourceIndex> infos = null;
                                             try
                                             {
-                                                infos = ResourceAccess.GetDownloadedResource(ResourceCategory.Province, paras, ref totalCount, -1, 20);
+                                                infos = ResourceAccess.GetDownloadedResource(ResourceCategory.Provinces, paras, ref totalCount, -1, 20);
                                             }
                                             catch (Exception exErr)
                                             {
                                                 Logger.Log.Error("云 DisplayDownloadedResoucesError[{0}].", exErr.Message); 
-                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LanguageTypeConfig.MessageBoxTip, "accessServerResFailed").ToString());
+                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "accessServerResFailed").ToString());
                                             }
                                             if (infos == null)
                                             {

@@ -128,7 +128,7 @@ namespace NewResourceThumbnail.ViewModel
           }
           else
           {
-            List<BookIndex> books = DataAccess.Instance.GetBooks(ResourceCategory.School, catalogInfo.Grade.ID, catalogInfo.Subject.ID, catalogInfo.Volumn.ID);
+            List<BookIndex> books = DataAccess.Instance.GetBooks(ResourceCategory.Regional, catalogInfo.Grade.ID, catalogInfo.Subject.ID, catalogInfo.Volumn.ID);
             this.DisplayBooks(books);
           }
         }
@@ -271,7 +271,7 @@ namespace NewResourceThumbnail.ViewModel
         try
         {
           // 获取书目信息异常抛出
-          bookInfo = ResourceAccess.GetBookInfo(ResourceCategory.School, bookIndexInfo.Code, true, false);
+          bookInfo = ResourceAccess.GetBookInfo(ResourceCategory.Regional, bookIndexInfo.Code, true, false);
         }
         catch (Exception ex)
         {
@@ -319,7 +319,7 @@ namespace NewResourceThumbnail.ViewModel
         List<ResourceIndex> indexs = null;
         try
         {
-          indexs = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, paras, ref totlaCount, pageIndex, pageSize);
+          indexs = ResourceAccess.QueryResourceListByPage(ResourceCategory.Regional, paras, ref totlaCount, pageIndex, pageSize);
         }
         catch (Exception)
         {
@@ -388,7 +388,7 @@ namespace NewResourceThumbnail.ViewModel
         para.Unit = (currentDir.RealDir as Unit).Code;
       }
       List<ResourceUsage> resourceUsages = new List<ResourceUsage>();
-      if (this.SortDirection == SortDirection.Asc)
+      if (this.SortDirection == SortDirection.ASC)
         para.OrderBy = "asc";
       else
         para.OrderBy = "desc";
@@ -416,13 +416,13 @@ namespace NewResourceThumbnail.ViewModel
         case ResourceItemFilter.All:
           resourceUsages.Add(ResourceUsage.CardPackage);
           resourceUsages.Add(ResourceUsage.MicroLesson);
-          resourceUsages.Add(ResourceUsage.Material);
+          resourceUsages.Add(ResourceUsage.TeachMaterial);
           break;
         case ResourceItemFilter.CardPackage:
           resourceUsages.Add(ResourceUsage.CardPackage);
           break;
         case ResourceItemFilter.Material:
-          resourceUsages.Add(ResourceUsage.Material);
+          resourceUsages.Add(ResourceUsage.TeachMaterial);
           break;
         case ResourceItemFilter.Courseware:
           resourceUsages.Add(ResourceUsage.MicroLesson);
@@ -531,7 +531,7 @@ namespace NewResourceThumbnail.ViewModel
       }
       else if (item.SourceData is ResourceObject)
       {
-        ResourceItemsSelectedEventArgs para = new ResourceItemsSelectedEventArgs(new List<ResourceItem> { item }, FileSource.Local);
+        ResourceItemsSelectedEventArgs para = new ResourceItemsSelectedEventArgs(new List<ResourceItem> { item }, FileSource.LocalResources);
         this.OnResourceItemsSelected(para);
         UnSelectedResourceItemEventArgs unselectPara = new UnSelectedResourceItemEventArgs(item);
         this.OnUnSelectedResourceItem(unselectPara);
@@ -574,20 +574,20 @@ namespace NewResourceThumbnail.ViewModel
     private void OpenResourceIndex(ResourceItem item)
     {
       ResourceIndex indexInfo = item.SourceData as ResourceIndex;
-      if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.School))
+      if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.Regional))
       {
-        string fullPath = ResourceAccess.GetResourceFile(ResourceCategory.School, indexInfo.ID, string.Empty, null, null, 100);
+        string fullPath = ResourceAccess.GetResourceFile(ResourceCategory.Regional, indexInfo.ID, string.Empty, null, null, 100);
         FileInfo fileInfo = new FileInfo(fullPath);
         if (!string.IsNullOrEmpty(fullPath) && File.Exists(fullPath))
         {
-          if (indexInfo.ResourceType == Model.ResourceType.CardPackage)
+          if (indexInfo.ResourceType == Model.ResourceType.Package)
           {
             ExpandCardPackage(indexInfo);
           }
           else
           {
             item.FilePath = fullPath;
-            ResourceItemsSelectedEventArgs para = new ResourceItemsSelectedEventArgs(new List<ResourceItem> { item }, FileSource.Local);
+            ResourceItemsSelectedEventArgs para = new ResourceItemsSelectedEventArgs(new List<ResourceItem> { item }, FileSource.LocalResources);
             this.OnResourceItemsSelected(para);
             UnSelectedResourceItemEventArgs unselectPara = new UnSelectedResourceItemEventArgs(item);
             this.OnUnSelectedResourceItem(unselectPara);
@@ -719,7 +719,7 @@ namespace NewResourceThumbnail.ViewModel
         List<ResourceIndex> indexs = null;
         try
         {
-          indexs = ResourceAccess.GetDownloadedResource(ResourceCategory.School, paras, ref totalCount, -1, 20);
+          indexs = ResourceAccess.GetDownloadedResource(ResourceCategory.Regional, paras, ref totalCount, -1, 20);
         }
         catch (Exception ex)
         {

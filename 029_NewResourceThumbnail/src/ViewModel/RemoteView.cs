@@ -13,7 +13,6 @@ using ComponentBox;
 using System.Windows.Documents;
 using System.IO;
 using NewResourceThumbnail.Common;
-using NewResourceThumbnail.Settings;
 using WhiteboardModel;
 
 ///<summary>
@@ -87,7 +86,7 @@ namespace NewResourceThumbnail.ViewModel
         /// </summary>
         private void InitView()
         {
-            _catalogInfo = NewResourceThumbnail.Settings.CourseCatalogManager.CourseCatalog.CurrentCourseCatalogInfo;//得到当前的年级学科册（）
+            _catalogInfo = CourseCatalogManager.CourseCatalog.CurrentCourseCatalogInfo;//得到当前的年级学科册（）
             // This must run before ShowDirectory, because ShowDirectory only shows unit resources
             // when the current history entry is already a UnitDir.
             this.PushFullUnitDirToHistory(_catalogInfo);   //如果是UnitDir则创建完整的历史目录树，否则创建Root目录作为开始的目录
@@ -98,7 +97,7 @@ namespace NewResourceThumbnail.ViewModel
             catch (Exception ex)
             {
                 this.IsBusy = false;
-                NewResourceThumbnail.Common.Logger.Log.Error(string.Format("RemoteView InitView Error ex.Message[{0}],ex.StackTrace[{1}].", ex.Message, ex.StackTrace));
+                Logger.Log.Error(string.Format("RemoteView InitView Error ex.Message[{0}],ex.StackTrace[{1}].", ex.Message, ex.StackTrace));
             }
         }
 
@@ -469,7 +468,7 @@ namespace NewResourceThumbnail.ViewModel
             List<ResourceUsage> usages = new List<ResourceUsage>();
 
             // Anything other than Ascending, including an unset direction, sorts descending.
-            if (this.SortDirection == SortDirection.Ascending)
+            if (this.SortDirection == SortDirection.ASC)
             {
                 queryParams.OrderBy = "asc";
             }
@@ -477,7 +476,7 @@ namespace NewResourceThumbnail.ViewModel
             {
                 queryParams.OrderBy = "desc";
             }
-            switch (ResourceViewBase.SortMode)
+            switch (this.SortMode)
             {
                 // Creation time and modify time both sort by upload time on the server.
                 case ResourceItemSortMode.ByCreationTime:
@@ -504,13 +503,13 @@ namespace NewResourceThumbnail.ViewModel
                 case ResourceItemFilter.All:
                     usages.Add(ResourceUsage.CardPackage);
                     usages.Add(ResourceUsage.Courseware);
-                    usages.Add(ResourceUsage.Material);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.CardPackage:
                     usages.Add(ResourceUsage.CardPackage);
                     break;
                 case ResourceItemFilter.Material:
-                    usages.Add(ResourceUsage.Material);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.Courseware:
                     usages.Add(ResourceUsage.Courseware);
@@ -545,7 +544,7 @@ namespace NewResourceThumbnail.ViewModel
             {
 
                 this.IsBusy = false;
-                NewResourceThumbnail.Common.Logger.Log.Error(string.Format("RemoteView ChangeCourse Error ex.Message[{0}],ex.StackTrace[{1}].", ex.Message, ex.StackTrace));
+                Logger.Log.Error(string.Format("RemoteView ChangeCourse Error ex.Message[{0}],ex.StackTrace[{1}].", ex.Message, ex.StackTrace));
             }
         }
 
@@ -584,13 +583,13 @@ namespace NewResourceThumbnail.ViewModel
                 catch (Exception ex)
                 {
                     this.IsBusy = false;
-                    NewResourceThumbnail.Common.Logger.Log.Error(string.Format("RemoteView BackDir Error ex.Message[{0}],ex.StackTrace[{1}].", ex.Message, ex.StackTrace));
+                    Logger.Log.Error(string.Format("RemoteView BackDir Error ex.Message[{0}],ex.StackTrace[{1}].", ex.Message, ex.StackTrace));
                 }
             }
             catch (Exception ex)
             {
 
-                NewResourceThumbnail.Common.Logger.Log.Error("云资源 public override void BackDir(),Error[{0}].", ex.Message);
+                Logger.Log.Error("云资源 public override void BackDir(),Error[{0}].", ex.Message);
                 PopErrMsg("操作失败，可能原因：网络受限，加密进程未正常启动，资源中心服务器出现异常！");
             }
 
@@ -626,7 +625,7 @@ namespace NewResourceThumbnail.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    NewResourceThumbnail.Common.Logger.Log.Error("云资源 public override void BackDir(),Error[{0}].", ex.Message);
+                    Logger.Log.Error("云资源 public override void BackDir(),Error[{0}].", ex.Message);
                     PopErrMsg("操作失败，可能原因：网络受限，加密进程未正常启动，资源中心服务器出现异常！");
                 }
 
@@ -635,7 +634,7 @@ namespace NewResourceThumbnail.ViewModel
             {
                 // Card package contents are opened as local files, then deselected so the same
                 // item can be chosen again.
-                ResourceItemsSelectedEventArgs selectedArgs = new ResourceItemsSelectedEventArgs(new List<ResourceItem>() { item }, FileSource.Local);
+                ResourceItemsSelectedEventArgs selectedArgs = new ResourceItemsSelectedEventArgs(new List<ResourceItem>() { item }, FileSource.LocalResources);
                 base.OnResourceItemsSelected(selectedArgs);
                 UnSelectedResourceItemEventArgs unSelectedArgs = new UnSelectedResourceItemEventArgs(item);
                 base.OnUnSelectedResourceItem(unSelectedArgs);
@@ -656,7 +655,7 @@ namespace NewResourceThumbnail.ViewModel
                 catch (Exception ex)
                 {
                     this.IsBusy = false;
-                    NewResourceThumbnail.Common.Logger.Log.Error("云资源 展开目录 ShowDirectory(dir) ,Error[{0}].", ex.Message);
+                    Logger.Log.Error("云资源 展开目录 ShowDirectory(dir) ,Error[{0}].", ex.Message);
                     PopErrMsg("操作失败，可能原因：网络受限，加密进程未正常启动，资源中心服务器出现异常！");
                     // Only failures raised before the loading thread starts reach here. Popping
                     // keeps the history in step with what is shown.
@@ -672,7 +671,7 @@ namespace NewResourceThumbnail.ViewModel
             //判断资源或卡包是否已下载
             if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.Remote))
             {
-                string path = ResourceAccess.GetResourceFile(indexInfo.Category, indexInfo.ID, string.Empty);
+                string path = ResourceAccess.GetResourceFile(indexInfo.Category, indexInfo.ID, string.Empty, null);
                 FileInfo fileInfo = new FileInfo(path);
                 if (!string.IsNullOrEmpty(path) && File.Exists(path))
                 {
@@ -685,7 +684,7 @@ namespace NewResourceThumbnail.ViewModel
                     else
                     {
                         item.FilePath = path;
-                        ResourceItemsSelectedEventArgs selectedArgs = new ResourceItemsSelectedEventArgs(new List<ResourceItem>() { item }, FileSource.Local);
+                        ResourceItemsSelectedEventArgs selectedArgs = new ResourceItemsSelectedEventArgs(new List<ResourceItem>() { item }, FileSource.LocalResources);
                         base.OnResourceItemsSelected(selectedArgs);
                         UnSelectedResourceItemEventArgs unSelectedArgs = new UnSelectedResourceItemEventArgs(item);
                         base.OnUnSelectedResourceItem(unSelectedArgs);
@@ -767,7 +766,7 @@ namespace NewResourceThumbnail.ViewModel
                         {
                             this.IsBusy = false;
                         }));
-                        NewResourceThumbnail.Common.Logger.Log.Error("展开卡包错误 private void ExpandCardPackage(ResourceIndex indexInfo) Error[{0}].", ex.Message);
+                        Logger.Log.Error("展开卡包错误 private void ExpandCardPackage(ResourceIndex indexInfo) Error[{0}].", ex.Message);
                         MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
                     }
                 }));
@@ -859,7 +858,7 @@ namespace NewResourceThumbnail.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    NewResourceThumbnail.Common.Logger.Log.Error("云 DisplayDownloadedResoucesError[{0}].", ex.Message);
+                    Logger.Log.Error("云 DisplayDownloadedResoucesError[{0}].", ex.Message);
                     MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "accessServerResFailed").ToString());
                 }
                 if (downloadedResources == null)
@@ -985,7 +984,7 @@ namespace NewResourceThumbnail.ViewModel
                             catch (Exception ex)
                             {
                                 this.ShowDelFailedMsg(item);
-                                NewResourceThumbnail.Common.Logger.Log.Error("RemoteView DeleteResources(List<ResourceItem> resourceItemList) 删除项 Error[{0}].", ex.Message);
+                                Logger.Log.Error("RemoteView DeleteResources(List<ResourceItem> resourceItemList) 删除项 Error[{0}].", ex.Message);
                             }
                         }
                     }
@@ -1003,7 +1002,7 @@ namespace NewResourceThumbnail.ViewModel
                 }
                 catch (System.Exception ex)
                 {
-                    Common.Logger.Log.Error("NetwordDrive DeleteResources(List<ResourceItem> resourceItemList) Error[{0}].", ex.Message);
+                    Logger.Log.Error("NetwordDrive DeleteResources(List<ResourceItem> resourceItemList) Error[{0}].", ex.Message);
                     this.UIDispatcher.Invoke(new Action(() =>
                     {
                         this.IsBusy = false;

@@ -535,7 +535,7 @@ namespace NewResourceThumbnail.ViewModel
                     return f =>
                     {
                         var item = (ResourceItem)f;
-                        isFilter = item.Type != ResourceItemType.Folder && !item.IsNetworkResource && matchesFilter(filter, item);
+                        isFilter = item.Type != ResourceItemType.Directory && !item.IsNetworkResource && matchesFilter(filter, item);
                         if (isFilter)
                         {
                             filterResources.Add(item);
@@ -548,7 +548,7 @@ namespace NewResourceThumbnail.ViewModel
                     return f =>
                     {
                         var item = (ResourceItem)f;
-                        isFilter = item.Type != ResourceItemType.Folder && item.IsNetworkResource && matchesFilter(filter, item);
+                        isFilter = item.Type != ResourceItemType.Directory && item.IsNetworkResource && matchesFilter(filter, item);
                         if (isFilter)
                         {
                             filterResources.Add(item);
@@ -563,7 +563,7 @@ namespace NewResourceThumbnail.ViewModel
                     return f =>
                     {
                         var item = (ResourceItem)f;
-                        isFilter = item.Type == ResourceItemType.Folder || matchesFilter(filter, item);
+                        isFilter = item.Type == ResourceItemType.Directory || matchesFilter(filter, item);
                         if (isFilter)
                         {
                             filterResources.Add(item);
@@ -590,7 +590,7 @@ namespace NewResourceThumbnail.ViewModel
             {
                 descriptions.Add(new SortDescription("Type", ListSortDirection.Ascending));
             }
-            var listDirection = direction == SortDirection.Ascending
+            var listDirection = direction == SortDirection.ASC
                 ? ListSortDirection.Ascending
                 : ListSortDirection.Descending;
             switch (sortMode)
@@ -752,7 +752,7 @@ namespace NewResourceThumbnail.ViewModel
             {
                 return false;
             }
-            if (index.ResourceType == ResourceType.CardPackage || index.Usage == ResourceUsage.Package)
+            if (index.ResourceType == ResourceType.Package || index.Usage == ResourceUsage.CardPackage)
             {
                 return OpenedFileRecorder.Instance.Contains(index);
             }
@@ -775,7 +775,7 @@ namespace NewResourceThumbnail.ViewModel
             {
                 return used;
             }
-            if (index.ResourceType == ResourceType.CardPackage || index.Usage == ResourceUsage.Package)
+            if (index.ResourceType == ResourceType.Package || index.Usage == ResourceUsage.CardPackage)
             {
                 used = OpenedFileRecorder.Instance.Contains(index);
             }

@@ -1,4 +1,3 @@
-using DictionaryView;
 using Model;
 using System.Collections.Generic;
 using System.Text;
@@ -92,12 +91,12 @@ namespace NewResourceThumbnail.ViewModel
             SearchElementKeys.Add(typeof(SearchRemoteView).Name);
 
             // Removing a key keeps the relative order of the keys that remain.
-            if (!DataAccess.Instance.ResourceExist(ResourceCategory.MilefenResource))
+            if (!DataAccess.Instance.ResourceExist(ResourceCategory.mileFen))
             {
                 SearchElementKeys.Remove(typeof(SearchMilefenView).Name);
             }
 
-            if (!DataAccess.Instance.ResourceExist(ResourceCategory.SchoolResource))
+            if (!DataAccess.Instance.ResourceExist(ResourceCategory.School))
             {
                 SearchElementKeys.Remove(typeof(SearchDownloadedSchoolView).Name);
                 SearchElementKeys.Remove(typeof(SearchSchoolView).Name);
@@ -115,7 +114,7 @@ namespace NewResourceThumbnail.ViewModel
                 }
             }
 
-            if (!DataAccess.Instance.ResourceExist(ResourceCategory.RegionalResource))
+            if (!DataAccess.Instance.ResourceExist(ResourceCategory.Regional))
             {
                 SearchElementKeys.Remove(typeof(SearchDownloadedRegionalView).Name);
                 SearchElementKeys.Remove(typeof(SearchRegionalView).Name);
@@ -129,7 +128,7 @@ namespace NewResourceThumbnail.ViewModel
                 }
             }
 
-            if (!DataAccess.Instance.ResourceExist(ResourceCategory.ProvinceResource))
+            if (!DataAccess.Instance.ResourceExist(ResourceCategory.Provinces))
             {
                 SearchElementKeys.Remove(typeof(SearchDownloadedProvinceView).Name);
                 SearchElementKeys.Remove(typeof(SearchProvinceView).Name);

@@ -1,6 +1,5 @@
 using Model;
 using System.Collections.Generic;
-using ViewModel;
 
 namespace NewResourceThumbnail.ViewModel
 {
@@ -29,7 +28,7 @@ namespace NewResourceThumbnail.ViewModel
 				SearchParamsData searchParamsData = parasData as SearchParamsData;
 				string originalKeyword = searchParamsData.OriginalKeyword;
 				ResourceQueryParams searchParams = ParamConvert.GetResourceQueryParams(searchParamsData, ResourcePosition.DownloadedProvince);
-				List<ResourceIndex> resourceIndecies = DataAccess_SearchView.SearchDownloaded(ResourceCategory.Province, searchParams, ref totalCount, -1, 20);
+				List<ResourceIndex> resourceIndecies = DataAccess_SearchView.SearchDownloaded(ResourceCategory.Provinces, searchParams, ref totalCount, -1, 20);
 				List<ResourceItem> list = SearchHelper.Convert2ResourceItems(resourceIndecies);
 				// TotalCount is the number of converted items, not the count the query reports.
 				base.TotalCount = list.Count;

@@ -1,6 +1,5 @@
 using Model;
 using System.Collections.Generic;
-using ViewModel;
 
 namespace NewResourceThumbnail.ViewModel
 {

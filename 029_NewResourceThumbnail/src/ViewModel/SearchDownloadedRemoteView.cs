@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Dragboard.SearchControl;
-using Dragboard.SearchControl.SearchElements;
 using Model;
 
 namespace NewResourceThumbnail.ViewModel

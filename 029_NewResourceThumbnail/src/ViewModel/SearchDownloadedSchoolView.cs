@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Model;
 using System.Windows;
-using ResourceIO.Resources;
-using ReportManager.Resource;
 using CommonUtils;
 
 namespace NewResourceThumbnail.ViewModel

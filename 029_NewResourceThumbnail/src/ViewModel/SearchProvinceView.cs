@@ -1,6 +1,5 @@
 using Model;
 using System.Collections.Generic;
-using ViewModel;
 
 namespace NewResourceThumbnail.ViewModel
 {
@@ -19,13 +18,13 @@ namespace NewResourceThumbnail.ViewModel
 			List<ResourceItem> list = new List<ResourceItem>();
 			// When the province network search is unavailable, an empty list is still passed on so
 			// this step always delivers a result, and TotalCount keeps its previous value.
-			if (SearchHelper.GetNetAvailable(transData as SearchResultData, ResourceCategory.Province))
+			if (SearchHelper.GetNetAvailable(transData as SearchResultData, ResourceCategory.Provinces))
 			{
 				int totalCount = 0;
 				SearchParamsData searchParamsData = parasData as SearchParamsData;
 				string originalKeyword = searchParamsData.OriginalKeyword;
 				ResourceQueryParams searchParams = ParamConvert.GetResourceQueryParams(searchParamsData, ResourcePosition.Province);
-				List<ResourceIndex> searchResult = DataAccess_SearchView.SearchNet(ResourceCategory.Province, searchParams, ref totalCount, SearchIndex, SearchHelper.LimitCount_DataBase);
+				List<ResourceIndex> searchResult = DataAccess_SearchView.SearchNet(ResourceCategory.Provinces, searchParams, ref totalCount, SearchIndex, SearchHelper.LimitCount_DataBase);
 				base.TotalCount = totalCount;
 				list = SearchHelper.Convert2ResourceItems(searchResult);
 			}

@@ -11,7 +11,7 @@ namespace NewResourceThumbnail.ViewModel
             List<ResourceItem> aimList = new List<ResourceItem>();
             // Reachability is probed once per category and kept in the result data for the rest of
             // this search.
-            if (SearchHelper.GetNetAvailable(transData as SearchResultData, ResourceCategory.Cloud))
+            if (SearchHelper.GetNetAvailable(transData as SearchResultData, ResourceCategory.Remote))
             {
                 int totalCount = 0;
                 SearchParamsData paras = parasData as SearchParamsData;
@@ -19,7 +19,7 @@ namespace NewResourceThumbnail.ViewModel
                 ResourceQueryParams qryparas = ParamConvert.GetResourceQueryParams(paras, ResourcePosition.Remote);
                 // Paging happens on the server: SearchIndex is the page number and
                 // LimitCount_DataBase its size; the total comes back by ref.
-                List<ResourceIndex> findResult = DataAccess_SearchView.SearchNet(ResourceCategory.Cloud, qryparas, ref totalCount, SearchIndex, SearchHelper.LimitCount_DataBase);
+                List<ResourceIndex> findResult = DataAccess_SearchView.SearchNet(ResourceCategory.Remote, qryparas, ref totalCount, SearchIndex, SearchHelper.LimitCount_DataBase);
                 TotalCount = totalCount;
                 aimList = SearchHelper.Convert2ResourceItems(findResult);
             }

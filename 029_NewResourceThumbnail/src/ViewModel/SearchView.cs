@@ -9,7 +9,7 @@ using NewResourceThumbnail.Common;
 using NewResourceThumbnail.Event;
 using IconUtil;
 using ResourceIO;
-using Model = global::Model;
+using Model;
 
 namespace NewResourceThumbnail.ViewModel
 {
@@ -159,9 +159,9 @@ namespace NewResourceThumbnail.ViewModel
                         // The configured text receives SearchedResCount as argument {0}. With 25
                         // results, 25 is placed into that text.
                         txt_HasSearched = string.Format(GlobalVariables.GetResourceByConfig("WordSearch", "txt_HasSearched").ToString(), searchStrategy.SearchedResCount);
-                        // The state comes from NoResources, and the hint is empty whenever
+                        // Complete once the chain is at its end with nothing left; the hint is empty whenever
                         // SearchedResCount is 0.
-                        r = searchStrategy.NoResources ? SearchState.Empty : SearchState.Successful;
+                        r = searchResultData.nextStep == Steps.SearchEndView && searchResultData.RemainRes.Count == 0 ? SearchState.Complete : SearchState.PartComplete;
                         strhint = searchStrategy.SearchedResCount == 0 ? string.Empty : txt_HasSearched;
                         EventArgExtensions.Raise(new ResourceSearchStateChangedEventArgs(r, strhint), this, ref ResourceSearchStateChanged);
                     }
@@ -222,7 +222,7 @@ namespace NewResourceThumbnail.ViewModel
 
                         searchStrategy.QueryMoreResources(searchParamsData, searchResultData);
                         txt_HasSearched = string.Format(GlobalVariables.GetResourceByConfig("WordSearch", "txt_HasSearched").ToString(), searchStrategy.SearchedResCount);
-                        r = searchStrategy.NoResources ? SearchState.Empty : SearchState.Successful;
+                        r = searchResultData.nextStep == Steps.SearchEndView && searchResultData.RemainRes.Count == 0 ? SearchState.Complete : SearchState.PartComplete;
                         strhint = searchStrategy.SearchedResCount == 0 ? string.Empty : txt_HasSearched;
                         EventArgExtensions.Raise(new ResourceSearchStateChangedEventArgs(r, strhint), this, ref ResourceSearchStateChanged);
                     }
@@ -415,14 +415,14 @@ namespace NewResourceThumbnail.ViewModel
                     {
                         // The card package is loaded off the UI thread while IsBusy is set. IsBusy
                         // is cleared on the UI thread on both the success and the failure path.
-                        if (resIndex.ResourceType == Model.ResourceType.CardPackage)
+                        if (resIndex.ResourceType == Model.ResourceType.Package)
                         {
                             IsBusy = true;
                             ThreadStart ts = delegate
                             {
                                 try
                                 {
-                                    Model.ResourcePackage resPackage = ResourceAccess.GetResourcePackage(resIndex);
+                                    Model.ResourcePackage resPackage = ResourceAccess.GetResourcePackage(resIndex, null);
                                     ShowCardPackage(resPackage);
 
                                     UIDispatcher.Invoke(new Action(() =>

@@ -238,7 +238,7 @@ namespace NewResourceThumbnail.ViewModel
                     List<ResourceItem> allFileItem = new List<ResourceItem>();
                     foreach (var item in resources)
                     {
-                        if (item.Type == ResourceType.File)
+                        if (item.Type == ResourceItemType.File)
                         {
                             allFileItem.Add(item);
                         }

@@ -1,12 +1,141 @@
+using System;
+using System.IO;
 using System.Windows;
+using System.Windows.Interop;
+using System.Xml;
+using ComponentBase;
+using ComponentFactory;
+using ComponentInterface;
+using EBookLib;
+using Model;
+using NewResourceThumbnail;
+using ResourceIO;
 
 namespace EBook
 {
+    /// <summary>
+    /// The main window: the resource browser beside a book page. What the browser raises is opened on the page.
+    /// </summary>
     public partial class MainWindow : Window
     {
+        private ResourcePanel resourcePanel;
+        private USBDeviceWatcher usbWatcher;
+        private Book book;
+        private BookPageInfo pageInfo;
+        private BookPageGenerator generator;
+
         public MainWindow()
         {
             InitializeComponent();
+            Loaded += MainWindow_Loaded;
+            BookMenu.UnitSelected += (s, e) => OpenPage(e.PageIndex);
+        }
+
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            IntPtr handle = new WindowInteropHelper(this).Handle;
+            resourcePanel = new ResourcePanel(handle);
+            resourcePanel.ResourceItemsSelected += ResourcePanel_ResourceItemsSelected;
+            resourcePanel.PoemItemSelected += (s, args) => AddWidget(args.fileInfo.FilePath, WidgetType.Poem);
+            resourcePanel.OnDeleteResources += (s, args) => resourcePanel.DeleteResources(args.Items);
+            resourcePanel.Closed += (s, args) => resourcePanel.Visibility = Visibility.Collapsed;
+            ResourceHost.Children.Add(resourcePanel);
+
+            // A U-disk plugged in or removed refreshes the browser's drive list.
+            usbWatcher = new USBDeviceWatcher(handle);
+            usbWatcher.DriveListChangedEvent += (s, args) =>
+                Dispatcher.BeginInvoke(new Action(() => resourcePanel.RefreshDriveList(usbWatcher.DriveList)));
+            resourcePanel.RefreshDriveList(usbWatcher.DriveList);
+
+            GlobalVariables.SetPanel(PageHost);
+            resourcePanel.Open();
+        }
+
+        private void ResourcePanel_ResourceItemsSelected(object sender, ResourceItemsSelectedEventArgs e)
+        {
+            foreach (ResourceItem item in e.ResourceItems)
+            {
+                var index = item.SourceData as ResourceIndex;
+                if (index != null && index.ResourceType == ResourceType.EBook)
+                {
+                    OpenBook(ResourceAccess.GetEBookInfo(index.Code));
+                }
+                else if (!string.IsNullOrEmpty(item.FilePath))
+                {
+                    // A card package becomes an UnknownCard widget: CardReader reads it and
+                    // AdvancedCardCreator loads its card when it opens.
+                    AddWidget(item.FilePath, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(item.FilePath)));
+                }
+            }
+        }
+
+        private void OpenBook(Book value)
+        {
+            if (value == null)
+            {
+                return;
+            }
+            book = value;
+            BookMenu.BookCode = book.IndexInfo.Code;
+            resourcePanel.BookTitle = book.IndexInfo.Title;
+            OpenPage(0);
+        }
+
+        private void OpenPage(int pageIndex)
+        {
+            if (book == null)
+            {
+                return;
+            }
+            if (generator != null)
+            {
+                generator.UnloadPage();
+            }
+            var doc = new XmlDocument();
+            doc.Load(book.IsUserPageXamlExist(pageIndex) ? book.GetUserPageXaml(pageIndex) : book.GetPageXaml(pageIndex));
+            pageInfo = BookPageInfo.Parse(book, doc.DocumentElement);
+            pageInfo.PageIndex = pageIndex;
+
+            var page = new BookPageControl(pageInfo, ReadLanguage.Single) { Width = PageHost.ActualWidth, Height = PageHost.ActualHeight };
+            page.AddHandler(Hotspot.HotspotClickedEvent, new HotspotClickedHandler((s, e) => PlayHotspot((Hotspot)e.OriginalSource)));
+            page.AddHandler(Hotspot.HotspotPlayBtnClickedEvent, new HotspotPlayBtnClickedHandler((s, e) => PlayHotspot((Hotspot)e.OriginalSource)));
+            var hotspots = new HotspotControl(page);
+            hotspots.Children.Add(page);
+            PageHost.Children.Clear();
+            PageHost.Children.Add(hotspots);
+
+            generator = new BookPageGenerator(page);
+            generator.SetPage(pageInfo);
+            generator.LoadPage();
+            BookMenu.CurrentBookPageIndex = pageIndex;
+        }
+
+        /// <summary>
+        /// A hotspot plays the sound its page gave it (HotspotAudioPath); one without a sound only shows its state.
+        /// </summary>
+        private void PlayHotspot(Hotspot hotspot)
+        {
+            if (!string.IsNullOrEmpty(hotspot.HotspotAudioPath))
+            {
+                hotSpotPlayer.Play(hotspot, hotspot.HotspotAudioPath);
+            }
+        }
+
+        /// <summary>
+        /// A widget file (or a poem, or a card package) goes on the open page through WidgetFactory.
+        /// </summary>
+        private void AddWidget(string file, WidgetType widgetType)
+        {
+            if (pageInfo == null || generator == null)
+            {
+                return;
+            }
+            GroupUIInfo group = new WidgetFactory(pageInfo).Create(file, widgetType, new Point(PageHost.ActualWidth / 3, PageHost.ActualHeight / 3));
+            if (group != null)
+            {
+                generator.NewWidget(group);
+                pageInfo.Save();
+            }
         }
     }
 }

@@ -88,10 +88,11 @@ namespace Model
                 // For example, ID "r1" and Extension "doc" give "r1.doc". A null Extension gives
                 // "r1.".
                 resourceIndex.ResourceFile = string.Format("{0}.{1}", resourceMetaData.General.ID, resourceMetaData.General.Extension);
-                // Takes the first Type entry that appears among this map's values and returns its
+                // Takes the last Type entry that appears among this map's values (the resource type
+                // is written after the usage, whose kind may also be a value here) and returns its
                 // key. If nothing matches, FirstOrDefault yields a default pair whose Key is the
                 // key type's default.
-                resourceIndex.ResourceType = ResourceTypeMap.ResourceTypesMap.FirstOrDefault(p => p.Value == resourceMetaData.Properties.Type.Where(type => ResourceTypeMap.ResourceTypesMap.Values.Contains(type)).FirstOrDefault()).Key;
+                resourceIndex.ResourceType = ResourceTypeMap.ResourceTypesMap.FirstOrDefault(p => p.Value == resourceMetaData.Properties.Type.Where(type => ResourceTypeMap.ResourceTypesMap.Values.Contains(type)).LastOrDefault()).Key;
                 resourceIndex.Usage = ResourceTypeMap.ReourcesUsageMap.FirstOrDefault(p => p.Value == resourceMetaData.Properties.Type.Where(type => ResourceTypeMap.ReourcesUsageMap.Values.Contains(type)).FirstOrDefault()).Key;
                
             }

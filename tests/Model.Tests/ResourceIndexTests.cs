@@ -33,5 +33,17 @@ namespace Model.Tests
             zip.AutoFixInfor();
             Assert.Equal(ResourceUsage.Undefined, zip.Usage);
         }
+
+        [Fact]
+        public void TypeAndUsageSurviveTheGatewayMetadata()
+        {
+            // A teaching material's usage kind (Media) is also the kind of Rec_Material.
+            var index = new ResourceIndex { ID = "r1", ResourceType = ResourceType.Video, Usage = ResourceUsage.TeachMaterial };
+
+            var back = ResourceConverter.ResourceMetaDataToResourceIndex(ResourceConverter.ResourceIndexToResourceMetaData(index));
+
+            Assert.Equal(ResourceType.Video, back.ResourceType);
+            Assert.Equal(ResourceUsage.TeachMaterial, back.Usage);
+        }
     }
 }

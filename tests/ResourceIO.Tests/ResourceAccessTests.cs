@@ -215,6 +215,22 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
+        public void ListsTheCloudStoresDownloadsOfOneType()
+        {
+            var cache = new RemoteResourceCache(ResourceCategory.Remote, ResourceAccess.ResourceConfig.TempFolder, ResourceAccess.ResourceConfig.ResourceIoList["remote"].DbFile);
+            var ids = new[] { ResourceType.Video, ResourceType.Image }.Select(type =>
+            {
+                ResourceIndex index = StoreFixture.NewIndex(type + ".bin", type.ToString(), "BT");
+                index.ResourceType = type;
+                cache.SaveResource(f.NewFile(index.Title, "x"), index);
+                return index.ID;
+            }).ToList();
+            int total = 0;
+            var query = new ResourceQueryParams { ResourceType = new System.Collections.Generic.List<ResourceType> { ResourceType.Video } };
+            Assert.Equal(ids[0], ResourceAccess.GetDownloadedResource(ResourceCategory.Remote, query, ref total, -1, 15).Single().ID);
+        }
+
+        [Fact]
         public void CancelsADownloadInProgress()
         {
             ResourceIndex index = StoreFixture.NewIndex("big.bin", "G1", "BG");

@@ -108,17 +108,18 @@ namespace NewResourceThumbnail.ViewModel
             
             Thread th = new Thread(() =>
             {
-                // Five category queries, each starting at -1 with a limit of 15. Results are
-                // appended in this order: video, picture, courseware, animation, audio.
-                List<ResourceIndex> lstIndex = ResourceAccess.GetDownloadedResource(ResourceCategory.Video, paras,
+                // Five queries of the cloud store's downloads (which take in the network disk's),
+                // one per kind, each starting at -1 with a limit of 15. Results are appended in
+                // this order: video, picture, courseware, animation, audio.
+                List<ResourceIndex> lstIndex = ResourceAccess.GetDownloadedResource(ResourceCategory.Remote, ByType(paras, ResourceType.Video),
                         ref totalCount, -1, 15);
-                List<ResourceIndex> lstIndex2 = ResourceAccess.GetDownloadedResource(ResourceCategory.Picture, paras,
+                List<ResourceIndex> lstIndex2 = ResourceAccess.GetDownloadedResource(ResourceCategory.Remote, ByType(paras, ResourceType.Image),
                         ref totalCount, -1, 15);
-                List<ResourceIndex> lstIndex3 = ResourceAccess.GetDownloadedResource(ResourceCategory.Courseware, paras,
+                List<ResourceIndex> lstIndex3 = ResourceAccess.GetDownloadedResource(ResourceCategory.Remote, ByType(paras, ResourceType.Pages, ResourceType.EBookRes, ResourceType.Rec_CourseWare),
                         ref totalCount, -1, 15);
-                List<ResourceIndex> lstIndex4 = ResourceAccess.GetDownloadedResource(ResourceCategory.Animation, paras,
+                List<ResourceIndex> lstIndex4 = ResourceAccess.GetDownloadedResource(ResourceCategory.Remote, ByType(paras, ResourceType.Flash),
                      ref totalCount, -1, 15);
-                List<ResourceIndex> lstIndex5 = ResourceAccess.GetDownloadedResource(ResourceCategory.Audio, paras,
+                List<ResourceIndex> lstIndex5 = ResourceAccess.GetDownloadedResource(ResourceCategory.Remote, ByType(paras, ResourceType.Audio),
                      ref totalCount, -1, 15);
                 PushResources(lstIndex, ref resourceItems);
                 PushResources(lstIndex2, ref resourceItems);
@@ -139,6 +140,16 @@ namespace NewResourceThumbnail.ViewModel
             });
             th.Start();
 
+        }
+
+        /// <summary>
+        /// Narrows the shared parameters to the given kinds; the kinds are those ResourceTypeMap
+        /// gives the gateway's Media_Video, Media_Image, CourseWare, Media_Animaton, Media_Audio.
+        /// </summary>
+        private static ResourceQueryParams ByType(ResourceQueryParams paras, params ResourceType[] types)
+        {
+            paras.ResourceType = new List<ResourceType>(types);
+            return paras;
         }
 
         /// <summary>

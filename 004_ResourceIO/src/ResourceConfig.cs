@@ -251,6 +251,8 @@ namespace ResourceIO
                         break;
                     case Model.ResourceCategory.Remote:
                     case Model.ResourceCategory.School:
+                    case Model.ResourceCategory.Regional:
+                    case Model.ResourceCategory.Provinces:
                     case Model.ResourceCategory.NetDrive:
                     case Model.ResourceCategory.mileFen:
                         item.ResourceProxy = new RemotalResourceProxy(item.Category, item.Location, TempFolder, item.DbFile);

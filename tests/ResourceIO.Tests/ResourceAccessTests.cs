@@ -101,6 +101,7 @@ namespace ResourceIO.Tests
         {
             Assert.IsType<LocalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.EBook));
             Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Remote));
+            Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Regional));
             Assert.IsType<NetDriveResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Package));
             Assert.Null(ResourceAccess.GetResourceProxy(ResourceCategory.Card));
         }

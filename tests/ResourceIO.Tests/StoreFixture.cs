@@ -29,6 +29,7 @@ namespace ResourceIO.Tests
             var config = new ResourceConfig();
             foreach (var item in new[] { new ResourceConfigItem("../resources/ebook", ResourceCategory.EBook),
                 new ResourceConfigItem(Gateway.Prefix, ResourceCategory.Remote) { IsPrimary = true },
+                new ResourceConfigItem(Gateway.Prefix, ResourceCategory.Regional),
                 new ResourceConfigItem(NetDisk.Url, ResourceCategory.NetDrive), new ResourceConfigItem(NetDisk.Url, ResourceCategory.Package) })
                 config.ResourceIoList.Add(item.Name, item);
             string file = Path.Combine(Root, "Config", "ResourceConfig.xml");

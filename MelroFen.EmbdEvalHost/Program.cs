@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Runtime.Remoting;
 using MelroFen.EmbdEvalService;
 using MelroFen.EngineService.Interface;
 using MelroFen.EngineService.Model;
@@ -18,19 +17,11 @@ namespace MelroFen.EmbdEvalHost
     {
         static void Main(string[] args)
         {
-            ServerVariable svr = RemotingConstant.EmbdEval;
-            RegisterChannel channel = new RegisterChannel();
-            channel.IpcPort = svr.Port;
-            channel.ChannelRegister(ChannelRegisterType.Server, ChannelType.IPC, svr.Channel);
             EnEvalType evalType;
             Enum.TryParse(ConfigurationManager.AppSettings["EnEvalType"], out evalType);
             HostService service = evalType == EnEvalType.AIET ? (HostService)new EmbdEvalServiceImpl() : new MspEvalServiceImpl();
-            RemotingServices.Marshal(service, svr.ServerName);
-            Console.WriteLine(evalType + " evaluation service started: " + channel.GetServerUri(svr.ServerName));
-            service.Connect(args.Length > 0 ? int.Parse(args[0].Trim('"')) : 0);
-            service.WaitForExit();
+            service.Serve(RemotingConstant.EmbdEval, args);
             ((IDisposable)service).Dispose();
-            channel.Dispose();
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Runtime.Remoting;
 using MelroFen.EngineService;
 using MelroFen.RemotingBase;
 
@@ -14,17 +12,10 @@ namespace MelroFen.EvalHost
     {
         static void Main(string[] args)
         {
-            ServerVariable svr = RemotingConstant.Eval;
-            RegisterChannel channel = new RegisterChannel();
-            channel.IpcPort = svr.Port;
-            channel.ChannelRegister(ChannelRegisterType.Server, ChannelType.IPC, svr.Channel);
-            EvaluateServiceImpl service = new EvaluateServiceImpl();
-            RemotingServices.Marshal(service, svr.ServerName);
-            Console.WriteLine("Eval service started: " + channel.GetServerUri(svr.ServerName));
-            service.Connect(args.Length > 0 ? int.Parse(args[0].Trim('"')) : 0);
-            service.WaitForExit();
-            service.Dispose();
-            channel.Dispose();
+            using (EvaluateServiceImpl service = new EvaluateServiceImpl())
+            {
+                service.Serve(RemotingConstant.Eval, args);
+            }
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Runtime.Remoting;
 using MelroFen.EngineService;
 using MelroFen.RemotingBase;
 
@@ -14,16 +12,7 @@ namespace MelroFen.TTSHost
     {
         static void Main(string[] args)
         {
-            ServerVariable svr = RemotingConstant.TTS;
-            RegisterChannel channel = new RegisterChannel();
-            channel.IpcPort = svr.Port;
-            channel.ChannelRegister(ChannelRegisterType.Server, ChannelType.IPC, svr.Channel);
-            TTSServiceImpl service = new TTSServiceImpl();
-            RemotingServices.Marshal(service, svr.ServerName);
-            Console.WriteLine("TTS service started: " + channel.GetServerUri(svr.ServerName));
-            service.Connect(args.Length > 0 ? int.Parse(args[0].Trim('"')) : 0);
-            service.WaitForExit();
-            channel.Dispose();
+            new TTSServiceImpl().Serve(RemotingConstant.TTS, args);
         }
     }
 }

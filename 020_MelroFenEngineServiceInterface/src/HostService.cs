@@ -1,5 +1,7 @@
 using MelroFen.Common;
+using MelroFen.RemotingBase;
 using System;
+using System.Runtime.Remoting;
 using System.ComponentModel;
 using System.Threading;
 
@@ -82,6 +84,23 @@ namespace MelroFen.EngineService.Interface
 
         }
 
+
+        /// <summary>
+        /// A host program's run: publishes this service on the server channel of svr, connects to the
+        /// client process whose id is args[0], and returns once WaitForExit does.
+        /// </summary>
+        public void Serve(ServerVariable svr, string[] args)
+        {
+            using (RegisterChannel channel = new RegisterChannel())
+            {
+                channel.IpcPort = svr.Port;
+                channel.ChannelRegister(ChannelRegisterType.Server, ChannelType.IPC, svr.Channel);
+                RemotingServices.Marshal(this, svr.ServerName);
+                Console.WriteLine(GetType().Name + " started: " + channel.GetServerUri(svr.ServerName));
+                Connect(args.Length > 0 ? int.Parse(args[0].Trim('"')) : 0);
+                WaitForExit();
+            }
+        }
 
         public override object InitializeLifetimeService()
         {

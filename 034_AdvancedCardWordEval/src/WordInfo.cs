@@ -1,4 +1,4 @@
-using System.ComponentModel;
+using AdvancedCard.ImitateRead;
 
 namespace AdvancedCard.WordEval
 {
@@ -7,7 +7,7 @@ namespace AdvancedCard.WordEval
     /// because the standard-audio worker reads it off the UI thread. BeginPos and EndPos are the
     /// engine's word bounds in the all-words recording, in 10 ms frames.
     /// </summary>
-    public class WordInfo : INotifyPropertyChanged
+    public class WordInfo : PropertyNotifyObject
     {
         private bool isSelected;
         private bool isEvaluated;
@@ -23,19 +23,19 @@ namespace AdvancedCard.WordEval
         public bool IsSelected
         {
             get { return isSelected; }
-            set { isSelected = value; OnPropertyChanged("IsSelected"); }
+            set { isSelected = value; NotifyPropertyChanged("IsSelected"); }
         }
 
         public bool IsEvaluated
         {
             get { return isEvaluated; }
-            set { isEvaluated = value; OnPropertyChanged("IsEvaluated"); }
+            set { isEvaluated = value; NotifyPropertyChanged("IsEvaluated"); }
         }
 
         public int Score
         {
             get { return score; }
-            set { score = value; OnPropertyChanged("Score"); }
+            set { score = value; NotifyPropertyChanged("Score"); }
         }
 
         public int BeginPos { get; set; }
@@ -45,16 +45,6 @@ namespace AdvancedCard.WordEval
         public string GetWordText()
         {
             return WordText;
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void OnPropertyChanged(string name)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-            }
         }
     }
 }

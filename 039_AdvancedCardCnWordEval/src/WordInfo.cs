@@ -1,4 +1,4 @@
-using System.ComponentModel;
+using AdvancedCard.ImitateRead;
 using Evaluater;
 
 namespace AdvancedCard.CnWordEval
@@ -7,7 +7,7 @@ namespace AdvancedCard.CnWordEval
     /// One word (or syllable) of the card: its text, its pinyin and its last evaluation. BeginPos
     /// and EndPos are its place in the all-words recording, in seconds.
     /// </summary>
-    public class WordInfo : INotifyPropertyChanged
+    public class WordInfo : PropertyNotifyObject
     {
         private bool isSelected;
         private bool isEvaluated;
@@ -27,13 +27,13 @@ namespace AdvancedCard.CnWordEval
         public bool IsSelected
         {
             get { return isSelected; }
-            set { isSelected = value; OnPropertyChanged("IsSelected"); }
+            set { isSelected = value; NotifyPropertyChanged("IsSelected"); }
         }
 
         public bool IsEvaluated
         {
             get { return isEvaluated; }
-            set { isEvaluated = value; OnPropertyChanged("IsEvaluated"); }
+            set { isEvaluated = value; NotifyPropertyChanged("IsEvaluated"); }
         }
 
         public WordEvalResult EvalResult { get; set; }
@@ -46,15 +46,5 @@ namespace AdvancedCard.CnWordEval
         public double BeginPos { get; set; }
 
         public double EndPos { get; set; }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void OnPropertyChanged(string name)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(name));
-            }
-        }
     }
 }

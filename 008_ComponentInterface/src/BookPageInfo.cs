@@ -99,6 +99,34 @@ namespace ComponentInterface
             return null;
         }
 
+        /// <summary>
+        /// The page as the reader opens it: the book page's hotspots and background, with the
+        /// layout of the user's copy where Save has written one (Parse skips the hotspots there),
+        /// and an empty layout where the page has none, as BookPageGenerator.AddToPageInfo makes.
+        /// </summary>
+        public static BookPageInfo Open(Book book, int pageIndex)
+        {
+            BookPageInfo pageInfo = Load(book, book.GetPageXaml(pageIndex), pageIndex);
+            if (book.IsUserPageXamlExist(pageIndex))
+            {
+                pageInfo.layountInfo = Load(book, book.GetUserPageXaml(pageIndex), pageIndex).LayoutInfo;
+            }
+            if (pageInfo.layountInfo == null)
+            {
+                pageInfo.layountInfo = new LayoutControlInfo { Type = LayoutType.Absolute };
+            }
+            return pageInfo;
+        }
+
+        private static BookPageInfo Load(Book book, string file, int pageIndex)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            BookPageInfo pageInfo = Parse(book, doc.DocumentElement);
+            pageInfo.PageIndex = pageIndex;
+            return pageInfo;
+        }
+
         public int PageIndex;
 
         public string Background = string.Empty;

@@ -21,7 +21,7 @@ namespace ComponentInterface
         }
 
         /// <summary>
-        /// The style key that marks a pop-up layout. It is also the style written when none is set.
+        /// The style key that marks a pop-up layout.
         /// </summary>
         public static string POP = "pop";
 
@@ -71,8 +71,7 @@ namespace ComponentInterface
         {
             get
             {
-                // Parses lazily but, unlike GetStyle, keeps the raw string, so ToXML still sees
-                // it.
+                // Parses lazily and, like GetStyle, keeps the raw string for ToXML.
                 if (mStyleCollection == null)
                 {
                     mStyleCollection = new StyleCollection();
@@ -90,15 +89,12 @@ namespace ComponentInterface
         /// <returns></returns>
         public string GetStyle(string s)
         {
-            // After the first call the raw style is cleared, so a later ToXML writes "pop" in
-            // place of the original style. ResetStyle restores a raw string and forces a new
+            // The raw style is kept for ToXML. ResetStyle sets a new raw string and forces a new
             // parse.
             if (mStyleCollection == null)
             {
                 mStyleCollection = new StyleCollection();
                 mStyleCollection.Parse(mStyle);
-                //样式制作后记得清空，减少内存占用;
-                mStyle = string.Empty;
             }
             if (mStyleCollection.ContainsKey(s))
             {
@@ -141,12 +137,10 @@ namespace ComponentInterface
 
         public string ToXML()
         {
-            //如果为空
-            string style = string.IsNullOrEmpty(mStyle) ? LayoutInfo.POP : mStyle;
-
-            // An empty style is written as "pop". For example, a Grid layout with no style gives
-            // <layout src="grid" style="pop" />. The layout type goes in the src attribute.
-            return string.Format("<layout src=\"{0}\" style=\"{1}\" />", Type.ToString().ToLower(), style);
+            // What Create and GroupUIInfo.Parse read back: the type in src, the style as it was
+            // given, and the columns (read for a grid). A Grid layout with no style and three
+            // columns gives <layout src="grid" style="" col="3" />.
+            return string.Format("<layout src=\"{0}\" style=\"{1}\" col=\"{2}\" />", Type.ToString().ToLower(), mStyle, Columns);
         }
     }
 }

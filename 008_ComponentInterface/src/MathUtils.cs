@@ -8,12 +8,13 @@ namespace ComponentInterface.Utils
         }
 
         /// <summary>
-        /// The whole number in value, or defaultValue when value is not one.
+        /// The number in value, its whole part when it has decimals (bounds are written as the
+        /// doubles they hold, e.g. 426.666), or defaultValue when value is not a number.
         /// </summary>
         public static int ParseInt(string value, int defaultValue)
         {
-            int result;
-            return int.TryParse(value, out result) ? result : defaultValue;
+            double result;
+            return double.TryParse(value, out result) ? (int)result : defaultValue;
         }
     }
 }

@@ -9,14 +9,18 @@ namespace ComponentInterface.Tests
 {
     public class BookPageInfoTests
     {
-        private const string PageXml =
-            "<eb:page xmlns:eb=\"EBookLib\" background=\"img\\p1.png\">" +
-            "<eb:absolutelayout>" +
-            "<eb:img id=\"g1\" bound=\"10;20;300;200\" editable=\"true\">" +
-            "<img src=\"cat.png\" title=\"Cat\" /><layout src=\"grid\" col=\"3\" />" +
+        private const string BookPageXml =
+            "<eb:HotspotControl xmlns:eb=\"EBookLib\" PageImage=\"p1.png\">" +
+            "<Rectangle Width=\"40\" Height=\"20\" Canvas.Left=\"5\" Canvas.Top=\"6\" />" +
+            "</eb:HotspotControl>";
+
+        // A widget's group as the page reads it; its bound holds the decimals AddWidget gives.
+        private const string WidgetXml =
+            "<eb:absolutelayout xmlns:eb=\"EBookLib\">" +
+            "<eb:img id=\"g1\" bound=\"426.666;20.5;300;200\" editable=\"true\">" +
+            "<img src=\"cat.png\" title=\"Cat\" /><layout src=\"grid\" col=\"3\" style=\"title:Cat\" />" +
             "</eb:img>" +
-            "</eb:absolutelayout>" +
-            "</eb:page>";
+            "</eb:absolutelayout>";
 
         private static XmlElement Load(string xml)
         {
@@ -26,7 +30,7 @@ namespace ComponentInterface.Tests
         }
 
         [Fact]
-        public void PageIsParsedAndSavedBackToTheUserCopy()
+        public void HotspotPageKeepsItsHotspotsAndTheAddedWidgetOnReopening()
         {
             DirectoryStructure.InstallPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             var book = new Book();
@@ -34,19 +38,31 @@ namespace ComponentInterface.Tests
             var unit = new Unit();
             unit.Pages.Add(new BookPage { Code = "p01" });
             book.Units.Add(unit);
+            book.FilePath = Path.Combine(DirectoryStructure.InstallPath, "b1");
+            book.ReloadPage();
+            Directory.CreateDirectory(Path.Combine(book.FilePath, "p01"));
+            File.WriteAllText(book.GetPageXaml(0), BookPageXml);
 
-            BookPageInfo page = BookPageInfo.Parse(book, Load(PageXml));
-            page.PageIndex = 0;
+            // As the main window opens the page and AddWidget adds a group (shown first, so its
+            // pop button has read the layout's style) and saves.
+            BookPageInfo page = BookPageInfo.Open(book, 0);
+            Assert.Empty(page.LayoutInfo.GroupUIInfos);
+            GroupUIInfo widget = LayoutControlInfo.Parse(page, Load(WidgetXml)).GroupUIInfos[0];
+            widget.GetLayoutStyle(LayoutInfo.POP);
+            page.LayoutInfo.GroupUIInfos.Add(widget);
             page.Save();
 
-            string saved = book.GetUserPageXaml(0);
-            BookPageInfo reread = BookPageInfo.Parse(book, Load(File.ReadAllText(saved)));
-            Assert.Equal("p1.png", reread.Background);
-            var group = (ImageControlInfo)reread.GetGroup("g1");
-            Assert.Equal(new Rect(10, 20, 300, 200), group.Bound);
+            BookPageInfo reopened = BookPageInfo.Open(book, 0);
+            Assert.Single(reopened.Hotsopts);
+            Assert.Equal("p1.png", reopened.Background);
+            var group = (ImageControlInfo)reopened.GetGroup("g1");
+            Assert.Equal(new Rect(426, 20, 300, 200), group.Bound);
             Assert.True(group.CanEdit);
             Assert.Equal("Cat", group.GetInfo().Title);
             Assert.Equal(LayoutType.Grid, group.Layout.Type);
+            Assert.Equal(3, group.Layout.Columns);
+            Assert.False(group.IsPopControl);
+            Assert.Equal("Cat", group.GetLayoutStyle("title"));
             Directory.Delete(DirectoryStructure.InstallPath, true);
         }
     }

@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Interop;
-using System.Xml;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using ComponentBase;
 using ComponentFactory;
 using ComponentInterface;
@@ -23,12 +24,14 @@ namespace EBook
         private Book book;
         private BookPageInfo pageInfo;
         private BookPageGenerator generator;
+        private readonly CacheBitmap pageBitmaps = new CacheBitmap(4);
 
         public MainWindow()
         {
             InitializeComponent();
             Loaded += MainWindow_Loaded;
             BookMenu.UnitSelected += (s, e) => OpenPage(e.PageIndex);
+            Closing += (s, e) => LeavePage();
         }
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -87,22 +90,35 @@ namespace EBook
             {
                 return;
             }
-            if (generator != null)
+            LeavePage();
+            if (pageInfo != null && pageInfo.Book != book)
             {
-                generator.UnloadPage();
+                // Another book: its pages' images are not the cached ones.
+                pageBitmaps.Clear();
             }
-            var doc = new XmlDocument();
-            doc.Load(book.IsUserPageXamlExist(pageIndex) ? book.GetUserPageXaml(pageIndex) : book.GetPageXaml(pageIndex));
-            pageInfo = BookPageInfo.Parse(book, doc.DocumentElement);
-            pageInfo.PageIndex = pageIndex;
+            pageInfo = BookPageInfo.Open(book, pageIndex);
 
             var page = new BookPageControl(pageInfo, ReadLanguage.Single) { Width = PageHost.ActualWidth, Height = PageHost.ActualHeight };
-            page.AddHandler(Hotspot.HotspotClickedEvent, new HotspotClickedHandler((s, e) => PlayHotspot((Hotspot)e.OriginalSource)));
-            page.AddHandler(Hotspot.HotspotPlayBtnClickedEvent, new HotspotPlayBtnClickedHandler((s, e) => PlayHotspot((Hotspot)e.OriginalSource)));
-            var hotspots = new HotspotControl(page);
-            hotspots.Children.Add(page);
+            page.AddHandler(Hotspot.HotspotClickedEvent, new HotspotClickedHandler((s, e) => PlayHotspot((Hotspot)e.OriginalSource, HotspotState.Normal)));
+            page.AddHandler(Hotspot.HotspotPlayBtnClickedEvent, new HotspotPlayBtnClickedHandler((s, e) => PlayHotspot((Hotspot)e.OriginalSource, e.State)));
+            // The page image: at once when cached, otherwise CacheBitmap sets it once loaded.
+            pageBitmaps.SetCurrentIndex(pageIndex);
+            BitmapImage bitmap = pageBitmaps.LoadBitmap(page, book, pageInfo, false);
+            if (bitmap != null)
+            {
+                page.Background = new ImageBrush(bitmap);
+            }
             PageHost.Children.Clear();
-            PageHost.Children.Add(hotspots);
+            if (pageInfo.ControlInfo != null)
+            {
+                var hotspots = new HotspotControl(page);
+                hotspots.Children.Add(page);
+                PageHost.Children.Add(hotspots);
+            }
+            else
+            {
+                PageHost.Children.Add(page);
+            }
 
             generator = new BookPageGenerator(page);
             generator.SetPage(pageInfo);
@@ -112,13 +128,38 @@ namespace EBook
 
         /// <summary>
         /// A hotspot plays the sound its page gave it (HotspotAudioPath); one without a sound only shows its state.
+        /// The toolbar's play button passes the hotspot's state: a playing hotspot pauses, a paused one goes on.
         /// </summary>
-        private void PlayHotspot(Hotspot hotspot)
+        private void PlayHotspot(Hotspot hotspot, HotspotState state)
         {
-            if (!string.IsNullOrEmpty(hotspot.HotspotAudioPath))
+            if (state == HotspotState.Playing)
+            {
+                hotSpotPlayer.Pause();
+            }
+            else if (state == HotspotState.Pause && hotSpotPlayer.Hotspot == hotspot)
+            {
+                hotSpotPlayer.Play();
+            }
+            else if (!string.IsNullOrEmpty(hotspot.HotspotAudioPath))
             {
                 hotSpotPlayer.Play(hotspot, hotspot.HotspotAudioPath);
             }
+        }
+
+        /// <summary>
+        /// Leaving the open page (for another, or on exit): its widgets and the hotspot sound stop
+        /// on ChangePageMessage, and what they changed in the page's model is saved.
+        /// </summary>
+        private void LeavePage()
+        {
+            if (generator == null)
+            {
+                return;
+            }
+            generator.GetSubject().Message = new ChangePageMessage(this);
+            generator.NotifyObserver();
+            pageInfo.Save();
+            generator.UnloadPage();
         }
 
         /// <summary>

@@ -38,6 +38,9 @@ namespace ComponentFactory
 
         public BookPageFactory()
         {
+            // Set first: MediaPortFactory's static constructor, run by its registration below,
+            // hands the shared instance on to MediaPageControlContainer.
+            pageFactoryInstance = this;
             RegisterControlFactory(new ImageFactory());
             RegisterControlFactory(new GalleryFactory());
             RegisterControlFactory(new VideoFactory());
@@ -55,7 +58,7 @@ namespace ComponentFactory
         }
 
         /// <summary>
-        /// Registers both styles for eight element types, under keys of element type plus style
+        /// Registers both styles for nine element types, under keys of element type plus style
         /// name. Since duplicates are ignored, the first style registered under a given name is
         /// kept.
         /// </summary>
@@ -77,6 +80,8 @@ namespace ComponentFactory
             RegisterBaseAction(GroupUIType.MediaPort, zoomOut);
             RegisterBaseAction(GroupUIType.Proc3rd, zoomIn);
             RegisterBaseAction(GroupUIType.Proc3rd, zoomOut);
+            RegisterBaseAction(GroupUIType.Evaluate, zoomIn);
+            RegisterBaseAction(GroupUIType.Evaluate, zoomOut);
         }
 
         public IBaseActionStyle GetBaseAction(EventInfo evt)

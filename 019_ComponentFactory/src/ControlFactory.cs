@@ -33,7 +33,9 @@ namespace ComponentFactory
         }
 
         /// <summary>
-        /// Does nothing if info is null or ctrl is not a BaseControl.
+        /// Does nothing if info is null or ctrl is not a BaseControl. A pop card's Target is the
+        /// pop button that the factories' CreateCardView took off the page; it is put back as
+        /// CreateInsideView placed it.
         /// </summary>
         public virtual void ReloadInsideView(GroupUIInfo info, IBaseControl ctrl)
         {
@@ -42,9 +44,9 @@ namespace ComponentFactory
             {
                 return;
             }
-            if (info.IsPopControl)
+            if (info.IsPopControl && control.Target != null)
             {
-                _ = control.Target;
+                control.GetLoader(info).LoadInsideCtrl(info, control.Target);
             }
             this.InitCreator(info, this.mCreator.GetPageGenerator());
         }

@@ -335,6 +335,12 @@ namespace ComponentBase
                     _imgSourceStr = EVALUATE_IMG;
                     break;
 
+                //T_MediaPort: a video player's page (MediaViewType)
+                case GroupUIType.MediaPort:
+                    _btnStyle = STYLE_1;
+                    _imgSourceStr = VIDEO_IMG;
+                    break;
+
                 //T_Gallery
                 case GroupUIType.Gallery:
                     _btnStyle = STYLE_GREEN;

@@ -137,6 +137,7 @@ namespace VideoControl
 
             this.MouseDoubleClick += new MouseButtonEventHandler(FlashControl_MouseDoubleClick);
             this.PreviewMouseRightButtonDown += new MouseButtonEventHandler(FlashControl_PreviewMouseRightButtonDown);
+            this.Loaded += new RoutedEventHandler(FlashControl_Loaded);
             this.Unloaded += new RoutedEventHandler(FlashControl_Unloaded);
         }
 

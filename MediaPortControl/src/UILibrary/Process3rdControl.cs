@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using ComponentBase;
@@ -21,9 +22,17 @@ namespace MediaPortControl.UILibrary
             button.Click += (s, e) =>
             {
                 string file = info.GetMediaPath(info.Source);
-                if (File.Exists(file))
+                try
                 {
-                    Process.Start(file);
+                    if (File.Exists(file))
+                    {
+                        Process.Start(file);
+                    }
+                }
+                catch (Exception)
+                {
+                    // No program for this file type: the shell's "Open with" dialog.
+                    Process.Start("rundll32.exe", string.Format("shell32,OpenAs_RunDLL {0}", file));
                 }
             };
             Content = button;

@@ -1,3 +1,5 @@
+using Model;
+
 namespace ComponentBox
 {
     /// <summary>
@@ -7,7 +9,7 @@ namespace ComponentBox
     {
         public static void Show()
         {
-            MessageBoxEx.Show(Texts.Get("DongleNotFound"));
+            MessageBoxEx.Show(ErrorMessage.DONGLE_ERR);
         }
     }
 }

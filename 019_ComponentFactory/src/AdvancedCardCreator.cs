@@ -54,9 +54,8 @@ namespace ComponentFactory
             assemblys.Add("immitate", new EditableTuple<string, Assembly, string>(Path.Combine(pluginDir, "AdvancedCard.ImitateRead.dll"), null, "AdvancedCard.ImitateRead.ImitateReadCard"));
             assemblys.Add("poem", new EditableTuple<string, Assembly, string>(Path.Combine(pluginDir, "AdvancedCard.Poem.dll"), null, "AdvancedCard.Poem.PoemCard"));
             assemblys.Add("classtest", new EditableTuple<string, Assembly, string>(Path.Combine(pluginDir, "AdvancedCard.ClassTest.dll"), null, "AdvancedCard.ClassTest.ClassTestCardContainer"));
-            // The song and spell cards are known to the code only by their AdvancedCardType names.
+            // The song card is known to the code only by its AdvancedCardType name.
             assemblys.Add(AdvancedCardType.SongCard.ToString(), new EditableTuple<string, Assembly, string>(Path.Combine(pluginDir, "AdvancedCard.Song.dll"), null, "AdvancedCard.Song.SongCard"));
-            assemblys.Add(AdvancedCardType.SpellCard.ToString(), new EditableTuple<string, Assembly, string>(Path.Combine(pluginDir, "AdvancedCard.SpellCard.dll"), null, "AdvancedCard.SpellCard.SpellControl"));
         }
 
         public static AdvancedCardCreator Instance

@@ -84,7 +84,6 @@ namespace AdvancedCard.Song
             {
                 this.GradeInfo = "1A";
                 this.BookVer = "人教版";
-                this.IhouSource = BASE_SOURCE;
                 // The network check runs a ping process and blocks until it ends, so it runs on a
                 // separate thread to keep the UI thread free.
                 thread = new Thread(this.InitProperty);

@@ -1,5 +1,6 @@
 using System.Threading;
 using System.Windows;
+using EBookLib;
 using EngineServiceClient;
 using MelroFen.EngineService.Interface;
 using Model;
@@ -16,6 +17,7 @@ namespace EBook
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            AppExceptionHandler.InitializeExceptionHandling(this);
             log4net.Config.XmlConfigurator.Configure();
             base.OnStartup(e);
             UserTracking.Instance.SessionStart(EnumApplicationId.EBook, string.Empty, string.Empty, string.Empty, string.Empty);
@@ -26,6 +28,8 @@ namespace EBook
         protected override void OnExit(ExitEventArgs e)
         {
             UserTracking.Instance.SessionEnd(EnumApplicationId.EBook);
+            // Sends what is queued (the session's end among it) before the process ends.
+            UserTracking.Instance.Dispose();
             if (engine != null)
             {
                 engine.Dispose();

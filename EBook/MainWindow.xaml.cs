@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Interop;
@@ -7,6 +8,7 @@ using ComponentBase;
 using ComponentFactory;
 using ComponentInterface;
 using EBookLib;
+using EngineServiceClient;
 using Model;
 using NewResourceThumbnail;
 using ResourceIO;
@@ -36,15 +38,29 @@ namespace EBook
             IntPtr handle = new WindowInteropHelper(this).Handle;
             resourcePanel = new ResourcePanel(handle);
             resourcePanel.ResourceItemsSelected += ResourcePanel_ResourceItemsSelected;
-            resourcePanel.PoemItemSelected += (s, args) => AddWidget(args.fileInfo.FilePath, WidgetType.Poem);
+            resourcePanel.AllDownloadedCompleted += (s, args) => Dispatcher.BeginInvoke(new Action(() => OpenDownloaded(args.Files)));
+            resourcePanel.SongAreaDisplay += (s, args) => OpenSongCard(args.Song);
             resourcePanel.OnDeleteResources += (s, args) => resourcePanel.DeleteResources(args.Items);
             resourcePanel.Closed += (s, args) => resourcePanel.Visibility = Visibility.Collapsed;
+            // The browser's list needs a finite size, and its open animation scales about the middle of it.
+            resourcePanel.Width = 560;
+            resourcePanel.Height = ResourceHost.ActualHeight;
             ResourceHost.Children.Add(resourcePanel);
+            BookMenu.UnitSelected += (s, args) => resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, BookMenu.CurrentUnit);
+            // An evaluation card asks for the licence dongle before it opens.
+            AddHandler(BaseControl.CheckDongleStateEvent, new CheckDongleStateEventHandler((s, args) => CheckDongle()));
 
             // A U-disk plugged in or removed refreshes the browser's drive list.
             usbWatcher = new USBDeviceWatcher(handle);
-            usbWatcher.DriveListChangedEvent += (s, args) =>
-                Dispatcher.BeginInvoke(new Action(() => resourcePanel.RefreshDriveList(usbWatcher.DriveList)));
+            usbWatcher.DriveListChangedEvent += (s, args) => Dispatcher.BeginInvoke(new Action(() =>
+            {
+                resourcePanel.RefreshDriveList(usbWatcher.DriveList);
+                // The last U-disk pulled: the browser leaves the U-disk view.
+                if (resourcePanel.DriveList.Count == 0)
+                {
+                    resourcePanel.RemoveUSBDrive();
+                }
+            }));
             resourcePanel.RefreshDriveList(usbWatcher.DriveList);
 
             GlobalVariables.SetPanel(PageHost);
@@ -59,14 +75,81 @@ namespace EBook
                 if (index != null && index.ResourceType == ResourceType.EBook)
                 {
                     OpenBook(ResourceAccess.GetEBookInfo(index.Code));
+                    if (book != null)
+                    {
+                        resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, null);
+                    }
                 }
                 else if (!string.IsNullOrEmpty(item.FilePath))
                 {
                     // A card package becomes an UnknownCard widget: CardReader reads it and
                     // AdvancedCardCreator loads its card when it opens.
-                    AddWidget(item.FilePath, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(item.FilePath)));
+                    OpenFile(item.FilePath);
+                }
+                else if (item.SourceData is FileInfo)
+                {
+                    OpenFile(((FileInfo)item.SourceData).FullName);
+                }
+                else if (item.SourceData is ResourceObject)
+                {
+                    AddWidget(((ResourceObject)item.SourceData).LocalFilePath, WidgetType.UnknownCard);
+                }
+                else if (item.SourceData is VirLib.Model.Resource)
+                {
+                    var lab = (VirLib.Model.Resource)item.SourceData;
+                    AddWidget(lab.Package + "|" + lab.StartFile, WidgetType.VirLabResource);
+                }
+                else if (item.SourceData is WhiteboardModel.Poem)
+                {
+                    AddWidget(((WhiteboardModel.Poem)item.SourceData).PoemName, WidgetType.Poem);
                 }
             }
+        }
+
+        private void OpenFile(string file)
+        {
+            AddWidget(file, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(file)));
+        }
+
+        /// <summary>
+        /// What the download queue finished is opened as a chosen file is, then recorded as opened and tracked.
+        /// </summary>
+        private void OpenDownloaded(List<WhiteboardModel.FileItemInfo> files)
+        {
+            foreach (var file in files)
+            {
+                OpenFile(file.FilePath);
+            }
+            resourcePanel.RecordOpenedFile(files);
+            resourcePanel.FeatureTrackDownloadedResUsingData(files);
+        }
+
+        /// <summary>
+        /// The music area's song card, on the server that the setting names, for the grade and book version chosen.
+        /// </summary>
+        private void OpenSongCard(WhiteboardModel.Song song)
+        {
+            dynamic card = AdvancedCardCreator.Instance.NewCard(AdvancedCardType.SongCard.ToString());
+            if (card != null)
+            {
+                card.IhouSource = WhiteboardModel.GlobalVariables.Instance.IhouServerUrl;
+                card.SetSourceUriInfoByGrade(song.Grade, song.BookVer);
+                new Window { Owner = this, Content = card }.Show();
+            }
+        }
+
+        /// <summary>
+        /// The engine manager says whether the licence dongle is present; no manager, no dongle.
+        /// </summary>
+        private static void CheckDongle()
+        {
+            var engine = EngineSvcClient.Instance.GetEngine();
+            GlobalVariables.IsDongleSuccess = engine != null && engine.CheckDongleExist();
+        }
+
+        private void BtnOpenResourcePanel_Click(object sender, RoutedEventArgs e)
+        {
+            resourcePanel.Open();
         }
 
         private void OpenBook(Book value)

@@ -92,7 +92,9 @@ namespace EBook
                 }
                 else if (item.SourceData is ResourceObject)
                 {
-                    AddWidget(((ResourceObject)item.SourceData).LocalFilePath, WidgetType.UnknownCard);
+                    // A card inside a package is its folder there: packed into a card file of its own (.scard).
+                    var card = (ResourceObject)item.SourceData;
+                    OpenFile(ResourceAccess.PackResourceFiles(null, card.IndexInfo, card.LocalFilePath, false));
                 }
                 else if (item.SourceData is VirLib.Model.Resource)
                 {

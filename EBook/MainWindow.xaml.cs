@@ -1,15 +1,25 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
 using System.Xml;
+using AdvancedSurfaceTool;
 using ComponentBase;
 using ComponentFactory;
 using ComponentInterface;
 using EBookLib;
+using FocusHotspotExporter;
 using Model;
 using NewResourceThumbnail;
 using ResourceIO;
+using UserTrackService;
+using Path = System.IO.Path;
 
 namespace EBook
 {
@@ -23,6 +33,7 @@ namespace EBook
         private Book book;
         private BookPageInfo pageInfo;
         private BookPageGenerator generator;
+        private SurfaceControl surface;
 
         public MainWindow()
         {
@@ -39,6 +50,7 @@ namespace EBook
             resourcePanel.PoemItemSelected += (s, args) => AddWidget(args.fileInfo.FilePath, WidgetType.Poem);
             resourcePanel.OnDeleteResources += (s, args) => resourcePanel.DeleteResources(args.Items);
             resourcePanel.Closed += (s, args) => resourcePanel.Visibility = Visibility.Collapsed;
+            resourcePanel.MoreResourcesDisplay += (s, args) => OpenMoreResources();
             ResourceHost.Children.Add(resourcePanel);
 
             // A U-disk plugged in or removed refreshes the browser's drive list.
@@ -55,6 +67,7 @@ namespace EBook
         {
             foreach (ResourceItem item in e.ResourceItems)
             {
+                if (OpenPackagePanel(item)) continue;
                 var index = item.SourceData as ResourceIndex;
                 if (index != null && index.ResourceType == ResourceType.EBook)
                 {
@@ -135,6 +148,144 @@ namespace EBook
             {
                 generator.NewWidget(group);
                 pageInfo.Save();
+            }
+        }
+
+        /// <summary>
+        /// A chosen zip opens in 029's ZipPanel, a card package (.card) in its CardPackagePanel; false for anything else.
+        /// </summary>
+        private bool OpenPackagePanel(ResourceItem item)
+        {
+            string ext = string.IsNullOrEmpty(item.FilePath) ? string.Empty : Path.GetExtension(item.FilePath).ToLower();
+            if (ext == ".zip")
+            {
+                ShowPanel(new ZipPanel(item.FilePath), item.Name);
+            }
+            else if (ext == ".card")
+            {
+                ShowPanel(new CardPackagePanel(item.FilePath), item.Name);
+            }
+            return ext == ".zip" || ext == ".card";
+        }
+
+        /// <summary>
+        /// The browser's "more resources" opens 029's search panel, searching for the open book's title.
+        /// </summary>
+        private void OpenMoreResources()
+        {
+            var panel = new ResourceSearchPanelForWhiteboard();
+            string keyword = resourcePanel.BookTitle;
+            if (!string.IsNullOrEmpty(keyword))
+            {
+                panel.Keywords.Add(keyword);
+                panel.Loaded += (s, e) => panel.QueryResource(keyword);
+            }
+            ShowPanel(panel, keyword);
+        }
+
+        /// <summary>
+        /// A browser panel in a window of its own; what it raises is opened on the page as the browser's choices are.
+        /// </summary>
+        private void ShowPanel(ResourcePanelBase panel, string title)
+        {
+            var window = new Window { Title = title, Content = panel, Owner = this, Width = 480, Height = 640, ShowInTaskbar = false };
+            panel.ResourceItemsSelected += ResourcePanel_ResourceItemsSelected;
+            panel.Closed += (s, e) => window.Close();
+            window.Show();
+        }
+
+        /// <summary>
+        /// The spotlight tool (040) over the page; its clip button captures a card (Surface_ReadCardCliped).
+        /// </summary>
+        private void BtnSpotlight_Click(object sender, RoutedEventArgs e)
+        {
+            if (surface == null)
+            {
+                surface = new SurfaceControl();
+                surface.ReadCardCliped += Surface_ReadCardCliped;
+                AddHandler(Hotspot.HotspotClipStartEvent, new HotspotClipStartHandler((s, args) =>
+                    UserTracking.Instance.FeatureTrack(EnumApplicationId.EBook, TrackMoodule.EBookApp, TrackAction.UseReadCard, string.Empty)));
+                AddHandler(Hotspot.HotspotClipCompletedEvent, new HotspotClipCompletedHandler(Page_HotspotClipCompleted));
+            }
+            surface.BeginShow(LayoutRoot, PageHost);
+        }
+
+        /// <summary>
+        /// The spotlight tool's clip (in PageHost's coordinates): the page's hotspots inside it, with the sounds the
+        /// page gave them, and the clip's image go out in the hotspot clip events; the card package written for them
+        /// (IsoPath) goes on the page.
+        /// </summary>
+        private void Surface_ReadCardCliped(object sender, FocusClipStartEventArgs e)
+        {
+            Rect clip = Rect.Intersect(e.ClipRect, new Rect(PageHost.RenderSize));
+            surface.IsEnableScreenShot = true;
+            if (pageInfo == null || clip.Width < 1 || clip.Height < 1)
+            {
+                return;
+            }
+            Shape area = e.ClipShape == FocusAreaShape.Ellipse ? (Shape)new Ellipse() : new Rectangle();
+            area.Width = clip.Width;
+            area.Height = clip.Height;
+            PageHost.RaiseEvent(new HotspotClipStartEventArgs(area, Hotspot.HotspotClipStartEvent, PageHost));
+
+            var hotSpots = new List<HotSpot>();
+            foreach (Hotspot hotspot in Hotspot.AllHotspots.Where(h => !string.IsNullOrEmpty(h.HotspotAudioPath) && h.AreaShape.IsDescendantOf(PageHost)))
+            {
+                Matrix toClip = ((Transform)hotspot.AreaShape.TransformToVisual(PageHost)).Value;
+                toClip.Translate(-clip.X, -clip.Y);
+                Geometry geometry = hotspot.AreaShape.RenderedGeometry.Clone();
+                geometry.Transform = new MatrixTransform(toClip);
+                if (new Rect(clip.Size).Contains(geometry.Bounds))
+                {
+                    hotSpots.Add(new HotSpot(geometry, hotspot.HotspotAudioPath, Panel.GetZIndex(hotspot.AreaShape)));
+                }
+            }
+            var completed = new HotspotClipCompletedEventArgs(RenderPage(clip), hotSpots, Hotspot.HotspotClipCompletedEvent, PageHost);
+            PageHost.RaiseEvent(completed);
+            if (!string.IsNullOrEmpty(completed.IsoPath))
+            {
+                AddWidget(completed.IsoPath, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(completed.IsoPath)));
+            }
+        }
+
+        /// <summary>
+        /// The page as shown, cut to the clip.
+        /// </summary>
+        private System.Drawing.Bitmap RenderPage(Rect clip)
+        {
+            var page = new RenderTargetBitmap((int)PageHost.ActualWidth, (int)PageHost.ActualHeight, 96, 96, PixelFormats.Pbgra32);
+            page.Render(PageHost);
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(new CroppedBitmap(page, new Int32Rect((int)clip.X, (int)clip.Y, (int)clip.Width, (int)clip.Height))));
+            var stream = new MemoryStream();
+            encoder.Save(stream);
+            return new System.Drawing.Bitmap(stream);
+        }
+
+        /// <summary>
+        /// A clipped card is written by 014's exporter: the clip's image and copies of the hotspots' sounds in a folder
+        /// of their own (the exporter converts and deletes the sounds it is given), the package beside that folder.
+        /// </summary>
+        private void Page_HotspotClipCompleted(object sender, HotspotClipCompletedEventArgs e)
+        {
+            string folder = Path.Combine(DirectoryStructure.EBookTempPath, "ReadCard", Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            string image = Path.Combine(folder, "page.png");
+            e.CardImage.Save(image, System.Drawing.Imaging.ImageFormat.Png);
+            for (int i = 0; i < e.HotSpots.Count; i++)
+            {
+                string copy = Path.Combine(folder, i + Path.GetExtension(e.HotSpots[i].Audio));
+                File.Copy(e.HotSpots[i].Audio, copy, true);
+                e.HotSpots[i].Audio = copy;
+            }
+            string title = string.Format("{0} {1}", book.IndexInfo.Title, pageInfo.PageIndex + 1);
+            bool mp3ToWav = e.HotSpots.All(spot => Path.GetExtension(spot.Audio).ToLower() == ".mp3");
+            bool saved = FocusHotspotExport.SaveFocusResource(e.HotSpots, image, new Size(e.CardImage.Width, e.CardImage.Height),
+                folder, folder + ".card", title, ResourceType.EBookSlice, mp3ToWav);
+            UserTracking.Instance.FeatureTrack(EnumApplicationId.EBook, TrackMoodule.EBookApp, TrackAction.ReadCardCount, saved ? TrackResult.Success : TrackResult.Failed);
+            if (saved)
+            {
+                e.IsoPath = folder + ".card";
             }
         }
     }

@@ -1,15 +1,20 @@
+using System;
 using System.Diagnostics;
 using System.IO;
+using System.Windows;
 using ComponentBase;
 using ComponentInterface;
 
 namespace MediaPortControl.UILibrary
 {
     /// <summary>
-    /// A third-party program on the page: a pop button that starts the group's source file.
+    /// A third-party program on the page: a pop button that shows an office document in the office preview and
+    /// starts any other source file.
     /// </summary>
     public class Process3rdControl : BaseControl
     {
+        private static readonly string[] OfficeExts = { ".doc", ".docx", ".ppt", ".pptx", ".pps", ".ppsx", ".xls", ".xlsx", ".pdf", ".txt", ".rtf" };
+
         public Process3rdControl(IControlCreator creator)
             : base(creator)
         {
@@ -21,7 +26,15 @@ namespace MediaPortControl.UILibrary
             button.Click += (s, e) =>
             {
                 string file = info.GetMediaPath(info.Source);
-                if (File.Exists(file))
+                if (!File.Exists(file))
+                {
+                    return;
+                }
+                if (Array.IndexOf(OfficeExts, Path.GetExtension(file).ToLower()) >= 0)
+                {
+                    new WindowOfficePreview(file) { Owner = GetParentObject<Window>(this, "EBookWin") }.ShowDialog();
+                }
+                else
                 {
                     Process.Start(file);
                 }

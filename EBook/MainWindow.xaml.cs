@@ -229,7 +229,7 @@ namespace EBook
             PageHost.RaiseEvent(new HotspotClipStartEventArgs(area, Hotspot.HotspotClipStartEvent, PageHost));
 
             var hotSpots = new List<HotSpot>();
-            foreach (Hotspot hotspot in Hotspot.AllHotspots.Where(h => !string.IsNullOrEmpty(h.HotspotAudioPath) && h.AreaShape.IsDescendantOf(PageHost)))
+            foreach (Hotspot hotspot in Hotspot.AllHotspots.Where(h => h.AreaShape != null && h.AreaShape.IsDescendantOf(PageHost) && File.Exists(h.HotspotAudioPath)))
             {
                 Matrix toClip = ((Transform)hotspot.AreaShape.TransformToVisual(PageHost)).Value;
                 toClip.Translate(-clip.X, -clip.Y);

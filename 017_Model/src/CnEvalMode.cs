@@ -6,7 +6,6 @@ namespace Model
     public enum CnEvalMode
     {
         Syllable,
-        Word,
-        WholeSentenceByWord
+        Word
     }
 }

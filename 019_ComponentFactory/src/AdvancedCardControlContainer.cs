@@ -300,7 +300,7 @@ namespace ComponentFactory
                 string words = GetWordsFromCard(info) as string;
                 dynamic wordCard = AdvancedCardCreator.Instance.NewCard("cn_word");
                 // Chinese words are evaluated sentence by sentence, word by word.
-                wordCard.LoadParam(mClient.GetEngine(), words, Model.CnEvalMode.WholeSentenceByWord);               
+                wordCard.LoadParam(mClient.GetEngine(), words, Model.CnEvalMode.Word);               
                 ComponentWrapper contain = new ComponentWrapper(wordCard as ContentControl);
                 contain.CloseEventHandler += CardWindow_Close;
                 this.Content = contain;

@@ -77,10 +77,9 @@ namespace AdvancedCard.SpellCard
                     {
                         lock (this)
                         {
-                            // The handler runs on the control's UI thread and exceptions are
-                            // discarded. It is queued, not waited for: waiting while holding the
-                            // lock would block a UI-thread Start or EndWrite forever.
-                            mParent.Dispatcher.BeginInvoke(new Action(()=> {
+                            // The handler runs on the control's UI thread; Invoke blocks this loop
+                            // until it returns, and exceptions are discarded.
+                            mParent.Dispatcher.Invoke(new Action(()=> {
                                 try
                                 {
                                     mHandler(mEventSender, mEventArgs);

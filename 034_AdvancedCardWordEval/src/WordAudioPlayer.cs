@@ -21,13 +21,19 @@ namespace AdvancedCard.WordEval
     }
 
     /// <summary>
-    /// Plays one word clip at a time, whole or a range in milliseconds. The end and failure events
+    /// Plays one word clip at a time, whole or a range in the units its card hands it: milliseconds
+    /// in 039, the engine's 10 ms frames in 034. The end and failure events
     /// come on the UI thread, once per clip; a clip stopped by Close or by the next play raises none.
     /// </summary>
     public class WordAudioPlayer : Decorator
     {
         private readonly MediaElement media = new MediaElement { LoadedBehavior = MediaState.Manual, UnloadedBehavior = MediaState.Manual };
         private readonly DispatcherTimer rangeTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(20) };
+#if CN_WORD_EVAL
+        private const int RangeUnitMs = 1;
+#else
+        private const int RangeUnitMs = 10;
+#endif
         private string audioFile;
         private TimeSpan rangeBegin;
         private TimeSpan rangeEnd;
@@ -57,17 +63,17 @@ namespace AdvancedCard.WordEval
         }
 
         /// <summary>
-        /// Plays file from beginMs to endMs; an endMs not above beginMs plays to the end.
+        /// Plays file from begin to end (in RangeUnitMs); an end not above begin plays to the end.
         /// </summary>
-        public void PlayRange(string file, int beginMs, int endMs)
+        public void PlayRange(string file, int begin, int end)
         {
             Close();
             audioFile = file;
-            rangeBegin = TimeSpan.FromMilliseconds(beginMs);
-            rangeEnd = TimeSpan.FromMilliseconds(endMs);
+            rangeBegin = TimeSpan.FromMilliseconds(begin * RangeUnitMs);
+            rangeEnd = TimeSpan.FromMilliseconds(end * RangeUnitMs);
             media.Source = new Uri(file, UriKind.RelativeOrAbsolute);
             media.Play();
-            if (endMs > beginMs)
+            if (end > begin)
             {
                 rangeTimer.Start();
             }

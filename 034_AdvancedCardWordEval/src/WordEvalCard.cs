@@ -416,9 +416,8 @@ namespace AdvancedCard.WordEval
             else
             {
                 // Without a per-word file, the word's BeginPos..EndPos range of the all-words
-                // recording is played. Those bounds come from the Pitch result in 10 ms frames;
-                // the player takes milliseconds.
-                AudioPlayer.PlayRange(allWordsRecordFile, Words[wordIndex].BeginPos * 10, Words[wordIndex].EndPos * 10);
+                // recording is played. Those bounds come from the Pitch result.
+                AudioPlayer.PlayRange(allWordsRecordFile, Words[wordIndex].BeginPos, Words[wordIndex].EndPos);
             }
         }
 

@@ -606,12 +606,12 @@ namespace AdvancedCard.CnWordEval
             option.EngineVersion = "SEE41_cn";
             // Timestamp id, matched against results in EvalSvcResulted.
             option.Id = GetCurTimeStr();
-            // Word and WholeSentenceByWord (the host's mode) both send a paper of words.
+            // Modes other than Syllable and Word leave EvalType unset.
             if (evalCate == CnEvalMode.Syllable)
             {
                 option.EvalType = "read_syllable";
             }
-            else if (evalCate == CnEvalMode.Word || evalCate == CnEvalMode.WholeSentenceByWord)
+            else if (evalCate == CnEvalMode.Word)
             {
                 option.EvalType = "read_word";
             }

@@ -18,14 +18,7 @@ namespace UserTrackHost
         static void Main(string[] args)
         {
             string dir = Path.GetDirectoryName(typeof(UserTrackServerObject).Assembly.Location);
-            string dbPath = Path.Combine(dir, "UserTrackData.dat");
-            if (!File.Exists(dbPath))
-            {
-                using (var db = new DBAccess(dbPath))
-                {
-                    db.ExecuteSql(File.ReadAllText(Path.Combine(dir, "UserTrackData.sql")));
-                }
-            }
+            DBAccess.OpenOrCreate(Path.Combine(dir, "UserTrackData.dat"), "", () => File.OpenRead(Path.Combine(dir, "UserTrackData.sql"))).Dispose();
 
             var channel = new RegisterChannel();
             channel.IpcPort = UserTrackServerObject.USERTRACK_PORT;

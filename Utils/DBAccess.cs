@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using System.IO;
 
 namespace Utils
 {
@@ -42,6 +43,24 @@ namespace Utils
                 builder.Password = password;
             connection = new SQLiteConnection(builder.ToString());
             connection.Open();
+        }
+
+        /// <summary>
+        /// Opens dbPath. A new file (missing or empty) first gets its folder, then the tables of
+        /// its shipped SQL, which openSql reads.
+        /// </summary>
+        public static DBAccess OpenOrCreate(string dbPath, string password, Func<Stream> openSql)
+        {
+            bool isNew = !File.Exists(dbPath) || new FileInfo(dbPath).Length == 0;
+            if (isNew)
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(dbPath)));
+            DBAccess db = new DBAccess(dbPath, password);
+            if (isNew)
+            {
+                using (StreamReader reader = new StreamReader(openSql()))
+                    db.ExecuteSql(reader.ReadToEnd());
+            }
+            return db;
         }
 
         public string InitParamtersList()

@@ -343,20 +343,7 @@ namespace ResourceIO
         /// </summary>
         public static Utils.IDBAccess OpenDatabase(string dbFile, string password = "")
         {
-            bool isNew = !System.IO.File.Exists(dbFile);
-            if (isNew)
-            {
-                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(dbFile)));
-            }
-            Utils.IDBAccess db = new Utils.DBAccess(dbFile, password);
-            if (isNew)
-            {
-                using (var reader = new System.IO.StreamReader(typeof(LocalResourceDb).Assembly.GetManifestResourceStream("ResourceIO.localresources.sql")))
-                {
-                    db.ExecuteSql(reader.ReadToEnd());
-                }
-            }
-            return db;
+            return Utils.DBAccess.OpenOrCreate(dbFile, password, () => typeof(LocalResourceDb).Assembly.GetManifestResourceStream("ResourceIO.localresources.sql"));
         }
 
         /// <summary>

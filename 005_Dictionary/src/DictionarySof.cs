@@ -31,12 +31,8 @@ namespace Dictionary
                 string dictionaryDBFile = Path.Combine(DictionaryPath, @"dictionary.db3");
                 if (File.Exists(dictionaryDBFile))
                 {
-                    dbConnection = new DBAccess(dictionaryDBFile, "");
-                    // Makes the tables of dictionary.sql (shipped in this assembly) that the file lacks.
-                    using (StreamReader reader = new StreamReader(typeof(DictionarySof).Assembly.GetManifestResourceStream("Dictionary.dictionary.sql")))
-                    {
-                        dbConnection.ExecuteSql(reader.ReadToEnd());
-                    }
+                    // An empty file gets the tables of dictionary.sql, shipped in this assembly.
+                    dbConnection = DBAccess.OpenOrCreate(dictionaryDBFile, "", () => typeof(DictionarySof).Assembly.GetManifestResourceStream("Dictionary.dictionary.sql"));
                 }
                 else
                 {

@@ -720,20 +720,8 @@ namespace WhiteboardModel
                     // property in a loop.
                     _subjectTools = new List<SubjectTool>();
                     string dbFile = Path.Combine(DirectoryStructure.SubjectToolPath, "SubjectTool.dat");
-                    bool isNew = !File.Exists(dbFile);
-                    if (isNew)
-                    {
-                        Directory.CreateDirectory(DirectoryStructure.SubjectToolPath);
-                    }
-                    var db = new DBAccess(dbFile, "");
-                    if (isNew)
-                    {
-                        // A new file gets the table of SubjectTool.sql, which ships inside this assembly.
-                        using (var reader = new StreamReader(typeof(GlobalVariables).Assembly.GetManifestResourceStream("WhiteboardModel.SubjectTool.sql")))
-                        {
-                            db.ExecuteSql(reader.ReadToEnd());
-                        }
-                    }
+                    // A new file gets the table of SubjectTool.sql, which ships inside this assembly.
+                    var db = DBAccess.OpenOrCreate(dbFile, "", () => typeof(GlobalVariables).Assembly.GetManifestResourceStream("WhiteboardModel.SubjectTool.sql"));
                     if (_subjectTools == null || _subjectTools.Count == 0)
                     {
                         // Rows come sorted by subject, then by name.

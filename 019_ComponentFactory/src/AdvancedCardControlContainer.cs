@@ -281,13 +281,13 @@ namespace ComponentFactory
         {
             // Returns false only for a null info or an empty type. An unrecognised type still
             // returns true, leaves Content unchanged and has already switched the view type to
-            // Outer.
+            // Card.
             if ((info == null)  || (string.IsNullOrEmpty(info.EvalCardType)))
             {
                 return false;
             }
 
-            // Set before branching, so GetViewType reports Outer for every non-empty type, known
+            // Set before branching, so GetViewType reports Card for every non-empty type, known
             // or not.
             mViewPlayType = ViewPlayType.Card;
 
@@ -534,8 +534,8 @@ namespace ComponentFactory
         {
             ViewIconType type = ViewIconType.Normal;
             EvaluateControlInfo ctlInfo = GetControlInfo() as EvaluateControlInfo;
-            // Only the exact value "true" gives tinyRect. Any other value, or a missing key, gives
-            // line.
+            // Only the exact value "true" gives Mini. Any other value, or a missing key, gives
+            // Normal.
             if (ctlInfo != null && ctlInfo.StylesCollection.ContainsKey("tiny"))
             {
                 type = ctlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal;
@@ -604,7 +604,7 @@ namespace ComponentFactory
         }
 
         /// <summary>
-        /// Toggles between line and tinyRect. Any other current value switches to tinyRect.
+        /// Toggles between Normal and Mini. Any other current value switches to Normal.
         /// </summary>
         protected override void ChangeIconType_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {

@@ -119,7 +119,7 @@ namespace ComponentFactory
             }
         }
         /// <summary>
-        /// A page with no layout gets a new three-part layout, so the first widget can be added to
+        /// A page with no layout gets a new absolute layout, so the first widget can be added to
         /// an empty page.
         /// </summary>
         void AddToPageInfo(GroupUIInfo value)

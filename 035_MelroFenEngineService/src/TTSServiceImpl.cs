@@ -286,7 +286,7 @@ namespace MelroFen.EngineService
                 ttsEngine = vivEngine;
             }
 
-            // Only MSPHIGH enables automatic switching; plain MSP and VIVI stay on one engine.
+            // Only Auto enables automatic switching; plain MSP and VIV stay on one engine.
             if (ttsType == TTSType.Auto)
             {
                 StartAutoSwitcher();
@@ -581,8 +581,8 @@ namespace MelroFen.EngineService
             string logParam = string.Format("{0} {1} {2} {3} {4}", param.Speecher, param.Speed, param.SynthText, param.UseCSSML, param.WordsType);
             LogUtil.Log.DebugFormat("Synthesize start,param:{0}{1}", Environment.NewLine, logParam);
             VoiceSpeecher speecher = param.Speecher;
-            // Online engine only: a single character requested with Jing is spoken with Xu_Jieyiju
-            // instead.
+            // Online engine only: a single character requested with SpeakerXiaoYan is spoken with
+            // SpeakerXiaoYu instead.
             if (useMspSvc && speecher == VoiceSpeecher.SpeakerXiaoYan)
             {
                 string synthText = GetPlainText(param);
@@ -778,7 +778,7 @@ namespace MelroFen.EngineService
         private System.Timers.Timer chkNetworkTimer;
         private void StartAutoSwitcher()
         {
-            // Started once; later MSPHIGH initializations keep the running timer.
+            // Started once; later Auto initializations keep the running timer.
             if (chkNetworkTimer != null)
             {
                 return;
@@ -819,7 +819,7 @@ namespace MelroFen.EngineService
                                 return;
                             }
                             LogUtil.Log.Warn("Connected to network now!,will switch to MSP Engine !");
-                            // Switches with MSP rather than MSPHIGH, because the timer is already
+                            // Switches with MSP rather than Auto, because the timer is already
                             // running.
                             InitEngine(TTSType.MSP);
                             useMspSvc = true;

@@ -191,7 +191,7 @@ namespace GatewayProxy.PostData
             get
             {
                 Hashtable requestParams = GetPostParamsTable(GetRequestParameter(paramsTable));
-                // YunUploadFile always carries appkey and a token in the query, whatever the
+                // YunSearchByPage always carries appkey and a token in the query, whatever the
                 // method. Its URL has no slash after ResourceView and leaves Resource out.
                 if (this.TaskTypeCode == GatewayProxy.Interface.TaskType.YunSearchByPage)
                 {

@@ -8,8 +8,8 @@ namespace AdvancedCards.Tests
 {
     public class ClassTestCardTests
     {
-        // TestBoxPreview.Sava writes the test as it is and copies its pictures beside the .cxml;
-        // Init reads it back and points the pictures into the .cxml's folder.
+        // A test written to a .cxml reads back whole; setting FilePath then points its pictures
+        // into the .cxml's folder.
         [Fact]
         public void SavedCxmlLoadsWithPicturesBesideIt()
         {

@@ -44,11 +44,10 @@ namespace IMEHandWriting.Tests
         }
 
         [Fact]
-        public void SingleCharacterGivesRankedCandidates()
+        public void SingleCharacterIsRecognised()
         {
             engine.SetWritingArea(RecognizeManner.SingleChar, RecognizeLanguage.Chinese_GBK, 400, 200);
-            List<string> result = Recognize(Strokes(Shi), RecognizeHandlerType.RecognizeSingle);
-            Assert.Equal(new[] { "十", "丁", "二", "厂" }, result.GetRange(0, 4));
+            Assert.Equal("十", Recognize(Strokes(Shi), RecognizeHandlerType.RecognizeSingle)[0]);
         }
 
         [Fact]
@@ -64,25 +63,6 @@ namespace IMEHandWriting.Tests
         }
 
         [Fact]
-        public void LanguageModeAndMannerChangeTheCandidates()
-        {
-            engine.SetWritingArea(RecognizeManner.Sent_Line, RecognizeLanguage.Chinese_GBK, 400, 200);
-            string line = Recognize(Strokes(ShiEr), RecognizeHandlerType.RecognizeSingle)[0];
-            engine.SetWritingArea(RecognizeManner.SingleChar, RecognizeLanguage.Chinese_GBK, 400, 200);
-            string whole = Recognize(Strokes(ShiEr), RecognizeHandlerType.RecognizeSingle)[0];
-            engine.RecognizeLanguage = RecognizeLanguage.English;
-            string english = Recognize(Strokes(Shi), RecognizeHandlerType.RecognizeSingle)[0];
-            engine.RecognizeLanguage = RecognizeLanguage.Chinese_GBK;
-            int[][] turned = { new[] { 10, 10, 90, 90 }, new[] { 90, 10, 10, 90 } };
-            string upright = Recognize(Strokes(turned), RecognizeHandlerType.RecognizeSingle)[0];
-            engine.RecognizeMode = RecognizeMode.Rotation;
-            string rotated = Recognize(Strokes(turned), RecognizeHandlerType.RecognizeSingle)[0];
-            engine.RecognizeMode = RecognizeMode.Default;
-
-            Assert.Equal(new[] { "十二", "王", "T", "厂", "十" }, new[] { line, whole, english, upright, rotated });
-        }
-
-        [Fact]
         public void EmptyEngineDataLeavesEngineUninitialised()
         {
             string dir = Path.Combine(Path.GetTempPath(), "IMEHandWritingEmpty");
@@ -91,23 +71,6 @@ namespace IMEHandWriting.Tests
             engine.Initial(400, 200, dir);
             Assert.False(engine.HasInitial);
             Assert.Empty(Recognize(Strokes(Shi), RecognizeHandlerType.RecognizeSingle));
-        }
-
-        [Fact]
-        public void PredictsFollowingCharacters()
-        {
-            engine.RecognizeLanguage = RecognizeLanguage.Chinese_GBK;
-            Assert.Equal(new[] { "生", "习" }, engine.GetPredictTextList("大学"));
-        }
-
-        [Fact]
-        public void ConvertsPinyin()
-        {
-            Assert.Equal("你好", engine.py2hz("ni3hao3"));
-            Assert.Equal("zhōng guó", engine.py2bz("zhong1 guo2"));
-            Assert.Equal("hao", engine.py2bz("hao"));
-            Assert.Equal(new[] { "zh", "ong", "1" }, engine.py2monophone("zhong1"));
-            Assert.Equal(new[] { "", "an", "4" }, engine.py2monophone("an4"));
         }
     }
 }

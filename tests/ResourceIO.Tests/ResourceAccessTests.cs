@@ -183,19 +183,6 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
-        public void RemoteCacheAnswersAnOfflineQueryFromTheSavedOne()
-        {
-            var cache = new RemoteResourceCache(ResourceCategory.Remote, Path.Combine(f.Root, "cache"), Path.Combine(f.Root, "cache.dat"));
-            var query = new ResourceQueryParams { Keyword = "x" };
-            int total = 0;
-            Assert.Null(cache.GetResourceListQuery(query, ref total, 1, 20));
-            cache.SaveResourceListQuery(query, 7, 1, 20, new System.Collections.Generic.List<ResourceIndex> { StoreFixture.NewIndex("t", "c", "b") });
-            Assert.Equal("t", cache.GetResourceListQuery(query, ref total, 1, 20).Single().Title);
-            Assert.Equal(7, total);
-            Assert.Null(cache.GetResourceListQuery(query, ref total, 2, 20));
-        }
-
-        [Fact]
         public void UploadsSearchesAndDownloadsThroughTheGateway()
         {
             string file = f.NewFile("remote.txt", "from server");

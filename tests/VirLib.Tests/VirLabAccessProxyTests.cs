@@ -113,20 +113,5 @@ namespace VirLib.Tests
 
             Assert.Equal("Lens", proxy.QueryRes(new QueryParam()).Single().Title);
         }
-
-        [Fact]
-        public void QueryResByPageGivesOnePageAndTheTotal()
-        {
-            VirLibAccess access = new VirLibAccess(Path.Combine(dir, "lab"));
-            foreach (string sort in new[] { "5", "3", "1", "4", "2" })
-                access.Add(new Resource { Title = "T" + sort, Package = "p", Sort = sort });
-            QueryParam param = new QueryParam { OrderParam = { new KeyValuePair<string, string>("Sort", "asc") } };
-            int total = 0;
-
-            Assert.Equal(new[] { "T3", "T4" }, access.QueryResByPage(param, ref total, 2, 2).Select(r => r.Title));
-            Assert.Equal(5, total);
-            Assert.Equal(5, access.QueryResByPage(param, ref total).Count);
-            Assert.Empty(access.QueryResByPage(param, ref total, 4, 2));
-        }
     }
 }

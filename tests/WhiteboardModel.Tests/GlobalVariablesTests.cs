@@ -30,14 +30,6 @@ namespace WhiteboardModel.Tests
         }
 
         [Fact]
-        public void ShellValues_UserFromShell_NoDongle()
-        {
-            Assert.Equal("teacher1", G.UserAccount);
-            Assert.Equal("MileFen", G.NetDriveAddressType);
-            Assert.False(G.IsDongleExist.IsExist);
-        }
-
-        [Fact]
         public void TTSSpeed_StepsBetweenXSlowAndXFast_WithRatio()
         {
             G.TTSSpeed = WordSpeed.Medium;

@@ -9,16 +9,15 @@ namespace NSpeex
 {
     public enum BandMode
     {
-        Narrow,
-        Wide,
-        UltraWide
+        Wide
     }
 
     public class SpeexDecoder
     {
         public SpeexDecoder(BandMode mode, bool enhanced)
         {
-            FrameSize = mode == BandMode.Narrow ? 160 : mode == BandMode.Wide ? 320 : 640;
+            // A wide-band frame: 20 ms at 16 kHz.
+            FrameSize = 320;
         }
 
         public int FrameSize { get; private set; }

@@ -36,7 +36,7 @@ namespace ResourceIO
         {
             // Proxies are kept one per category and built on first use, so the location passed by
             // whichever getter runs first for a category stays fixed. If
-            // GetResourceProxy(ebooktree) ran before GetEBookTreeResourceProxy, that proxy would
+            // GetResourceProxy(EBook) ran before GetEBookTreeResourceProxy, that proxy would
             // keep an empty location.
             if (!htLocalResourceIO.ContainsKey(category))
                 htLocalResourceIO[category] = new LocalResourceProxy(category, "", dbConnection);
@@ -649,7 +649,7 @@ namespace ResourceIO
                 resIO = GetResourceProxy(category);
                 if (!(resIO is RemotalResourceProxy))
                     throw new ArgumentException("Invalid category: " + strCategory);
-                // Any category other than ebooktree must resolve to a RemotalResourceProxy, else
+                // Any category other than EBook must resolve to a RemotalResourceProxy, else
                 // ArgumentException.
                 bookLibManager = new BookLibraryManager(localResProxy, (RemotalResourceProxy)resIO, false);
             }

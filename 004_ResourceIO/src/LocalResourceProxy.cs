@@ -1398,7 +1398,7 @@ namespace ResourceIO
         {
           resourceObj.Xaml = flashXmlFile;
         }
-        // Objects are always marked Interactive and packages Static, whatever the XML says.
+        // Objects are always marked Card and packages CardPackage, whatever the XML says.
         resourceObj.IndexInfo.Usage = ResourceUsage.Card;
         parentInfo = resourceObj.IndexInfo;
       }

@@ -1379,7 +1379,7 @@ namespace ResourceIO
             string visualFolder = "";
 
             // Keys are handled in the order the JSON gives them. If "shared" is "0" it sets
-            // Unknown, but a "resourcetype" key that comes later overrides it, and an earlier one
+            // Other, but a "resourcetype" key that comes later overrides it, and an earlier one
             // is overridden.
             foreach (KeyValuePair<string, object> kv in resInfo)
             {
@@ -1495,7 +1495,7 @@ namespace ResourceIO
                 visualFolder += "/";
             }
 
-            // Unknown-type entries get the folder path plus title as ResourceFile. Typed entries
+            // Other-type entries get the folder path plus title as ResourceFile. Typed entries
             // get the folder path plus the server file name.
             if (res.ResourceType == ResourceType.Other)
             {

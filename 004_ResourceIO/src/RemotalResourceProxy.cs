@@ -90,7 +90,7 @@ namespace ResourceIO
             }
             this.serverLocation = resLocation;
             this.category = category;
-            // cacheFolder and dbFile are kept as well, so a second cache of category NETDRIVE can
+            // cacheFolder and dbFile are kept as well, so a second cache of category NetDrive can
             // be opened over the same store in GetDownloadedResources and GetDownloadedResIDList.
             resourceCache = new RemoteResourceCache(category, cacheFolder, dbFile);
            
@@ -393,7 +393,7 @@ namespace ResourceIO
 
             if (onProgress !=null)
             {
-                // The callback is registered before the download starts, keyed by id and DOWNLOAD,
+                // The callback is registered before the download starts, keyed by id and DownloadTask,
                 // so progress reaches the caller.
                 control.AddOnProcessCallBackId(id, (int)ResourceAccessTask.DownloadTask, onProgress, userData);
             }
@@ -798,8 +798,8 @@ namespace ResourceIO
         }
 
         /// <summary>
-        /// NETDRIVE cache entries come first, and duplicates by ID are dropped. Paging is applied
-        /// to each cache separately, and totalCount ends as the NETDRIVE query's count because that
+        /// NetDrive cache entries come first, and duplicates by ID are dropped. Paging is applied
+        /// to each cache separately, and totalCount ends as the NetDrive query's count because that
         /// query runs second. Example: pageSize 20 with 20 distinct hits in each cache returns 40
         /// items.
         /// </summary>
@@ -1064,7 +1064,7 @@ namespace ResourceIO
 
         /// <summary>
         /// Rebuilds from this category's cache only, unlike GetDownloadedResIDList, which also adds
-        /// NETDRIVE entries.
+        /// NetDrive entries.
         /// </summary>
         private void RollBackDownloadList()
         {
@@ -1289,7 +1289,7 @@ namespace ResourceIO
 
         /// <summary>
         /// Discards and rebuilds the dictionary every call: this category's cache first, then
-        /// NETDRIVE. On duplicate IDs the first entry is kept.
+        /// NetDrive. On duplicate IDs the first entry is kept.
         /// </summary>
         private Dictionary<string, ResourceIndex> GetDownloadedResIDList()
         {
@@ -1482,7 +1482,7 @@ namespace ResourceIO
         }
 
         /// <summary>
-        /// Only a ResourceTaskItemDownload whose task parameters name NETDRIVE yields a URL. The
+        /// Only a ResourceTaskItemDownload whose task parameters name NetDrive yields a URL. The
         /// response body of an empty POST to the interface URL is used as the download URL, and ""
         /// comes back on any failure.
         /// </summary>

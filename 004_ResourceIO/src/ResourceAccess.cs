@@ -1133,8 +1133,8 @@ namespace ResourceIO
         public static string GetRemotalThumbnailAddress(string resourceId, ResourceCategory category, bool downloadToLocal = true, int width = 120, int height = 90)
         {
             IRemoteResourceIO remoteResourceIO;
-            // With None, the primary remote store is used, but the hashtable below still carries
-            // None as its category.
+            // With Undefined, the primary remote store is used, but the hashtable below still carries
+            // Undefined as its category.
             if (category == ResourceCategory.Undefined)
             {
                 remoteResourceIO = GetPrimaryRemoteResource();
@@ -1332,7 +1332,7 @@ namespace ResourceIO
                 if (category != ResourceCategory.EBook)
                 {
                     iRemoteRess = GetResourceProxy(category);
-                    // Every category other than Local must be backed by a RemotalResourceProxy.
+                    // Every category other than EBook must be backed by a RemotalResourceProxy.
                     if (!(iRemoteRess is RemotalResourceProxy))
                     {
                         throw new ArgumentException("Invalid category: " + categoryName);

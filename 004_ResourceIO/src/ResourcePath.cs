@@ -34,7 +34,7 @@ namespace ResourceIO
         /// <exception cref="ArgumentException">当索引中书本信息未设置时，抛出此异常</exception>
         public static string GetResourcePath(ResourceIndex index, ResourceCategory category)
         {
-            // Paths sit under the User store location and the book code. Book B1, Unit U2, Course
+            // Paths sit under the UserDiy store location and the book code. Book B1, Unit U2, Course
             // C3 and Code R9 give <user>\B1\U2\C3\R9\. Empty parts are skipped, and card packages
             // leave out their own Code.
             if (index.Book == null)

@@ -41,7 +41,7 @@ namespace MelroFen.EngineService
             //是否应该放引擎服务主进程中
             memFileWriter = new MemMapFileWriter("MILEFEN_ENGINE_MMF");
 
-            // Only TTS, EmbdEval and Evaluate are added here, so ASRSvc and ISESvc return null and
+            // Only TTS, EmbdEval and Eval are added here, so ASRSvc and ISESvc return null and
             // Ready/IsReady do nothing for those types.
             engineVars = new List<EngineVariable>();
             //把要连接的服务添加到变量对象
@@ -319,7 +319,7 @@ namespace MelroFen.EngineService
         /// <param name="value"></param>
         private void RegisterEvalSvcEvent(EngineVariable value)
         {
-            // Evaluate and EmbdEval check the flag again, but TTS and ASR rely on the check made
+            // Eval and EmbdEval check the flag again, but TTS and ASR rely on the check made
             // under the lock in RegisterSvcEventSink.
             if (!value.IsEventRegistered)
             {

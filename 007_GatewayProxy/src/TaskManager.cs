@@ -20,8 +20,8 @@ namespace GatewayProxy
         /// </summary>
         private int daemonThreadSleepTime = 7000;
         /// <summary>
-        /// A task seen Idle on this many consecutive daemon passes is removed. With 7000 ms passes
-        /// that is about 28 s from the first idle pass to removal.
+        /// A task seen Starting on this many consecutive daemon passes is removed. With 7000 ms
+        /// passes that is about 28 s from the first such pass to removal.
         /// </summary>
         private int daemonThreadClearIdleTaskTime = 5;
         private int maxExecTasks = UADControl.MaxActivedTasks;
@@ -233,7 +233,7 @@ namespace GatewayProxy
         }
 
         /// <summary>
-        /// The caller holds lockObj. This returns the first WaitToProcess or Suspend task in
+        /// The caller holds lockObj. This returns the first Waited or Suspended task in
         /// insertion order, or null when download and upload tasks already fill the limit.
         /// </summary>
         private Task GetIdleTask()

@@ -124,7 +124,7 @@ namespace ResourcesUpgrade
                 paramsList = dbConnection.InitParamtersList();
                 dbConnection.AddParamter(paramsList, "@ID", resourceInfo.ID, DbType.AnsiStringFixedLength);
                 dbConnection.AddParamter(paramsList, "@Category", ((int)category).ToString(), DbType.AnsiStringFixedLength);
-                // Package updates always store Public usage, whatever usage the index has.
+                // Package updates always store CardPackage usage, whatever usage the index has.
                 dbConnection.AddParamter(paramsList, "@Usage", ((int)ResourceUsage.CardPackage).ToString(), DbType.AnsiStringFixedLength);
                 dbConnection.AddParamter(paramsList, "@ResourceFile", resourceInfo.ResourceFile, DbType.String);
                 if (resourceInfo.ViewData != null && resourceInfo.ViewData.ContainsKey("checksum"))

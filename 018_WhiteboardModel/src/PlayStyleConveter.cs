@@ -16,7 +16,7 @@ namespace WhiteboardModel
             // At least two values must be bound, because values[1] is read as the state name.
             object obj = values[0];
             string mediaState = values[1] as string;
-            // A null, empty or non-string state counts as Playing, so the pause style is shown.
+            // A null, empty or non-string state counts as Play, so the pause style is shown.
             if(string.IsNullOrEmpty(mediaState))
                 mediaState = MediaPlayState.Play.ToString();
 

@@ -85,7 +85,7 @@ namespace ComponentFactory
 
         #region 卡片内容
         /// <summary>
-        /// Reads the card file as text/audio pairs and tags every item as Chinese. Returns null
+        /// Reads the card file as text/audio pairs and tags every item as CN. Returns null
         /// when there is no media info, the file is absent, or the content is not a list of string
         /// pairs.
         /// </summary>
@@ -542,7 +542,7 @@ namespace ComponentFactory
             }
 
             // A dependency property calls its change callback only when the value actually
-            // changes. The default is line, so assigning line here does not call SetIconMode and
+            // changes. The default is Normal, so assigning Normal here does not call SetIconMode and
             // does not build the inside button.
             this.IconType = type;
         }

@@ -50,8 +50,8 @@ namespace ComponentFactory
         }
 
         /// <summary>
-        /// Null info returns null without throwing, and a null trigger throws. A CARD control
-        /// paired with non-CARD info returns null before the creator is re-initialised.
+        /// Null info returns null without throwing, and a null trigger throws. An Evaluate control
+        /// paired with non-Evaluate info returns null before the creator is re-initialised.
         /// </summary>
         public virtual IBaseControl CreateCardView(GroupUIInfo info, IBaseControl ctrl)
         {

@@ -31,7 +31,7 @@ namespace ComponentFactory
             FlashControlContainer container = null;
 
             FlashControlContainer tagetCtr = ctrl as FlashControlContainer;
-            // A new pop card is built only for a pop control playing as POP_PLAY; otherwise the
+            // A new pop card is built only for a pop control playing as Pop; otherwise the
             // passed control itself is used as the card.
             if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {

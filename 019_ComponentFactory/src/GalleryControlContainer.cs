@@ -12,8 +12,8 @@ namespace ComponentFactory
     {
         private ViewPlayType mViewPlayType;
         /// <summary>
-        /// The default is BIG_ICON. WPF calls IconTypePropertyChanged only when the value actually
-        /// changes, so setting BIG_ICON on a fresh instance does not rebuild the button.
+        /// The default is Normal. WPF calls IconTypePropertyChanged only when the value actually
+        /// changes, so setting Normal on a fresh instance does not rebuild the button.
         /// </summary>
         private static DependencyProperty IconTypeProperty = DependencyProperty.Register("IconType", typeof(ViewIconType), typeof(GalleryControlContainer), new UIPropertyMetadata(ViewIconType.Normal, new PropertyChangedCallback(GalleryControlContainer.IconTypePropertyChanged)));
 

@@ -28,7 +28,7 @@ namespace ComponentFactory
 
             GalleryControlContainer tagetCtr = ctrl as GalleryControlContainer;
             // A new pop card is built only when the info is a pop control and the control is
-            // playing as POP_PLAY; otherwise the passed control is reused.
+            // playing as Pop; otherwise the passed control is reused.
             if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {
                 container = new GalleryControlContainer(mCreator.clone(), ctrl.GetLoader(info));

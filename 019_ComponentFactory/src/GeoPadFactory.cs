@@ -22,7 +22,7 @@ namespace ComponentFactory
             GeoPadControlInfo videoInfo = info as GeoPadControlInfo;
             GeoPadControlContainer container = new GeoPadControlContainer(mCreator.clone());
             
-            // Always INSIDE_CREATOR, whatever IsPopControl says.
+            // Always Normal, whatever IsPopControl says.
             container.CreatorType = ViewCreatorType.Normal;
             // Mini icon mode shows the media background icon on the pop button; otherwise the
             // common icon is used.

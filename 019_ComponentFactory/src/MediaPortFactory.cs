@@ -44,7 +44,7 @@ namespace ComponentFactory
             MediaPageControlContainer container = null;
 
             MediaPageControlContainer tagetCtr = ctrl as MediaPageControlContainer;
-            // A pop control gets a new POP_CREATOR container whose Target is the page control;
+            // A pop control gets a new Pop container whose Target is the page control;
             // otherwise the page control itself becomes the card.
             if(mediaInfo.IsPopControl)
             {

@@ -45,7 +45,7 @@ namespace ComponentBase
             {
                 PositionHelper.SetBound(bs as FrameworkElement, group.Bound, false);
             }
-            // Only Default controls are added to the generator; others are positioned only.
+            // Only Normal controls are added to the generator; others are positioned only.
             if (bs.CreatorType == ViewCreatorType.Normal)
             {
                 pageGenerator.AddInsideCtrl(bs);

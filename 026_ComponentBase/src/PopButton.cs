@@ -9,7 +9,7 @@ namespace ComponentBase
 {
     /// <summary>
     /// Button whose style and icon are chosen once from the group's UI type, the attached file's
-    /// extension or the media kind. Only audio and JuhuaView buttons swap icons on click.
+    /// extension or the media kind. Only audio and Polymer buttons swap icons on click.
     /// </summary>
     [GuidAttribute("19958325-7515-419B-9D87-30EF4EAF1C49")]
     public class PopButton : Button
@@ -459,7 +459,7 @@ namespace ComponentBase
         }
 
         /// <summary>
-        /// Toggles between the up and down icons. Only Process_Audio and JuhuaView change anything.
+        /// Toggles between the up and down icons. Only Audio and Polymer change anything.
         /// For other types, and before the Loaded handler has found _button, _buttonDown never
         /// flips.
         /// </summary>
@@ -528,9 +528,9 @@ namespace ComponentBase
         }
 
         /// <summary>
-        /// Call only after the Loaded handler, since _img and _button are used directly. Press
+        /// Call only after the Loaded handler, since _img and _button are used directly. Inside
         /// gives a 100x100 button with no icon. Any other play type gives 58x60 with the video icon
-        /// for Process_Video and the flash icon for every other UI type.
+        /// for Video and the flash icon for every other UI type.
         /// </summary>
         public void UpdateVideoStyle(ViewPlayType playtype,GroupUIType uitype)
         {

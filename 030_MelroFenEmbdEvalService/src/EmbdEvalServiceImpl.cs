@@ -115,7 +115,7 @@ namespace MelroFen.EmbdEvalService
                     return;
                 }
 
-                // Only RECORD_COMPLETE copies the recording and writes result.txt; other event
+                // Only EvalResult copies the recording and writes result.txt; other event
                 // types go straight to the handlers.
                 if (e.EventType == EventType.EvalResult)
                 {

@@ -277,7 +277,7 @@ namespace MelroFen.EmbdEvalService
                 if (EvalResulted == null)
                     return;
         
-                // Only Done results save audio and XML. ParseImitation returns InProgress, so
+                // Only EvalResult results save audio and XML. ParseImitation returns Pitch, so
                 // imitation results are never copied or saved here.
                 if (arg.EventType == EventType.EvalResult)
                 {
@@ -308,7 +308,7 @@ namespace MelroFen.EmbdEvalService
 
         /// <summary>
         /// Stores the reference pitch in imiResultArgs before posting, so later OnEvalResult calls
-        /// pick it up. ParseStdSentence returns InProgress, so the Done branch does not run for its
+        /// pick it up. ParseStdSentence returns Pitch, so the EvalResult branch does not run for its
         /// output.
         /// </summary>
         private void OnGenPaper(string data)

@@ -459,7 +459,7 @@ namespace EBookLib
         }
 
         /// <summary>
-        /// Main-language play reports a switch only when the last play was another language.
+        /// Single (main-language) play reports a switch only when the last play was another language.
         /// Handled keeps the click from reaching the page.
         /// </summary>
         private void BtnPlayMouseLeftButtonUp(object sender, MouseButtonEventArgs e)

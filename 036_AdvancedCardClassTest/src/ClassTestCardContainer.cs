@@ -218,8 +218,8 @@ namespace AdvancedCard.ClassTest
                             previewCard = new TestBoxPreview();
                         this.Content = previewCard;
                         break;
-                    // Runtime shares the preview card instance, so anything loaded into it in
-                    // Preview is still shown in Runtime, and the reverse.
+                    // RunTime shares the preview card instance, so anything loaded into it in
+                    // Preview is still shown in RunTime, and the reverse.
                     case AdvancedCardModel.RunTime:
                         if (previewCard == null)
                             previewCard = new TestBoxPreview();

@@ -275,7 +275,7 @@ namespace AdvancedCard.ClassTest
                 {
                     if (item.Type == TestType.PicTest)
                     {
-                        // For PICTURE items each option is an image path; PICTEXT items keep
+                        // For PicTest items each option is an image path; PicTextTest items keep
                         // theirs in ImgUrl. Copies are named by file name only, so two images with
                         // the same name map to one target.
                         foreach (var answer in item.Answers)

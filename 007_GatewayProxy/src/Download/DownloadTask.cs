@@ -309,7 +309,7 @@ namespace GatewayProxy.Download
             try
             {
                 // Downloads go into a subfolder named after the IDType under FilePath. With IDType
-                // none, FileTo stays empty and Pretreatment reports ParamError.
+                // Unused, FileTo stays empty and Pretreatment reports Pretreatment_Params_Error.
                 if (string.IsNullOrEmpty(FileTo) && IDType != IDType.Unused)
                 {
                     FileTo = System.IO.Path.Combine(fileToo, IDType.ToString());
@@ -321,7 +321,7 @@ namespace GatewayProxy.Download
                 Utils.LogUtil.Log.Error(string.Format("StackTrace:{0}, fileTo:{1}, resourceId:{2}", ex.StackTrace, fileToo, this.ID), ex);
             }
             this.ThreadSize = UADControl.SingleTaskThreads;
-            // Start treats deleted as the fresh-start state and splits the whole file into new
+            // Start treats Waited as the fresh-start state and splits the whole file into new
             // ranges.
             TaskStateCode = TaskStatus.Waited;
             taskInfos = new DownloadTaskInfos();
@@ -341,7 +341,7 @@ namespace GatewayProxy.Download
             if (null == UriTo)
             {
                 // No URL was given, so it is requested from the service. A null result stops Init
-                // with LoadUrlError.
+                // with Pretreatment_ServiceNoFile_Error.
                 UriTo = this.GetDownloadUri(this.DownloadType);
                 if (null == UriTo)
                 {
@@ -489,7 +489,7 @@ namespace GatewayProxy.Download
                 if (TaskStateCode != TaskStatus.Failed) return false;
                 // With range support, only unfinished ranges (from < to) are kept, and the task
                 // becomes suspended so that Start resumes them. Without range support, the state
-                // goes back to deleted and the file starts over.
+                // goes back to Waited and the file starts over.
                 if (IsSuppotRange.Value)
                 {
                     List<Range> temRanges = new List<Range>();
@@ -664,7 +664,7 @@ namespace GatewayProxy.Download
                 System.Threading.Monitor.Enter(this.threadLockObj, ref lockTaken);
                 switch (thread.ThreadStateCode)
                 {
-                    // The task completes only when every thread reports Other. Earlier finishers
+                    // The task completes only when every thread reports Success. Earlier finishers
                     // return here without changing state, so the last one to finish raises
                     // completion.
                     case TaskErrorCode.Success:
@@ -810,7 +810,7 @@ namespace GatewayProxy.Download
                 streams.Clear();
                 TaskErrorCode = TaskErrorCode.Thread_Abort_Error;
                 StateChange(TaskStatus.Failed);
-                // Returns null after the ThreadAbort failure has been reported here.
+                // Returns null after the Thread_Abort_Error failure has been reported here.
                 return null;
             }
             catch (Exception ex)
@@ -962,7 +962,7 @@ namespace GatewayProxy.Download
         /// </summary>
         private void RunThreads()
         {
-            // Marked active before the connections are opened, so listeners see active even when
+            // Marked Starting before the connections are opened, so listeners see Starting even when
             // opening fails.
             StateChange(TaskStatus.Starting);
             Dictionary<HttpWebResponse, Stream> downloadStream = null;
@@ -1055,7 +1055,7 @@ namespace GatewayProxy.Download
             if (taskResult != null)
             {
                 string absoultUri = UADHelper.GetDownloadUrl(taskResult.ResultStr);
-                // An empty URL maps to null, which Init reports as LoadUrlError.
+                // An empty URL maps to null, which Init reports as Pretreatment_ServiceNoFile_Error.
                 return absoultUri == string.Empty ? null : new Uri(absoultUri);
             }
             else

@@ -174,7 +174,7 @@ namespace GatewayProxy.PostData
         private void SendPostRequest()
         {
             ThreadStateCode = TaskErrorCode.Start_Ok;
-            // The body is built before the try, so an error here escapes without setting TaskError
+            // The body is built before the try, so an error here escapes without setting Net_Error
             // or raising ThreadFinished.
             string postData = GetPostData(paras);
             Utils.LogUtil.Log.Debug(string.Format("发起网关请求:{0}", url));

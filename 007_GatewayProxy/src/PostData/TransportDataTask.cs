@@ -138,7 +138,7 @@ namespace GatewayProxy.PostData
         }
 
         /// <summary>
-        /// None means the method is not decided yet. The getter derives it from the task type until
+        /// NULL means the method is not decided yet. The getter derives it from the task type until
         /// a real value is stored.
         /// </summary>
         private HttpMethod httpMethod = GatewayProxy.Interface.HttpMethod.NULL;
@@ -158,10 +158,10 @@ namespace GatewayProxy.PostData
         {
             get
             {
-                // The method comes from the enum name of the task type: GetX gives Get, DeleteX
-                // gives Delete, UpdateX gives Put and AddX gives Post. A "Method" entry in the
+                // The method comes from the enum name of the task type: GetX gives GET, DeleteX
+                // gives DELETE, UpdateX gives PUT and AddX gives POST. A "Method" entry in the
                 // constructor's table is stored first and wins. If no prefix matches, the value
-                // stays None and is worked out again on every read.
+                // stays NULL and is worked out again on every read.
                 if (httpMethod == GatewayProxy.Interface.HttpMethod.NULL)
                 {
                     string type = this.TaskTypeCode.ToString();
@@ -379,7 +379,7 @@ namespace GatewayProxy.PostData
         /// <summary>
         /// paramTable must hold "TaskType", which is unboxed directly, so a missing entry throws
         /// here. A missing or non-string "ResourceView" leaves the view null, and Pretreatment
-        /// later reports that as MissingParameter. Status starts at Created.
+        /// later reports that as Pretreatment_Params_Error. Status starts at Waited.
         /// </summary>
         internal TransportDataTask(Hashtable paramTable) : base(paramTable)
         {

@@ -92,7 +92,7 @@ namespace GatewayProxy.PostData
 
                 //签名
                 string secretKey;  //密钥
-                // Every task type except LoginTask gets the APPKEY and Authorization headers. A
+                // Every task type except Login gets the APPKEY and Authorization headers. A
                 // missing TaskType key also counts as signed.
                 if (!paras.Contains("TaskType") || (TaskType)paras["TaskType"] != TaskType.Login)
                 {
@@ -102,7 +102,7 @@ namespace GatewayProxy.PostData
                 }
 
                 // The reachability check runs before any request I/O. On failure, the throw is
-                // caught below and the task ends as TaskError.
+                // caught below and the task ends as Net_Error.
                 if (!UADHelper.TryConnectServer(PingRetryTime, urlTemp.Host, urlTemp.Port))
                 {
                     Utils.LogUtil.Log.Error(string.Format("无法连接通服务器{0}:{1}端口，传输数据失败！", urlTemp.Host, urlTemp.Port));

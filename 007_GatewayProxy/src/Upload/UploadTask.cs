@@ -213,7 +213,7 @@ namespace GatewayProxy.Upload
             if (paramTable.ContainsKey("IDType")) this.IDType = (IDType)paramTable["IDType"];
             if (paramTable.ContainsKey("TaskType")) this.TaskTypeCode = (TaskType)paramTable["TaskType"];
             
-            // These entries become HTTP headers on PUT, and on POST for a RESOURCEID.
+            // These entries become HTTP headers on PUT, and on POST for a ResourceId.
             requestParaTable = new Hashtable();
             if (paramTable.Contains("lastmodifytime"))
             {
@@ -241,7 +241,7 @@ namespace GatewayProxy.Upload
 
         public override void Init()
         {
-            // A null URI or a NONE method stops setup here, leaving FileName, Boundary and the
+            // A null URI or a NULL method stops setup here, leaving FileName, Boundary and the
             // body bytes unset.
             if (null == this.UriTo || this.HttpMethod == HttpMethod.NULL)
             {
@@ -297,7 +297,7 @@ namespace GatewayProxy.Upload
                     try
                     {
                         // The file is opened for read and write, so a read-only file fails here
-                        // with TASK_CREATE_FS.
+                        // with IO_Error.
                         fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite);
                     }
                     catch (Exception e) { LogUtil.Log.Error(e.StackTrace, e);this.TaskErrorCode = TaskErrorCode.IO_Error;StateChange(TaskStatus.Failed);return; }
@@ -336,7 +336,7 @@ namespace GatewayProxy.Upload
 
         /// <summary>
         /// With a running thread, Cancel only marks the state. The cancel events fire when the
-        /// thread reports TASK_CANCEL_UPLOADIMG. With no thread, they fire at once.
+        /// thread reports Cancel. With no thread, they fire at once.
         /// </summary>
         public void Cancel()
         {
@@ -359,7 +359,7 @@ namespace GatewayProxy.Upload
         }
 
         /// <summary>
-        /// The state becomes SUSPEND only when the thread reports TASK_SUSPEND_UPLOADIMG.
+        /// The state becomes Suspended only when the thread reports Suspend.
         /// </summary>
         public void Suspend()
         {
@@ -407,7 +407,7 @@ namespace GatewayProxy.Upload
         {
             try
             {
-                // A missing key gives PUT; a value of another type gives NONE.
+                // A missing key gives PUT; a value of another type gives NULL.
                 if (paramTable.ContainsKey("Method")) return (HttpMethod)paramTable["Method"];
                 return HttpMethod.PUT;
             }

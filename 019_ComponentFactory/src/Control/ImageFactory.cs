@@ -27,7 +27,7 @@ namespace ComponentFactory.Control
             ImageControlInfo info2 = info as ImageControlInfo;
             ImageControlContainer target = null;
             ImageControlContainer container3 = ctrl as ImageControlContainer;
-            // A windowed pop button gets a new CLONE card whose Target points back at the button's
+            // A windowed pop button gets a new Pop card whose Target points back at the button's
             // container. Otherwise ctrl itself becomes the card, so it must then be an
             // ImageControlContainer.
             if (info.IsPopControl && (ctrl.GetViewType() == ViewPlayType.Pop))
@@ -56,7 +56,7 @@ namespace ComponentFactory.Control
         {
             ImageControlInfo info2 = info as ImageControlInfo;
             ImageControlContainer container = new ImageControlContainer(this.mCreator.clone());
-            // Pop controls are created as CLONE, and inline controls as COMMON.
+            // Pop controls are created as Pop, and inline controls as Normal.
             container.CreatorType = info.IsPopControl ? ViewCreatorType.Pop : ViewCreatorType.Normal;
             // info must be an ImageControlInfo, because info2 is dereferenced with no check.
             ViewIconType bigIcon = info2.IsMiniIconType ? ViewIconType.Mini : ViewIconType.Normal;

@@ -32,7 +32,7 @@ namespace ComponentFactory.Control
             NoteControlContainer container = null;
 
             NoteControlContainer tagetCtr = ctrl as NoteControlContainer;
-            // A new pop card is made only for a pop control playing as POP_PLAY; in every other
+            // A new pop card is made only for a pop control playing as Pop; in every other
             // case the passed control is used as the card.
             if (info.IsPopControl && ctrl.GetViewType() == ViewPlayType.Pop)
             {

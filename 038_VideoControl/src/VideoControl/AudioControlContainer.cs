@@ -309,7 +309,7 @@ namespace VideoControl
         /// </summary>
         private void InitIconType()
         {
-            // Defaults to Big. Tiny is used only when the "tiny" style is exactly "true".
+            // Defaults to Normal. Mini is used only when the "tiny" style is exactly "true".
             ViewIconType iconType = ViewIconType.Normal;
             AudioControlInfo audioControlInfo = GetControlInfo() as AudioControlInfo;
             if (audioControlInfo != null)

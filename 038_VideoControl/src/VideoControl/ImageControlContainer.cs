@@ -140,7 +140,7 @@ namespace VideoControl
 
             }
             // The change callback runs only when the value differs from the current one. Because
-            // the default is vitBig, a big icon rebuilds nothing here.
+            // the default is Normal, a big icon rebuilds nothing here.
             IconType = type;
         }
 

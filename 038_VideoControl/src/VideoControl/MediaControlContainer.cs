@@ -186,7 +186,7 @@ namespace VideoControl
         /// </summary>
         public void CreatePopButton(VideoControlInfo info, StyleCollection styles, ViewIconType iconType)
         {
-            // Always records ShowPanel, whichever view type called it.
+            // Always records Pop, whichever view type called it.
             mViewPlayType = ViewPlayType.Pop;
 
             GroupUIInfo uiInfo = GetControlInfo();
@@ -344,8 +344,8 @@ namespace VideoControl
             VideoControlInfo uiInfo = GetControlInfo() as VideoControlInfo;
             if (uiInfo != null && uiInfo.Layout != null)
             {
-                // Missing info or layout gives ShowPanel. Otherwise pop-up controls get ShowPanel
-                // and the rest get InsideView.
+                // Missing info or layout gives Pop. Otherwise pop-up controls get Pop
+                // and the rest get Inside.
                 type = uiInfo.IsPopControl ? ViewPlayType.Pop : ViewPlayType.Inside;
             }
             //初始化方式
@@ -432,8 +432,8 @@ namespace VideoControl
             VideoControlInfo uiInfo = GetControlInfo() as VideoControlInfo;
             if (uiInfo != null)
             {
-                // Only an exact "true" under "tiny" gives SmallIcon. A missing key or any other
-                // value gives BigIcon.
+                // Only an exact "true" under "tiny" gives Mini. A missing key or any other
+                // value gives Normal.
                 type = uiInfo.StylesCollection.ContainsKey("tiny") ? uiInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal : ViewIconType.Normal;
             }
             //初始化方式

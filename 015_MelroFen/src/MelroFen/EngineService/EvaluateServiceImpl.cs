@@ -236,7 +236,7 @@ namespace MelroFen.EngineService
                 RaiseEvalResult(arg);
 
                 // A VAD timeout finishes the session as if the user had stopped. Stop then raises
-                // a second event of type EvalResulted after this VADTimeout one.
+                // a second event of type EvalResult after this VAD one.
                 if (arg.EventType == EventType.VAD)
                 {
                     Stop();

@@ -85,7 +85,7 @@ namespace ComponentFactory
 
         #region 卡片内容
         /// <summary>
-        /// Reads the card file as text/audio pairs and tags every item as Chinese. Returns null
+        /// Reads the card file as text/audio pairs and tags every item as CN. Returns null
         /// when there is no media info, the file is absent, or the content is not a list of string
         /// pairs.
         /// </summary>
@@ -281,13 +281,13 @@ namespace ComponentFactory
         {
             // Returns false only for a null info or an empty type. An unrecognised type still
             // returns true, leaves Content unchanged and has already switched the view type to
-            // Outer.
+            // Card.
             if ((info == null)  || (string.IsNullOrEmpty(info.EvalCardType)))
             {
                 return false;
             }
 
-            // Set before branching, so GetViewType reports Outer for every non-empty type, known
+            // Set before branching, so GetViewType reports Card for every non-empty type, known
             // or not.
             mViewPlayType = ViewPlayType.Card;
 
@@ -300,7 +300,7 @@ namespace ComponentFactory
                 string words = GetWordsFromCard(info) as string;
                 dynamic wordCard = AdvancedCardCreator.Instance.NewCard("cn_word");
                 // Chinese words are evaluated sentence by sentence, word by word.
-                wordCard.LoadParam(mClient.GetEngine(), words, Model.CnEvalMode.WholeSentenceByWord);               
+                wordCard.LoadParam(mClient.GetEngine(), words, Model.CnEvalMode.Word);               
                 ComponentWrapper contain = new ComponentWrapper(wordCard as ContentControl);
                 contain.CloseEventHandler += CardWindow_Close;
                 this.Content = contain;
@@ -534,15 +534,15 @@ namespace ComponentFactory
         {
             ViewIconType type = ViewIconType.Normal;
             EvaluateControlInfo ctlInfo = GetControlInfo() as EvaluateControlInfo;
-            // Only the exact value "true" gives tinyRect. Any other value, or a missing key, gives
-            // line.
+            // Only the exact value "true" gives Mini. Any other value, or a missing key, gives
+            // Normal.
             if (ctlInfo != null && ctlInfo.StylesCollection.ContainsKey("tiny"))
             {
                 type = ctlInfo.StylesCollection["tiny"] == "true" ? ViewIconType.Mini : ViewIconType.Normal;
             }
 
             // A dependency property calls its change callback only when the value actually
-            // changes. The default is line, so assigning line here does not call SetIconMode and
+            // changes. The default is Normal, so assigning Normal here does not call SetIconMode and
             // does not build the inside button.
             this.IconType = type;
         }
@@ -604,7 +604,7 @@ namespace ComponentFactory
         }
 
         /// <summary>
-        /// Toggles between line and tinyRect. Any other current value switches to tinyRect.
+        /// Toggles between Normal and Mini. Any other current value switches to Normal.
         /// </summary>
         protected override void ChangeIconType_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {

@@ -139,7 +139,7 @@ namespace ComponentBase
 
             // After a closed pop-up view unloads, IsDelete is restored, so a later unload releases
             // Content again.
-            if (this.mIsClosed && this.GetViewType() == ViewPlayType.Card)
+            if (this.mIsClosed && this.GetViewType() == ViewPlayType.Pop)
             {
                 IsDelete = true;
             }
@@ -180,7 +180,7 @@ namespace ComponentBase
             // Any Target that is not a BaseControl, including null, counts as a pop-up view.
             if (!(this.Target is BaseControl))
             {
-                return ViewPlayType.Card;
+                return ViewPlayType.Pop;
             }
 
             return (this.Target as BaseControl).GetViewType();

@@ -21,25 +21,14 @@ namespace Model
         ICP = 0x000A,
         Software = 0x000B,      // 软件
         Default,
-        Normal,
-        Apply,
-        CurrBook,
         Download,
         EduPage,
-        Media,
         Background,
-        Blackboard,
-        Screenshot,
-        Doxccam,
-        MicroLesson,
         ClassRoom,
         CaseCourseware,
         Entertainment,
         WebPage,
         OpenSigle,
-        PersonalOffice,
-        互动讲评,
-        新课讲授,
-        课堂总结
+        PersonalOffice
     }
 }

@@ -408,7 +408,7 @@ namespace NewResourceThumbnail
 				list.Add(ResourceUsage.Courseware);
 				break;
 			case ResourceItemFilter.Material:
-				list.Add(ResourceUsage.Media);
+				list.Add(ResourceUsage.TeachMaterial);
 				break;
 			case ResourceItemFilter.CardPackage:
 				list.Add(ResourceUsage.CardPackage);
@@ -417,7 +417,7 @@ namespace NewResourceThumbnail
 			default:
 				list.Add(ResourceUsage.CardPackage);
 				list.Add(ResourceUsage.Courseware);
-				list.Add(ResourceUsage.Media);
+				list.Add(ResourceUsage.TeachMaterial);
 				break;
 			}
 			paras.Usages = list;
@@ -849,7 +849,7 @@ namespace NewResourceThumbnail
 			{
 				// The pager index is zero-based and DisplayUnitContent is one-based, so pager page
 				// 0 requests server page 1.
-				DisplayUnitContent(pageIndex + 1);
+				DisplayUnitContent(pageIndex + 1, pageSize);
 			}
 		}
 

@@ -141,9 +141,9 @@ namespace NewResourceThumbnail.ViewModel
             List<ResourceIndex> resourceIndexItems = new List<ResourceIndex>();
             ResourceQueryParams queryParams = GetQueryParas();
             int totlaCount = -1;
-            // Page index -1 with size 15. The total count written back is not used here, unlike in
+            // The first page of 15. The total count written back is not used here, unlike in
             // HandlePager.
-            resourceIndexItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, queryParams, ref totlaCount, -1, 15);
+            resourceIndexItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, queryParams, ref totlaCount, 1, 15);
             RefleshResourceItems(resourceIndexItems, importResources);
         }
 

@@ -75,15 +75,15 @@ namespace NewResourceThumbnail.ViewModel
 
 
         /// <summary>
-        /// The downloaded list covers three usages: Normal, CurrBook and Apply.
+        /// The downloaded list covers three usages: TeachMaterial, Courseware and CardPackage.
         /// </summary>
         private Model.ResourceQueryParams GetQueryParas()
         {
             var queryParam = new Model.ResourceQueryParams();
             List<ResourceUsage> resourceUsages = new List<ResourceUsage>();
-            resourceUsages.Add(ResourceUsage.Normal);
-            resourceUsages.Add(ResourceUsage.CurrBook);
-            resourceUsages.Add(ResourceUsage.Apply);
+            resourceUsages.Add(ResourceUsage.TeachMaterial);
+            resourceUsages.Add(ResourceUsage.Courseware);
+            resourceUsages.Add(ResourceUsage.CardPackage);
             queryParam.Usages = resourceUsages;
             return queryParam;
         }

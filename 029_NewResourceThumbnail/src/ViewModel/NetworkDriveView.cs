@@ -571,18 +571,17 @@ namespace NewResourceThumbnail.ViewModel
         public override void HandlePager(int pageIndex, int pageSize)
         {
             // Remote paging only; pageIndex is zero-based and becomes pageIndex + 1 for the query.
-            // The pageSize argument is not used: pages are always 15.
             if (this.RemotePager)
             {
                 var currentDir = HistoryDirManager.CurrentDir;
                 if (HistoryDirManager.CurrentDir.DirType == DirType.RootDir)
                 {
-                    ShowDirectory(pageIndex + 1, 15);
+                    ShowDirectory(pageIndex + 1, pageSize);
                 }
                 else if(RemotePager)
                 {
                     HistoryDirItem dirItem = HistoryDirManager.CurrentDir;
-                    ShowDirectory(dirItem, pageIndex + 1, 15);
+                    ShowDirectory(dirItem, pageIndex + 1, pageSize);
                 }
             }
         }

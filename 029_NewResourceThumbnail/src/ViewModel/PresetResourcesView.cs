@@ -332,10 +332,9 @@ namespace NewResourceThumbnail.ViewModel
         /// <param name="pageSize">每页显示的数量</param>
         private void DisplayUnitContent(int pageIndex = 1, int pageSize = 15)
         {
-            // The parameters do not reach the query; the fixed -1 and 20 below are what is sent.
             CanSort = true;
             CanFilter = true;
-            RemotePager = false;
+            RemotePager = true;
             ObservableCollection<ResourceItem> resourceItems = new ObservableCollection<ResourceItem>();
             Model.ResourceQueryParams paras = GetQueryParas();
             int totlaCount = 0;
@@ -346,7 +345,7 @@ namespace NewResourceThumbnail.ViewModel
                 List<Model.ResourceIndex> resources = null;
                 try
                 {
-                    resources = ResourceIO.ResourceAccess.QueryResourceListByPage(Model.ResourceCategory.mileFen, paras, ref totlaCount, -1, 20);
+                    resources = ResourceIO.ResourceAccess.QueryResourceListByPage(Model.ResourceCategory.mileFen, paras, ref totlaCount, pageIndex, pageSize);
                 }
                 catch (Exception)
                 {
@@ -373,7 +372,7 @@ namespace NewResourceThumbnail.ViewModel
                 }
                 UIDispatcher.Invoke(new Action(() =>
                 {
-                    RemotePager = false;
+                    RemotePager = true;
                     // totlaCount is filled by the ref argument of the query, so it is only valid
                     // after the call returns.
                     ResourceItemsCount = totlaCount;//每次需要即刻更新分页控件
@@ -446,9 +445,9 @@ namespace NewResourceThumbnail.ViewModel
                     break;
             }
             //筛选条件常规资源与互动课堂
-            usages.Add(Model.ResourceUsage.新课讲授);
-            usages.Add(Model.ResourceUsage.课堂总结);
-            usages.Add(Model.ResourceUsage.互动讲评);
+            usages.Add(Model.ResourceUsage.CardPackage);
+            usages.Add(Model.ResourceUsage.Courseware);
+            usages.Add(Model.ResourceUsage.TeachMaterial);
 
             paras.Usages = usages;
             return paras;
@@ -807,7 +806,7 @@ namespace NewResourceThumbnail.ViewModel
             // turned into the one-based page of DisplayUnitContent, for example page 0 becomes 1.
             if (RemotePager)
             {
-                DisplayUnitContent(pageIndex + 1, 15);
+                DisplayUnitContent(pageIndex + 1, pageSize);
             }
         }
         public override void Dispose()

@@ -418,19 +418,19 @@ namespace NewResourceThumbnail.ViewModel
             switch ((ResourceItemFilter)Filter)
             {
                 case ResourceItemFilter.All:
-                    usages.Add(ResourceUsage.Blackboard);
-                    usages.Add(ResourceUsage.Screenshot);
-                    usages.Add(ResourceUsage.Doxccam);
+                    usages.Add(ResourceUsage.CardPackage);
+                    usages.Add(ResourceUsage.Courseware);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.CardPackage:
-                    usages.Add(ResourceUsage.Blackboard);
+                    usages.Add(ResourceUsage.CardPackage);
                     break;
                 case ResourceItemFilter.Material:
-                    usages.Add(ResourceUsage.Doxccam);
+                    usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.Courseware://课件类型
 
-                    usages.Add(ResourceUsage.Screenshot);
+                    usages.Add(ResourceUsage.Courseware);
                     break;
             }
             paras.Usages = usages;
@@ -896,7 +896,7 @@ namespace NewResourceThumbnail.ViewModel
         {
             if (RemotePager)
             {
-                DisplayUnitContent(pageIndex + 1);
+                DisplayUnitContent(pageIndex + 1, pageSize);
             }
            
         }

@@ -415,7 +415,7 @@ namespace NewResourceThumbnail.ViewModel
       {
         case ResourceItemFilter.All:
           resourceUsages.Add(ResourceUsage.CardPackage);
-          resourceUsages.Add(ResourceUsage.MicroLesson);
+          resourceUsages.Add(ResourceUsage.Courseware);
           resourceUsages.Add(ResourceUsage.TeachMaterial);
           break;
         case ResourceItemFilter.CardPackage:
@@ -425,7 +425,7 @@ namespace NewResourceThumbnail.ViewModel
           resourceUsages.Add(ResourceUsage.TeachMaterial);
           break;
         case ResourceItemFilter.Courseware:
-          resourceUsages.Add(ResourceUsage.MicroLesson);
+          resourceUsages.Add(ResourceUsage.Courseware);
           break;
         default:
           break;
@@ -865,7 +865,7 @@ namespace NewResourceThumbnail.ViewModel
       if (this.RemotePager)
       {
 
-        this.DisplayUnitContent(pageIndex + 1);
+        this.DisplayUnitContent(pageIndex + 1, pageSize);
       }
     }
 

@@ -1024,10 +1024,9 @@ namespace NewResourceThumbnail.ViewModel
             if (this.RemotePager)
             {
                 // The pager counts pages from 0 and the server from 1, so pager page 0 loads
-                // server page 1. The server call always uses 15 items per page, whatever pageSize
-                // is passed. Nothing happens unless RemotePager is on, which only
-                // DisplayUnitContent sets.
-                this.DisplayUnitContent(pageIndex + 1, 15);
+                // server page 1, with the pager's page size. Nothing happens unless RemotePager is
+                // on, which only DisplayUnitContent sets.
+                this.DisplayUnitContent(pageIndex + 1, pageSize);
             }
         }
 

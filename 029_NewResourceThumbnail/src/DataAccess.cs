@@ -661,9 +661,16 @@ namespace NewResourceThumbnail
                     }
                 //省市自治县资源
                 case ResourceCategory.Regional:
-                // Regional, Remote and Province all read the books of RemoteLibrary.
-                case ResourceCategory.Remote:
+                    {
+                        filterBooksCopy = Instance.RegionalLibrary.Books;
+                        break;
+                    }
                 case ResourceCategory.Provinces:
+                    {
+                        filterBooksCopy = Instance.ProvinceLibrary.Books;
+                        break;
+                    }
+                case ResourceCategory.Remote:
                     {
                         filterBooksCopy = Instance.RemoteLibrary.Books;
                         break;

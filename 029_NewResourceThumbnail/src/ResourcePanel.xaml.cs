@@ -380,7 +380,10 @@ namespace NewResourceThumbnail
 
 		private void btnLogin_Click(object sender, RoutedEventArgs e)
 		{
-			LoginService.Instance.Login();
+			if (LoginService.Instance.Login())
+			{
+				RefreshCurrentResourceView();
+			}
 		}
 
 		void stack_VirLab_ViewChangeEvent(object sender, VirLabChangeViewEventArgs e)

@@ -363,7 +363,7 @@ namespace NewResourceThumbnail
         /// Returns null until both the ListView and the pager are found and the ListView has built
         /// its panel. Callers retry later. PageSize flows from the panel to the pager, and
         /// PageIndex flows from the pager back to the panel, so the pager drives which page is
-        /// shown.
+        /// shown; the pager and the view share PageIndex both ways.
         /// </summary>
         private VirtualizingPagerPanel InitPagerPanel()
         {
@@ -378,6 +378,7 @@ namespace NewResourceThumbnail
 
                     Binding pagerPanelPageIndexBinding = new Binding("PageIndex") { Source = ResourcePager, Mode = BindingMode.OneWay };
                     pagerPanel.SetBinding(VirtualizingPagerPanel.PageIndexProperty, pagerPanelPageIndexBinding);
+                    ResourcePager.SetBinding(ResourcePager.PageIndexProperty, new Binding("ResourceView.PageIndex") { Source = this, Mode = BindingMode.TwoWay });
 
                     Binding remotePagerBinding = new Binding("ResourceView.RemotePager") { Source = this, Mode = BindingMode.OneWay };
                     pagerPanel.SetBinding(VirtualizingPagerPanel.RemotePagerProperty, remotePagerBinding);

@@ -632,7 +632,10 @@ namespace NewResourceThumbnail.Common
             // Listeners are told before removal, so the item is still in DownloadList inside their
             // handler.
             downloadItem.State = DownloadState.Cancel;
-            DownloadStateChanged?.Invoke(downloadItem, new RoutedEventArgs(null, DownloadState.Cancel));
+            if (DownloadStateChanged != null)
+            {
+                DownloadStateChanged(downloadItem, new RoutedEventArgs(null, DownloadState.Cancel));
+            }
             DeleteDownload(downloadItem);
             TryDownload();
         }

@@ -599,7 +599,7 @@ namespace NewResourceThumbnail.ViewModel
                 {
                     // Reported as downloaded but the path is empty or the file is gone, so opening
                     // fails and the item is deselected.
-                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
+                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LocalizationNode.MESSAGEBOXTIP, "openFailed").ToString());
                     UnSelectedResourceItemEventArgs paras = new UnSelectedResourceItemEventArgs(item);
                     OnUnSelectedResourceItem(paras);
                 }
@@ -657,7 +657,7 @@ namespace NewResourceThumbnail.ViewModel
                                                 }
                                                 else
                                                 {
-                                                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
+                                                    MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LocalizationNode.MESSAGEBOXTIP, "openFailed").ToString());
                                                     UIDispatcher.Invoke(new Action(() =>
                                                     {
                                                         IsBusy = false;
@@ -671,7 +671,7 @@ namespace NewResourceThumbnail.ViewModel
                                                     IsBusy = false;
                                                 }));
                                                 Logger.Log.Error("展开卡包错误 private void ExpandCardPackage(ResourceIndex indexInfo) Error[{0}].", ex.Message);
-                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed").ToString());
+                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LocalizationNode.MESSAGEBOXTIP, "openFailed").ToString());
                                             }
                                         });
             ViewThread.Start();
@@ -712,7 +712,7 @@ namespace NewResourceThumbnail.ViewModel
             // The busy state is cleared before the generic server access failure message is shown.
             IsBusy = false;
             MessageBoxEx.Show(
-                GlobalVariables.GetResourceByConfig("MessageBoxTip", "accessServerResFailed").
+                GlobalVariables.GetResourceByConfig(LocalizationNode.MESSAGEBOXTIP, "accessServerResFailed").
                     ToString());
         }
 
@@ -746,7 +746,7 @@ namespace NewResourceThumbnail.ViewModel
                                             catch (Exception exErr)
                                             {
                                                 Logger.Log.Error("云 DisplayDownloadedResoucesError[{0}].", exErr.Message); 
-                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "accessServerResFailed").ToString());
+                                                MessageBoxEx.Show(GlobalVariables.GetResourceByConfig(LocalizationNode.MESSAGEBOXTIP, "accessServerResFailed").ToString());
                                             }
                                             if (infos == null)
                                             {

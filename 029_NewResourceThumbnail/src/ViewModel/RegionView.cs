@@ -128,7 +128,7 @@ namespace NewResourceThumbnail.ViewModel
           }
           else
           {
-            List<BookIndex> books = DataAccess.Instance.GetBooks(ResourceCategory.Regional, catalogInfo.Grade.ID, catalogInfo.Subject.ID, catalogInfo.Volumn.ID);
+            List<BookIndex> books = DataAccess.Instance.GetBooks(ResourceCategory.School, catalogInfo.Grade.ID, catalogInfo.Subject.ID, catalogInfo.Volumn.ID);
             this.DisplayBooks(books);
           }
         }
@@ -271,7 +271,7 @@ namespace NewResourceThumbnail.ViewModel
         try
         {
           // 获取书目信息异常抛出
-          bookInfo = ResourceAccess.GetBookInfo(ResourceCategory.Regional, bookIndexInfo.Code, true, false);
+          bookInfo = ResourceAccess.GetBookInfo(ResourceCategory.School, bookIndexInfo.Code, true, false);
         }
         catch (Exception ex)
         {
@@ -319,7 +319,7 @@ namespace NewResourceThumbnail.ViewModel
         List<ResourceIndex> indexs = null;
         try
         {
-          indexs = ResourceAccess.QueryResourceListByPage(ResourceCategory.Regional, paras, ref totlaCount, pageIndex, pageSize);
+          indexs = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, paras, ref totlaCount, pageIndex, pageSize);
         }
         catch (Exception)
         {
@@ -574,9 +574,9 @@ namespace NewResourceThumbnail.ViewModel
     private void OpenResourceIndex(ResourceItem item)
     {
       ResourceIndex indexInfo = item.SourceData as ResourceIndex;
-      if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.Regional))
+      if (ResourceAccess.IsResourceDownloaded(indexInfo.ID, ResourceCategory.School))
       {
-        string fullPath = ResourceAccess.GetResourceFile(ResourceCategory.Regional, indexInfo.ID, string.Empty, null, null, 100);
+        string fullPath = ResourceAccess.GetResourceFile(ResourceCategory.School, indexInfo.ID, string.Empty, null, null, 100);
         FileInfo fileInfo = new FileInfo(fullPath);
         if (!string.IsNullOrEmpty(fullPath) && File.Exists(fullPath))
         {
@@ -719,7 +719,7 @@ namespace NewResourceThumbnail.ViewModel
         List<ResourceIndex> indexs = null;
         try
         {
-          indexs = ResourceAccess.GetDownloadedResource(ResourceCategory.Regional, paras, ref totalCount, -1, 20);
+          indexs = ResourceAccess.GetDownloadedResource(ResourceCategory.School, paras, ref totalCount, -1, 20);
         }
         catch (Exception ex)
         {

@@ -116,7 +116,8 @@ namespace Dictionary
 
         /// <summary>
         /// Updates only when the item has a non-blank Id and a word equal to Word, ignoring case,
-        /// already exists. Otherwise it inserts. A null Id throws at Trim.
+        /// already exists; the stored row is updated and the item takes its Id. Otherwise it
+        /// inserts. A null Id throws at Trim.
         /// </summary>
         public void SaveWord(WordItem wordItem)
         {
@@ -128,6 +129,7 @@ namespace Dictionary
 
             if (!string.IsNullOrEmpty(wordId))
             {
+                wordItem.Id = wordId;
                 UpdateWord(wordItem);
             }
             else

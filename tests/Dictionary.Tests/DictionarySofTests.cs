@@ -45,11 +45,13 @@ namespace Dictionary.Tests
             Assert.Equal(new[] { "苹果", "苹果树" }, found.Select(w => w.Translations.Single().Translation));
             Assert.Equal(new[] { "An apple.", "Two." }, found[0].ExampleSentences.Select(s => s.Text));
 
-            WordItem changed = Word(1, "Apple", false, "", "苹果");
+            WordItem changed = Word(2, "Apple", false, "", "苹果");
             changed.Spell = "ˈæpl";
             dictionary.SaveWord(changed);
 
-            Assert.Equal("ˈæpl", dictionary.ListWords("apple", true).Single().Spell);
+            WordItem stored = dictionary.ListWords("apple", true).Single();
+            Assert.Equal("ˈæpl", stored.Spell);
+            Assert.Equal("1", stored.Id);
         }
 
         [Fact]

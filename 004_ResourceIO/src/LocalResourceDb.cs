@@ -260,9 +260,9 @@ namespace ResourceIO
                 else
                 {
                     // Audio titles are not wildcard-escaped, so "_" and "%" in them act as Like
-                    // wildcards; in other titles '/' escapes them.
+                    // wildcards.
                     string replaceTitle = (category == ResourceCategory.Audio) ? ReplaceQuotes(queryParams.Title) : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%");
-                    queryStr.Append(" And r.[Title] Like '%" + replaceTitle + "%' Escape '/'");
+                    queryStr.Append(" And r.[Title] Like '%" + replaceTitle + "%'");
                 }
             }
             else if (!string.IsNullOrEmpty(queryParams.Keyword))

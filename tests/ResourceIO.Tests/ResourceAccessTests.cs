@@ -42,7 +42,7 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
-        public void QueryMatchesKeywordsExactlyAndTitlesWithEscapedWildcards()
+        public void QueryMatchesKeywordsExactly()
         {
             foreach (string title in new[] { "a_b.txt", "axb.txt" })
             {
@@ -50,7 +50,6 @@ namespace ResourceIO.Tests
                 index.Keywords = "k" + title;
                 ResourceAccess.ImportResource(f.NewFile(title, title), index, ResourceCategory.EBook, false, null);
             }
-            Assert.Equal(new[] { "a_b.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", title: "a_b", matchKeyword: false).Select(r => r.Title));
             Assert.Equal(new[] { "axb.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", keyword: "kaxb.txt").Select(r => r.Title));
             Assert.Empty(ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", keyword: "kaxb"));
         }

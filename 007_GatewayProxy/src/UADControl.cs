@@ -338,27 +338,27 @@ namespace GatewayProxy
                 int resType = 0;
                 int retcode = -1;
                 int percent = 0;
-                // Return codes: 0 completed, 1 still running, 2 canceled, 3 failed. Only code 1
-                // leaves the task open for more reports.
+                // Return codes, as 004 and 029 read them: 0 failed, 1 still running, 2 completed,
+                // 3 canceled. Only code 1 leaves the task open for more reports.
                 switch (infos.TaskStatus)
                 {
                     case TaskStatus.Completed:
                         {
                             infos.TaskFinished = true;
-                            retcode = 0;
+                            retcode = 2;
                         }
                         break;
                     case TaskStatus.Canceled:
                         {
                             infos.TaskFinished = true;
-                            retcode = 2;
+                            retcode = 3;
                         }
 
                         break;
                     case TaskStatus.Failed:
                         {
                             infos.TaskFinished = true;
-                            retcode = 3;
+                            retcode = 0;
                         }
                         break;
                     default:

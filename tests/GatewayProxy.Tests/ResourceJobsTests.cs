@@ -87,7 +87,7 @@ namespace GatewayProxy.Tests
             Assert.Equal("", result);
             Assert.Contains(reports, r => r[0] == 2 && r[1] > 0 && r[2] == 1);
             // The canceled report follows the release of the waiting caller.
-            WaitFor(() => reports.Exists(r => r[2] == 2));
+            WaitFor(() => reports.Exists(r => r[2] == 3));
         }
 
         private static void WaitFor(System.Func<bool> done)

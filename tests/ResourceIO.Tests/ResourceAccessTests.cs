@@ -207,8 +207,10 @@ namespace ResourceIO.Tests
             var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.Remote, new ResourceQueryParams { Title = "remote" }, ref total, 1, 20);
             Assert.Equal(index.ID, found.Single().ID);
             Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
-            string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "", null);
+            int status = -1;
+            string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "", (id, action, progress, s, data) => status = s);
             Assert.Equal("from server", File.ReadAllText(local));
+            Assert.Equal(2, status);
             Assert.True(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
             File.WriteAllText(Path.Combine(f.Root, "gateway", "res", index.ID, "thumbnail.jpg"), "thumb");
             Assert.Equal("thumb", File.ReadAllText(ResourceAccess.GetRemotalThumbnailAddress(index.ID, ResourceCategory.Remote)));
@@ -237,10 +239,11 @@ namespace ResourceIO.Tests
             ResourceAccess.UploadResource(f.NewFile("big.bin", new string('x', 100000)), index, ResourceCategory.Remote, true, null);
             ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Remote);
             f.Gateway.BytesPerSecond = 10000;
+            int last = -1;
             try
             {
                 string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "",
-                    (id, action, progress, status, data) => ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote));
+                    (id, action, progress, status, data) => { last = status; ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote); });
                 Assert.Equal("", local);
             }
             finally
@@ -248,6 +251,7 @@ namespace ResourceIO.Tests
                 f.Gateway.BytesPerSecond = 0;
             }
             Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
+            Assert.Equal(3, last);
         }
 
         [Fact]

@@ -172,6 +172,7 @@ namespace GatewayProxy
         /// <summary>
         /// API中出现的服务器IP或者域名
         /// </summary>
+        [ThreadStatic]
         public static string requestServer;
 
         /// <summary>
@@ -212,6 +213,7 @@ namespace GatewayProxy
         /// <summary>
         /// accesstoken，用于使用utility Api的令牌
         /// </summary>
+        [ThreadStatic]
         private static string accessToken;
         /// <summary>
         /// 生成access token
@@ -254,6 +256,7 @@ namespace GatewayProxy
         /// <summary>
         /// 随机数，用于与accesstoken 组合成临时秘钥
         /// </summary>
+        [ThreadStatic]
         public static string nonce;
 
         /// <summary>

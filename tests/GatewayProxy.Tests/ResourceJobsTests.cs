@@ -90,6 +90,31 @@ namespace GatewayProxy.Tests
             WaitFor(() => reports.Exists(r => r[2] == 3));
         }
 
+        [Fact]
+        public void QueriesFromSeveralThreadsAreAllAnswered()
+        {
+            Upload(f, "par-1", "book-p", 100);
+            int answered = 0;
+            var threads = new List<Thread>();
+            for (int i = 0; i < 4; i++)
+                threads.Add(new Thread(() =>
+                {
+                    for (int n = 0; n < 5; n++)
+                    {
+                        int total, count;
+                        try
+                        {
+                            if (f.Control.SearchByPage(new ResourceQueryParams { Book = "book-p" }, 1, 10, out total, out count).Count == 1)
+                                Interlocked.Increment(ref answered);
+                        }
+                        catch (System.Exception) { }
+                    }
+                }));
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Equal(20, answered);
+        }
+
         private static void WaitFor(System.Func<bool> done)
         {
             for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);

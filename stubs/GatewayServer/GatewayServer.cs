@@ -127,6 +127,8 @@ namespace GatewayServer
             string[] s = r.Seg;
             if (s.Length == 0) { Reply(r.Ctx, 404, ""); return; }
             if (s[0] == "files") { SendFile(r); return; }
+            // {location}/resourcethumbnail/{id}: the thumbnail address the client shows, unsigned.
+            if (s[0] == "resourcethumbnail") { r.Seg = new[] { "files", s.Last(), "thumbnail" }; SendFile(r); return; }
             if (s[0] == "oauth") { YunToken(r); return; }
             if (s[0] == "api") { YunSearch(r); return; }
             if (s[0] != "resourceservice" || s.Length < 2) { Reply(r.Ctx, 404, ""); return; }
@@ -454,7 +456,11 @@ namespace GatewayServer
                 Result(r, 0, id);
             }
             else
+            {
+                // The index names the file's md5 at the top level, where the client reads it.
+                if (getType == "index") meta["md5"] = meta["general"]["md5"];
                 Reply(r.Ctx, 200, new JObject { ["total"] = 1, ["data"] = new JArray(meta) }.ToString());
+            }
         }
 
         private void SendFile(Req r)

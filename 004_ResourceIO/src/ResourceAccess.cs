@@ -1331,7 +1331,9 @@ namespace ResourceIO
                 LocalResourceProxy localResProxy = (LocalResourceProxy)GetResourceProxy(ResourceCategory.EBook);
                 if (category != ResourceCategory.EBook)
                 {
-                    iRemoteRess = GetResourceProxy(category);
+                    // The network disk holds its users' files, not a book catalogue: its books are
+                    // those of the primary gateway store.
+                    iRemoteRess = category == ResourceCategory.NetDrive ? GetPrimaryRemoteResource() : GetResourceProxy(category);
                     // Every category other than Local must be backed by a RemotalResourceProxy.
                     if (!(iRemoteRess is RemotalResourceProxy))
                     {

@@ -253,9 +253,12 @@ namespace ResourceIO
                     case Model.ResourceCategory.School:
                     case Model.ResourceCategory.Regional:
                     case Model.ResourceCategory.Provinces:
-                    case Model.ResourceCategory.NetDrive:
                     case Model.ResourceCategory.mileFen:
                         item.ResourceProxy = new RemotalResourceProxy(item.Category, item.Location, TempFolder, item.DbFile);
+                        break;
+                    case Model.ResourceCategory.NetDrive:
+                        // The network disk's handler, at the location of the "netdrive" entry.
+                        item.ResourceProxy = new NetDriveResourceProxy(item.Category, TempFolder, item.DbFile);
                         break;
                     case Model.ResourceCategory.YUN:
                         item.ResourceProxy = new YunResourceProxy(item.Category, item.Location, TempFolder, item.DbFile);

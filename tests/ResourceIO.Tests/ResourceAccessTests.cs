@@ -101,6 +101,7 @@ namespace ResourceIO.Tests
             Assert.IsType<LocalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.EBook));
             Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Remote));
             Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Regional));
+            Assert.IsType<NetDriveResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.NetDrive));
             Assert.IsType<NetDriveResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Package));
             Assert.Null(ResourceAccess.GetResourceProxy(ResourceCategory.Card));
         }
@@ -179,6 +180,7 @@ namespace ResourceIO.Tests
             Assert.Equal("g1", synced.BookDirectory.Single().ID);
             Assert.Equal("G1", synced.Grades.Single().Name);
             Assert.Equal("SY", synced.Books.Single().Code);
+            Assert.Equal("SY", ResourceAccess.GetBookLibraryInfo(ResourceCategory.NetDrive).Books.Single().Code);
         }
 
         [Fact]
@@ -265,20 +267,20 @@ namespace ResourceIO.Tests
             string file = f.NewFile("disk.txt", "on the disk");
             ResourceIndex index = StoreFixture.NewIndex("disk.txt", "D1", "BD");
             index.Author = "teacher";
-            ResourceAccess.UploadResource(file, index, ResourceCategory.Package, true, null);
-            Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.Package));
+            ResourceAccess.UploadResource(file, index, ResourceCategory.NetDrive, true, null);
+            Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.NetDrive));
 
             int total = 0;
-            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.Package, new ResourceQueryParams { User = "teacher", Keyword = "disk.txt" }, ref total, 1, 20);
+            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.NetDrive, new ResourceQueryParams { User = "teacher", Keyword = "disk.txt" }, ref total, 1, 20);
             Assert.Equal(index.ID, found.Single().ID);
             Assert.Equal(1, total);
-            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Package);
+            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.NetDrive);
             var user = new System.Collections.Hashtable { { "UserName", "teacher" }, { "ResourceServerLocation", f.NetDisk.Url + "httphandler.php" } };
-            string local = ResourceAccess.GetResourceFile(ResourceCategory.Package, index.ID, "", null, user);
+            string local = ResourceAccess.GetResourceFile(ResourceCategory.NetDrive, index.ID, "", null, user);
             Assert.Equal("on the disk", File.ReadAllText(local));
-            Assert.True(ResourceAccess.GetUploadSizeLimit(ResourceCategory.Package) > 0);
-            ResourceAccess.DeleteResource(index.ID, ResourceCategory.Package);
-            Assert.Empty(ResourceAccess.QueryResourceListByPage(ResourceCategory.Package, new ResourceQueryParams { User = "teacher" }, ref total, 1, 20));
+            Assert.True(ResourceAccess.GetUploadSizeLimit(ResourceCategory.NetDrive) > 0);
+            ResourceAccess.DeleteResource(index.ID, ResourceCategory.NetDrive);
+            Assert.Empty(ResourceAccess.QueryResourceListByPage(ResourceCategory.NetDrive, new ResourceQueryParams { User = "teacher" }, ref total, 1, 20));
         }
 
         private static string MD5(string file)

@@ -175,12 +175,18 @@ namespace NetDiskServer
         /// <summary>
         /// Filters by user, folder, excluded types, usage and keyword (exact when match is True,
         /// else a part of title or keywords), then gives one page: {"records":n,"rows":[...]}.
+        /// Without a keyword the folders directly in the asked one come first, as untyped rows
+        /// ("shared" 0) titled with the folder's name.
         /// </summary>
         private string ListResources(NameValueCollection form)
         {
             IEnumerable<Dictionary<string, object>> rows = Entries(form["username"] ?? "");
-            if (!string.IsNullOrEmpty(form["folder"]))
-                rows = rows.Where(e => (e["visualfolder"] as string ?? "").TrimEnd('/') == form["folder"].TrimEnd('/'));
+            string folder = (form["folder"] ?? "").Trim('/');
+            var folders = rows.Select(e => (e["visualfolder"] as string ?? "").Trim('/'))
+                .Where(v => v != folder && (folder == "" || v.StartsWith(folder + "/")))
+                .Select(v => v.Substring(folder == "" ? 0 : folder.Length + 1).Split('/')[0]).Distinct().OrderBy(n => n)
+                .Select(n => new Dictionary<string, object> { { "id", "dir-" + (folder + "-" + n).Trim('-').Replace('/', '-') }, { "title", n }, { "shared", "0" }, { "visualfolder", folder } });
+            rows = rows.Where(e => (e["visualfolder"] as string ?? "").Trim('/') == folder);
             if (!string.IsNullOrEmpty(form["elresourcetype"]))
             {
                 var excluded = form["elresourcetype"].Split(',');
@@ -203,7 +209,7 @@ namespace NetDiskServer
                         : title.Contains(keyword) || keywords.Any(k => k.Contains(keyword));
                 });
             }
-            var all = rows.OrderBy(e => e["title"] as string).ToList();
+            var all = (string.IsNullOrEmpty(keyword) ? folders : folders.Take(0)).Concat(rows.OrderBy(e => e["title"] as string)).ToList();
             int page = Math.Max(1, int.Parse(form["page"] ?? "1"));
             long size = Math.Max(1, long.Parse(form["rows"] ?? "20"));
             var pageRows = all.Skip((int)Math.Min(int.MaxValue, (page - 1) * size)).Take((int)Math.Min(int.MaxValue, size));

@@ -379,7 +379,8 @@ namespace NewResourceThumbnail.ViewModel
             {
                 var indexInfo = item.SourceData as ResourceIndex;
                 //如果是文件夹,点击Item事件，转到相应目录,没有对应的文件就算了
-                if (indexInfo.ResourceType.Equals(ResourceType.Dir) && item.Extension.Equals("")&&indexInfo.Usage.Equals(ResourceUsage.Default))
+                // The disk's folders come as type Other with no usage (NetDriveResourceProxy).
+                if (indexInfo.ResourceType.Equals(ResourceType.Other) && item.Extension.Equals("")&&indexInfo.Usage.Equals(ResourceUsage.Undefined))
                 {
                     dirItem = new HistoryDirItem(indexInfo.Title, indexInfo, DirType.LocalDir, PageIndex);
                 }
@@ -434,11 +435,11 @@ namespace NewResourceThumbnail.ViewModel
                 }
                 else //未下载,加入下载队列
                 {
-                    // Queued when not a Dir, or a Dir that has an extension; plain folders are
-                    // never queued. A Dir with no extension and non-Default usage is neither
-                    // queued nor opened.
-                    if ((indexInfo.ResourceType == ResourceType.Dir && !string.IsNullOrEmpty(item.Extension))||
-                        indexInfo.ResourceType != ResourceType.Dir)
+                    // Queued when not of type Other, or of type Other with an extension; plain
+                    // folders are never queued. Type Other with no extension and a usage is
+                    // neither queued nor opened.
+                    if ((indexInfo.ResourceType == ResourceType.Other && !string.IsNullOrEmpty(item.Extension))||
+                        indexInfo.ResourceType != ResourceType.Other)
                     {
                         DownloadManager.Instance.AddDownloadItem(new DownloadItem(item));
                         UnSelectedResourceItemEventArgs e = new UnSelectedResourceItemEventArgs(item);

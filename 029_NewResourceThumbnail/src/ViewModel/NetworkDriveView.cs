@@ -379,8 +379,9 @@ namespace NewResourceThumbnail.ViewModel
             {
                 var indexInfo = item.SourceData as ResourceIndex;
                 //如果是文件夹,点击Item事件，转到相应目录,没有对应的文件就算了
-                // The disk's folders come as type Other with no usage (NetDriveResourceProxy).
-                if (indexInfo.ResourceType.Equals(ResourceType.Other) && item.Extension.Equals("")&&indexInfo.Usage.Equals(ResourceUsage.Undefined))
+                // The disk's folders come as type Other with no extension, and so the default usage
+                // (NetDriveResourceProxy, ResourceIndex.AutoFixInfor).
+                if (indexInfo.ResourceType.Equals(ResourceType.Other) && item.Extension.Equals("")&&indexInfo.Usage.Equals(ResourceUsage.TeachMaterial))
                 {
                     dirItem = new HistoryDirItem(indexInfo.Title, indexInfo, DirType.LocalDir, PageIndex);
                 }
@@ -436,8 +437,8 @@ namespace NewResourceThumbnail.ViewModel
                 else //未下载,加入下载队列
                 {
                     // Queued when not of type Other, or of type Other with an extension; plain
-                    // folders are never queued. Type Other with no extension and a usage is
-                    // neither queued nor opened.
+                    // folders are never queued. Type Other with no extension and another usage
+                    // is neither queued nor opened.
                     if ((indexInfo.ResourceType == ResourceType.Other && !string.IsNullOrEmpty(item.Extension))||
                         indexInfo.ResourceType != ResourceType.Other)
                     {

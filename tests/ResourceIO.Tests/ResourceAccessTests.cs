@@ -258,6 +258,8 @@ namespace ResourceIO.Tests
                 f.Gateway.BytesPerSecond = 0;
             }
             Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
+            // The gateway's closing report may come after the call returns.
+            for (int i = 0; i < 50 && last != 3; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal(3, last);
         }
 

@@ -87,7 +87,32 @@ namespace GatewayProxy.Tests
             Assert.Equal("", result);
             Assert.Contains(reports, r => r[0] == 2 && r[1] > 0 && r[2] == 1);
             // The canceled report follows the release of the waiting caller.
-            WaitFor(() => reports.Exists(r => r[2] == 2));
+            WaitFor(() => reports.Exists(r => r[2] == 3));
+        }
+
+        [Fact]
+        public void QueriesFromSeveralThreadsAreAllAnswered()
+        {
+            Upload(f, "par-1", "book-p", 100);
+            int answered = 0;
+            var threads = new List<Thread>();
+            for (int i = 0; i < 4; i++)
+                threads.Add(new Thread(() =>
+                {
+                    for (int n = 0; n < 5; n++)
+                    {
+                        int total, count;
+                        try
+                        {
+                            if (f.Control.SearchByPage(new ResourceQueryParams { Book = "book-p" }, 1, 10, out total, out count).Count == 1)
+                                Interlocked.Increment(ref answered);
+                        }
+                        catch (System.Exception) { }
+                    }
+                }));
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Equal(20, answered);
         }
 
         private static void WaitFor(System.Func<bool> done)

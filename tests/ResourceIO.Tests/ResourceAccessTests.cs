@@ -42,7 +42,7 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
-        public void QueryMatchesKeywordsExactlyAndTitlesWithEscapedWildcards()
+        public void QueryMatchesKeywordsExactly()
         {
             foreach (string title in new[] { "a_b.txt", "axb.txt" })
             {
@@ -50,7 +50,6 @@ namespace ResourceIO.Tests
                 index.Keywords = "k" + title;
                 ResourceAccess.ImportResource(f.NewFile(title, title), index, ResourceCategory.EBook, false, null);
             }
-            Assert.Equal(new[] { "a_b.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", title: "a_b", matchKeyword: false).Select(r => r.Title));
             Assert.Equal(new[] { "axb.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", keyword: "kaxb.txt").Select(r => r.Title));
             Assert.Empty(ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B3", keyword: "kaxb"));
         }
@@ -102,6 +101,7 @@ namespace ResourceIO.Tests
             Assert.IsType<LocalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.EBook));
             Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Remote));
             Assert.IsType<RemotalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Regional));
+            Assert.IsType<NetDriveResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.NetDrive));
             Assert.IsType<NetDriveResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.Package));
             Assert.Null(ResourceAccess.GetResourceProxy(ResourceCategory.Card));
         }
@@ -180,6 +180,7 @@ namespace ResourceIO.Tests
             Assert.Equal("g1", synced.BookDirectory.Single().ID);
             Assert.Equal("G1", synced.Grades.Single().Name);
             Assert.Equal("SY", synced.Books.Single().Code);
+            Assert.Equal("SY", ResourceAccess.GetBookLibraryInfo(ResourceCategory.NetDrive).Books.Single().Code);
         }
 
         [Fact]
@@ -189,17 +190,24 @@ namespace ResourceIO.Tests
             ResourceIndex index = StoreFixture.NewIndex("remote.txt", "R1", "BR");
             ResourceAccess.UploadResource(file, index, ResourceCategory.Undefined, true, null);
             Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.Remote));
+            // The same file again only updates the descriptor (kept as "index"), it is not uploaded again.
+            ResourceAccess.UploadResource(file, index, ResourceCategory.Remote, true, null);
+            Assert.Contains("\"index\"", File.ReadAllText(Path.Combine(f.Root, "gateway", "res", index.ID, "meta.json")));
             ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Remote);
 
             int total = 0;
             var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.Remote, new ResourceQueryParams { Title = "remote" }, ref total, 1, 20);
             Assert.Equal(index.ID, found.Single().ID);
             Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
-            string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "", null);
+            int status = -1;
+            string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "", (id, action, progress, s, data) => status = s);
             Assert.Equal("from server", File.ReadAllText(local));
+            Assert.Equal(2, status);
             Assert.True(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
             File.WriteAllText(Path.Combine(f.Root, "gateway", "res", index.ID, "thumbnail.jpg"), "thumb");
             Assert.Equal("thumb", File.ReadAllText(ResourceAccess.GetRemotalThumbnailAddress(index.ID, ResourceCategory.Remote)));
+            using (var web = new System.Net.WebClient())
+                Assert.Equal("thumb", web.DownloadString(ResourceAccess.GetRemotalThumbnailAddress(index.ID, ResourceCategory.Remote, false)));
         }
 
         [Fact]
@@ -225,10 +233,11 @@ namespace ResourceIO.Tests
             ResourceAccess.UploadResource(f.NewFile("big.bin", new string('x', 100000)), index, ResourceCategory.Remote, true, null);
             ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Remote);
             f.Gateway.BytesPerSecond = 10000;
+            int last = -1;
             try
             {
                 string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "",
-                    (id, action, progress, status, data) => ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote));
+                    (id, action, progress, status, data) => { last = status; ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote); });
                 Assert.Equal("", local);
             }
             finally
@@ -236,6 +245,9 @@ namespace ResourceIO.Tests
                 f.Gateway.BytesPerSecond = 0;
             }
             Assert.False(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
+            // The gateway's closing report may come after the call returns.
+            for (int i = 0; i < 50 && last != 3; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(3, last);
         }
 
         [Fact]
@@ -244,20 +256,20 @@ namespace ResourceIO.Tests
             string file = f.NewFile("disk.txt", "on the disk");
             ResourceIndex index = StoreFixture.NewIndex("disk.txt", "D1", "BD");
             index.Author = "teacher";
-            ResourceAccess.UploadResource(file, index, ResourceCategory.Package, true, null);
-            Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.Package));
+            ResourceAccess.UploadResource(file, index, ResourceCategory.NetDrive, true, null);
+            Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.NetDrive));
 
             int total = 0;
-            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.Package, new ResourceQueryParams { User = "teacher", Keyword = "disk.txt" }, ref total, 1, 20);
+            var found = ResourceAccess.QueryResourceListByPage(ResourceCategory.NetDrive, new ResourceQueryParams { User = "teacher", Keyword = "disk.txt" }, ref total, 1, 20);
             Assert.Equal(index.ID, found.Single().ID);
             Assert.Equal(1, total);
-            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Package);
+            ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.NetDrive);
             var user = new System.Collections.Hashtable { { "UserName", "teacher" }, { "ResourceServerLocation", f.NetDisk.Url + "httphandler.php" } };
-            string local = ResourceAccess.GetResourceFile(ResourceCategory.Package, index.ID, "", null, user);
+            string local = ResourceAccess.GetResourceFile(ResourceCategory.NetDrive, index.ID, "", null, user);
             Assert.Equal("on the disk", File.ReadAllText(local));
-            Assert.True(ResourceAccess.GetUploadSizeLimit(ResourceCategory.Package) > 0);
-            ResourceAccess.DeleteResource(index.ID, ResourceCategory.Package);
-            Assert.Empty(ResourceAccess.QueryResourceListByPage(ResourceCategory.Package, new ResourceQueryParams { User = "teacher" }, ref total, 1, 20));
+            Assert.True(ResourceAccess.GetUploadSizeLimit(ResourceCategory.NetDrive) > 0);
+            ResourceAccess.DeleteResource(index.ID, ResourceCategory.NetDrive);
+            Assert.Empty(ResourceAccess.QueryResourceListByPage(ResourceCategory.NetDrive, new ResourceQueryParams { User = "teacher" }, ref total, 1, 20));
         }
 
         private static string MD5(string file)

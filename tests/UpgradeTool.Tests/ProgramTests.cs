@@ -24,9 +24,9 @@ namespace UpgradeTool.Tests
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
                 File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
             string config = Path.Combine(dir, "UpgradeTool.exe.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("smtp.mail.example", "127.0.0.1").Replace("\"25\"", "\"" + smtpPort + "\""));
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"25\"", "\"" + smtpPort + "\""));
             File.WriteAllText(Path.Combine(dir, "lorriRo_IUTS", "IUTS", "productinfo.ini"),
-                "[ProductInfo]\r\nProvince=Anhui|34\r\nCity=Hefei|01\r\nVillage=Shushan\r\nSchool=No1\r\nRegisterDate=3/15/2020 10:30:00\r\n");
+                "[ProductInfo]\r\nProvince=Anhui|34\r\nCity=Hefei|01\r\nVillage=Shushan\r\nSchool=No1 Primary School of Shushan\r\nRegisterDate=3/15/2020 10:30:00\r\n");
             var start = new ProcessStartInfo("mono", "UpgradeTool.exe") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
             using (Process tool = Process.Start(start))
             {
@@ -61,6 +61,7 @@ namespace UpgradeTool.Tests
             Assert.Contains("support@mail.example", mail);
             string body = Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\r\n\r\n"))));
             Assert.Contains("Anhui|34", body);
+            Assert.Contains("No1 Primary School of Shushan", body);
             // The serial number: product, registry version and branch, then the MD5 of CPU, disk
             // and MAC serials, which WMI leaves empty under Mono.
             Assert.Contains("bbt2.1std-" + Utils.MD5Helper.Encrypt(""), body);

@@ -40,7 +40,7 @@ namespace UserTrackService
         /// </summary>
         private static string GetPropertyString(string iniFilePath, string blockName, string propertyName)
         {
-            StringBuilder temp = new StringBuilder();
+            StringBuilder temp = new StringBuilder(500);
             try
             {
                 GetPrivateProfileString(blockName, propertyName, string.Empty, temp, 500, iniFilePath);

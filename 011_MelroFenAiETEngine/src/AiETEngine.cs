@@ -121,8 +121,12 @@ namespace MelroFen.AiETEngine
         {
             this.evalID = param.EvalID;
             this.forceQuitFlag = false;
-            // Cleared on each start so pitch and bounds from the previous run do not mix in.
+            // Cleared on each start so pitch, bounds and audio from the previous run do not mix in.
             this.pitchResult.Clear();
+            lock (recDataLock)
+            {
+                this.recordDataList.Clear();
+            }
             //设置参数
             this.InitKernelParam(param);
             // Parameters reach the engine before the grammar is generated and evaluation is
@@ -229,10 +233,12 @@ namespace MelroFen.AiETEngine
                     }
                     else
                     {
-                        Thread.Sleep(50);
+                        // Waits with recDataLock given up, so InputAudioData is not held up.
+                        Monitor.Wait(this.recDataLock, 50);
                         // In a do-while, continue jumps to the quitAudioInput check, so an empty
                         // queue still notices a stop request after each 50 ms wait. Chunks still
-                        // queued when the flag is set are left in recordDataList.
+                        // queued when the flag is set are left in recordDataList until the next
+                        // Start clears it.
                         continue;
                     }
                     AppendAudio(firstTmpData);

@@ -4,6 +4,7 @@ using System;
 using System.Runtime.Remoting;
 using System.ComponentModel;
 using System.Threading;
+using System.Threading.Tasks;
 
 
 namespace MelroFen.EngineService.Interface
@@ -87,10 +88,13 @@ namespace MelroFen.EngineService.Interface
 
         /// <summary>
         /// A host program's run: publishes this service on the server channel of svr, connects to the
-        /// client process whose id is args[0], and returns once WaitForExit does.
+        /// client process whose id is args[0], and returns once WaitForExit does. A console host has
+        /// no context of its own (the default one posts each event to the thread pool, where events
+        /// overtake one another), so the service's events go through an InOrderContext.
         /// </summary>
         public void Serve(ServerVariable svr, string[] args)
         {
+            this.syncCtx = new InOrderContext();
             using (RegisterChannel channel = new RegisterChannel())
             {
                 channel.IpcPort = svr.Port;
@@ -105,6 +109,22 @@ namespace MelroFen.EngineService.Interface
         public override object InitializeLifetimeService()
         {
             return null;
+        }
+
+        /// <summary>
+        /// Runs each posted callback after the one posted before it has run, off the caller's thread.
+        /// </summary>
+        private class InOrderContext : SynchronizationContext
+        {
+            private Task last = Task.FromResult(0);
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (this)
+                {
+                    last = last.ContinueWith(t => d(state), TaskScheduler.Default);
+                }
+            }
         }
     }
 }

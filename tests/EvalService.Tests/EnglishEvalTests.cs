@@ -36,12 +36,11 @@ namespace EvalService.Tests
         {
             EmbdEvalResultArgs result = null;
             var done = new ManualResetEventSlim();
-            EventHandler<EmbdEvalResultArgs> handler = (s, e) => { if (e.EventType == until || e.EventType == EventType.Error) { result = e; done.Set(); } };
-            if (sink != null) sink.EvalResulted += handler; else svc.EvalResulted += handler;
             var param = new EmbdEvalEngineParam(Guid.NewGuid()) { nFunctionStyle = style, nVadWaitTimeWord = 1000, Paper = paper, RecordFile = Path.Combine(dir, "user.wav") };
+            EventHandler<EmbdEvalResultArgs> handler = (s, e) => { if (e.EvalID == param.EvalID && (e.EventType == until || e.EventType == EventType.Error)) { result = e; done.Set(); } };
+            if (sink != null) sink.EvalResulted += handler; else svc.EvalResulted += handler;
             Assert.True(svc.StartRecord(param));
-            Assert.True(done.Wait(30000), "no result");
-            Assert.Equal(param.EvalID, result.EvalID);
+            Assert.True(done.Wait(30000), "no result of this take");
             return result;
         }
 
@@ -89,6 +88,8 @@ namespace EvalService.Tests
                 Assert.Equal(2, r.WordScoreList.Count);
                 Assert.InRange(r.AllScore.nOralScore, 50, 100);
                 Assert.True(File.Exists(Path.Combine(dir, "user.wav")));
+                // A take right after it hears only its own audio: its first word starts with the first burst, at 0.3 s.
+                Assert.Equal(30, Evaluate(svc, 3, "cat dog", EventType.Pitch).Pitch.UserBounds[0].nBegPos);
             }
         }
     }

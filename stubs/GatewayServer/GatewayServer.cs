@@ -573,8 +573,8 @@ namespace GatewayServer
                 Reply(r.Ctx, 200, "1");
                 return;
             }
-            if (!File.Exists(path)) { Reply(r.Ctx, 404, ""); return; }
-            var root = JObject.Parse(File.ReadAllText(path));
+            // A store with no tree uploaded yet holds an empty one.
+            var root = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject { ["nodes"] = new JArray() };
             Reply(r.Ctx, 200, new JObject { ["data"] = new JArray(new JObject { ["root"] = root }) }.ToString());
         }
 

@@ -88,14 +88,10 @@ namespace EBook
                 if (index != null && index.ResourceType == ResourceType.EBook)
                 {
                     OpenBook(ResourceAccess.GetEBookInfo(index.Code));
-                    if (book != null)
-                    {
-                        resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, null);
-                    }
                 }
                 else if (!string.IsNullOrEmpty(item.FilePath))
                 {
-                    // A card package becomes an UnknownCard widget: CardReader reads it and
+                    // A card (.scard) becomes an UnknownCard widget: CardReader reads it and
                     // AdvancedCardCreator loads its card when it opens.
                     OpenFile(item.FilePath);
                 }
@@ -176,6 +172,7 @@ namespace EBook
             book = value;
             BookMenu.BookCode = book.IndexInfo.Code;
             resourcePanel.BookTitle = book.IndexInfo.Title;
+            resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, null);
             OpenPage(0);
         }
 
@@ -367,7 +364,7 @@ namespace EBook
             PageHost.RaiseEvent(completed);
             if (!string.IsNullOrEmpty(completed.IsoPath))
             {
-                AddWidget(completed.IsoPath, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(completed.IsoPath)));
+                OpenFile(completed.IsoPath);
             }
         }
 

@@ -53,7 +53,6 @@ namespace Model
         BASICCARD = 0x0032,
         CUSTOMIZECARD = 0x0033,
 
-        Dir,
         LocalDir,
         ApparatusLibrary,
         AssessmentResource,

@@ -20,7 +20,6 @@ namespace Model
         TemplateAndNote = 0x0009,
         ICP = 0x000A,
         Software = 0x000B,      // 软件
-        Default,
         Download,
         EduPage,
         Background,

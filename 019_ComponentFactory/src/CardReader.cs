@@ -303,8 +303,8 @@ namespace ComponentFactory
 
         /// <summary>
         /// The key is not compared with each property's Key. For WordEvalResource, PoemResource,
-        /// GalleryResource and ClassTestResource, the first property of the first matching entry that has properties is returned. Any other
-        /// key, or no match, gives an empty string.
+        /// GalleryResource and ClassTestResource, the first property of the first matching entry
+        /// that has properties is returned. Any other key, or no match, gives an empty string.
         /// </summary>
         private static string GetResourceObjectExtendInfoPropertyValue(ResourceObject resourceObject,
                                                                        ExtendInfoType extendInfoType,

@@ -44,7 +44,7 @@ namespace ComponentFactory
             {
                 return;
             }
-            if (info.IsPopControl && control.Target != null)
+            if (info.IsPopControl)
             {
                 control.GetLoader(info).LoadInsideCtrl(info, control.Target);
             }

@@ -426,9 +426,8 @@ namespace ComponentBase
 
             sCtrlIds.Add(id);
 
-            // When the inside control is a pop button (in its pop view), IsDelete is cleared so
-            // that its Unloaded keeps Content: the button leaves the page while its card shows and
-            // comes back when the card closes (ControlFactory.ReloadInsideView).
+            // When the inside control is already a pop-up view, IsDelete is cleared so that its
+            // Unloaded keeps Content instead of releasing it.
             if (inside.GetViewType() == ViewPlayType.Pop)
             {
                 IsDelete = false;

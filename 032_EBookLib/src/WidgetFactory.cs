@@ -209,7 +209,7 @@ namespace EBookLib
                 //组件集合添加组建
                 flashController.ControlInfos.Add(flash);
 
-                //事件集合添加控件了事加载端(BasicEvent)
+                //事件集合添加控件了事加载端
                 flashController.Events.Add(opendEvent);
                 flashController.Events.Add(closedEvent);
 
@@ -281,7 +281,7 @@ namespace EBookLib
             //组件集合添加组建
             flashController.ControlInfos.Add(flash);
 
-            //事件集合添加控件了事加载端(BasicEvent)
+            //事件集合添加控件了事加载端
             flashController.Events.Add(opendEvent);
             flashController.Events.Add(closedEvent);
 
@@ -329,7 +329,7 @@ namespace EBookLib
             //组件集合添加组建
             imageController.ControlInfos.Add(image);
 
-            //事件集合添加控件了事加载端(BasicEvent)
+            //事件集合添加控件了事加载端
             imageController.Events.Add(opendEvent);
             imageController.Events.Add(closedEvent);
 
@@ -406,7 +406,7 @@ namespace EBookLib
             //组件集合添加组建
             videoController.ControlInfos.Add(video);
 
-            //事件集合添加控件了事加载端(BasicEvent)
+            //事件集合添加控件了事加载端
             videoController.Events.Add(opendEvent);
             videoController.Events.Add(closedEvent);
 
@@ -452,7 +452,7 @@ namespace EBookLib
             //组件集合添加组建
             flashController.ControlInfos.Add(flash);
 
-            //事件集合添加控件了事加载端(BasicEvent)
+            //事件集合添加控件了事加载端
             flashController.Events.Add(opendEvent);
             flashController.Events.Add(closedEvent);
 
@@ -499,7 +499,7 @@ namespace EBookLib
             //组件集合添加组建
             notePadController.ControlInfos.Add(notePad);
 
-            //事件集合添加控件了事加载端(BasicEvent)
+            //事件集合添加控件了事加载端
             notePadController.Events.Add(opendEvent);
             notePadController.Events.Add(closedEvent);
 
@@ -701,7 +701,7 @@ namespace EBookLib
             //组件集合添加组建
             evalController.ControlInfos.Add(eval);
 
-            //事件集合添加控件了事加载端(BasicEvent)
+            //事件集合添加控件了事加载端
             evalController.Events.Add(opendEvent);
             evalController.Events.Add(closedEvent);
             //布局方式选择浮窗

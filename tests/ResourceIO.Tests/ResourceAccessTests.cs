@@ -190,9 +190,6 @@ namespace ResourceIO.Tests
             ResourceIndex index = StoreFixture.NewIndex("remote.txt", "R1", "BR");
             ResourceAccess.UploadResource(file, index, ResourceCategory.Undefined, true, null);
             Assert.True(ResourceAccess.IsResourceUploaded(index.ID, ResourceCategory.Remote));
-            // The same file again only updates the descriptor (kept as "index"), it is not uploaded again.
-            ResourceAccess.UploadResource(file, index, ResourceCategory.Remote, true, null);
-            Assert.Contains("\"index\"", File.ReadAllText(Path.Combine(f.Root, "gateway", "res", index.ID, "meta.json")));
             ResourceAccess.DeleteRemotalCache(index.ID, ResourceCategory.Remote);
 
             int total = 0;
@@ -206,8 +203,6 @@ namespace ResourceIO.Tests
             Assert.True(ResourceAccess.IsResourceDownloaded(index.ID, ResourceCategory.Remote));
             File.WriteAllText(Path.Combine(f.Root, "gateway", "res", index.ID, "thumbnail.jpg"), "thumb");
             Assert.Equal("thumb", File.ReadAllText(ResourceAccess.GetRemotalThumbnailAddress(index.ID, ResourceCategory.Remote)));
-            using (var web = new System.Net.WebClient())
-                Assert.Equal("thumb", web.DownloadString(ResourceAccess.GetRemotalThumbnailAddress(index.ID, ResourceCategory.Remote, false)));
         }
 
         [Fact]

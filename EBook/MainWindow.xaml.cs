@@ -323,6 +323,7 @@ namespace EBook
             {
                 surface = new SurfaceControl();
                 surface.ReadCardCliped += Surface_ReadCardCliped;
+                surface.ScreenShotStart += Surface_ScreenShotStart;
                 AddHandler(Hotspot.HotspotClipStartEvent, new HotspotClipStartHandler((s, args) =>
                     UserTracking.Instance.FeatureTrack(EnumApplicationId.EBook, TrackMoodule.EBookApp, TrackAction.UseReadCard, string.Empty)));
                 AddHandler(Hotspot.HotspotClipCompletedEvent, new HotspotClipCompletedHandler(Page_HotspotClipCompleted));
@@ -366,6 +367,20 @@ namespace EBook
             {
                 OpenFile(completed.IsoPath);
             }
+        }
+
+        /// <summary>
+        /// The spotlight tool's screenshot (✂): the focus area's picture goes on the page as an image widget, then the
+        /// tool, masked while it was taken, is shown and enabled again.
+        /// </summary>
+        private void Surface_ScreenShotStart(object sender, ScreenShotStartEventArgs e)
+        {
+            string image = Path.Combine(DirectoryStructure.EBookTempPath, "ScreenShot", Guid.NewGuid() + ".png");
+            Directory.CreateDirectory(Path.GetDirectoryName(image));
+            File.WriteAllBytes(image, e.ImageBytes);
+            OpenFile(image);
+            surface.HideMask();
+            surface.IsEnableScreenShot = true;
         }
 
         /// <summary>

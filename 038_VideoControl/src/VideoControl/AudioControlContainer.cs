@@ -277,6 +277,10 @@ namespace VideoControl
                 case MsgType.Stop:
                     RemoveMedia();
                     break;
+                case MsgType.Pause:
+                case MsgType.PauseMediaCtrl:
+                    PauseAudio();
+                    break;
 
             }
        }

@@ -25,7 +25,8 @@ namespace MediaPortControl.UILibrary
             PopButton button = new PopButton(info, styles, iconType);
             button.Click += (s, e) =>
             {
-                string file = info.GetMediaPath(info.Source);
+                // A virtual-lab program's source is its package, which holds the start file (the title).
+                string file = info.Id.Contains("VirLabResource") ? info.GetVirLabResource(info.Source, info.ControlInfos[0].ToString()) : info.GetMediaPath(info.Source);
                 if (!File.Exists(file))
                 {
                     return;

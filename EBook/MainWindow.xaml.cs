@@ -59,6 +59,7 @@ namespace EBook
             resourcePanel.MoreResourcesDisplay += (s, args) => OpenMoreResources();
             ResourceHost.Children.Add(resourcePanel);
             BookMenu.UnitSelected += (s, args) => resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, BookMenu.CurrentUnit);
+            BookChooser.ItemsSource = ResourceAccess.GetInstalledBookList();
             // An evaluation card asks for the licence dongle before it opens.
             AddHandler(BaseControl.CheckDongleStateEvent, new CheckDongleStateEventHandler((s, args) => CheckDongle()));
 
@@ -83,7 +84,7 @@ namespace EBook
         {
             foreach (ResourceItem item in e.ResourceItems)
             {
-                if (OpenPackagePanel(item)) continue;
+                if (OpenPackagePanel(item.FilePath, item.Name)) continue;
                 var index = item.SourceData as ResourceIndex;
                 if (index != null && index.ResourceType == ResourceType.EBook)
                 {
@@ -119,7 +120,10 @@ namespace EBook
 
         private void OpenFile(string file)
         {
-            AddWidget(file, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(file)));
+            if (!OpenPackagePanel(file, Path.GetFileName(file)))
+            {
+                AddWidget(file, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(file)));
+            }
         }
 
         /// <summary>
@@ -163,6 +167,14 @@ namespace EBook
             resourcePanel.Open();
         }
 
+        /// <summary>
+        /// An installed book chosen in the chooser opens at its first page.
+        /// </summary>
+        private void BookChooser_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            OpenBook(ResourceAccess.GetEBookInfo(((Book)BookChooser.SelectedItem).IndexInfo.Code));
+        }
+
         private void OpenBook(Book value)
         {
             if (value == null)
@@ -172,8 +184,8 @@ namespace EBook
             book = value;
             BookMenu.BookCode = book.IndexInfo.Code;
             resourcePanel.BookTitle = book.IndexInfo.Title;
-            resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, null);
             OpenPage(0);
+            resourcePanel.EbookCourseCatalogSynchTrigger.SetCourseCatalog(book, null);
         }
 
         private void OpenPage(int pageIndex)
@@ -272,18 +284,19 @@ namespace EBook
         }
 
         /// <summary>
-        /// A chosen zip opens in 029's ZipPanel, a card package (.card) in its CardPackagePanel; false for anything else.
+        /// A zip opens in 029's ZipPanel, a card package (.card) in its CardPackagePanel, whatever brought it; false for
+        /// anything else.
         /// </summary>
-        private bool OpenPackagePanel(ResourceItem item)
+        private bool OpenPackagePanel(string file, string title)
         {
-            string ext = string.IsNullOrEmpty(item.FilePath) ? string.Empty : Path.GetExtension(item.FilePath).ToLower();
+            string ext = string.IsNullOrEmpty(file) ? string.Empty : Path.GetExtension(file).ToLower();
             if (ext == ".zip")
             {
-                ShowPanel(new ZipPanel(item.FilePath), item.Name);
+                ShowPanel(new ZipPanel(file), title);
             }
             else if (ext == ".card")
             {
-                ShowPanel(new CardPackagePanel(item.FilePath), item.Name);
+                ShowPanel(new CardPackagePanel(file), title);
             }
             return ext == ".zip" || ext == ".card";
         }

@@ -106,6 +106,8 @@ namespace ComponentInterface
         /// </summary>
         public static BookPageInfo Open(Book book, int pageIndex)
         {
+            // A book as GetEBookInfo reads it has not read its pages: GetPageXaml needs the page cache.
+            book.ReloadPage();
             BookPageInfo pageInfo = Load(book, book.GetPageXaml(pageIndex), pageIndex);
             if (book.IsUserPageXamlExist(pageIndex))
             {

@@ -39,12 +39,11 @@ namespace ComponentInterface.Tests
             unit.Pages.Add(new BookPage { Code = "p01" });
             book.Units.Add(unit);
             book.FilePath = Path.Combine(DirectoryStructure.InstallPath, "b1");
-            book.ReloadPage();
             Directory.CreateDirectory(Path.Combine(book.FilePath, "p01"));
-            File.WriteAllText(book.GetPageXaml(0), BookPageXml);
+            File.WriteAllText(Path.Combine(book.FilePath, "p01", "p01.xaml"), BookPageXml);
 
-            // As the main window opens the page and AddWidget adds a group (shown first, so its
-            // pop button has read the layout's style) and saves.
+            // As the main window opens the page of a book as read (its pages not yet read) and AddWidget
+            // adds a group (shown first, so its pop button has read the layout's style) and saves.
             BookPageInfo page = BookPageInfo.Open(book, 0);
             Assert.Empty(page.LayoutInfo.GroupUIInfos);
             GroupUIInfo widget = LayoutControlInfo.Parse(page, Load(WidgetXml)).GroupUIInfos[0];

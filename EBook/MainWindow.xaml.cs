@@ -267,7 +267,7 @@ namespace EBook
         }
 
         /// <summary>
-        /// A widget file (or a poem, or a card package) goes on the open page through WidgetFactory.
+        /// A widget file (or a poem, or a card, .scard) goes on the open page through WidgetFactory.
         /// </summary>
         private void AddWidget(string file, WidgetType widgetType)
         {

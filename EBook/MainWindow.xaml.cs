@@ -64,7 +64,7 @@ namespace EBook
 
             // A U-disk plugged in or removed refreshes the browser's drive list.
             usbWatcher = new USBDeviceWatcher(handle);
-            usbWatcher.DriveListChangedEvent += (s, args) => Dispatcher.BeginInvoke(new Action(() =>
+            usbWatcher.DriveListChangedEvent += (s, args) => Dispatcher.Invoke(new Action(() =>
             {
                 resourcePanel.RefreshDriveList(usbWatcher.DriveList);
                 // The last U-disk pulled: the browser leaves the U-disk view.
@@ -289,18 +289,11 @@ namespace EBook
         }
 
         /// <summary>
-        /// The browser's "more resources" opens 029's search panel, searching for the open book's title.
+        /// The browser's "more resources" opens 029's search panel, empty: its keywords come from handwriting.
         /// </summary>
         private void OpenMoreResources()
         {
-            var panel = new ResourceSearchPanelForWhiteboard();
-            string keyword = resourcePanel.BookTitle;
-            if (!string.IsNullOrEmpty(keyword))
-            {
-                panel.Keywords.Add(keyword);
-                panel.Loaded += (s, e) => panel.QueryResource(keyword);
-            }
-            ShowPanel(panel, keyword);
+            ShowPanel(new ResourceSearchPanelForWhiteboard(), string.Empty);
         }
 
         /// <summary>

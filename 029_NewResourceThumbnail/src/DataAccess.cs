@@ -661,16 +661,9 @@ namespace NewResourceThumbnail
                     }
                 //省市自治县资源
                 case ResourceCategory.Regional:
-                    {
-                        filterBooksCopy = Instance.RegionalLibrary.Books;
-                        break;
-                    }
-                case ResourceCategory.Provinces:
-                    {
-                        filterBooksCopy = Instance.ProvinceLibrary.Books;
-                        break;
-                    }
+                // Regional, Remote and Province all read the books of RemoteLibrary.
                 case ResourceCategory.Remote:
+                case ResourceCategory.Provinces:
                     {
                         filterBooksCopy = Instance.RemoteLibrary.Books;
                         break;

@@ -88,6 +88,8 @@ namespace NewResourceThumbnail
 			int oldpageIndex = panel.ResourceView.PageIndex;
 			ViewCategory oldCategory = (ViewCategory)e.OldValue;
 			panel.ResourceView = resourceView;
+			// Handed on before the filter and sort below, which may query a page again.
+			resourceView.PageSize = panel.PagerPanel.PageSize;
 
 			// The saved page index goes back into the outgoing view's cache entry, so returning to
 			// that category reopens the same page.

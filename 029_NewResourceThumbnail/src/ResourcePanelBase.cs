@@ -337,6 +337,7 @@ namespace NewResourceThumbnail
                 view.DragSelected += ResourceItemsViewDragSelected;
                 view.StartThumbDragDelta += StartThumbDragDelta;
                 view.ListViewDragDrop += ListViewDragDrop;
+                view.SelectionChanged += ResourceItemsViewSelectionChanged;
             }
             return view;
         }
@@ -404,6 +405,7 @@ namespace NewResourceThumbnail
 
         private void PagerPanelCurrentShowChildrenChanged(object sender, CurrentShowChildrenChangedEventArgs e)
         {
+            ResourceView.PageSize = PagerPanel.PageSize;
             var currentShowChildren = e.CurrentShowChildren.Select(FindVisualChild<ResourceItemControl>).ToList();
             SetResourceItemIcon(currentShowChildren, sender.GetHashCode());
             SetDownloadBinding(currentShowChildren);
@@ -557,7 +559,7 @@ namespace NewResourceThumbnail
                 if (_resourceSelectionCount != value)
                 {
                     _resourceSelectionCount = value;
-                    TextBlock txtBlock = (TextBlock)BtnSelectAllResource.Content;
+                    TextBlock txtBlock = (TextBlock)FindName("txtSelAll");
                     if (_resourceSelectionCount < 1)
                     {
                         txtBlock.Text = SELECT_ALL;
@@ -773,7 +775,7 @@ namespace NewResourceThumbnail
             var button = sender as Button;
             if (button != null)
             {
-                TextBlock txtBlock = (TextBlock)button.Content;
+                TextBlock txtBlock = (TextBlock)FindName("txtSelAll");
                 if (txtBlock.Text == SELECT_ALL)
                 {
                     foreach (UIElement item in PagerPanel.CurrentShowChildren)

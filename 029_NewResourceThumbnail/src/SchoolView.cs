@@ -172,7 +172,7 @@ namespace NewResourceThumbnail
 		{
 			RefleshCurrentPath();
 			IsBusy = true;
-			DisplayUnitContent();
+			DisplayUnitContent(1, PageSize);
 		}
 
 		private ObservableCollection<ResourceItem> GetResoruceItems(List<BookIndex> books)
@@ -197,7 +197,7 @@ namespace NewResourceThumbnail
 				break;
 			}
 			case DirType.UnitDir:
-				DisplayUnitContent();
+				DisplayUnitContent(1, PageSize);
 				break;
 			case DirType.RootDir:
 				ShowDirectory(_catalogInfo);
@@ -927,7 +927,7 @@ namespace NewResourceThumbnail
 				ContentType = ViewContentType.AllResouces;
 				if (HistoryDirManager.CurrentDir != null && HistoryDirManager.CurrentDir.DirType == DirType.UnitDir)
 				{
-					DisplayUnitContent(num + 1);
+					DisplayUnitContent(num + 1, PageSize);
 				}
 			}
 		}

@@ -32,17 +32,9 @@ namespace NewResourceThumbnail
 		public USBDeviceWatcher(IntPtr handle)
 		{
 			DriveList = new ObservableCollection<DriveInfo>();
-			DriveList.CollectionChanged += DriveList_CollectionChanged;
 			_usbDetector = new USBDetector();
 			_usbDetector.StateChanged += USBDetectorStateChanged;
 			InitUSBDeviceNotification(handle);
-		}
-
-		private void DriveList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-		{
-			// Raised for every collection change, so one refresh raises a reset plus one event per
-			// drive, all on the worker thread.
-			new EventArgs().Raise(sender, ref DriveListChangedEvent);
 		}
 
 		private void InitUSBDeviceNotification(IntPtr handle)
@@ -79,8 +71,7 @@ namespace NewResourceThumbnail
 				{
 					try
 					{
-						// Listeners see an empty list until the new drives are added. After an
-						// error the list can stay partly filled.
+						// After an error the list can stay partly filled.
 						DriveList.Clear();
 						Stopwatch stopwatch = new Stopwatch();
 						stopwatch.Start();
@@ -104,6 +95,9 @@ namespace NewResourceThumbnail
 					{
 						Logger.Log.Error("ResourcePanel.RefreshDriveList Error[{0}]", err.Message);
 					}
+					// Raised once the refresh is done, on the worker thread, which holds the lock
+					// (and so the refreshed list) until the listeners return.
+					new EventArgs().Raise(DriveList, ref DriveListChangedEvent);
 				}
 			}).Start();
 		}

@@ -136,14 +136,14 @@ namespace NewResourceThumbnail.ViewModel
             //刷新当前目录
             RefleshCurrentPath();
 
-            // Cleared so HandlePager does not run a second query for this list.
-            RemotePager = false; //sql分页
+            // Set so that the pager's page changes reach HandlePager, which queries that page.
+            RemotePager = true; //sql分页
             List<ResourceIndex> resourceIndexItems = new List<ResourceIndex>();
             ResourceQueryParams queryParams = GetQueryParas();
             int totlaCount = -1;
-            // The first page of 15. The total count written back is not used here, unlike in
-            // HandlePager.
-            resourceIndexItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, queryParams, ref totlaCount, 1, 15);
+            // The first page; the total count written back gives the pager its pages.
+            resourceIndexItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, queryParams, ref totlaCount, 1, PageSize);
+            ResourceItemsCount = totlaCount;
             RefleshResourceItems(resourceIndexItems, importResources);
         }
 
@@ -707,17 +707,14 @@ namespace NewResourceThumbnail.ViewModel
         /// </summary>
         public override void HandlePager(int pageIndex, int pageSize)
         {
-            // RemotePager is cleared before the query, so each time it is set, one query runs at
-            // most.
             if (RemotePager)
             {
-                RemotePager = false;
                 List<ResourceIndex> resourceIndexItems = new List<ResourceIndex>();
                 ResourceQueryParams queryParams = GetQueryParas();
                 int totlaCount = -1;
                 // The pager passes a zero-based index while the query takes one based on 1, so
-                // page 0 asks for page 1 and page 2 asks for page 3, at 15 per page.
-                resourceIndexItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, queryParams, ref totlaCount, pageIndex + 1, 15);
+                // page 0 asks for page 1 and page 2 asks for page 3, at pageSize per page.
+                resourceIndexItems = ResourceAccess.QueryResourceListByPage(ResourceCategory.School, queryParams, ref totlaCount, pageIndex + 1, pageSize);
                 ResourceItemsCount = totlaCount;
                 RefleshResourceItems(resourceIndexItems);
             }

@@ -19,7 +19,7 @@ using System.IO;
 namespace NewResourceThumbnail.ViewModel
 {
     /// <summary>
-    /// Network-drive view: server pages hold 15 items, while folders, card packages and the
+    /// Network-drive view: server pages hold PageSize items, while folders, card packages and the
     /// downloaded list are tracked on a history stack whose bottom entry is the root.
     /// </summary>
     sealed class NetworkDriveView : ResourceViewBase
@@ -75,7 +75,7 @@ namespace NewResourceThumbnail.ViewModel
         /// </summary>
         private void InitView()
         {
-            ShowDirectory();
+            ShowDirectory(1, PageSize);
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace NewResourceThumbnail.ViewModel
             if (item.DirType == DirType.RootDir)
             {
                 ContentType = ViewContentType.AllResouces;
-                ShowDirectory(item, item.PageIndex + 1, 15);
+                ShowDirectory(item, item.PageIndex + 1, PageSize);
                 RefleshCurrentPath();
                 return;
             }
@@ -359,7 +359,7 @@ namespace NewResourceThumbnail.ViewModel
                 PageIndex = index;
                 return;
             }
-            ShowDirectory(item, 1, 15);
+            ShowDirectory(item, 1, PageSize);
             RefleshCurrentPath();
             PageIndex = index;
         }
@@ -463,7 +463,7 @@ namespace NewResourceThumbnail.ViewModel
             {
                 this.HistoryDirManager.PushDir(dirItem);
                 RefleshCurrentPath();
-                ShowDirectory(dirItem, 1, 15);
+                ShowDirectory(dirItem, 1, PageSize);
                 PageIndex = 0;
             }
         }
@@ -623,10 +623,10 @@ namespace NewResourceThumbnail.ViewModel
                 switch (HistoryDirManager.CurrentDir.DirType)
                 {
                     case DirType.RootDir:
-                        ShowDirectory(curPageIndex + 1, 15);
+                        ShowDirectory(curPageIndex + 1, PageSize);
                         break;
                     case DirType.LocalDir:
-                        this.ShowDirectory(this.HistoryDirManager.CurrentDir, curPageIndex + 1, 15);
+                        this.ShowDirectory(this.HistoryDirManager.CurrentDir, curPageIndex + 1, PageSize);
                         break;
                     case DirType.DownloadedDir:
                         // The downloaded list is not paged, so the page index is not used here.
@@ -752,7 +752,7 @@ namespace NewResourceThumbnail.ViewModel
         {
             if (ContentType == ViewContentType.AllResouces)
             {
-                ShowDirectory();
+                ShowDirectory(1, PageSize);
             }
             else 
             {

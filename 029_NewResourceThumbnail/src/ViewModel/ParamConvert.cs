@@ -357,10 +357,10 @@ namespace NewResourceThumbnail.ViewModel
                     // Resources whose usage is NULL count as card packages, and All includes them
                     // too.
                     usages.Add(ResourceUsage.Undefined);
-                    usages.Add(ResourceUsage.ClassRoom);
+                    usages.Add(ResourceUsage.CardPackage);
                     break;
                 case ResourceItemFilter.Courseware:
-                    usages.Add(ResourceUsage.CaseCourseware);
+                    usages.Add(ResourceUsage.Courseware);
                     break;
                 case ResourceItemFilter.Material:
                     usages.Add(ResourceUsage.TeachMaterial);
@@ -370,12 +370,10 @@ namespace NewResourceThumbnail.ViewModel
                     usages.Add(ResourceUsage.TeachMaterial);
                     break;
                 case ResourceItemFilter.All:
-                    usages.Add(ResourceUsage.ClassRoom);
+                    usages.Add(ResourceUsage.CardPackage);
                     usages.Add(ResourceUsage.Undefined);
-                    usages.Add(ResourceUsage.CaseCourseware);
+                    usages.Add(ResourceUsage.Courseware);
                     usages.Add(ResourceUsage.TeachMaterial);
-                    usages.Add(ResourceUsage.Entertainment);
-                    usages.Add(ResourceUsage.WebPage);
                     break;
                 default:
                     // An unlisted filter yields an empty usage list rather than null.

@@ -196,7 +196,7 @@ namespace NewResourceThumbnail.ViewModel
         {
             RefleshCurrentPath();
             IsBusy = true;
-            DisplayUnitContent();
+            DisplayUnitContent(1, PageSize);
         }
 
         private ObservableCollection<ResourceItem> GetResoruceItems(List<NewModel.BookIndex> books)
@@ -236,7 +236,7 @@ namespace NewResourceThumbnail.ViewModel
                         // The unit query reads book and unit from the history, so the unit has to
                         // be on top of the stack before this call.
                         var unit = dirItem.RealDir as NewModel.Unit;
-                        DisplayUnitContent();
+                        DisplayUnitContent(1, PageSize);
                     }
                     break;
                 default:

@@ -171,7 +171,7 @@ namespace NewResourceThumbnail.ViewModel
         {
             RefleshCurrentPath();
             IsBusy = true;
-            DisplayUnitContent();
+            DisplayUnitContent(1, PageSize);
         }
 
         private ObservableCollection<ResourceItem> GetResoruceItems(List<BookIndex> books)
@@ -199,7 +199,7 @@ namespace NewResourceThumbnail.ViewModel
                     break;
                 case DirType.UnitDir:
                     var unit = dirItem.RealDir as Model.Unit;
-                    DisplayUnitContent();
+                    DisplayUnitContent(1, PageSize);
                     break;
                 case DirType.RootDir:
                     ShowDirectory(_catalogInfo);
@@ -973,7 +973,7 @@ namespace NewResourceThumbnail.ViewModel
                 //如果当前目录不为空
                 if (HistoryDirManager.CurrentDir != null && HistoryDirManager.CurrentDir.DirType == DirType.UnitDir)
                 {
-                    DisplayUnitContent(pIndex + 1);
+                    DisplayUnitContent(pIndex + 1, PageSize);
                 }
             }
         }

@@ -180,7 +180,7 @@ namespace NewResourceThumbnail.ViewModel
     {
       this.RefleshCurrentPath();
       this.IsBusy = true;
-      this.DisplayUnitContent();
+      this.DisplayUnitContent(1, PageSize);
     }
 
     private ObservableCollection<ResourceItem> GetResoruceItems(List<BookIndex> books)
@@ -210,7 +210,7 @@ namespace NewResourceThumbnail.ViewModel
           DisplayBookContent(bookIndexInfo);
           break;
         case DirType.UnitDir:
-          this.DisplayUnitContent();
+          this.DisplayUnitContent(1, PageSize);
           break;
         case DirType.DownloadedDir:
           this.DisplayDownloadedResouces();
@@ -965,7 +965,7 @@ namespace NewResourceThumbnail.ViewModel
         this.ContentType = ViewContentType.AllResouces;
         if (this.HistoryDirManager.CurrentDir != null && this.HistoryDirManager.CurrentDir.DirType == DirType.UnitDir)
         {
-          this.DisplayUnitContent(index + 1);
+          this.DisplayUnitContent(index + 1, PageSize);
         }
       }
     }

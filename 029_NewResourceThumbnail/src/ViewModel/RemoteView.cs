@@ -209,7 +209,7 @@ namespace NewResourceThumbnail.ViewModel
             this.IsBusy = true;
 
             //显示资源内容
-            this.DisplayUnitContent(1, 15);
+            this.DisplayUnitContent(1, PageSize);
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace NewResourceThumbnail.ViewModel
                     break;
                 case DirType.UnitDir:
                     {
-                        this.DisplayUnitContent(1, 15);
+                        this.DisplayUnitContent(1, PageSize);
                         break;
                     }
                 case DirType.RootDir:
@@ -1133,7 +1133,7 @@ namespace NewResourceThumbnail.ViewModel
                 this.ContentType = ViewContentType.AllResouces;
                 if (this.HistoryDirManager.CurrentDir != null && this.HistoryDirManager.CurrentDir.DirType == DirType.UnitDir)
                 {
-                    this.DisplayUnitContent(currPage + 1, 15);
+                    this.DisplayUnitContent(currPage + 1, PageSize);
                 }
 
         }

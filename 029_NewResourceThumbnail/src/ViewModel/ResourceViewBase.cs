@@ -345,6 +345,12 @@ namespace NewResourceThumbnail.ViewModel
             }
         }
 
+        /// <summary>
+        /// The items a page of the panel holds, set by the panel as it lays the list out; the
+        /// server pages that the view asks have this size (15 until the list is laid out).
+        /// </summary>
+        public int PageSize { get; set; } = 15;
+
         public int ResourceItemsCount
         {
             get { return _resourceItemsCount; }

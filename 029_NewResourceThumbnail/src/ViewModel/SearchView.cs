@@ -447,6 +447,7 @@ namespace NewResourceThumbnail.ViewModel
                             try
                             {
                                 //已下载时选中，向外部传参,隐藏界面
+                                item.FilePath = ResourceAccess.GetResourceFile(resIndex.Category, resIndex.ID, string.Empty, null);
                                 OnResourceItemsSelected(new ResourceItemsSelectedEventArgs(new List<ResourceItem> { item }, FileSource.LocalFolder));
                             }
                             catch (Exception ex)

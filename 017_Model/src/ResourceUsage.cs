@@ -23,10 +23,6 @@ namespace Model
         Download,
         EduPage,
         Background,
-        ClassRoom,
-        CaseCourseware,
-        Entertainment,
-        WebPage,
         OpenSigle,
         PersonalOffice
     }

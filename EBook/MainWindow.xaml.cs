@@ -84,7 +84,6 @@ namespace EBook
         {
             foreach (ResourceItem item in e.ResourceItems)
             {
-                if (OpenPackagePanel(item.FilePath, item.Name)) continue;
                 var index = item.SourceData as ResourceIndex;
                 if (index != null && index.ResourceType == ResourceType.EBook)
                 {
@@ -94,7 +93,7 @@ namespace EBook
                 {
                     // A card (.scard) becomes an UnknownCard widget: CardReader reads it and
                     // AdvancedCardCreator loads its card when it opens.
-                    OpenFile(item.FilePath);
+                    OpenFile(item.FilePath, item.Name);
                 }
                 else if (item.SourceData is FileInfo)
                 {
@@ -118,9 +117,13 @@ namespace EBook
             }
         }
 
-        private void OpenFile(string file)
+        /// <summary>
+        /// A zip or card package opens in its panel (titled with the item's name, else the file's), any other file
+        /// goes on the page.
+        /// </summary>
+        private void OpenFile(string file, string title = null)
         {
-            if (!OpenPackagePanel(file, Path.GetFileName(file)))
+            if (!OpenPackagePanel(file, title ?? Path.GetFileName(file)))
             {
                 AddWidget(file, FileExtInfo.GetWidgetTypeByExt(Path.GetExtension(file)));
             }
@@ -340,7 +343,7 @@ namespace EBook
         /// <summary>
         /// The spotlight tool's clip (in PageHost's coordinates): the page's hotspots inside it, with the sounds the
         /// page gave them, and the clip's image go out in the hotspot clip events; the card package written for them
-        /// (IsoPath) goes on the page.
+        /// (IsoPath) opens in its panel.
         /// </summary>
         private void Surface_ReadCardCliped(object sender, FocusClipStartEventArgs e)
         {

@@ -77,6 +77,11 @@ namespace EBook
             resourcePanel.RefreshDriveList(usbWatcher.DriveList);
 
             GlobalVariables.SetPanel(PageHost);
+            BookPageGenerator.InitiateData();
+            // What the page's widgets raise in the edit mode.
+            PageHost.AddHandler(BaseControl.ClickedEvent, new WidgetClickedHandler(Widget_Clicked));
+            PageHost.AddHandler(BaseControl.DataChangedEvent, new WidgetDataChanagedHandler((s, args) => pageInfo.Save()));
+            PageHost.AddHandler(BaseControl.DeletingEvent, new WidgetDeletingChanagedHandler(Widget_Deleting));
             resourcePanel.Open();
         }
 
@@ -198,6 +203,7 @@ namespace EBook
                 return;
             }
             LeavePage();
+            BtnEdit.IsChecked = false;
             if (pageInfo != null && pageInfo.Book != book)
             {
                 // Another book: its pages' images are not the cached ones.
@@ -282,6 +288,52 @@ namespace EBook
             if (group != null)
             {
                 generator.NewWidget(group);
+                ShowEditing();
+                pageInfo.Save();
+            }
+        }
+
+        /// <summary>
+        /// The page's edit mode, on and off: hotspots ignore clicks while it is on, and no widget stays selected.
+        /// </summary>
+        private void BtnEdit_Changed(object sender, RoutedEventArgs e)
+        {
+            BookPageControl.IsEditingMode = BtnEdit.IsChecked == true;
+            SelectionService.Instance.ClearSelection();
+            ShowEditing();
+        }
+
+        /// <summary>
+        /// Each widget of the open page shows the edit mode: its move thumb and name, and once selected its resize chrome.
+        /// </summary>
+        private void ShowEditing()
+        {
+            if (generator != null)
+            {
+                generator.Ctrls.ForEach(ctrl => ctrl.IsEditing = BookPageControl.IsEditingMode);
+            }
+        }
+
+        /// <summary>
+        /// A widget pressed in the edit mode is the one selected, and takes the keyboard focus so that the Delete key
+        /// reaches its command binding.
+        /// </summary>
+        private void Widget_Clicked(object sender, RoutedEventArgs e)
+        {
+            var widget = (BaseControl)e.OriginalSource;
+            SelectionService.Instance.SelectOne(widget);
+            widget.Focus();
+        }
+
+        /// <summary>
+        /// The Delete key on a widget in the edit mode takes it off the page and out of the page's model, and saves the page.
+        /// </summary>
+        private void Widget_Deleting(object sender, RoutedEventArgs e)
+        {
+            var widget = e.OriginalSource as IBaseControl;
+            if (widget != null && widget.IsEditing)
+            {
+                generator.RemoveWidget(widget);
                 pageInfo.Save();
             }
         }

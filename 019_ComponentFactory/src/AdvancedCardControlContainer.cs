@@ -32,7 +32,8 @@ namespace ComponentFactory
     public class AdvancedCardControlContainer : BaseControl
     {             
         /// <summary>
-        /// Shared by every instance and set only by LoadEngine, which runs on Loaded.
+        /// Shared by every instance and set only by LoadEngine, which runs on Loaded and at the
+        /// program's start (BookPageGenerator.InitiateData).
         /// CreateCardView calls mClient.GetEngine() for the word, poem, situ and immitate cards, so
         /// LoadEngine must have run before any of those cards is created.
         /// </summary>

@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Xml;
+using ComponentFactory;
 using ComponentInterface;
 using Model;
 using Xunit;
@@ -29,8 +32,10 @@ namespace ComponentInterface.Tests
             return doc.DocumentElement;
         }
 
-        [Fact]
-        public void HotspotPageKeepsItsHotspotsAndTheAddedWidgetOnReopening()
+        /// <summary>
+        /// A book of one hotspot page, with a widget group added and saved in the user's copy of the page.
+        /// </summary>
+        private static Book BookWithSavedWidget()
         {
             DirectoryStructure.InstallPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             var book = new Book();
@@ -51,6 +56,13 @@ namespace ComponentInterface.Tests
             page.LayoutInfo.GroupUIInfos.Add(widget);
             page.Save();
 
+            return book;
+        }
+
+        [Fact]
+        public void HotspotPageKeepsItsHotspotsAndTheAddedWidgetOnReopening()
+        {
+            Book book = BookWithSavedWidget();
             BookPageInfo reopened = BookPageInfo.Open(book, 0);
             Assert.Single(reopened.Hotsopts);
             Assert.Equal("p1.png", reopened.Background);
@@ -63,6 +75,58 @@ namespace ComponentInterface.Tests
             Assert.False(group.IsPopControl);
             Assert.Equal("Cat", group.GetLayoutStyle("title"));
             Directory.Delete(DirectoryStructure.InstallPath, true);
+        }
+
+        [Fact]
+        public void WidgetDeletedInTheEditModeIsGoneFromTheSavedPage()
+        {
+            Book book = BookWithSavedWidget();
+
+            // As the main window's Delete handler does: the page's generator takes the widget off the page and out of
+            // the page's model, and the page is saved.
+            BookPageInfo page = BookPageInfo.Open(book, 0);
+            var canvas = new PageCanvas();
+            var generator = new BookPageGenerator(canvas);
+            generator.SetPage(page);
+            var widget = new Widget { Info = page.GetGroup("g1") };
+            generator.AddInsideCtrl(widget);
+            generator.RemoveWidget(widget);
+            page.Save();
+
+            Assert.Empty(canvas.Children);
+            BookPageInfo reopened = BookPageInfo.Open(book, 0);
+            Assert.Null(reopened.GetGroup("g1"));
+            Assert.Single(reopened.Hotsopts);
+            Directory.Delete(DirectoryStructure.InstallPath, true);
+        }
+
+        /// <summary>
+        /// The page's canvas and a widget on it, as far as BookPageGenerator uses them (WPF's do not run under Mono).
+        /// </summary>
+        private class PageCanvas : ILayoutControl
+        {
+            public readonly List<IBaseControl> Children = new List<IBaseControl>();
+            public void AddChild(IBaseControl ctrl) => Children.Add(ctrl);
+            public void RemoveChild(IBaseControl ctrl) => Children.Remove(ctrl);
+        }
+
+        private class Widget : IBaseControl
+        {
+            public GroupUIInfo Info;
+            public GroupUIInfo GetControlInfo() => Info;
+            public bool IsEditing { get; set; }
+            public bool IsSelected { get; set; }
+            public IBaseControl Target { get; set; }
+            public ViewCreatorType CreatorType { get; set; }
+            public bool CardInBook => true;
+            public void Update() { }
+            public GroupUIType GetControlType() => throw new NotSupportedException();
+            public IBookPageLoader GetLoader(GroupUIInfo info) => throw new NotSupportedException();
+            public ViewPlayType GetViewType() => throw new NotSupportedException();
+            public object GetParam(int param) => throw new NotSupportedException();
+            public void SetParam(int param, object value) => throw new NotSupportedException();
+            public void Execute(IActionFactory factory, EventInfo evt) => throw new NotSupportedException();
+            public IBaseControl OnFullScreen(ref IBaseActionStyle action) => throw new NotSupportedException();
         }
     }
 }

@@ -26,6 +26,6 @@ public struct tagWordInfoInChapter
         nWavBeginPos = wPos;
         nWavEndPos = wEnd;
         nScore = score;
-        nErrStatus = 0;
+        nErrStatus = nStatus;
     }
 }

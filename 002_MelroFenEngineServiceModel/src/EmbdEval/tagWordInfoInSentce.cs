@@ -25,7 +25,7 @@ public struct tagWordInfoInSentce
         nWavBeginPos = wPos;
         nWavEndPos = wEnd;
         nScore = score;
-        nErrStatus = 0;
+        nErrStatus = nStatus;
     }
 
     /// <summary>

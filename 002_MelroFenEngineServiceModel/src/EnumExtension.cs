@@ -16,6 +16,7 @@ public static class EnumExtension
         // For a value that names no member, such as (TTSType)7, ToString gives "7" and GetField
         // finds no field.
         FieldInfo fieldInfo = value.GetType().GetField(value.ToString());
+        if (fieldInfo == null) return value.ToString();
 
         var attribute = Attribute.GetCustomAttribute(fieldInfo, typeof(DescriptionAttribute))
             as DescriptionAttribute;

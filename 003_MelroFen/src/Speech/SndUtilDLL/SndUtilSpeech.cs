@@ -412,13 +412,14 @@ namespace MelroFen.Speech.SndUtilDLL
         {
             int iErrCode = 0;
             byte[] buff = new byte[8 * 1024];   //8k
-            // The 8 KB array is replaced by the encoded request, so the reply comes back in an
-            // array of the request's size. It is decoded in full, not by ByteLen.
-            buff = System.Text.Encoding.Unicode.GetBytes(value);
+            // The encoded request is copied into the start of the 8 KB array, and the reply that
+            // comes back in it is decoded by ByteLen.
+            byte[] request = System.Text.Encoding.Unicode.GetBytes(value);
+            Array.Copy(request, buff, request.Length);
             int ByteLen = 0;
 
             iErrCode = SndUtilDllImport.GetParam(key, buff, out ByteLen);
-            value = Encoding.Unicode.GetString(buff);
+            value = Encoding.Unicode.GetString(buff, 0, ByteLen * 2);
 
             if (iErrCode != 0)
             {

@@ -108,7 +108,7 @@ namespace MelroFen.Speech
                 throw new FileNotFoundException(fileName);
             }
 
-            if (_processThread != null)
+            if (_processThread != null && _processThread != Thread.CurrentThread)
             {
                 _processThread.Join();
             }
@@ -143,7 +143,7 @@ namespace MelroFen.Speech
                 throw new FileNotFoundException(fileName);
             }
 
-            if (_processThread != null)
+            if (_processThread != null && _processThread != Thread.CurrentThread)
             {
                 _processThread.Join();
             }
@@ -572,6 +572,7 @@ namespace MelroFen.Speech
                 IntPtr ptr = Marshal.AllocHGlobal(length); //分配空间
                 Marshal.Copy(buffer, 0, ptr, length);
                 ret = GainControlDllImport.iSECheckRec(ptr, length, ref fMicDBVolume, IntPtr.Zero);
+                Marshal.FreeHGlobal(ptr);
                 check = ret;
                 fsSpeech.Close();
 

@@ -257,14 +257,18 @@ namespace MelroFen.Speech
             if (!File.Exists(fileName))
                 throw new FileNotFoundException(fileName);
 
+            if (State == SpeechStatus.Pause)
+            {
+                Stop();
+            }
             if (_processThread != null)
             {
                 _processThread.Join();
             }
             try
             {
-                int selSample = _audioEditor.nSamplesPerSec;
                 _audioEditor.OpenFile(fileName);
+                int selSample = _audioEditor.nSamplesPerSec;
                 fileLength = _audioEditor.AudioLength;
                 // Seconds times samples per second, truncated to sample indexes. At 16000, the
                 // range 1.5 to 2.25 selects samples 24000 to 36000.
@@ -347,7 +351,7 @@ namespace MelroFen.Speech
             catch (Exception ex)
             {
 
-                throw new SpeechPlayException(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 
@@ -359,6 +363,10 @@ namespace MelroFen.Speech
         /// <param name="recordLength">录音长度,以秒为单位</param>
         public void Record(SpeechFileFormat format, string fileName, int recordLength)
         {
+            if (State == SpeechStatus.Pause)
+            {
+                Stop();
+            }
             if (_processThread != null)
             {
                 _processThread.Join();
@@ -439,7 +447,7 @@ namespace MelroFen.Speech
             catch (Exception ex)
             {
 
-                throw new SpeechRecordException(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 
@@ -575,7 +583,7 @@ namespace MelroFen.Speech
             catch (Exception ex)
             {
 
-                throw new SpeechTestSoundException(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 
@@ -706,6 +714,10 @@ namespace MelroFen.Speech
                 throw new FileNotFoundException(wavFileName);
 
             // Waits for any running worker so the control is not reopened mid-operation.
+            if (State == SpeechStatus.Pause)
+            {
+                Stop();
+            }
             if (_processThread != null)
             {
                 _processThread.Join();

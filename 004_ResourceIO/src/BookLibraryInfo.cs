@@ -90,14 +90,13 @@ namespace ResourceIO
         {
             if (book != null && bookUpdated != null)
             {
-                // Matching needs both Code and Version, but MergeBooks picks the candidate by Code
-                // alone. A same-code entry with a different Version therefore leaves this book as
-                // it was, and since its code is already recorded, that entry is never added
-                // either.
-                if (book.Code.Equals(bookUpdated.Code) && book.Version == bookUpdated.Version)
+                // Matching is by Code alone, as in MergeBooks, so a same-code entry with a
+                // different Version replaces this book's fields and Version.
+                if (book.Code.Equals(bookUpdated.Code))
                 {
-                    // Code, Version and ResourceCount are not copied here; the merger resets the
+                    // Code and ResourceCount are not copied here; the merger resets the
                     // count separately.
+                    book.Version = bookUpdated.Version;
                     book.Category = bookUpdated.Category;
                     book.Grade = bookUpdated.Grade;
                     book.Publisher = bookUpdated.Publisher;

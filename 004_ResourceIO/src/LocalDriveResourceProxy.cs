@@ -115,7 +115,7 @@ namespace ResourceIO
             Key = local.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Advanced");
             // A missing Advanced key counts as showing hidden items; otherwise a Hidden value of 1
             // means show.
-            return ((Key == null) || (int)Key.GetValue("Hidden") == 1);
+            return ((Key == null) || (int)Key.GetValue("Hidden", 0) == 1);
         }
     }
 }

@@ -262,7 +262,7 @@ namespace ResourceIO
                     // Audio titles are not wildcard-escaped, so "_" and "%" in them act as Like
                     // wildcards.
                     string replaceTitle = (category == ResourceCategory.Audio) ? ReplaceQuotes(queryParams.Title) : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%");
-                    queryStr.Append(" And r.[Title] Like '%" + replaceTitle + "%'");
+                    queryStr.Append(" And r.[Title] Like '%" + replaceTitle + "%'" + (category == ResourceCategory.Audio ? "" : " Escape '/'"));
                 }
             }
             else if (!string.IsNullOrEmpty(queryParams.Keyword))

@@ -153,7 +153,8 @@ namespace ResourceIO
                     BookDirectoryPublisher publisher = CheckAddBookDirectory(bookLib, resBookLibraryInfo, book);
                     if (publisher != null)
                     {
-                        publisher.Books.Add(book.Code);
+                        if (!publisher.Books.Contains(book.Code))
+                            publisher.Books.Add(book.Code);
                     }
                     else
                     {

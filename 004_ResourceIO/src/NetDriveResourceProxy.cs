@@ -279,7 +279,7 @@ namespace ResourceIO
             }
 
             // Drops the trailing comma left by the loop before closing the bracket.
-            listQy.Remove(listQy.Length - 1, 1);
+            if (tList.Count > 0) listQy.Remove(listQy.Length - 1, 1);
             listQy.Append("]");
 
             return listQy.ToString();
@@ -1405,7 +1405,7 @@ namespace ResourceIO
                         int size = 0;
                         // A "-" marks an absent size or time. The field is left at its default
                         // instead of being parsed.
-                        if (kv.Value.ToString() == "-") break;
+                        if (kv.Value == null || kv.Value.ToString() == "-") break;
                         if (int.TryParse(kv.Value.ToString(), out size))
                         {
                             res.Size = size;
@@ -1413,17 +1413,17 @@ namespace ResourceIO
                         break;
                     case "uploadtime":
                         //判断无效时间【'-'】
-                        if (kv.Value.ToString() == "-") break;
+                        if (kv.Value != null && kv.Value.ToString() == "-") break;
                         res.UploadTime = kv.Value == null ? "" : kv.Value.ToString();
                         break;
                     case "lastmodified":
                         //判断无效时间【'-'】
-                        if (kv.Value.ToString() == "-") break;
+                        if (kv.Value != null && kv.Value.ToString() == "-") break;
                         res.LastModified = kv.Value == null ? "" : kv.Value.ToString();
                         break;
                     case "createtime":
                         //判断无效时间【'-'】
-                        if (kv.Value.ToString() == "-") break;
+                        if (kv.Value != null && kv.Value.ToString() == "-") break;
                         res.CreateTime = kv.Value == null ? "" : kv.Value.ToString();
                         break;
                     case "filename":

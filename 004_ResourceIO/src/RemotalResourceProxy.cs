@@ -84,7 +84,7 @@ namespace ResourceIO
                 control.ServiceUri = resLocation;
             }
 
-            if (!resLocation.EndsWith("/"))
+            if (resLocation != null && !resLocation.EndsWith("/"))
             {
                 resLocation += "/";
             }
@@ -361,6 +361,11 @@ namespace ResourceIO
                 // For network-drive tasks, the ResourceIndex carried in the task parameters is
                 // used instead.
                 remoteResourceInfo= GetResourceIndexFromUserData(userData);
+            }
+            if (remoteResourceInfo == null)
+            {
+                LogUtil.Log.Error("下载文件失败：" + id);
+                return string.Empty;
             }
             //比较资源的修改时间，如果本地修改时间大于资源服务器的资源修改时间，则重新下载
             try
@@ -1173,7 +1178,7 @@ namespace ResourceIO
         /// <summary>
         /// Sets ViewData["updated"] only for downloaded items with a remote LastModified and a
         /// cache record. It is set when the local date is empty or unparsable, when the remote date
-        /// is earlier than the local one, or when both checksums exist and differ. An unparsable
+        /// is later than the local one, or when both checksums exist and differ. An unparsable
         /// remote date sets nothing. ViewData must not be null here.
         /// </summary>
         private void FixResourceInfo(ResourceIndex indexInfo, ResourceCategory category)
@@ -1206,7 +1211,7 @@ namespace ResourceIO
                     System.DateTime local;
                     if (DateTime.TryParse(localSource.LastModified, out local))
                     {
-                        if (remote < local)
+                        if (remote > local)
                         {
                             indexInfo.ViewData["updated"] = true;
                             return;

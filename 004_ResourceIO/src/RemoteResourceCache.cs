@@ -125,12 +125,14 @@ namespace ResourceIO
             List<string> retList = new List<string>();
             string sql = string.Format("Select * From ResourceUploadRecord");
 
-            SQLiteDataReader reader = dbConnection.QuerySql(sql);
-            while (reader.Read())
+            using (SQLiteDataReader reader = dbConnection.QuerySql(sql))
             {
-                // Only the ResourceId column is read. An empty table gives an empty list, never
-                // null.
-                retList.Add(reader["ResourceId"].ToString());
+                while (reader.Read())
+                {
+                    // Only the ResourceId column is read. An empty table gives an empty list, never
+                    // null.
+                    retList.Add(reader["ResourceId"].ToString());
+                }
             }
             return retList;
         }
@@ -157,11 +159,13 @@ namespace ResourceIO
         internal bool IsResourceUploaded(string id)
         {
             string sql = string.Format("Select * From ResourceUploadRecord Where resourceid='{0}' ", EscapeSql(id));
-            SQLiteDataReader reader = dbConnection.QuerySql(sql);
-            // Any single matching row counts as uploaded.
-            if (reader.Read())
+            using (SQLiteDataReader reader = dbConnection.QuerySql(sql))
             {
-                return true;
+                // Any single matching row counts as uploaded.
+                if (reader.Read())
+                {
+                    return true;
+                }
             }
             return false;
         }

@@ -146,10 +146,12 @@ namespace ResourceIO
                         // DbFile against that location. Location C:\App\resources\local with
                         // "..\localresources.dat" gives C:\App\resources\localresources.dat.
                         if (!Uri.IsWellFormedUriString(item.Location, UriKind.Absolute)
-                            && !Path.IsPathRooted(item.Location)
                             && !isRemoteItem)
                         {
-                            item.Location = Path.GetFullPath(Path.Combine(parentPath, item.Location));
+                            if (!Path.IsPathRooted(item.Location))
+                            {
+                                item.Location = Path.GetFullPath(Path.Combine(parentPath, item.Location));
+                            }
                             item.DbFile = Path.GetFullPath(Path.Combine(item.Location, item.DbFile));
                         }
                         // Stores at a URI keep their database file under TempFolder.

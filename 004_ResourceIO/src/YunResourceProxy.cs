@@ -382,7 +382,7 @@ namespace ResourceIO
                     {
                         // The timestamp test and the checksum test are alternatives, and either
                         // one alone marks the item.
-                        if (dtNet < dtLocal)
+                        if (dtNet > dtLocal)
                         {
                             indexInfo.ViewData["updated"] = true;
                             return;

@@ -18,12 +18,34 @@ namespace Dictionary
     {
         private static IDBAccess dbConnection;
         private static string dictionaryPath;
+        private static readonly object connectionLock = new object();
+        private static int instanceCount;
+        private static bool connectionClosed;
+        private bool disposed;
 
         /// <summary>
         /// Runs once per AppDomain. When DictionaryPath is empty the connection stays null, and
         /// only InnerListWords checks for that.
         /// </summary>
         static DictionarySof()
+        {
+            OpenConnection();
+        }
+
+        public DictionarySof()
+        {
+            lock (connectionLock)
+            {
+                if (connectionClosed)
+                {
+                    OpenConnection();
+                    connectionClosed = false;
+                }
+                instanceCount++;
+            }
+        }
+
+        private static void OpenConnection()
         {
             if (!string.IsNullOrEmpty(DictionaryPath))
             {
@@ -137,13 +159,25 @@ namespace Dictionary
 
         #region IDisposable Members
         /// <summary>
-        /// Disposes the shared static connection, so every other instance loses it too.
+        /// Disposes the shared static connection once the last live instance is disposed. A later
+        /// instance opens it again.
         /// </summary>
         public void Dispose()
         {
-            if (dbConnection != null)
+            lock (connectionLock)
             {
-                dbConnection.Dispose();
+                if (disposed)
+                {
+                    return;
+                }
+                disposed = true;
+                instanceCount--;
+                if (instanceCount == 0 && dbConnection != null)
+                {
+                    dbConnection.Dispose();
+                    dbConnection = null;
+                    connectionClosed = true;
+                }
             }
         }
         #endregion

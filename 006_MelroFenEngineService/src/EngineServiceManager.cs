@@ -657,7 +657,10 @@ namespace MelroFen.EngineService
                     // Re-runs warm-up for engines marked by Ready, for example after their host
                     // process restarted.
                     if (value.IsNeedStandby && !svc.IsInitSuccess)
+                    {
+                        svc.EngineServiceBinPath = EngineServiceBinPath;
                         svc.Initialize(true);
+                    }
                 }
             }
             catch (Exception ex)

@@ -423,6 +423,14 @@ namespace GatewayProxy.Download
                         try
                         {
                             webResponse = request.GetResponse();
+                            if (((HttpWebResponse)webResponse).StatusCode != HttpStatusCode.PartialContent)
+                            {
+                                if (this.FileSize == 0 && webResponse.ContentLength > 0)
+                                {
+                                    this.FileSize = webResponse.ContentLength;
+                                }
+                                throw new Exception();
+                            }
                             if (this.FileSize == 0)
                             {
                                 this.FileSize = webResponse.ContentLength + 1;
@@ -778,6 +786,10 @@ namespace GatewayProxy.Download
                     request.AllowAutoRedirect = true;
                     request.ProtocolVersion = HttpVersion.Version11;
                     request.ServicePoint.Expect100Continue = false;
+                    // Only a part or a resume asks for a range; the whole file is requested
+                    // without one.
+                    if (downloadRange[i].from > 0 || downloadRange[i].to < FileSize)
+                        request.AddRange(downloadRange[i].from, downloadRange[i].to);
                     requests.Add(request);
                     HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                     //添加一个线程的请求和响应流到字典里
@@ -832,6 +844,7 @@ namespace GatewayProxy.Download
                     requests[i].Abort();
                     requests.Remove(requests[i]);
                 }
+                streams.Clear();
             }
             return streams;
         }
@@ -992,7 +1005,7 @@ namespace GatewayProxy.Download
                     // parts can write to the same file at once.
                     fileStream = new FileStream(FileTo + FileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
                     fileStream.Seek(ranges[i].from, SeekOrigin.Begin);
-                    fileStream.SetLength(ranges[i].to - ranges[i].from);
+                    fileStream.SetLength(FileSize);
                 }
                 catch (Exception ex)
                 {

@@ -79,8 +79,8 @@ namespace GatewayProxy.Download
                 if (this.ThreadStateCode == TaskErrorCode.Start_Ok)
                 {
                     // Starting at 0 with to 1000 expects 1000 bytes. For a nonzero start, from
-                    // equals StartedRange here, so the expected count comes out as range.to.
-                    long needReceieveLength = (range.from == 0) ? (range.to - range.from) : (range.to - range.from + this.StartedRange);
+                    // equals StartedRange here, so the expected count is the remaining bytes.
+                    long needReceieveLength = range.to - range.from;
                     if (downloadedSize != needReceieveLength)
                     {
                         LogUtil.Log.Error(string.Format("下载完成后文件校验错误,已下载字节数{0}, 需下载字节数{1}", downloadedSize, needReceieveLength));

@@ -239,6 +239,11 @@ namespace GatewayProxy
             }
             var token = MD5Generator.MD5Encrypt(string.Format("{0}&{1}&{2}", AppKey, AppSecret, securityCode));
             accessToken = GetSecurityToken(token);
+            if (string.IsNullOrEmpty(accessToken))
+            {
+                accessToken = string.Empty;
+                return;
+            }
             TokensTable.Add(requestServer, accessToken);
             TokenDateTable.Add(requestServer, DateTime.Now.ToString());
 
@@ -457,8 +462,11 @@ namespace GatewayProxy
             {
                 myResponse = (HttpWebResponse)request.GetResponse();
 
-                StreamReader reader = new StreamReader(myResponse.GetResponseStream(), Encoding.Default);
-                var result = reader.ReadToEnd();
+                string result;
+                using (StreamReader reader = new StreamReader(myResponse.GetResponseStream(), Encoding.Default))
+                {
+                    result = reader.ReadToEnd();
+                }
 
 
                 //返回数据格式转换
@@ -469,6 +477,13 @@ namespace GatewayProxy
             catch (Exception ex)
             {
                 LogUtil.Log.Error("云平台授权验证失败", ex);
+            }
+            finally
+            {
+                if (myResponse != null)
+                {
+                    myResponse.Close();
+                }
             }
 
             return access_token;

@@ -429,12 +429,12 @@ namespace GatewayProxy
             if (status != null && !string.IsNullOrEmpty(status)) { queryDict.Add("status", GetItemQueryString(status)); }
             if (excludeStatus != null && !string.IsNullOrEmpty(excludeStatus)) { queryDict.Add("-status", GetItemQueryString(excludeStatus)); }
 
-            // Lists are written as comma-joined enum values with no brackets, e.g. 1,3.
-            if (usageList != null && usageList.Count != 0) { queryDict.Add("usage", GetListQueryString(usageList)); }
-            if (excludeUsageList != null && excludeUsageList.Count != 0) { queryDict.Add("-usage", GetListQueryString(excludeUsageList)); }
+            // Lists are written as JSON arrays of enum values, e.g. [1,3].
+            if (usageList != null && usageList.Count != 0) { queryDict.Add("usage", "[" + GetListQueryString(usageList) + "]"); }
+            if (excludeUsageList != null && excludeUsageList.Count != 0) { queryDict.Add("-usage", "[" + GetListQueryString(excludeUsageList) + "]"); }
 
-            if (resourceTypeList != null && resourceTypeList.Count != 0) { queryDict.Add("resourcetype", GetListQueryString(resourceTypeList)); }
-            if (excludeResourceTypeList != null && excludeResourceTypeList.Count != 0) { queryDict.Add("-resourcetype", GetListQueryString(excludeResourceTypeList)); }
+            if (resourceTypeList != null && resourceTypeList.Count != 0) { queryDict.Add("resourcetype", "[" + GetListQueryString(resourceTypeList) + "]"); }
+            if (excludeResourceTypeList != null && excludeResourceTypeList.Count != 0) { queryDict.Add("-resourcetype", "[" + GetListQueryString(excludeResourceTypeList) + "]"); }
 
             return GetQueryStringFromDict(queryDict);
         }

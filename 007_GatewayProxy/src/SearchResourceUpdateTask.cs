@@ -190,7 +190,7 @@ namespace GatewayProxy
             string valueString = t as string;
             if (!string.IsNullOrEmpty(valueString))
             {
-                strValue = string.Format("\"{0}\"", valueString);
+                strValue = string.Format("\"{0}\"", valueString.Replace("\\", "\\\\").Replace("\"", "\\\""));
             }
             else if ((t as Enum) != null)
             {

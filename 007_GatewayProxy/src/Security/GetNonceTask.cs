@@ -47,11 +47,18 @@ namespace GatewayProxy.Security
                         }
                         else
                         {
-                            // A body that is not a JSON object, or that lacks "nonce", throws out
-                            // of this method with the raw result still set, so the next poll
-                            // parses it again.
-                            JObject rsStr = JObject.Parse(threadWorker.Result.ResultStr);
-                            taskInfos.TaskResult = rsStr["nonce"].ToString();
+                            // A body that is not a JSON object, or that lacks "nonce", is treated
+                            // like an empty body.
+                            try
+                            {
+                                JObject rsStr = JObject.Parse(threadWorker.Result.ResultStr);
+                                taskInfos.TaskResult = rsStr["nonce"].ToString();
+                            }
+                            catch (Exception)
+                            {
+                                LogUtil.Log.Error("获取服务端随机数错误");
+                                taskInfos.TaskResult = null;
+                            }
                             threadWorker.Result = null;
                         }
                     }

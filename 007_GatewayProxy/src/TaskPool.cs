@@ -259,7 +259,7 @@ namespace GatewayProxy
             }
 
             /// <summary>
-            /// Removes the newest matching entry. The key is dropped once its list is empty, so
+            /// Removes the newest matching entry that TaskManager no longer holds. The key is dropped once its list is empty, so
             /// ContainsKey only reports IDs with live tasks.
             /// </summary>
             public void RemoveCacheTask(String id, int taskType)
@@ -279,7 +279,7 @@ namespace GatewayProxy
                     for (int i = currTaskList.Count - 1; i > -1; i--)
                     {
                         Task currTask = currTaskList[i];
-                        if (taskTypeCmp == currTask.taskType)
+                        if (taskTypeCmp == currTask.taskType && !taskManager.HasTask(currTask))
                         {
                             currTaskList.Remove(currTask);
                             break;

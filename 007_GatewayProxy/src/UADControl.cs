@@ -313,7 +313,7 @@ namespace GatewayProxy
             {
                 return;
             }
-            lock (processLockObj)
+            lock (addProgressLockObj)
             {
 
                 // A default TaskIdAndType has a null id. The IsNullOrEmpty check below relies on
@@ -412,7 +412,7 @@ namespace GatewayProxy
 
                 }
 
-                // The callback runs while processLockObj is held. Every other progress report
+                // The callback runs while addProgressLockObj is held. Every other progress report
                 // waits until it returns, so it should not block or call back into this lock.
                 progressEventDict[propressIDAndType](resourceID, resType, percent, retcode, propressIDAndType.userData);
                 // Any terminal code drops the registration. The same ID and type can then be
@@ -1394,6 +1394,7 @@ namespace GatewayProxy
             Book curbook = GetBookInfo(bookcode);
             // Each unit code is recorded with the value 1. Unit codes must be unique within the
             // book, because Dictionary.Add throws on a duplicate.
+            if (curbook != null)
             foreach(Unit unit in curbook.Units)
             {
                 data.Add(unit.Code, 1);
@@ -1503,7 +1504,6 @@ namespace GatewayProxy
                         return;
                     }
                 }
-            }
             // A registration has to exist before the task's terminal report. One added after that
             // report never fires and is never removed. Dictionary.Add throws on a duplicate key,
             // and that is logged here rather than passed to the caller.
@@ -1516,6 +1516,7 @@ namespace GatewayProxy
             catch (Exception e)
             {
                 LogUtil.Log.Error(e.StackTrace + "\r\ntype=" + type, e);
+            }
             }
         }
 

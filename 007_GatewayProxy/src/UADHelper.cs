@@ -154,6 +154,10 @@ namespace GatewayProxy
                         // Each attempt waits at most 5000 ms, so the worst case is maxRetryTime ×
                         // 5 seconds. The same socket is used for every attempt.
                         connected = async.AsyncWaitHandle.WaitOne(5000, true);
+                        if (connected)
+                        {
+                            socket.EndConnect(async);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -227,7 +231,7 @@ namespace GatewayProxy
             string temp = uri.ToString();
             if (temp[temp.Length - 1] != '/')
             {
-                temp = temp.Substring(0, temp.LastIndexOf(uri.PathAndQuery));
+                temp = uri.GetLeftPart(UriPartial.Authority);
                 uri = new Uri(temp);
                 temp = null;
             }
@@ -750,12 +754,15 @@ namespace GatewayProxy
 
             try
             {
-                // The serializer's limit is set to the input length before any item is
-                // deserialized. A null meta throws here, and the outer catch turns it into an
-                // empty list.
+                // The serializer's limit is raised to the input length, when that exceeds the
+                // default, before any item is deserialized. A null meta throws here, and the outer
+                // catch turns it into an empty list.
                 if (meta.Length < int.MaxValue)
                 {
-                    jsSerializer.MaxJsonLength = meta.Length;
+                    if (meta.Length > jsSerializer.MaxJsonLength)
+                    {
+                        jsSerializer.MaxJsonLength = meta.Length + 1;
+                    }
                 }
                 else
                 {
@@ -1509,7 +1516,7 @@ namespace GatewayProxy
             Byte[] imageBytes = null;
             try
             {
-                Image img = Image.FromFile(path);
+                using (Image img = Image.FromFile(path))
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                 {
                     // Every source image is re-encoded as PNG, whatever its original format.

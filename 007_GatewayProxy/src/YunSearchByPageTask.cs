@@ -7,6 +7,7 @@ using Utils;
 using GatewayProxy.Interface;
 using System.Text;
 using Model;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
@@ -611,7 +612,7 @@ namespace GatewayProxy
             string valueString = t as string;
             if (!string.IsNullOrEmpty(valueString))
             {
-                strValue = string.Format("\"{0}\"", valueString);
+                strValue = JsonConvert.ToString(valueString);
             }
             else if ((t as Enum) != null)
             {

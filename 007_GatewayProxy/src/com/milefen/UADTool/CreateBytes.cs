@@ -56,7 +56,7 @@ namespace com.milefen.UADTool
             uploadWebClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
             // The operation name travels in the query string, not in the body.
             uploadWebClient.QueryString["method"] = "uploadresource";
-            uploadWebClient.Headers.Add("Content-Type", ContentType);
+            uploadWebClient.Headers.Set("Content-Type", ContentType);
             
             try
             {
@@ -66,12 +66,19 @@ namespace com.milefen.UADTool
             catch (WebException ex)
             {
 
-                // Reading the error body needs ex.Response to be non-null and ContentLength to be
-                // known. A connection failure or a length of -1 makes this block throw instead of
-                // returning false.
-                Stream ResponseStream = ex.Response.GetResponseStream();
-                responseBytes = new byte[ex.Response.ContentLength];
-                ResponseStream.Read(responseBytes, 0, responseBytes.Length);
+                // The error body is read to its end when a response exists; a connection failure
+                // leaves responseBytes null. Either way the method returns false.
+                responseBytes = null;
+                if (ex.Response != null)
+                {
+                    Stream ResponseStream = ex.Response.GetResponseStream();
+                    MemoryStream buffer = new MemoryStream();
+                    byte[] chunk = new byte[4096];
+                    int read;
+                    while ((read = ResponseStream.Read(chunk, 0, chunk.Length)) > 0)
+                        buffer.Write(chunk, 0, read);
+                    responseBytes = buffer.ToArray();
+                }
                 
             }
             return false;
@@ -113,8 +120,8 @@ namespace com.milefen.UADTool
 
         public byte[] CreateFieldData(string fieldName, string fieldValue)
         {
-            string item = Boundary + "/r/n" +
-                               "Content-Disposition: form-data; {0}= \"{1}\" /r/n";
+            string item = Boundary + "\r\n" +
+                               "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}\r\n";
             string itemValue = string.Format(item, fieldName, fieldValue);
             byte[] formItemBytes = encoding.GetBytes(itemValue);
             return formItemBytes;
@@ -122,16 +129,16 @@ namespace com.milefen.UADTool
 
         public byte[] CreateFieldData(string fieldName, string filename, string contentType, byte[] fileBytes)
         {
-            string boundaryEnd = " ";
-            string item = Boundary + "/r/n" +
-                               "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"" + "/r/n" +
-                               "Content-Type: {2} /r/n/r/n";
+            string boundaryEnd = "\r\n";
+            string item = Boundary + "\r\n" +
+                               "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"" + "\r\n" +
+                               "Content-Type: {2}\r\n\r\n";
             string itemValue = string.Format(item, fieldName, filename, contentType);
             byte[] formItemBytes = encoding.GetBytes(itemValue);
             byte[] endBoundaryBytes = encoding.GetBytes(boundaryEnd);
 
-            // The layout is header, then file bytes, then a one-space tail. A 100-byte header with
-            // a 1000-byte file gives 1101 bytes.
+            // The layout is header, then file bytes, then a line-break tail. A 100-byte header with
+            // a 1000-byte file gives 1102 bytes.
             byte[] bytes = new byte[formItemBytes.Length + fileBytes.Length + endBoundaryBytes.Length];
             formItemBytes.CopyTo(bytes, 0);
             fileBytes.CopyTo(bytes, formItemBytes.Length);

@@ -177,15 +177,14 @@ namespace com.milefen.UADTool
             //验证客户端密钥
             sign = GetValidateClientSignStr(appsecret, timestamp, _Nonce);
 
-            // Clears the shared parameter table, discarding anything a subclass has already put
-            // there.
-            _Parameters.Clear();
-            _Parameters.Add("appkey", _appkey);
-            _Parameters.Add("timestamp", timestamp);
-            _Parameters.Add("nonce", _Nonce);
-            _Parameters.Add("sign", sign);
+            // Uses its own parameter table, so anything a subclass has put in _Parameters is kept.
+            Hashtable validateParams = new Hashtable();
+            validateParams.Add("appkey", _appkey);
+            validateParams.Add("timestamp", timestamp);
+            validateParams.Add("nonce", _Nonce);
+            validateParams.Add("sign", sign.Replace("+", "%2b"));
             // The ticks value differs on every call, which keeps each request URL distinct.
-            string RetStr = SendPostRequest(AppUrl + "?method=validateclient&ticks=" + DateTime.Now.Ticks.ToString(), _Parameters);
+            string RetStr = SendPostRequest(AppUrl + "?method=validateclient&ticks=" + DateTime.Now.Ticks.ToString(), validateParams);
 
             ProtocolObject Obj = new ProtocolObject(RetStr);
 
@@ -257,12 +256,11 @@ namespace com.milefen.UADTool
             string Url = string.Format("{0}/{1}", AppUrl, para);
             HttpWebRequest WebRequests = (HttpWebRequest)WebRequest.Create(Url);
 
-            HttpWebResponse WebResponses = (HttpWebResponse)WebRequests.GetResponse();
-
-
-            StreamReader sReader = new StreamReader(WebResponses.GetResponseStream());
-
-            return sReader.ReadToEnd();
+            using (HttpWebResponse WebResponses = (HttpWebResponse)WebRequests.GetResponse())
+            using (StreamReader sReader = new StreamReader(WebResponses.GetResponseStream()))
+            {
+                return sReader.ReadToEnd();
+            }
         }
 
         /// <summary>

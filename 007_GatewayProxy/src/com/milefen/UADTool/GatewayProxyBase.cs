@@ -80,8 +80,8 @@ namespace com.milefen.UADTool
 
         /// <summary>
         /// Joins pairs with '&amp;' and drops the leading one, so {a:1,b:2} gives "a=1&amp;b=2".
-        /// Values are not URL-encoded, and Hashtable order is undefined. An empty table makes
-        /// Substring throw ArgumentOutOfRangeException.
+        /// Only "+" in values is escaped, as %2b, and Hashtable order is undefined. An empty
+        /// table makes Substring throw ArgumentOutOfRangeException.
         /// </summary>
         protected string GetPostData(Hashtable paras)
         {
@@ -89,7 +89,7 @@ namespace com.milefen.UADTool
             IDictionaryEnumerator enumerator = paras.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                strPara += string.Format("&{0}={1}", enumerator.Key.ToString(), enumerator.Value.ToString());
+                strPara += string.Format("&{0}={1}", enumerator.Key.ToString(), enumerator.Value.ToString().Replace("+", "%2b"));
             }
             return strPara.Substring(1, strPara.Length - 1);
         }
@@ -205,7 +205,7 @@ namespace com.milefen.UADTool
             string timestamp = "1111";
             string signStr = GetValidateClientSignStr(_appSecret, timestamp, nonce);
             // Only the key is sent in clear. The secret appears only inside the signature hash.
-            string paraStr = string.Format("appkey={0}&timestamp={1}&nonce={2}&sign={3}", _appkey, timestamp, nonce, signStr);
+            string paraStr = string.Format("appkey={0}&timestamp={1}&nonce={2}&sign={3}", _appkey, timestamp, nonce, signStr.Replace("+", "%2b"));
             string url = string.Format("validateclient?{0}", paraStr);
             string resultInfo = SendGetRequest(url);
             ProtocolObject protocol = new ProtocolObject(resultInfo);
@@ -285,7 +285,8 @@ namespace com.milefen.UADTool
                     rs.Write(buffer, 0, bytesRead);
                 }
 
-                rs.Write(boundarybytes, 0, boundarybytes.Length);
+                byte[] endbytes = i == files.Length - 1 ? System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n") : boundarybytes;
+                rs.Write(endbytes, 0, endbytes.Length);
                 fileStream.Close();
             }
 
@@ -340,7 +341,8 @@ namespace com.milefen.UADTool
                 if (vProtocol != null && vProtocol.IsValidProtocol && vProtocol.IsInvokeMethodSuccess)
                 {
                     // The new token is written to the file for later calls.
-                    SaveToken(vProtocol.Data);
+                    token = vProtocol.Data;
+                    SaveToken(token);
                     Hashtable paraTable = new Hashtable();
                     paraTable.Add("nonce", nonce);
                     paraTable.Add("timestamp", timestamp);

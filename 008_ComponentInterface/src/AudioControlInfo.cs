@@ -88,7 +88,7 @@ namespace ComponentInterface
         }
         /// <summary>
         /// Bound is written as X;Y;Width;Height, for example 10;20;300;40. The src attribute read
-        /// by Parse is not written here.
+        /// by Parse is written when it is non-empty.
         /// </summary>
         public override string ToXML()
         {
@@ -99,10 +99,15 @@ namespace ComponentInterface
                 Bound.Width,
                 Bound.Height);
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\" >",
+            sb.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\"{5} >",
                GetUITypeStr(), Id, 
-               bound, CanEdit, Style));
-            sb.AppendLine(GetInfo().ToXML());
+               bound, CanEdit, Style,
+               string.IsNullOrEmpty(mSrc) ? string.Empty : string.Format(" src=\"{0}\"", SecurityElement.Escape(mSrc))));
+            BasicUIInfo info = GetInfo();
+            if (info != null)
+            {
+                sb.AppendLine(info.ToXML());
+            }
             sb.AppendLine(Layout.ToXML());
             sb.AppendLine(string.Format("</{0}>",GetUITypeStr()));
             return sb.ToString();

@@ -81,8 +81,9 @@ namespace ComponentInterface
             {
                 pageInfo.Background = node.GetAttribute("background");
                 
-                foreach (XmlElement child in node.ChildNodes)
+                foreach (XmlNode childNode in node.ChildNodes)
                 {
+                    XmlElement child = childNode as XmlElement;
                     // Hotspot elements are skipped here. If several children parse as layouts, the
                     // last one is kept.
                     if (child == null || child.Name.Equals("eb:hotspot"))

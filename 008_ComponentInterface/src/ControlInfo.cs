@@ -83,7 +83,7 @@ namespace ComponentInterface
         public string ToXML()
         {
             // Only id and title are written.
-            return string.Format("<control id=\"{0}\" title=\"{1}\"/>", Id, Title);
+            return string.Format("<control id=\"{0}\" title=\"{1}\"/>", System.Security.SecurityElement.Escape(Id), System.Security.SecurityElement.Escape(Title));
         }
     }
 }

@@ -29,8 +29,11 @@ namespace ComponentInterface
                 return null;
             // Children that parse to null are skipped. Calling ParseXml twice on one object
             // appends the controls a second time.
-            foreach (XmlElement child in node.ChildNodes)
+            foreach (XmlNode childNode in node.ChildNodes)
             {
+                XmlElement child = childNode as XmlElement;
+                if (child == null)
+                    continue;
                 ControlInfo cInfo = ControlInfo.Parse(child);
                 if (cInfo != null)
                     mCtrls.Add(cInfo);

@@ -137,7 +137,7 @@ namespace ComponentInterface
             string bound = string.Format("{0};{1};{2};{3}", Bound.X, Bound.Y, Bound.Width, Bound.Height);
             // The card type is written in lowercase, between bound and editable.
             sb.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" type=\"{3}\" editable=\"{4}\" style=\"{5}\" >"
-                                             , GetUITypeStr(), this.Id, bound, this.EvalCardType.ToLower(), CanEdit, this.Style));
+                                             , GetUITypeStr(), this.Id, bound, (this.EvalCardType ?? string.Empty).ToLower(), CanEdit, this.Style));
             if (GetInfo() != null)
             {
                 sb.AppendLine(GetInfo().ToXML());

@@ -32,6 +32,7 @@ namespace ComponentInterface
         public ExerciseControlInfo(ExerciseControlInfo info)
             : base(info)
         {
+            this.mQuestion = info.mQuestion;
         }
 
         /// <summary>

@@ -86,7 +86,11 @@ namespace ComponentInterface
             StringBuilder sb = new StringBuilder();
             sb.AppendLine(string.Format("<eb:geopad id=\"{0}\" bound=\"{1}\"  editable=\"{2}\" style=\"{3}\" >",
                   Id, bound, CanEdit, Style));
-            sb.AppendLine(GetInfo().ToXML());
+            BasicUIInfo info = GetInfo();
+            if (info != null)
+            {
+                sb.AppendLine(info.ToXML());
+            }
             sb.AppendLine(Layout.ToXML());
             foreach (EventInfo ei in mEvents)
             {

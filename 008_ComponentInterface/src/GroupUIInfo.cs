@@ -411,13 +411,15 @@ namespace ComponentInterface
             canEdit = info.canEdit;
             mVisible = info.mVisible;
             mThumb   = info.mThumb;
-            mStyle   = info.mStyle;
+            mStyle   = info.mStyleCollection == null ? info.mStyle : info.GetControlStyles();
             mId      = info.mId;
             mBound   = info.mBound;
             mLayout  = info.Layout;
 
             mEvents.AddRange(info.mEvents);
             mBases.AddRange(info.mBases);
+            foreach (KeyValuePair<string, BasicUIInfo> kv in info.mCustomCtrl)
+                mCustomCtrl[kv.Key] = kv.Value;
         }
 
         protected GroupUIInfo()

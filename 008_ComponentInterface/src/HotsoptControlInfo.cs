@@ -26,8 +26,9 @@ namespace ComponentInterface
             HotsoptControlInfo hotsoptInfo = new HotsoptControlInfo();
             // Children with any other name are skipped. A shape whose own Parse returns false is
             // dropped, and the remaining children still load.
-            foreach (XmlElement elem in node.ChildNodes)
+            foreach (XmlNode child in node.ChildNodes)
             {
+                XmlElement elem = child as XmlElement;
                 if (elem == null)
                 {
                     continue;

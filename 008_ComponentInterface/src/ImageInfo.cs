@@ -44,6 +44,8 @@ namespace ComponentInterface
         public ImageInfo(GroupUIInfo group,ImageInfo info)
             : base(info)
         {
+            mTime = info.mTime;
+            mFor = info.mFor;
         }
 
         /// <summary>

@@ -54,6 +54,8 @@ namespace ComponentInterface
             : base(info)
         {
             M = group;
+            mText = info.mText;
+            mFor = info.mFor;
         }
 
         /// <summary>

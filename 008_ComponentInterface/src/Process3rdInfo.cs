@@ -26,6 +26,7 @@ namespace ComponentInterface
 
         public Process3rdInfo(Process3rdInfo info):base(info)
         {
+            mSrc = info.mSrc;
         }
 
         public override bool Parse(XmlElement node)

@@ -34,6 +34,8 @@ namespace ComponentInterface
         public RadioInfo(GroupUIInfo group, RadioInfo info)
             : base(info)
         {
+            this.mText = info.mText;
+            this.mCheck = info.mCheck;
         }
 
         public override bool Parse(XmlElement node)

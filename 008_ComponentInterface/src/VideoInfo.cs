@@ -34,7 +34,7 @@ namespace ComponentInterface
         }
         public override string ToXML()
         {
-            return string.Format("<{3} src=\"{0}\" title=\"{1}\" thumb=\"{2}\"/>", new object[4]{SecurityElement.Escape(Source),SecurityElement.Escape(Title),Thumb,GetUITypeStr()});
+            return string.Format("<{3} src=\"{0}\" title=\"{1}\" thumb=\"{2}\"/>", new object[4]{SecurityElement.Escape(Source),SecurityElement.Escape(Title),SecurityElement.Escape(Thumb),GetUITypeStr()});
         }
     }
 }

@@ -7,6 +7,7 @@ namespace CALLANIX.Model
 {
 	public partial class PinYinUtil
 	{
+		private static readonly object _htPinyinLock = new object();
 		//下面为完整的单音节字符串集的hashmap,每次使用时只构建一次
 		public static Hashtable GetHtPinyin()
 		{
@@ -19,7 +20,7 @@ namespace CALLANIX.Model
             ArrayList al1 = new ArrayList();
             ArrayList al2 = new ArrayList();
             ArrayList al3 = new ArrayList();
-            _htPinyin = new Hashtable();
+            Hashtable ht = new Hashtable();
             #region
             //韵母在轻声及四个声调下的写法
             Dictionary<string, string[]> finals = new Dictionary<string, string[]>();
@@ -133,7 +134,14 @@ namespace CALLANIX.Model
                 // Hashtable.Add throws on a duplicate key, so a syllable may appear only once
                 // across all groups, even where an initial such as "c", "s" or "z" is split over
                 // two groups.
-                _htPinyin.Add(al1[j], p);
+                ht.Add(al1[j], p);
+            }
+            lock (_htPinyinLock)
+            {
+                if (_htPinyin == null)
+                {
+                    _htPinyin = ht;
+                }
             }
             return _htPinyin;
 		}

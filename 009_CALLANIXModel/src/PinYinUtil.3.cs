@@ -16,6 +16,7 @@ namespace CALLANIX.Model
         /// a key that is not present and throws ArgumentNullException for a null key. Values come
         /// back typed as object and need a cast to string before use.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static Hashtable GetHtPinyinText()
         {
             // Once the field is non-null, the table is returned as is and none of the Add calls
@@ -30,6 +31,8 @@ namespace CALLANIX.Model
             // below may therefore appear only once. A repeated key makes the building call throw
             // rather than keeping one of the two values.
             _htPinyinText = new Hashtable();
+            try
+            {
             // The Add calls run in ascending ordinal order of key, with the syllable letters first
             // and then the digit. Keeping new lines in that order puts a would-be duplicate next
             // to the existing key, where it can be seen before Add throws. Enumerating a Hashtable
@@ -1840,6 +1843,12 @@ namespace CALLANIX.Model
             _htPinyinText.Add("zuo3", "左,佐");
             _htPinyinText.Add("zuo4", "凿,柞,做,作,坐,座,阼,唑,怍,胙,祚,酢");
             _htPinyinText.Add("zuo9", "作,");
+            }
+            catch
+            {
+                _htPinyinText = null;
+                throw;
+            }
             // This is the same object now held in the static field, so the caller that triggered
             // the build and all later callers share one instance. The table holds some 1,750 keys,
             // one for each Add call above.

@@ -72,10 +72,10 @@ namespace CALLANIX.Model
                 _htEnPinyinKS["w"] = "w";
                 _htEnPinyinKS["z"] = "z";
 
-                // These give the same symbols as "ir", "ur" and "ar" in that order.
+                // These give the same symbols as "ir", "ar" and "ur" in that order.
                 _htEnPinyinKS["ih_r"] = "ɪə";
-                _htEnPinyinKS["eh_r"] = "ʊə";
-                _htEnPinyinKS["uh_r"] = "eə";
+                _htEnPinyinKS["eh_r"] = "eə";
+                _htEnPinyinKS["uh_r"] = "ʊə";
             }
 
             return _htEnPinyinKS;

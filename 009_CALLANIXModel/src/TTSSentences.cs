@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -208,21 +209,21 @@ namespace CALLANIX.Model
 							{
 	                            // Time k starts phone k and time k+1 ends it. With TG
 	                            // "0.10,0.25,0.40" and phones "hh ax", the lines are "10 25 hh 0"
-	                            // and "25 40 ax 0". Parsing follows the current culture, which
-	                            // must use '.' as its decimal separator.
-	                            double begintime = double.Parse(collection[k].Groups[1].Value);
+	                            // and "25 40 ax 0". Parsing always uses '.' as the decimal
+	                            // separator, whatever the current culture.
+	                            double begintime = double.Parse(collection[k].Groups[1].Value, CultureInfo.InvariantCulture);
                                 // 为了保证对齐，需要特殊处理开头和结尾
 	                            double endtime = begintime;
 	                            if (k < collection.Count - 1)
 	                            {
-	                                endtime = double.Parse(collection[k + 1].Groups[1].Value);
+	                                endtime = double.Parse(collection[k + 1].Groups[1].Value, CultureInfo.InvariantCulture);
 	                            }
 
 	                            // The last phone always ends at the final time, even when more
 	                            // times than phones are present.
 	                            if (k == phoneticStringArr.Length - 1)
 	                            {
-	                                endtime = double.Parse(collection[collection.Count - 1].Groups[1].Value);
+	                                endtime = double.Parse(collection[collection.Count - 1].Groups[1].Value, CultureInfo.InvariantCulture);
 	                            }
 								
 	                            // Each line is held back one step and written on the next match or

@@ -199,10 +199,11 @@ namespace DiyEBook
 
                     }
                 }
-                catch
+                catch (Exception e)
                 {
-                    // An unreadable catalog is deleted and an empty list is returned.
-                    File.Delete(dbPath);
+                    // An unreadable catalog is kept on disk, and the error is logged and passed on.
+                    Utils.LogUtil.Log.Error(e);
+                    throw;
                 }
             }
             return results;

@@ -266,7 +266,7 @@ namespace MelroFen.AiETEngine
                 while (!exitFlag)
                 {
                     nStatus = RunStep();
-                    switch (nStatus)
+                    switch (nStatus & 0x00000000FFFFFFFFL)
                     {
                         case 32:
                             LogUtil.Log.Debug("带读音处理完毕!");
@@ -569,18 +569,17 @@ namespace MelroFen.AiETEngine
         {
             byte[] allData = System.IO.File.ReadAllBytes(WavFile);
             int allDataLen = allData.Length;
-            // Each append is 32000 bytes. Integer division drops the tail, so a 100000-byte file
-            // gives 3 appends and leaves 4000 bytes unsent. A file under 32000 bytes gives no
-            // appends, and EndAudio is never called.
+            // Each append is up to 32000 bytes. The count rounds up, so a 100000-byte file gives
+            // 4 appends, the last one carrying the remaining 4000 bytes.
             int FrameBytes = 2 * 16000;
             //总共需要提交的次数
-            int AppendAudioNeedCounts = allDataLen / FrameBytes;
+            int AppendAudioNeedCounts = (allDataLen + FrameBytes - 1) / FrameBytes;
             int iStatus = 0;
             for (int i = 0; i < AppendAudioNeedCounts; ++i)
             {
                 bool IA = false;
-                byte[] iBuffer = new byte[FrameBytes];
-                Buffer.BlockCopy(allData, i * FrameBytes, iBuffer, 0, FrameBytes);
+                byte[] iBuffer = new byte[Math.Min(FrameBytes, allDataLen - i * FrameBytes)];
+                Buffer.BlockCopy(allData, i * FrameBytes, iBuffer, 0, iBuffer.Length);
 
                 // EndAudio is sent only together with the last chunk, so the engine keeps
                 // expecting more audio during all earlier steps.
@@ -611,7 +610,7 @@ namespace MelroFen.AiETEngine
                 // going.
                 while (true)
                 {
-                    uStatus = RunStep();
+                    uStatus = RunStep() & 0x00000000FFFFFFFFL;
                     if (uStatus == StatusCode.G_NORMAL_MSG_ID || uStatus == StatusCode.G_ET_ERR_TIMEOUT ||
                         uStatus == 2147483651L ||
                         uStatus == StatusCode.G_ET_ERR_RATE || uStatus == StatusCode.G_ET_MEM_ERR || uStatus == 34)

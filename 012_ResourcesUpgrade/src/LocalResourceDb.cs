@@ -294,7 +294,7 @@ namespace ResourcesUpgrade
                     string tmpTitle = category == ResourceCategory.Audio
                         ? ReplaceQuotes(queryParams.Title)
                         : ReplaceQuotes(queryParams.Title).Replace("_", "/_").Replace("%", "/%");
-                    buffSQL.Append(" And r.[Title] Like '%" + tmpTitle + "%'");
+                    buffSQL.Append(" And r.[Title] Like '%" + tmpTitle + "%'" + (category == ResourceCategory.Audio ? "" : " Escape '/'"));
                 }
             }
             if (!string.IsNullOrEmpty(queryParams.Keyword))
@@ -314,6 +314,10 @@ namespace ResourcesUpgrade
             }
             // 添加排序.
             buffSQL.Append(" Order By Grade, Subject, Volumn, Publisher, Book, Unit, Course, LastModified Desc");
+            if (page > 0)
+            {
+                buffSQL.Append(" Limit " + pageSize + " Offset " + ((long)(page - 1) * pageSize));
+            }
             return buffSQL.ToString();
         }
 

@@ -172,12 +172,14 @@ namespace ResourcesUpgrade
         {
             string sql = "select * from Resources where PackageCode='" + LocalResourceDb.ReplaceQuotes(queryParams.PackageCode ?? string.Empty) + "'";
 
-            SQLiteDataReader dataReader = dbConnection.QuerySql(sql);
             List<ResourceIndex> resultList = new List<ResourceIndex>();
-            while (dataReader.Read())
+            using (SQLiteDataReader dataReader = dbConnection.QuerySql(sql))
             {
-                ResourceIndex tmpIndex = this.DatReaderToIndex(dataReader);
-                resultList.Add(tmpIndex);
+                while (dataReader.Read())
+                {
+                    ResourceIndex tmpIndex = this.DatReaderToIndex(dataReader);
+                    resultList.Add(tmpIndex);
+                }
             }
 
             return resultList;
@@ -186,12 +188,14 @@ namespace ResourcesUpgrade
         public List<ResourceIndex> QueryPackageList(ResourceCategory category)
         {
             string sql = string.Format(LocalResourceDb.QUERY_PACKAGES, ((int)category).ToString(), ((int)ResourceType.Package).ToString());
-            SQLiteDataReader dataReader = dbConnection.QuerySql(sql);
             List<ResourceIndex> resultList = new List<ResourceIndex>();
-            while (dataReader.Read())
+            using (SQLiteDataReader dataReader = dbConnection.QuerySql(sql))
             {
-                ResourceIndex tmpIndex = this.DatReaderToIndex(dataReader);
-                resultList.Add(tmpIndex);
+                while (dataReader.Read())
+                {
+                    ResourceIndex tmpIndex = this.DatReaderToIndex(dataReader);
+                    resultList.Add(tmpIndex);
+                }
             }
 
             return resultList;
@@ -200,11 +204,13 @@ namespace ResourcesUpgrade
         public ResourceIndex GetResourceIndex(string id)
         {
             string sql = string.Format(LocalResourceDb.QUERY_RESOURCE, LocalResourceDb.ReplaceQuotes(id ?? string.Empty), (int)category);
-            SQLiteDataReader dataReader = dbConnection.QuerySql(sql);
-            if (dataReader.Read())
+            using (SQLiteDataReader dataReader = dbConnection.QuerySql(sql))
             {
-                ResourceIndex resultIndex = this.DatReaderToIndex(dataReader);
-                return resultIndex;
+                if (dataReader.Read())
+                {
+                    ResourceIndex resultIndex = this.DatReaderToIndex(dataReader);
+                    return resultIndex;
+                }
             }
             return null;
         }

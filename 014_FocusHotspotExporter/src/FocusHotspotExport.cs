@@ -95,6 +95,10 @@ namespace FocusHotspotExporter
               dot.Audio = FullFileName;
               docList.Add(FullFileName);
             }
+            else
+            {
+              docList.Add(dot.Audio);
+            }
           }
           else
           {
@@ -113,6 +117,10 @@ namespace FocusHotspotExporter
                  SafeDelete(dot.SecondAudio);
                  dot.SecondAudio = FullFileName;
                  docList.Add(FullFileName);
+               }
+               else
+               {
+                 docList.Add(dot.SecondAudio);
                }
              }
              else

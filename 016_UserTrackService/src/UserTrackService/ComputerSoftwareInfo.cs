@@ -7,7 +7,8 @@ namespace UserTrackService
 {
     /// <summary>
     /// Collects installed programs from the uninstall registry key into SoftwaresList, sorted by
-    /// subkey name. The key is opened through the 32-bit registry view.
+    /// subkey name. The key is opened through the 64-bit registry view; on a 64-bit system the
+    /// Wow6432Node branch is read as well.
     /// </summary>
     public class ComputerSoftwareInfo
     {
@@ -29,13 +30,14 @@ namespace UserTrackService
 
         internal void RetrieveSoftwareList()
         {
-            string subkey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+            var subkeys = new List<string> { @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall" };
             if (Environment.Is64BitOperatingSystem)
             {
-                // On a 64-bit system the path switches to the Wow6432Node branch.
-                subkey = @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
+                // On a 64-bit system the Wow6432Node branch is read as well.
+                subkeys.Add(@"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall");
             }
-            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(subkey))
+            foreach (var subkey in subkeys)
+            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(subkey))
             {
                 // Starts empty so that if all three reads fail, the loop below runs zero times and
                 // the list stays empty.
@@ -59,7 +61,7 @@ namespace UserTrackService
                              select item;
                 if (querys == null)
                 {
-                    return;
+                    continue;
                 }
                 foreach (var subString in querys)
                 {

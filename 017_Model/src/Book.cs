@@ -225,7 +225,7 @@ namespace Model
             catch (ArgumentOutOfRangeException e)
             {
                 Console.WriteLine("Book::GetBookPage Exception, pageIndex:{0}", pageIndex, e);
-                return ((pageIndex < 0) ? pages[0] : pages[pages.Count - 1]);
+                return (pages.Count == 0) ? null : ((pageIndex < 0) ? pages[0] : pages[pages.Count - 1]);
             }
         }
     }

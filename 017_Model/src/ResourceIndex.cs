@@ -311,7 +311,7 @@ namespace Model
 
             string fixedFileName;
             // Cards, card packages and e-books are named by Code. Everything else is named by
-            // Title with / : * ? " < > | removed. Example: Title "Unit 1: Song.MP3" with ".mp3"
+            // Title with \ / : * ? " < > | removed. Example: Title "Unit 1: Song.MP3" with ".mp3"
             // gives "Unit 1 Song.MP3", with no second extension.
             if (this.Usage != ResourceUsage.CardPackage && this.Usage != ResourceUsage.Card && this.Usage!=ResourceUsage.EBook)
             {
@@ -595,9 +595,9 @@ namespace Model
             return System.BitConverter.ToString(bHashCode);
         }
         /// <summary>
-        /// Matches / : * ? " &lt; &gt; | in a title.
+        /// Matches \ / : * ? " &lt; &gt; | in a title.
         /// </summary>
-        private static Regex rgBadFileName = new Regex("[\\/:*?\"<>|]");
+        private static Regex rgBadFileName = new Regex("[\\\\/:*?\"<>|]");
 
 
         /// <summary>

@@ -324,7 +324,7 @@ namespace Model
             set
             {
                 mPinyin = value;
-                NotifyPropertyChanged("PinYin");
+                NotifyPropertyChanged("PingYin");
             }
         }
         /// <summary>

@@ -206,6 +206,7 @@ namespace ComponentFactory
             foreach (IBaseControl ctrl in mCtrls)
             {
                 mLayout.RemoveChild(ctrl);
+                UnRegisterInsideControl(ctrl);
             }
             mCtrls.Clear();
         } 

@@ -629,6 +629,7 @@ namespace IMEHandWriting
 
                 recognizeCharCodes.Add(charsCode);
                 charsCode = new List<ushort>();
+                str = string.Empty;
             }
             #endregion
         }

@@ -119,7 +119,8 @@ namespace VirLib
                         }
                         
                     }
-                    if (!string.IsNullOrEmpty(res.Thumbnail) && File.Exists(res.Thumbnail))
+                    if (!string.IsNullOrEmpty(res.Thumbnail) && File.Exists(res.Thumbnail)
+                        && !res.Thumbnail.Equals(BasePath + defaultThumbnail))
                     {
                         if (isDelete)
                         {
@@ -202,7 +203,7 @@ namespace VirLib
                 {
                     string relativePicPath = PathMaker.GetOrCreatePath(newRes, BasePath) + newRes.Thumbnail.Substring(newRes.Thumbnail.LastIndexOf(@"\"));
                     string picPath = BasePath + relativePicPath;
-                    if (File.Exists(oldRes.Thumbnail))
+                    if (File.Exists(oldRes.Thumbnail) && !oldRes.Thumbnail.Equals(BasePath + defaultThumbnail))
                     {
                         if (isDelete)
                         {
@@ -228,7 +229,7 @@ namespace VirLib
                         File.Delete(oldRes.Thumbnail);
                     }
                 }
-                saveRes.Thumbnail = relativePicPath;
+                saveRes.Thumbnail = oldRes.Thumbnail.Equals(BasePath + defaultThumbnail) ? defaultThumbnail : relativePicPath;
             }
             else
             {

@@ -13,10 +13,10 @@ namespace VirLib
     internal class VirLibAccess : IVirLibAccess, ISubject, IPhase
     {
         /// <summary>
-        /// This field is static, so all instances share it. The most recently constructed instance
-        /// decides which file every instance uses.
+        /// Each instance keeps its own connection string, so it uses the file in its own base
+        /// folder.
         /// </summary>
-        private static string connectionString;
+        private string connectionString;
         private string basePath;
         private static string dbName = "VirLab.db3";
 
@@ -467,11 +467,11 @@ namespace VirLib
                 foreach (var pair in param.LessParam)
                 {
                     CheckColumn(pair.Key);
-                    bulider.Append(pair.Key + "<@" + pair.Key + " ");
+                    bulider.Append(pair.Key + "<@" + pair.Key + "_lt ");
                     bulider.Append("and ");
                     lastJoin = "and ";
 
-                    lstParam.Add(new SQLiteParameter("@" + pair.Key, pair.Value));
+                    lstParam.Add(new SQLiteParameter("@" + pair.Key + "_lt", pair.Value));
                 }
             }
 
@@ -482,28 +482,28 @@ namespace VirLib
             if (HasBulid)
                 bulider.Remove(bulider.Length - lastJoin.Length, lastJoin.Length);
 
-            if (param.OrderParam.Count > 0)
-            {
-                HasBulid = true;
-                bulider.Append(" order by ");
-                foreach (var pair in param.OrderParam)
-                {
-                    bulider.Append(CheckColumn(pair.Key) + " " + CheckDirection(pair.Value) + " ");
-                }
-
-                bulider.Remove(bulider.Length - 1, 1);
-            }
-
             if (param.GroupParam.Count > 0)
             {
                 HasBulid = true;
                 bulider.Append(" group by ");
                 foreach (var pair in param.GroupParam)
                 {
-                    bulider.Append(CheckColumn(pair.Key) + " ");
+                    bulider.Append(CheckColumn(pair.Key) + ", ");
                 }
 
-                bulider.Remove(bulider.Length - 1, 1);
+                bulider.Remove(bulider.Length - 2, 2);
+            }
+
+            if (param.OrderParam.Count > 0)
+            {
+                HasBulid = true;
+                bulider.Append(" order by ");
+                foreach (var pair in param.OrderParam)
+                {
+                    bulider.Append(CheckColumn(pair.Key) + " " + CheckDirection(pair.Value) + ", ");
+                }
+
+                bulider.Remove(bulider.Length - 2, 2);
             }
 
             return bulider.ToString().Trim();

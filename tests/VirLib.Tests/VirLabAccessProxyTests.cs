@@ -105,7 +105,6 @@ namespace VirLib.Tests
         public void MergeCopiesTheOtherLabsExperimentsOnce()
         {
             AddLesson(new VirLabAccessProxy(Path.Combine(dir, "other")));
-            // The connection string is static: the lab made last is the one used.
             VirLabAccessProxy proxy = new VirLabAccessProxy(Path.Combine(dir, "lab"));
 
             Assert.True(proxy.Merge(Path.Combine(dir, "other", "VirLab.db3")));

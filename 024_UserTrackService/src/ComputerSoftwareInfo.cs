@@ -34,7 +34,8 @@ namespace UserTrackService
            var regKeyPath= @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
             if (System.Environment.Is64BitOperatingSystem)
                 regKeyPath = @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
-            using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(regKeyPath))
+            foreach (var view in System.Environment.Is64BitOperatingSystem ? new[] { RegistryView.Registry32, RegistryView.Registry64 } : new[] { RegistryView.Registry32 })
+            using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view).OpenSubKey(view == RegistryView.Registry64 ? @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall" : regKeyPath))
             {
                 var subKeys = new string[0];
                 // Tries up to three times. If every try fails, including when the key is missing,

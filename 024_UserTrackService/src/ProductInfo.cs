@@ -15,7 +15,7 @@ namespace UserTrackService
         /// Shared by all callers. The first call decides its contents, and later iniFilePath
         /// arguments are ignored.
         /// </summary>
-        private static ProductInfo infoInstance = null;
+        private static volatile ProductInfo infoInstance = null;
 
         /// <summary>
         /// 要查询的Ini文件的完整路径
@@ -134,20 +134,20 @@ namespace UserTrackService
                 {
                     if (infoInstance == null)
                     {
-                        infoInstance = new ProductInfo();
+                        var instance = new ProductInfo();
                         if (File.Exists(iniFilePath))
                         {
                             var sb = new StringBuilder();
-                            infoInstance.ProductInfoPath = iniFilePath;
+                            instance.ProductInfoPath = iniFilePath;
                             // Only these keys are read. ProductID, ProductVersion, ProductBranch,
                             // DongleSN and SoftwareSN stay null.
-                            infoInstance.Province = GetPropertyString(iniFilePath, "ProductInfo", "Province");
-                            infoInstance.City = GetPropertyString(iniFilePath, "ProductInfo", "City");
-                            infoInstance.School = GetPropertyString(iniFilePath, "ProductInfo", "School");
-                            infoInstance.Class = GetPropertyString(iniFilePath, "ProductInfo", "Class");
-                            infoInstance.Village = GetPropertyString(iniFilePath, "ProductInfo", "Village");
-                            infoInstance.Grade = GetPropertyString(iniFilePath, "ProductInfo", "Grade");
-                            infoInstance.ServerAddress = GetPropertyString(iniFilePath, "ProductInfo", "ServerAddress");
+                            instance.Province = GetPropertyString(iniFilePath, "ProductInfo", "Province");
+                            instance.City = GetPropertyString(iniFilePath, "ProductInfo", "City");
+                            instance.School = GetPropertyString(iniFilePath, "ProductInfo", "School");
+                            instance.Class = GetPropertyString(iniFilePath, "ProductInfo", "Class");
+                            instance.Village = GetPropertyString(iniFilePath, "ProductInfo", "Village");
+                            instance.Grade = GetPropertyString(iniFilePath, "ProductInfo", "Grade");
+                            instance.ServerAddress = GetPropertyString(iniFilePath, "ProductInfo", "ServerAddress");
                             var registerDate = GetPropertyString(iniFilePath, "ProductInfo", "RegisterDate");
                             try
                             { 
@@ -161,8 +161,9 @@ namespace UserTrackService
                             }
                             }
                             catch(Exception){}
-                            infoInstance.RegisterDate =registerDate;
+                            instance.RegisterDate =registerDate;
                         }
+                        infoInstance = instance;
                     }
                 }
             }

@@ -969,7 +969,7 @@ namespace UserTrackService
                 }
 
                 strSql = strSql + string.Format(" AND [UserTrackFile].[FileType] NOT IN ({0})", filterSql);
-                dbConnection.ExecuteSql(delSql, filterSql);
+                dbConnection.ExecuteSql(string.Format(delSql, filterSql));
             }
 
             // Grouping by Id leaves one row per tracked file even when several ProductInfo rows

@@ -32,7 +32,10 @@ namespace UserTrackService
         /// </summary>
         public void AddTrackRequest(CallingRequest callingRequest)
         {
-            _callingRequests.Enqueue(callingRequest);
+            lock (_callingRequests)
+            {
+                _callingRequests.Enqueue(callingRequest);
+            }
         }
 
         /// <summary>
@@ -71,9 +74,17 @@ namespace UserTrackService
                     return;
                 }
 
-                while (_callingRequests.Count > 0)
+                while (true)
                 {
-                    var request = _callingRequests.Dequeue();
+                    CallingRequest request;
+                    lock (_callingRequests)
+                    {
+                        if (_callingRequests.Count == 0)
+                        {
+                            break;
+                        }
+                        request = _callingRequests.Dequeue();
+                    }
 
                     var methodInfo = (MethodInfo)null;
                     if (_htMethodCache.ContainsKey(request.Method))

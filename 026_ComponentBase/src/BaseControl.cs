@@ -468,7 +468,7 @@ namespace ComponentBase
                 return view;
             }
            
-            this.AnimMaxEnd(this,new RoutedEventArgs());
+            this.AnimMaxEnd(view, new RoutedEventArgs());
 
             return view;//将执行的工作交给主界面进行处理
         }

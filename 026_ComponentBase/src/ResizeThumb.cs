@@ -86,7 +86,7 @@ namespace ComponentBase
         void ResizeThumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
             //父容器在此课不能为空
-            Canvas canvas = VisualTreeHelper.GetParent(this.designerItem) as Canvas;
+            Canvas canvas = this.designerItem != null ? VisualTreeHelper.GetParent(this.designerItem) as Canvas : null;
 
             if (this.designerItem != null && canvas != null)
             {

@@ -49,7 +49,14 @@ namespace ComponentBase
             IBaseActionStyle animation=null;    
             // The frame is read before CloseWindow, because the queued removal disposes the
             // control.
-            int frameIndex = (int)axShockwaveFlash1.CurrentFrame();  
+            int frameIndex = 0;
+            try
+            {
+                frameIndex = (int)axShockwaveFlash1.CurrentFrame();
+            }
+            catch (Exception)
+            {
+            }
             if(SetIsMax!=null)
                 SetIsMax(true,frameIndex);
             if (AnimMax != null)

@@ -75,7 +75,6 @@ namespace AdvancedCard.SpellCard
                     // tick 5000 is saved once TickCount passes 6200.
                     if (Environment.TickCount - mTick > 1200)
                     {
-                        lock (this)
                         {
                             // The handler runs on the control's UI thread; Invoke blocks this loop
                             // until it returns, and exceptions are discarded.
@@ -90,7 +89,10 @@ namespace AdvancedCard.SpellCard
                             }));
                             // Clearing mThreadTime lets the next Start create a new thread; each
                             // thread saves at most once.
-                            clear();
+                            lock (this)
+                            {
+                                clear();
+                            }
                         }
                         break;
                     }

@@ -47,6 +47,7 @@ namespace Evaluater
 
         private static EseeDllImporter.iSECallBack _OnEvalCallback = new EseeDllImporter.iSECallBack(EseeEngine.OnEvalCallback);
         private static bool initialized = false;
+        private static ConcurrentDictionary<string, bool> _initializedVersions = new ConcurrentDictionary<string, bool>();
         private static object objLock = new object();
 
         private bool isLocalMode = true;
@@ -60,8 +61,15 @@ namespace Evaluater
             : base()
         {
             this.EngineVersion = engineVersion;
-            bool.TryParse(ConfigurationManager.AppSettings["SaveUserData"], out this.saveUserData);
-            bool.TryParse(ConfigurationManager.AppSettings["IsLocalMode"], out this.isLocalMode);
+            bool configValue;
+            if (bool.TryParse(ConfigurationManager.AppSettings["SaveUserData"], out configValue))
+            {
+                this.saveUserData = configValue;
+            }
+            if (bool.TryParse(ConfigurationManager.AppSettings["IsLocalMode"], out configValue))
+            {
+                this.isLocalMode = configValue;
+            }
             bool.TryParse(ConfigurationManager.AppSettings["SaveSpeex"], out this.saveSpeexData);
             bool.TryParse(ConfigurationManager.AppSettings["AutoloadUserModel"], out this.enableUserModel);
 
@@ -604,7 +612,7 @@ namespace Evaluater
         {
             lock (objLock)
             {
-                if (initialized)
+                if (_initializedVersions.ContainsKey(this.EngineVersion))
                 {
                     return true;
                 }
@@ -613,6 +621,7 @@ namespace Evaluater
                 if (nRet == 0 || nRet == 24)
                 {
                     initialized = true;
+                    _initializedVersions[this.EngineVersion] = true;
                     LogUtil.Log.Info("EseeEngine:ISEInitialize, Initialize success!");
                     return true;
                 }
@@ -628,12 +637,14 @@ namespace Evaluater
         {
             lock (objLock)
             {
-                if (!initialized)
+                if (!_initializedVersions.ContainsKey(this.EngineVersion))
                 {
                     return;
                 }
                 EseeDllImporter.ISEUninitialize();
-                initialized = false;
+                bool removed;
+                _initializedVersions.TryRemove(this.EngineVersion, out removed);
+                initialized = _initializedVersions.Count > 0;
             }
         }
 

@@ -26,9 +26,9 @@ namespace NewResourceThumbnail
             }
             else if (value.Length == 3)
             {
-                // The ternary applies to the whole conjunction. value[2] must be a boxed bool.
+                // The ternary applies to the whole conjunction. value[2] counts only when it is a boxed true.
                 return !String.IsNullOrEmpty((value[0] as string))
-                    && ((value[1] as Brush) == Brushes.Black) && (bool)value[2]
+                    && ((value[1] as Brush) == Brushes.Black) && ((value[2] as bool?) == true)
                     ? Visibility.Visible : Visibility.Hidden;
             }
             return null;

@@ -16,8 +16,8 @@ namespace NewResourceThumbnail
         /// Backs LanguageFontFamily. The default applies until LoadThemes sets a Uighur font.
         /// </summary>
         public static readonly DependencyProperty ZipUighurFontFamilyProperty
-            = DependencyProperty.Register("CardPackageUighurFontFamilyProperty", typeof(string),
-                typeof(ResourcePanel), new UIPropertyMetadata("Microsoft YaHei"));
+            = DependencyProperty.Register("LanguageFontFamily", typeof(string),
+                typeof(CardPackagePanel), new UIPropertyMetadata("Microsoft YaHei"));
         /// <summary>
         /// 语言字体
         /// </summary>

@@ -17,7 +17,8 @@ namespace NewResourceThumbnail
 
         public int GetHashCode(DownloadItem obj)
         {
-            return obj.GetHashCode();
+            object id = obj.ResourceID;
+            return id == null ? 0 : id.GetHashCode();
         }
 
         #endregion

@@ -186,11 +186,11 @@ namespace NewResourceThumbnail
             }
 
             // Going from one book to another, or one unit to another, replaces the current entry
-            // instead of adding a level. The new item is appended at the end, and _currentIndex
-            // stays as it is.
+            // instead of adding a level. Forward entries are dropped, the new item takes the current
+            // slot, and _currentIndex stays as it is.
             if (CurrentDir != null && ((CurrentDir.RealDir is BookIndex && historyDirItem.RealDir is BookIndex) || (CurrentDir.RealDir is Unit && historyDirItem.RealDir is Unit)))
             {
-                _historyList.Remove(CurrentDir);
+                _historyList.RemoveRange(_currentIndex, _historyList.Count - _currentIndex);
                 _historyList.Add(historyDirItem);
                 CurrentDir = historyDirItem;
                 return;
@@ -210,8 +210,8 @@ namespace NewResourceThumbnail
 
         /// <summary>
         /// Below index 1 returns null and clears CurrentDir, leaving the root entry in place.
-        /// Otherwise the previous entry becomes current and the popped one is removed by Equals, so
-        /// the first equal entry goes.
+        /// Otherwise the popped entry is removed from its position and the previous entry becomes
+        /// current.
         /// </summary>
         public HistoryDirItem PopDir()
         {
@@ -223,6 +223,7 @@ namespace NewResourceThumbnail
             else
             {
                 result = _historyList[_currentIndex];
+                _historyList.RemoveAt(_currentIndex);
                 if (_currentIndex >= 1)
                 {
                     CurrentDir = _historyList[_currentIndex -= 1];
@@ -232,8 +233,6 @@ namespace NewResourceThumbnail
                 {
                     CurrentDir = null;
                 }
-
-                _historyList.Remove(result);
             }
 
             return result;
@@ -274,6 +273,7 @@ namespace NewResourceThumbnail
         {
             _historyList.Clear();
             _currentIndex = -1;
+            CurrentDir = null;
         }
 
 

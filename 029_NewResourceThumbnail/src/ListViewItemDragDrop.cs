@@ -53,6 +53,7 @@ namespace NewResourceThumbnail
             get { return _dragSource; }
             set
             {
+                UnRegisterEvents(_dragSource);
                 _dragSource = value;
                 WireEvents(_dragSource);
             }

@@ -18,10 +18,10 @@ namespace NewResourceThumbnail
 	    public event EventHandler<PageIndexChangedEventArgs> PageIndexChanged;
 
 	    /// <summary>
-	    /// Holds the raw page index last requested, before coercion clamped it. It is static, so
-	    /// every pager instance reads and writes the same value.
+	    /// Holds the raw page index last requested, before coercion clamped it. Each pager
+	    /// instance keeps its own value.
 	    /// </summary>
-	    private static int _newPageIndex = 0;
+	    private int _newPageIndex = 0;
 
 	    public static readonly DependencyProperty TotalItemsCountProperty = DependencyProperty.Register(
 	        "TotalItemsCount", typeof (int), typeof (ResourcePager),
@@ -114,9 +114,9 @@ namespace NewResourceThumbnail
             }
             // Re-applies the last requested index now that TotalPageCount has changed, so a page
             // clamped while the count was smaller can be reached once items arrive.
-            if (pager.PageIndex < _newPageIndex)
+            if (pager.PageIndex < pager._newPageIndex)
             {
-                pager.PageIndex = _newPageIndex;
+                pager.PageIndex = pager._newPageIndex;
             }
             // Moves to the last page if the current page starts at or past the item count. 20
             // items of 10 give index 1, and 23 items give 2.
@@ -149,7 +149,7 @@ namespace NewResourceThumbnail
 	        int newpageIndex = (int) data;
 
 	        // Records the requested value before clamping so a later count change can restore it.
-	        _newPageIndex = newpageIndex;
+	        pager._newPageIndex = newpageIndex;
 	        if (newpageIndex < 0)
 	        {
 	            newpageIndex = 0;

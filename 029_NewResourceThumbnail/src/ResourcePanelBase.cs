@@ -432,6 +432,8 @@ namespace NewResourceThumbnail
         {
             foreach (ResourceItemControl child in currentShowChildren)
             {
+                if (child == null)
+                    continue;
                 ResourceItem resourceItem = (ResourceItem)child.DataContext;
                 // Only ResourceIndex items take part in download tracking. A locally present
                 // resource is marked non-network. Otherwise, only an item with a queued download

@@ -74,7 +74,7 @@ namespace NewResourceThumbnail
             Marshal.StructureToPtr(deviceInterface, hwndRecipient, true);   // Copy DeviceInterface structure into that memory
 
             // Returns IntPtr.Zero when registration fails.
-            IntPtr handle = Win32.RegisterDeviceNotification(hwnd, hwndRecipient, 0x00000004 | 0x00000001);
+            IntPtr handle = Win32.RegisterDeviceNotification(hwnd, hwndRecipient, 0x00000004 | 0x00000000);
 
             return handle;
         }

@@ -144,7 +144,7 @@ namespace NewResourceThumbnail.ViewModel
                 if(!string.IsNullOrEmpty(oldKeyWord))
                     queryParam.Keyword = ParamConvert.KeywordConvert(oldKeyWord,ParamConvert.ConvertSeprator,ParamConvert.IsUseSplitChars);
                 if(!string.IsNullOrEmpty(oldTitle))
-                    queryParam.Title = ParamConvert.KeywordConvert(oldKeyWord,ParamConvert.ConvertSeprator,ParamConvert.IsUseSplitChars);
+                    queryParam.Title = ParamConvert.KeywordConvert(oldTitle,ParamConvert.ConvertSeprator,ParamConvert.IsUseSplitChars);
 
 				indexs = ResourceAccess.QueryResourceListByPage(category, queryParam, ref totalCount, searchIndex, limitCount);
 

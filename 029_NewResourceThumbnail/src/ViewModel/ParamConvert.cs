@@ -58,7 +58,7 @@ namespace NewResourceThumbnail.ViewModel
                     if (convertSeprator == null)
                     {
                         //将配置文件中的字符串转换成charArray，并且赋值给convertSeprator
-                        convertSeprator = GlobalVariables.Instance.ReadConfig("SplitChars", new char[1]).ToString().ToArray<char>();
+                        convertSeprator = GlobalVariables.Instance.ReadConfig("SplitChars", string.Empty).ToString().ToArray<char>();
 
                     }
 

@@ -754,6 +754,7 @@ namespace NewResourceThumbnail.ViewModel
                 {
                     // A failed query clears the list and returns, skipping the count update.
                     ResourceItems = new ObservableCollection<ResourceItem>();
+                    UIDispatcher.Invoke(new Action(() => { IsBusy = false; }));
                     MessageBoxEx.Show(GlobalVariables.GetResourceByConfig("MessageBoxTip", "accessServerResFailed").ToString());
                     return;
                 }

@@ -272,7 +272,7 @@ namespace NewResourceThumbnail.ViewModel
             }
             else
             {
-                return SearchElementList[step.ToString()];
+                return SearchElementBoundList[bound.ToString()];
             }
         }
 

@@ -182,6 +182,7 @@ namespace NewResourceThumbnail.ViewModel
                             else
                             {
                                 Logger.Log.Error("SearchView.DoResourceQuery Error[{0}]", ex.Message);
+                                EventArgExtensions.Raise(new ResourceSearchStateChangedEventArgs(SearchState.Error, strhint), this, ref ResourceSearchStateChanged);
                             }
                         }
                         catch (Exception ex2)
@@ -237,12 +238,12 @@ namespace NewResourceThumbnail.ViewModel
                             else
                             {
                                 Logger.Log.Error("SearchView.DoSearchMoreResourceQuery Error[{0}]", ex.Message);
+                                // A failed follow-up search reports Error, and the hint still carries
+                                // the count found so far. With a count of 0 the hint is empty.
+                                strhint = searchStrategy.SearchedResCount == 0 ? string.Empty : txt_HasSearched;
+                                r = SearchState.Error;
+                                EventArgExtensions.Raise(new ResourceSearchStateChangedEventArgs(r, strhint), this, ref ResourceSearchStateChanged);
                             }
-                            // A failed follow-up search reports Error, and the hint still carries
-                            // the count found so far. With a count of 0 the hint is empty.
-                            strhint = searchStrategy.SearchedResCount == 0 ? string.Empty : txt_HasSearched;
-                            r = SearchState.Error;
-                            EventArgExtensions.Raise(new ResourceSearchStateChangedEventArgs(r, strhint), this, ref ResourceSearchStateChanged);
                         }
                         catch (Exception ex2)
                         {

@@ -50,11 +50,17 @@ namespace NewResourceThumbnail.ViewModel
 			//首先设置属性
 			SetProperties();
 
-			// The steps object is created on the first query only. Whether a book code is set at
-			// that moment picks the WithBook or WithoutBook variant, and later queries reuse that
-			// choice.
-			if (searchSteps == null)
+			// The steps object is created on the first query, and again whenever the book code
+			// differs from the one it was chosen for. Whether a book code is set at that moment
+			// picks the WithBook or WithoutBook variant.
+			if (searchSteps == null || oldBookCode != bookCode)
 			{
+				if (searchSteps != null)
+				{
+					searchSteps.RefreshResourceItemsHandler -= RefreshResourceItemsHandler;
+					searchSteps.Dispose();
+				}
+
 				// Records the book code that the search steps were chosen for.
 				oldBookCode = ( bookCode == null ? null : bookCode.Clone().ToString());
 

@@ -151,6 +151,8 @@ namespace NewResourceThumbnail.ViewModel
 
                 new Thread(() =>
                 {
+                  try
+                  {
                     var uppackDir = GetUnpackDir(_zipPath);
                     var needUnpackItems = new List<ResourceItem>();
                     needUnpackItems.Add(item);
@@ -209,7 +211,12 @@ namespace NewResourceThumbnail.ViewModel
                             RaiseDisplay(this, new RoutedEventArgs(null, needUnpackItems));
                         }));
                     }
-
+                  }
+                  catch (Exception e)
+                  {
+                    Logger.Log.Error("ZipView.OpenItem Error[{0}]", e.Message);
+                    UIDispatcher.Invoke(new Action(() => { IsBusy = false; }));
+                  }
                 }).Start();
             }
         }

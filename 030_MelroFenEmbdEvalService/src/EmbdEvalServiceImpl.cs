@@ -98,7 +98,7 @@ namespace MelroFen.EmbdEvalService
                 speech.Stop();
                 if (evalParam != null)
                 {
-                    WavEnergy.AdjustEnergy(evalParam.RecordFile);
+                    WavEnergy.AdjustEnergy(this.GetRecFile(evalTmpDir));
                 }
             }
             catch (Exception ex) { LogUtil.Log.Warn(ex); }
@@ -106,8 +106,10 @@ namespace MelroFen.EmbdEvalService
 
         private void engine_EvalResulted(object sender, EmbdEvalResultArgs e)
         {            
-            // evalTmpDir and evalParam are read when the posted callback runs, not when the engine
-            // raised the event.
+            // evalTmpDir and evalParam are read when the engine raises the event, not when the
+            // posted callback runs.
+            string tmpDir = evalTmpDir;
+            EmbdEvalEngineParam param = evalParam;
             syncCtx.Post((obj) =>
             {
                 if (EvalResulted == null)
@@ -119,11 +121,11 @@ namespace MelroFen.EmbdEvalService
                 // types go straight to the handlers.
                 if (e.EventType == EventType.EvalResult)
                 {
-                    e.GetAdditionalInfo()["HistoryFilePath"] = evalTmpDir;
+                    e.GetAdditionalInfo()["HistoryFilePath"] = tmpDir;
                     // The session's rec.wav is copied over the caller's RecordFile; SafeCopy only
                     // logs a failure, so the handlers are still called.
-                    SafeCopy(this.GetRecFile(evalTmpDir), evalParam.RecordFile);
-                    SaveEvalResult(this.GetEvalResultFile(evalTmpDir), e);
+                    SafeCopy(this.GetRecFile(tmpDir), param.RecordFile);
+                    SaveEvalResult(this.GetEvalResultFile(tmpDir), e);
                 }
 
                 Delegate[] handlers = EvalResulted.GetInvocationList();

@@ -5,6 +5,7 @@ using MelroFen.EngineService.Model.EmbdEval;
 using MelroFen.EngineService.Model;
 using System.Xml.Linq;
 using System.Xml.XPath;
+using System.Globalization;
 
 namespace MelroFen.EmbdEvalService
 {
@@ -12,7 +13,7 @@ namespace MelroFen.EmbdEvalService
     {
         /// <summary>
         /// Scores are multiplied by 20 and cast to short, which truncates: 4.56 gives 91.2, stored
-        /// as 91. double.Parse follows the current culture's decimal separator.
+        /// as 91. double.Parse uses the invariant culture, so the dot is the decimal separator.
         /// </summary>
         public static EmbdEvalResultArgs ParseWord(string result)
         {
@@ -41,7 +42,7 @@ namespace MelroFen.EmbdEvalService
                     {
                         // Only words carrying total_score count. Those words must also have
                         // beg_pos and end_pos within the Int16 range.
-                        short fraction = (short)(double.Parse(wordElement.Attribute("total_score").Value)*20);
+                        short fraction = (short)(double.Parse(wordElement.Attribute("total_score").Value, CultureInfo.InvariantCulture)*20);
                         aScore.nOralScore = fraction;
                         arg.WordScoreList.Add(aScore);
 
@@ -56,7 +57,7 @@ namespace MelroFen.EmbdEvalService
             }
             arg.AllScore = new tagScore()
             {
-                nOralScore = (short)(double.Parse(element.Attribute("total_score").Value)*20),
+                nOralScore = (short)(double.Parse(element.Attribute("total_score").Value, CultureInfo.InvariantCulture)*20),
             };
 
             return arg;
@@ -76,8 +77,8 @@ namespace MelroFen.EmbdEvalService
             
             tagScore allScore = new tagScore();
             
-            allScore.nOralScore =(short)(double.Parse(element.Attribute("total_score").Value)*20);
-            allScore.nFluencyScore = (short)(double.Parse(element.Attribute("fluency_score").Value)*20);
+            allScore.nOralScore =(short)(double.Parse(element.Attribute("total_score").Value, CultureInfo.InvariantCulture)*20);
+            allScore.nFluencyScore = (short)(double.Parse(element.Attribute("fluency_score").Value, CultureInfo.InvariantCulture)*20);
             arg.AllScore = allScore;
 
             return arg;
@@ -93,8 +94,8 @@ namespace MelroFen.EmbdEvalService
             XElement element = doc.Element("xml_result").Element("sentence_imitation").Element("rec_paper").Element("read_chapter");
             
             var allScore = new tagScore();
-            allScore.nOralScore = (short)(double.Parse(element.Attribute("total_score").Value) * 20);
-            allScore.nFluencyScore = (short)(double.Parse(element.Attribute("fluency_score").Value) * 20);
+            allScore.nOralScore = (short)(double.Parse(element.Attribute("total_score").Value, CultureInfo.InvariantCulture) * 20);
+            allScore.nFluencyScore = (short)(double.Parse(element.Attribute("fluency_score").Value, CultureInfo.InvariantCulture) * 20);
             arg.AllScore = allScore;
 
             var results = from e in element.Elements("sentence")

@@ -184,9 +184,13 @@ namespace MelroFen.EmbdEvalService
             irisEngineParam.imiFile = param.TemplateWave;
             Console.WriteLine(JsonConvert.SerializeObject(irisEngineParam));
 
-            // The return code is not examined; StartRecord reports true whatever BeginEvaluate
-            // returns.
+            // StartRecord reports true only when BeginEvaluate returns 0.
             int ret = IrisHelper.BeginEvaluate(JsonConvert.SerializeObject(irisEngineParam), MsgCallback);
+            if (ret != 0)
+            {
+                LogUtil.Log.Warn(string.Format("BeginEvaluate failed, ret:{0}", ret));
+                return false;
+            }
             return true;
         }
 

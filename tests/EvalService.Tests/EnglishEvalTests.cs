@@ -39,7 +39,8 @@ namespace EvalService.Tests
             var param = new EmbdEvalEngineParam(Guid.NewGuid()) { nFunctionStyle = style, nVadWaitTimeWord = 1000, Paper = paper, RecordFile = Path.Combine(dir, "user.wav") };
             EventHandler<EmbdEvalResultArgs> handler = (s, e) => { if (e.EvalID == param.EvalID && (e.EventType == until || e.EventType == EventType.Error)) { result = e; done.Set(); } };
             if (sink != null) sink.EvalResulted += handler; else svc.EvalResulted += handler;
-            Assert.True(svc.StartRecord(param));
+            // A take that the engine refuses reports its error and is not started.
+            Assert.Equal(until != EventType.Error, svc.StartRecord(param));
             Assert.True(done.Wait(30000), "no result of this take");
             return result;
         }

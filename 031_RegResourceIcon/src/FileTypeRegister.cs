@@ -45,10 +45,10 @@ namespace RegResourceIcon
 
             string extName = regInfo.ExtendName;
             string regPath = extName.Substring(1, extName.Length - 1).ToUpper() + "_FileType";
-            RegistryKey regKeyParent = Registry.ClassesRoot.OpenSubKey(regPath, true);
-            // Throws if the class key or its DefaultIcon subkey is missing, since only the
+            RegistryKey regKeyParent = Registry.ClassesRoot.CreateSubKey(regPath);
+            // Creates the class key or its DefaultIcon subkey if missing, since only the
             // extension key was checked.
-            RegistryKey regKeySub = regKeyParent.OpenSubKey("DefaultIcon", true);
+            RegistryKey regKeySub = regKeyParent.CreateSubKey("DefaultIcon");
             regKeySub.SetValue("", regInfo.IcoPath);
 
             regKeyParent.Close();

@@ -98,36 +98,39 @@ namespace EBookLib
 
             var newKeyStart = index - headCount + 1;//最新使用的索引的tag值
 
-            // The old slots are copied first because the loop below overwrites slots it still has
-            // to read.
-            BitmapImage[] oldBitmapImages = new BitmapImage[mSize];
-            //copy原先的bitmapImage
-            for (var i = 0; i < mSize; i++)
+            lock (mBitmapImages)
             {
-                oldBitmapImages[i] = mBitmapImages[i];
-            }
-            //遍历新的索引范围
-            for (var i = 0; i < mSize; ++i)
-            {
-                var newKey = i + newKeyStart;
-                // Pages outside the old window are emptied and the others move to their new slot.
-                // Moving from 10 to 11 with size 4, slots 0-2 take old slots 1-3 and slot 3, page
-                // 13, is emptied.
-                if (newKey < oldKeyStart || newKey > oldKeyEnd)
+                // The old slots are copied first because the loop below overwrites slots it still has
+                // to read.
+                BitmapImage[] oldBitmapImages = new BitmapImage[mSize];
+                //copy原先的bitmapImage
+                for (var i = 0; i < mSize; i++)
                 {
-                    mBitmapImages[i] = null;
+                    oldBitmapImages[i] = mBitmapImages[i];
                 }
-                else if (((newKey - oldKeyStart) >= 0) && ((newKey - oldKeyStart) < mSize))
+                //遍历新的索引范围
+                for (var i = 0; i < mSize; ++i)
                 {
-                    mBitmapImages[i] = oldBitmapImages[newKey - oldKeyStart];
+                    var newKey = i + newKeyStart;
+                    // Pages outside the old window are emptied and the others move to their new slot.
+                    // Moving from 10 to 11 with size 4, slots 0-2 take old slots 1-3 and slot 3, page
+                    // 13, is emptied.
+                    if (newKey < oldKeyStart || newKey > oldKeyEnd)
+                    {
+                        mBitmapImages[i] = null;
+                    }
+                    else if (((newKey - oldKeyStart) >= 0) && ((newKey - oldKeyStart) < mSize))
+                    {
+                        mBitmapImages[i] = oldBitmapImages[newKey - oldKeyStart];
+                    }
                 }
-            }
 
-            for (var i = 0; i < mSize; i++)
-            {
-                oldBitmapImages[i] = null;
+                for (var i = 0; i < mSize; i++)
+                {
+                    oldBitmapImages[i] = null;
+                }
+                mCurrentIndex = index;
             }
-            mCurrentIndex = index;
         }
 
         /// <summary>
@@ -181,20 +184,20 @@ namespace EBookLib
             // load is posted to CacheService and returns null, and the background is set later.
             if (isSync)
             {
-                OnLoadBitmap(null, new RoutedEventArgs(null, new object[] { ctrl, background, info.PageIndex - start, isSync }));
+                OnLoadBitmap(null, new RoutedEventArgs(null, new object[] { ctrl, background, info.PageIndex, isSync }));
                 if (null != mBitmapImages[info.PageIndex - start])
                 {
                     return mBitmapImages[info.PageIndex - start].Clone();
                 }
                 return null;
             }
-            CacheService.PostHandle(new RoutedEventArgs(null, new object[] { ctrl, background, info.PageIndex - start, isSync }), OnLoadBitmap);
+            CacheService.PostHandle(new RoutedEventArgs(null, new object[] { ctrl, background, info.PageIndex, isSync }), OnLoadBitmap);
             return null;
         }
 
         private void OnLoadBitmap(Object sender, RoutedEventArgs args)
         {
-            // Source holds the control, path, slot and isSync; shorter lists are ignored.
+            // Source holds the control, path, page index and isSync; shorter lists are ignored.
             var list = args.Source as object[];
             if (null == list || list.Length < 4)
             {
@@ -232,7 +235,14 @@ namespace EBookLib
                 }
                 bitmapImage.EndInit();
                 bitmapImage.Freeze();
-                mBitmapImages[(int)list[2]] = bitmapImage;
+                lock (mBitmapImages)
+                {
+                    var slot = (int)list[2] - (mCurrentIndex - (mSize / 2) + 1);
+                    if (slot >= 0 && slot < mSize)
+                    {
+                        mBitmapImages[slot] = bitmapImage;
+                    }
+                }
                 ((BookPageControl)list[0]).Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (!isSync && AsyncTask.GetCurrentIndex(sender) != CacheService.CurrentIndex())

@@ -138,7 +138,10 @@ namespace EBookLib
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     IsPlaying = true;
-                    hotspot.State = HotspotState.Playing;
+                    if (hotspot != null)
+                    {
+                        hotspot.State = HotspotState.Playing;
+                    }
                 }));
             });
         }
@@ -213,9 +216,8 @@ namespace EBookLib
                 HotSpotPlayer p=(HotSpotPlayer)sender;
                 if (p.Source != null)
                 {
-                    // AbsolutePath keeps escapes such as %20, so such a path fails File.Exists and
-                    // falls through to the failure handler.
-                    string audioFile = p.Source.AbsolutePath;
+                    // LocalPath removes escapes such as %20, so the path matches the file on disk.
+                    string audioFile = p.Source.LocalPath;
                     if (File.Exists(audioFile))
                     {
                         LogUtil.Log.DebugFormat("MediaElement Play failed ,try to use speech player instead!");
@@ -346,8 +348,8 @@ namespace EBookLib
         /// <param name="audioFile"></param>
         public void Play(Hotspot hotSpot, string audioFile)
         {
-            // hotSpot is dereferenced before the null check, so a null hotSpot throws here.
-            System.Console.WriteLine("Play hotSpot:{0}", hotSpot.AudioID);
+            // A null hotSpot is logged without an AudioID.
+            System.Console.WriteLine("Play hotSpot:{0}", hotSpot != null ? (object)hotSpot.AudioID : null);
             if (hotSpot != null && !string.IsNullOrEmpty(audioFile))
             {
                 // Releases the previous media before the new Source. Hotspot is set without

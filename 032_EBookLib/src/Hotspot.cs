@@ -245,11 +245,11 @@ namespace EBookLib
         }
         public static void SetSortIndex(UIElement element, string value)
         {
-            element.SetValue(SortIndexProperty, value);
+            element.SetValue(SortIndexProperty, Convert.ToInt32(value));
         }
         public static string GetSortIndex(UIElement element)
         {
-            return element.GetValue(SortIndexProperty) as string;
+            return element.GetValue(SortIndexProperty).ToString();
         }
 
         #endregion

@@ -62,6 +62,13 @@ namespace EBookLib
         {
             // This only queues the build at Background priority. The hotspots do not exist yet
             // when the timer starts below.
+            mBookPage.RemoveHandler(Hotspot.HotspotClickedEvent, new HotspotClickedHandler(this.HotspotControl_Clicked));
+            mBookPage.RemoveHandler(Hotspot.HotspotMaximizeEvent, new HotspotMaximizeHandler(HotspotControl_Maximize));
+            mBookPage.RemoveHandler(UIElement.MouseDownEvent, new MouseButtonEventHandler(this.HotspotControl_MouseDown));
+            mBookPage.AddHandler(Hotspot.HotspotClickedEvent, new HotspotClickedHandler(this.HotspotControl_Clicked));
+            mBookPage.AddHandler(Hotspot.HotspotMaximizeEvent, new HotspotMaximizeHandler(HotspotControl_Maximize));
+            mBookPage.AddHandler(UIElement.MouseDownEvent, new MouseButtonEventHandler(this.HotspotControl_MouseDown));
+
             this.InitHotspots();
 
             this.Children.Add(this.mInnerPanel);
@@ -82,6 +89,21 @@ namespace EBookLib
             foreach (Hotspot hotspot in Hotspots)
             {
                 hotspot.OnHideAllPopMenu -= OnHideAllPopMenu;
+
+                if (hotspot.AreaShape != null)
+                {
+                    this.mBookPage.Children.Remove(hotspot.AreaShape);
+                }
+
+                if (hotspot.Image != null)
+                {
+                    this.mBookPage.Children.Remove(hotspot.Image);
+                }
+
+                if (hotspot.TextControl != null)
+                {
+                    this.mInnerPanel.Children.Remove(hotspot.TextControl);
+                }
 
                 Hotspot.AllHotspots.Remove(hotspot);
             }

@@ -270,11 +270,12 @@ namespace EBookLib.NAudioPlayer
             {
                 // Errors are logged and not rethrown, so setting Source never throws.
                 LogUtil.Log.Error(ex);
+                newFile = String.Empty;
             }
             finally
             {
-                // Runs even when creating the player failed, so a bad file still becomes the
-                // current source. The next change then takes the non-empty branch.
+                // Runs even when creating the player failed; the source is then cleared, so the
+                // next change takes the empty branch.
                 _audioFile = newFile;
             }
         }

@@ -165,6 +165,8 @@ namespace EBookLib.NAudioPlayer
         /// </summary>
         private void HotSpotPlayerLoaded(object sender, RoutedEventArgs e)
         {
+            AudioFailed -= HotspotAudioPlayer_AudioFailed;
+            AudioEnded -= HotspotAudioPlayer_AudioEnded;
             AudioFailed += HotspotAudioPlayer_AudioFailed;
             AudioEnded += HotspotAudioPlayer_AudioEnded;
         }

@@ -755,7 +755,7 @@ namespace EBookLib
         {
             ResourceObject ro = ResourceAccess.GetResourceObject(cardFile, true);
             string cardClass = ro.IndexInfo.AdvancedCardClass;
-            if (string.IsNullOrEmpty(cardClass) && ro.ExtendInfo != null)
+            if (string.IsNullOrEmpty(cardClass) && ro.ExtendInfo != null && ro.ExtendInfo.Any())
             {
                 cardClass = ro.ExtendInfo.FirstOrDefault().ExtendInfoType.ToString();
             }

@@ -76,6 +76,8 @@ namespace AdvancedCard.WordEval
 
         private string allWordsRecordBackFile;
 
+        private int recordWordIndex = -1;
+
         #endregion
 
         #region 命令
@@ -209,7 +211,7 @@ namespace AdvancedCard.WordEval
         {
             // My Read needs either the all-words recording or a recording for every single word.
             // WordUserRead relies on one of the two existing for each index.
-            return (State == WordEvalCardState.AllWordsNormal || State == WordEvalCardState.AllMyReadVoicePlaying) && (File.Exists(allWordsRecordFile) || HasAllSingleWordRecord());
+            return Words.Count > 0 && (State == WordEvalCardState.AllWordsNormal || State == WordEvalCardState.AllMyReadVoicePlaying) && (File.Exists(allWordsRecordFile) || HasAllSingleWordRecord());
         }
 
         private void AllWordsCompareReadExecute(object sender, ExecutedRoutedEventArgs e)
@@ -248,7 +250,7 @@ namespace AdvancedCard.WordEval
 
         private bool CanAllWordsCompareRead()
         {
-            return State == WordEvalCardState.AllWordsNormal && (File.Exists(allWordsRecordFile) || HasAllSingleWordRecord());
+            return Words.Count > 0 && State == WordEvalCardState.AllWordsNormal && (File.Exists(allWordsRecordFile) || HasAllSingleWordRecord());
         }
 
         private bool HasAllSingleWordRecord()
@@ -1140,10 +1142,10 @@ namespace AdvancedCard.WordEval
                                     if (e.WordScoreList != null && e.WordScoreList.Count > 0)
                                     {
 
-                                        Words[WordIndex].IsEvaluated = true;
+                                        Words[recordWordIndex].IsEvaluated = true;
                                         // Only the first entry of the list is used, since a
                                         // single-word recording sends one word as the paper.
-                                        Words[WordIndex].Score = FixEvalScore(e.WordScoreList[0].nOralScore);
+                                        Words[recordWordIndex].Score = FixEvalScore(e.WordScoreList[0].nOralScore);
                                         needSendTrackData = true;
                                     }
                                         
@@ -1152,7 +1154,7 @@ namespace AdvancedCard.WordEval
                                         // An empty score list counts as a failed attempt. The
                                         // previous recording of this word is restored, or the new
                                         // one is deleted if there was none.
-                                        RevertSingleWordRecord(WordIndex);
+                                        RevertSingleWordRecord(recordWordIndex);
                                     }
 
                                     State = WordEvalCardState.SingleWordNormal;
@@ -1268,7 +1270,7 @@ namespace AdvancedCard.WordEval
                                 }
                                 else if (State == WordEvalCardState.SingleWordRecording || State == WordEvalCardState.SingleWordNormal)
                                 {
-                                    RevertSingleWordRecord(WordIndex);
+                                    RevertSingleWordRecord(recordWordIndex);
                                     State = WordEvalCardState.SingleWordNormal;
                                 }
                             }
@@ -1455,6 +1457,7 @@ namespace AdvancedCard.WordEval
                     }
                     else
                     {
+                        recordWordIndex = WordIndex;
                         BackupSingleWordRecord(WordIndex);
                     }
 

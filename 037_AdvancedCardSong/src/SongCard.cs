@@ -365,8 +365,9 @@ namespace AdvancedCard.Song
             }
             catch (Exception ex)
             {
-                // Write failures are only logged. Save still returns the id in that case.
+                // Write failures are logged and passed on, so Save returns an empty string.
                 LogUtil.Log.Error("SongCard::CreateSongCardXml, Exception:", ex);
+                throw;
             }
         }
 
@@ -617,7 +618,7 @@ namespace AdvancedCard.Song
                             this.SourceUri =
                                 new Uri(
                                     string.Format(
-                                        this.IhouSource + "?grade={0}&uuid={1}&bookver={2}",
+                                        (string.IsNullOrEmpty(this.IhouSource) ? BASE_SOURCE : this.IhouSource) + "?grade={0}&uuid={1}&bookver={2}",
                                         this.GradeInfo,
                                         this.turnedUuidInfo,
                                         this.turnedBookVer));

@@ -118,6 +118,7 @@ namespace VideoControl
         {
             InitializeComponent();
             InitEvent();
+            this.FileName = FileName;
             FileTitle = fileTitle;
         }
 

@@ -312,7 +312,10 @@ namespace VideoControl
                     ctrlInfo.StylesCollection.Add("tiny", "false");
                 }
             }
-            this.CreatePopButton(ctrlInfo, ctrlInfo.StylesCollection, this.IconType);
+            if (this.ViewType == ViewPlayType.Pop)
+            {
+                this.CreatePopButton(ctrlInfo, ctrlInfo.StylesCollection, this.IconType);
+            }
         }
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)
         {

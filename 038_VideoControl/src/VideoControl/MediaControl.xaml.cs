@@ -213,6 +213,8 @@ namespace VideoControl
                 mediaElement.Close();
                 mediaElement = null;
             }
+            _timer.Tick -= Timer_Tick;
+            Isplaying = false;
         }
 
         void MediaControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -706,7 +708,6 @@ namespace VideoControl
         {
             this.grid.Opacity = 0;
             Isplaying = true;
-            play.Click += Pause;
             mediaElement.Play();
 
         }
@@ -777,6 +778,10 @@ namespace VideoControl
                 // relative one. Later FileName changes are not opened until Release clears
                 // mediaElement.
                 this.mediaElement.Open(new Uri(_fileName));
+                if (video != null)
+                {
+                    video.Player = mediaElement;
+                }
             }
 
             if (this.btnBegin.Visibility == Visibility.Visible)
@@ -804,6 +809,7 @@ namespace VideoControl
 
                     Isplaying = true;
                     _timer.Tick += new EventHandler(Timer_Tick);
+                    _timer.Start();
 
                 }
                 mediaElement.Play();

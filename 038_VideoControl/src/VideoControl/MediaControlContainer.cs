@@ -472,7 +472,10 @@ namespace VideoControl
             }
 
             // Inside this callback IconType already holds the new value, so it equals iconType.
-            CreatePopButton(uiInfo, uiInfo.StylesCollection, IconType);
+            if (ViewType != ViewPlayType.Inside)
+            {
+                CreatePopButton(uiInfo, uiInfo.StylesCollection, IconType);
+            }
         }
 
         protected override void ChangeIconType_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -328,7 +328,7 @@ namespace AdvancedCard.CnWordEval
         {
             if (CurrentCmpWord == null)
             {
-                e.CanExecute = true;
+                e.CanExecute = false;
             }
             else
                 e.CanExecute = CurrentCmpWord.Index > 0;

@@ -273,6 +273,8 @@ namespace AdvancedCard.CnWordEval
 
                 DependencyObject obj = WordsPanel.ItemContainerGenerator.ContainerFromIndex(index);
                 ContentPresenter contentPre = obj as ContentPresenter;
+                if (contentPre == null)
+                    return;
                 DataTemplate template = contentPre.ContentTemplate;
                 Button btn = (Button)template.FindName("wordItem", contentPre);
 

@@ -638,7 +638,7 @@ namespace AdvancedSurfaceTool
         private void MaximizeInk_MouseMove(object sender, MouseEventArgs e)
         {
             if (e.LeftButton == MouseButtonState.Pressed && PreEraserMode == "EraseByArea"
-                                                         && MaximizeInk.EditingMode == InkCanvasEditingMode.Ink)
+                                                         && MaximizeInk.EditingMode == InkCanvasEditingMode.None)
             {
                 lastPoint = e.GetPosition(this);
                 erasePoints.Add(lastPoint);
@@ -674,7 +674,7 @@ namespace AdvancedSurfaceTool
         private void MaximizeInk_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (PreEraserMode == "EraseByArea" && erasePoints.Count > 0 && MaximizeInkState.Children.Contains(rectanglePath)
-                                                                        && MaximizeInk.EditingMode == InkCanvasEditingMode.Ink)
+                                                                        && MaximizeInk.EditingMode == InkCanvasEditingMode.None)
             {
                 MaximizeInk.Strokes.Erase(eraseBlockRect);
                 MaximizeInkState.Children.Remove(rectanglePath);
@@ -687,7 +687,7 @@ namespace AdvancedSurfaceTool
             {
                 MaximizeInk.Strokes.Clear();
             }
-            else if (PreEraserMode == "EraseByArea" && MaximizeInk.EditingMode == InkCanvasEditingMode.Ink)
+            else if (PreEraserMode == "EraseByArea" && MaximizeInk.EditingMode == InkCanvasEditingMode.None)
             {
                 firstPoint = e.GetPosition(this);
                 erasePoints.Add(firstPoint);

@@ -162,7 +162,7 @@ namespace MelroFen.TTSEngine
                         Console.WriteLine("audioInfo:\r\n {0}", resultInfo);
                         // Info starting with "ced" is not parsed. Other info may hold several JSON
                         // objects back to back.
-                        if (!resultInfo.StartsWith("ced"))
+                        if (resultInfo != null && !resultInfo.StartsWith("ced"))
                         {
                             IList<string> jsons = SplitJson(resultInfo.Trim());
                             foreach (string json in jsons)

@@ -110,14 +110,16 @@ namespace ResourceIO
         // The unpaged query is wrapped as a subquery, so this must run before LIMIT is appended
         // below.
         string countSql = string.Format("SELECT Count(ID) As TotalCount FROM ({0})", sqlQuery);
-        var queryDr = dbConnection.QuerySql(countSql);
-        if (queryDr.Read())
+        using (var queryDr = dbConnection.QuerySql(countSql))
         {
-          totalCount = Convert.ToInt32(queryDr["TotalCount"]);
-        }
-        else
-        {
-          totalCount = 0;
+          if (queryDr.Read())
+          {
+            totalCount = Convert.ToInt32(queryDr["TotalCount"]);
+          }
+          else
+          {
+            totalCount = 0;
+          }
         }
       }
       if (page > 0)
@@ -129,13 +131,15 @@ namespace ResourceIO
       }
 
       //执行查询
-      SQLiteDataReader dataReader = dbConnection.QuerySql(sqlQuery);
       List<ResourceIndex> resources = new List<ResourceIndex>();
-      while (dataReader.Read())
+      using (SQLiteDataReader dataReader = dbConnection.QuerySql(sqlQuery))
       {
-        //解析各项属性
-        ResourceIndex index = DatReaderToIndex(dataReader);
-        resources.Add(index);
+        while (dataReader.Read())
+        {
+          //解析各项属性
+          ResourceIndex index = DatReaderToIndex(dataReader);
+          resources.Add(index);
+        }
       }
       return resources;
     }
@@ -151,11 +155,13 @@ namespace ResourceIO
       // as text.
       string sql = string.Format("Select * From Resources Where [ID]='{0}' And [Category]='{1}'",
           CharacterEscapes(id), (int)category);
-      SQLiteDataReader dataReader = dbConnection.QuerySql(sql);
-      if (dataReader.Read())
+      using (SQLiteDataReader dataReader = dbConnection.QuerySql(sql))
       {
-        ResourceIndex indexInfo = DatReaderToIndex(dataReader);
-        return indexInfo;
+        if (dataReader.Read())
+        {
+          ResourceIndex indexInfo = DatReaderToIndex(dataReader);
+          return indexInfo;
+        }
       }
       return null;
     }

@@ -55,6 +55,27 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
+        public void ATitleSearchTakesAnUnderscoreLiterally()
+        {
+            foreach (string title in new[] { "c_d.txt", "cxd.txt" })
+            {
+                ResourceIndex index = StoreFixture.NewIndex(title, title, "B4");
+                index.Keywords = "k";
+                ResourceAccess.ImportResource(f.NewFile(title, title), index, ResourceCategory.EBook, false, null);
+            }
+            Assert.Equal(new[] { "c_d.txt" }, ResourceAccess.QueryResourceList(ResourceCategory.EBook, book: "B4", title: "c_d", matchKeyword: false).Select(r => r.Title));
+        }
+
+        [Fact]
+        public void MergingTheCatalogueTakesANewVersionOfABook()
+        {
+            var merged = new BookLibraryInfoMerger().MergeBooks(
+                new System.Collections.Generic.List<BookIndex> { new BookIndex { Code = "M1", Version = 1, Title = "old" } },
+                new System.Collections.Generic.List<BookIndex> { new BookIndex { Code = "M1", Version = 2, Title = "new" } });
+            Assert.Equal(new[] { "2 new" }, merged.Select(b => b.Version + " " + b.Title));
+        }
+
+        [Fact]
         public void PacksAPackageMountsItAndImportsItWithItsCards()
         {
             string dir = f.NewDir();

@@ -55,6 +55,14 @@ namespace Dictionary.Tests
         }
 
         [Fact]
+        public void DisposingAnotherInstanceLeavesTheSharedDatabaseOpen()
+        {
+            new DictionarySof().Dispose();
+            dictionary.SaveWord(Word(40, "kite", false, "", "风筝"));
+            Assert.Equal("kite", dictionary.ListWords("kite", true).Single().Word);
+        }
+
+        [Fact]
         public void ListNewWordsKeepsOnlyNewWordsOfTheSearch()
         {
             dictionary.SaveWord(Word(10, "newt", true, "", "蝾螈"));

@@ -67,6 +67,14 @@ namespace DiyEBook.Tests
         }
 
         [Fact]
+        public void AnUnreadableCatalogIsKeptOnDisk()
+        {
+            File.WriteAllText(Db, "[{\"IndexInfo\":");
+            Assert.ThrowsAny<Exception>(() => new DiyEBookManager(Db, Res).GetAllEBooks());
+            Assert.Equal("[{\"IndexInfo\":", File.ReadAllText(Db));
+        }
+
+        [Fact]
         public void ImportRefusesEntriesOutsideTheResourceFolderAndExtractsNothing()
         {
             string zip = Path.Combine(dir, "diy_G3A.zip");

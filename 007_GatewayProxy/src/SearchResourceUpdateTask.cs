@@ -382,24 +382,24 @@ namespace GatewayProxy
                 paramsTable.Add("-status", GetItemQueryString(excludeStatus));
             }
 
-            // List conditions go through GetListQueryString, so their values are comma-joined
-            // items without quotes, e.g. "usage":1,4.
+            // List conditions go through GetListQueryString and are written as JSON arrays,
+            // e.g. "usage":[1,4].
             if (queryUsages != null && queryUsages.Count != 0)
             {
-                paramsTable.Add("usage", this.GetListQueryString(queryUsages));
+                paramsTable.Add("usage", "[" + this.GetListQueryString(queryUsages) + "]");
             }
             if (excludeUsages != null && excludeUsages.Count != 0)
             {
-                paramsTable.Add("-usage", this.GetListQueryString(excludeUsages));
+                paramsTable.Add("-usage", "[" + this.GetListQueryString(excludeUsages) + "]");
             }
 
             if (queryResourceType != null && queryResourceType.Count != 0)
             {
-                paramsTable.Add("resourcetype", this.GetListQueryString(queryResourceType));
+                paramsTable.Add("resourcetype", "[" + this.GetListQueryString(queryResourceType) + "]");
             }
             if (excludeResourceType != null && excludeResourceType.Count != 0)
             {
-                paramsTable.Add("-resourcetype", this.GetListQueryString(excludeResourceType));
+                paramsTable.Add("-resourcetype", "[" + this.GetListQueryString(excludeResourceType) + "]");
             }
             #endregion
 

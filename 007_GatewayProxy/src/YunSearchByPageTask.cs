@@ -576,20 +576,20 @@ namespace GatewayProxy
 
             if (queryUsages != null && queryUsages.Count != 0)
             {
-                paramsTable.Add("usage", this.GetListQueryString(queryUsages));
+                paramsTable.Add("usage", "[" + this.GetListQueryString(queryUsages) + "]");
             }
             if (excludeUsages != null && excludeUsages.Count != 0)
             {
-                paramsTable.Add("-usage", this.GetListQueryString(excludeUsages));
+                paramsTable.Add("-usage", "[" + this.GetListQueryString(excludeUsages) + "]");
             }
 
             if (queryResourceType != null && queryResourceType.Count != 0)
             {
-                paramsTable.Add("resourcetype", this.GetListQueryString(queryResourceType));
+                paramsTable.Add("resourcetype", "[" + this.GetListQueryString(queryResourceType) + "]");
             }
             if (excludeResourceType != null && excludeResourceType.Count != 0)
             {
-                paramsTable.Add("-resourcetype", this.GetListQueryString(excludeResourceType));
+                paramsTable.Add("-resourcetype", "[" + this.GetListQueryString(excludeResourceType) + "]");
             }
             #endregion
 

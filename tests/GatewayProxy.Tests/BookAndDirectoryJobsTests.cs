@@ -29,6 +29,7 @@ namespace GatewayProxy.Tests
             Book book = c.GetBookInfo("b1");
             Assert.Equal("b1", book.IndexInfo.Code);
             Assert.Equal(new[] { "u1", "u2" }, c.GetBookDirectoryResourceStatistics("b1")["b1"].Keys);
+            Assert.Empty(c.GetBookDirectoryResourceStatistics("no-such-book")["no-such-book"]);
             Assert.True(c.UpdateBookResourceCount("b1"));
             Assert.True(c.AddPublisher("Publisher", "P", "p1"));
             Assert.True(c.DeleteBookInfo("b2"));

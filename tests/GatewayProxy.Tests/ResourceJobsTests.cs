@@ -91,6 +91,26 @@ namespace GatewayProxy.Tests
         }
 
         [Fact]
+        public void CancelReachesTheRunningDownloadAfterAnEarlierOneOfTheSameIdEnds()
+        {
+            Upload(f, "dup", "book-e", 8000);
+            f.Server.BytesPerSecond = 4000;
+            string second = null;
+            var first = new Thread(() => f.Control.DownloadResource("dup"));
+            first.Start();
+            Thread.Sleep(500);
+            Upload(f, "dup", "book-e", 200000);
+            var download = new Thread(() => second = f.Control.DownloadResource("dup"));
+            download.Start();
+            Assert.True(first.Join(20000));
+            Assert.True(f.Control.CancelTaskById("dup", 2));
+            bool ended = download.Join(20000);
+            f.Server.BytesPerSecond = 0;
+            Assert.True(ended);
+            Assert.Equal("", second);
+        }
+
+        [Fact]
         public void QueriesFromSeveralThreadsAreAllAnswered()
         {
             Upload(f, "par-1", "book-p", 100);

@@ -41,7 +41,7 @@ namespace ComponentInterface
         {
             // Writes src, title and thumb. A null value is formatted as an empty attribute.
             return string.Format("<audio src=\"{0}\" title=\"{1}\" thumb=\"{2}\"/>",
-                      SecurityElement.Escape(this.Source), SecurityElement.Escape(Title), Thumb);
+                      SecurityElement.Escape(this.Source), SecurityElement.Escape(Title), SecurityElement.Escape(Thumb));
         }
     }
 }

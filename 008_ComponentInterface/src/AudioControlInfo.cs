@@ -21,7 +21,7 @@ namespace ComponentInterface
         public AudioControlInfo(AudioControlInfo info)
             : base(info)
         {
-            
+            mSrc = info.mSrc;
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace ComponentInterface
         public VideoControlInfo(VideoControlInfo info)
             : base(info)
         {
-            
+            mSrc = info.mSrc;
         }
 
         /// <summary>

@@ -104,7 +104,8 @@ namespace ComponentInterface
         }
         /// <summary>
         /// The media child and the layout are written only when present. Events follow them, so the
-        /// order is media, layout, events. Bound is X;Y;Width;Height.
+        /// order is media, layout, events. Bound is X;Y;Width;Height. The src attribute read by
+        /// Parse is written when it is non-empty.
         /// </summary>
         public override string ToXML()
         {
@@ -115,9 +116,10 @@ namespace ComponentInterface
                 Bound.Width,
                 Bound.Height);
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\" >",
+            sb.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\"{5} >",
                GetUITypeStr(), Id, 
-               bound, CanEdit, Style));
+               bound, CanEdit, Style,
+               string.IsNullOrEmpty(mSrc) ? string.Empty : string.Format(" src=\"{0}\"", SecurityElement.Escape(mSrc))));
             if (GetInfo() != null)
             {
                 sb.AppendLine(GetInfo().ToXML());

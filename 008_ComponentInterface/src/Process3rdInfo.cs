@@ -78,18 +78,21 @@ namespace ComponentInterface
             return r;
         }
         /// <summary>
-        /// Needs a file control and a layout, since both are dereferenced. CanEdit is written as
-        /// "True" or "False", which Parse reads back case-insensitively.
+        /// Needs a layout, since it is dereferenced; the file control and the src attribute read by
+        /// Parse are written when present. CanEdit is written as "True" or "False", which Parse
+        /// reads back case-insensitively.
         /// </summary>
         public override string ToXML()
         {
             string bound = string.Format("{0};{1};{2};{3}", Bound.X, Bound.Y, Bound.Width, Bound.Height);
 
             StringBuilder buff = new StringBuilder();
-            buff.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\">",
-            GetUITypeStr(), Id, bound, CanEdit, Style));
+            buff.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\"{5}>",
+            GetUITypeStr(), Id, bound, CanEdit, Style,
+            string.IsNullOrEmpty(mSrc) ? string.Empty : string.Format(" src=\"{0}\"", System.Security.SecurityElement.Escape(mSrc))));
 
-            buff.AppendLine(GetInfo().ToXML());
+            if (GetInfo() != null)
+                buff.AppendLine(GetInfo().ToXML());
             buff.AppendLine(Layout.ToXML());
 
             //Events

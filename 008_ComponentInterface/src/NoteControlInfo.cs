@@ -80,8 +80,8 @@ namespace ComponentInterface
         }
 
         /// <summary>
-        /// Needs a note control and a layout, since both are dereferenced. Events are written after
-        /// them in parsed order.
+        /// Needs a layout, since it is dereferenced; the note control is written when present.
+        /// Events are written after them in parsed order.
         /// </summary>
         public override string ToXML()
         {
@@ -90,7 +90,10 @@ namespace ComponentInterface
             StringBuilder buff = new StringBuilder();
             buff.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\" >", GetUITypeStr(),Id, bound,CanEdit, Style));
 
-            buff.AppendLine(GetInfo().ToXML());
+            if (GetInfo() != null)
+            {
+                buff.AppendLine(GetInfo().ToXML());
+            }
             buff.AppendLine(Layout.ToXML());
 
             //Events

@@ -75,8 +75,11 @@ namespace ComponentInterface
             // CanEdit is formatted as "True" or "False".
             sb.AppendLine(string.Format("<{0} id=\"{1}\" bound=\"{2}\" editable=\"{3}\" style=\"{4}\" >"
                                              , this.GetUITypeStr(), this.Id, bound, CanEdit, this.Style));
-            // Expects an image child to be present.
-            sb.AppendLine(this.GetInfo().ToXML());
+            // The image child is written when present.
+            if (this.GetInfo() != null)
+            {
+                sb.AppendLine(this.GetInfo().ToXML());
+            }
             sb.AppendLine(Layout.ToXML());
             foreach (var e in mEvents)
             {

@@ -78,8 +78,8 @@ namespace ComponentInterface
         }
 
         /// <summary>
-        /// Needs a fade curtain control and a layout, since both are dereferenced. Events follow
-        /// them in parsed order.
+        /// Needs a layout, since it is dereferenced; the fade curtain control is written when
+        /// present. Events follow them in parsed order.
         /// </summary>
         public override string ToXML()
         {
@@ -88,7 +88,10 @@ namespace ComponentInterface
             StringBuilder buff = new StringBuilder();
             buff.AppendLine(string.Format("<eb:fadeCurtain id=\"{0}\" bound=\"{1}\"  editable=\"{2}\" style=\"{3}\" >", Id,bound,CanEdit,Style));
 
-            buff.AppendLine(GetInfo().ToXML());
+            if (GetInfo() != null)
+            {
+                buff.AppendLine(GetInfo().ToXML());
+            }
             buff.AppendLine(Layout.ToXML());
 
             //Events

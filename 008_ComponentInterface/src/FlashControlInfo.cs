@@ -104,7 +104,10 @@ namespace ComponentInterface
             StringBuilder sb = new StringBuilder();
             sb.AppendLine(string.Format("<eb:flash id=\"{0}\" bound=\"{1}\"  editable=\"{2}\" style=\"{3}\" >",
                  Id, bound, CanEdit, Style));
-            sb.AppendLine(GetInfo().ToXML());
+            if (GetInfo() != null)
+            {
+                sb.AppendLine(GetInfo().ToXML());
+            }
             sb.AppendLine(Layout.ToXML());
             foreach (EventInfo ei in mEvents)
             {

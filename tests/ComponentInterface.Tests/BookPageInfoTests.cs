@@ -100,6 +100,44 @@ namespace ComponentInterface.Tests
             Directory.Delete(DirectoryStructure.InstallPath, true);
         }
 
+        [Fact]
+        public void PagesWithACommentStillLoad()
+        {
+            BookPageInfo hotspots = BookPageInfo.Parse(null, Load(BookPageXml.Replace("<Rectangle", "<!-- page 1 --><Rectangle")));
+            Assert.Single(hotspots.Hotsopts);
+
+            BookPageInfo page = BookPageInfo.Parse(null, Load(
+                "<eb:page xmlns:eb=\"EBookLib\" background=\"p1.png\"><!-- page 1 -->" + WidgetXml.Replace(" xmlns:eb=\"EBookLib\"", "") + "</eb:page>"));
+            Assert.NotNull(page.GetGroup("g1"));
+        }
+
+        [Fact]
+        public void AudioWidgetWithOnlyASourceIsSavedAndKeepsIt()
+        {
+            Book book = BookWithSavedWidget();
+            BookPageInfo page = BookPageInfo.Open(book, 0);
+            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
+                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:audio id=\"a1\" bound=\"0;0;40;40\" src=\"song.mp3\">" +
+                "<layout src=\"absolute\" style=\"pop\" /></eb:audio></eb:absolutelayout>")).GroupUIInfos[0]);
+            page.Save();
+
+            var audio = (AudioControlInfo)BookPageInfo.Open(book, 0).GetGroup("a1");
+            Assert.Equal("song.mp3", audio.Source);
+            Directory.Delete(DirectoryStructure.InstallPath, true);
+        }
+
+        [Fact]
+        public void UnloadedPageNoLongerUpdatesItsWidgets()
+        {
+            var generator = new BookPageGenerator(new PageCanvas());
+            var widget = new Widget();
+            generator.AddInsideCtrl(widget);
+            generator.UnloadPage();
+
+            generator.NotifyObserver();
+            Assert.Equal(0, widget.Updates);
+        }
+
         /// <summary>
         /// The page's canvas and a widget on it, as far as BookPageGenerator uses them (WPF's do not run under Mono).
         /// </summary>
@@ -119,7 +157,8 @@ namespace ComponentInterface.Tests
             public IBaseControl Target { get; set; }
             public ViewCreatorType CreatorType { get; set; }
             public bool CardInBook => true;
-            public void Update() { }
+            public int Updates;
+            public void Update() => Updates++;
             public GroupUIType GetControlType() => throw new NotSupportedException();
             public IBookPageLoader GetLoader(GroupUIInfo info) => throw new NotSupportedException();
             public ViewPlayType GetViewType() => throw new NotSupportedException();

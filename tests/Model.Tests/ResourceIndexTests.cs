@@ -35,6 +35,16 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ResourceFileNamedByATitleWithABackslashStaysInTheTargetFolder()
+        {
+            var index = new ResourceIndex { Title = @"Unit 1\2 Song", Usage = ResourceUsage.TeachMaterial };
+
+            index.MakeResourceFile("res", ".mp3");
+
+            Assert.Equal(System.IO.Path.Combine("res", "Unit 12 Song.mp3"), index.ResourceFile);
+        }
+
+        [Fact]
         public void TypeAndUsageSurviveTheGatewayMetadata()
         {
             // A teaching material's usage kind (Media) is also the kind of Rec_Material.

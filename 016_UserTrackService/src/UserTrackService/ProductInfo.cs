@@ -61,20 +61,21 @@ namespace UserTrackService
                 {
                     if (infoInstance == null)
                     {
-                        infoInstance = new ProductInfo();
+                        var instance = new ProductInfo();
                         // With no file, every field stays null, including ProductInfoPath.
                         if (!System.IO.File.Exists(iniFilePath))
                         {
+                            infoInstance = instance;
                             return infoInstance;
                         }
-                        infoInstance.ProductInfoPath = iniFilePath;
-                        infoInstance.Province = GetPropertyString(iniFilePath, "ProductInfo", "Province");
-                        infoInstance.City = GetPropertyString(iniFilePath, "ProductInfo", "City");
-                        infoInstance.School = GetPropertyString(iniFilePath, "ProductInfo", "School");
-                        infoInstance.Class = GetPropertyString(iniFilePath, "ProductInfo", "Class");
-                        infoInstance.Village = GetPropertyString(iniFilePath, "ProductInfo", "Village");
-                        infoInstance.Grade = GetPropertyString(iniFilePath, "ProductInfo", "Grade");
-                        infoInstance.ServerAddress = GetPropertyString(iniFilePath, "ProductInfo", "ServerAddress");
+                        instance.ProductInfoPath = iniFilePath;
+                        instance.Province = GetPropertyString(iniFilePath, "ProductInfo", "Province");
+                        instance.City = GetPropertyString(iniFilePath, "ProductInfo", "City");
+                        instance.School = GetPropertyString(iniFilePath, "ProductInfo", "School");
+                        instance.Class = GetPropertyString(iniFilePath, "ProductInfo", "Class");
+                        instance.Village = GetPropertyString(iniFilePath, "ProductInfo", "Village");
+                        instance.Grade = GetPropertyString(iniFilePath, "ProductInfo", "Grade");
+                        instance.ServerAddress = GetPropertyString(iniFilePath, "ProductInfo", "ServerAddress");
                         var date = GetPropertyString(iniFilePath, "ProductInfo", "RegisterDate");
                         try
                         {
@@ -89,13 +90,14 @@ namespace UserTrackService
                         }
                         catch (Exception) { }
                         // Assigned outside the try, so an unparseable value is stored as read.
-                        infoInstance.RegisterDate = date;
+                        instance.RegisterDate = date;
+                        infoInstance = instance;
                     }
                 }
             }
             return infoInstance;
         }
         private static object lockObj = new object();
-        private static ProductInfo infoInstance;
+        private static volatile ProductInfo infoInstance;
     }
 }

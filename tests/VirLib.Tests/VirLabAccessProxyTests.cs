@@ -112,5 +112,46 @@ namespace VirLib.Tests
 
             Assert.Equal("Lens", proxy.QueryRes(new QueryParam()).Single().Title);
         }
+
+        [Fact]
+        public void EachLabKeepsItsOwnExperiments()
+        {
+            VirLabAccessProxy proxy = new VirLabAccessProxy(Path.Combine(dir, "lab"));
+            VirLabAccessProxy other = new VirLabAccessProxy(Path.Combine(dir, "other"));
+            AddLesson(proxy);
+
+            Assert.Single(proxy.QueryRes(new QueryParam()));
+            Assert.Empty(other.QueryRes(new QueryParam()));
+        }
+
+        [Fact]
+        public void QueryGroupsAndSortsByTwoColumns()
+        {
+            VirLabAccessProxy proxy = new VirLabAccessProxy(Path.Combine(dir, "lab"));
+            AddLesson(proxy);
+            QueryParam param = new QueryParam
+            {
+                GroupParam = { new KeyValuePair<string, string>("Phase", ""), new KeyValuePair<string, string>("Subject", "") },
+                OrderParam = { new KeyValuePair<string, string>("Title", "asc"), new KeyValuePair<string, string>("Sort", "desc") }
+            };
+
+            Assert.Equal("Lens", proxy.QueryRes(param).Single().Title);
+        }
+
+        [Fact]
+        public void TheSharedDefaultThumbnailIsKeptOnMoveAndDelete()
+        {
+            VirLabAccessProxy proxy = new VirLabAccessProxy(Path.Combine(dir, "lab"));
+            string defaultThumbnail = Path.Combine(dir, "lab") + @"\defaultThumbnail.jpg";
+            File.WriteAllBytes(defaultThumbnail, new byte[] { 1 });
+            string id = proxy.Add(new Resource { Title = "Lens", Phase = "初中", Subject = "物理", Package = dir + @"\src\lesson", StartFile = dir + @"\src\lesson\index.html" });
+            Resource res = proxy.QueryRes(Where("Id", id)).Single();
+            res.Subject = "科学";
+
+            Assert.Equal(1, proxy.Update(id, res));
+            Assert.Equal(defaultThumbnail, proxy.QueryRes(Where("Id", id)).Single().Thumbnail);
+            Assert.Equal(1, proxy.Delete(id));
+            Assert.True(File.Exists(defaultThumbnail));
+        }
     }
 }

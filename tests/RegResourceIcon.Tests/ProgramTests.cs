@@ -50,6 +50,25 @@ namespace RegResourceIcon.Tests
         }
 
         [Fact]
+        public void SetsTheIconOfAnExtensionWhoseClassKeyIsMissing()
+        {
+            string ext = ".mf" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string classKey = ext.Substring(1).ToUpper() + "_FileType";
+            try
+            {
+                Registry.ClassesRoot.CreateSubKey(ext).Close();
+
+                Assert.Contains("注册成功", Run("/icons/a.ico", ext));
+                Assert.Equal("/icons/a.ico", Registry.ClassesRoot.OpenSubKey(classKey + "\\DefaultIcon").GetValue(""));
+            }
+            finally
+            {
+                Registry.ClassesRoot.DeleteSubKeyTree(ext, false);
+                Registry.ClassesRoot.DeleteSubKeyTree(classKey, false);
+            }
+        }
+
+        [Fact]
         public void WrongArgumentCountDoesNothing()
         {
             Assert.Equal(string.Empty, Run("/icons/a.ico"));

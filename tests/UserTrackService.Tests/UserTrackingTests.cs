@@ -61,13 +61,42 @@ namespace UserTrackService.Tests
             }
         }
 
-        [Fact]
-        public void EachSwitchRecordsTheLeftApplicationFromItsStartToTheSwitch()
+        /// <summary>
+        /// The service's UserTrackData.dat in this folder, made from its shipped tables when missing.
+        /// </summary>
+        private static string CreateDat()
         {
             string dat = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserTrackData.dat");
             if (!File.Exists(dat))
                 using (var db = new DBAccess(dat))
                     db.ExecuteSql(File.ReadAllText(Path.ChangeExtension(dat, ".sql")));
+            return dat;
+        }
+
+        [Fact]
+        public void GetFilesInfoDeletesTheFilesOfTheGivenTypes()
+        {
+            string dat = CreateDat();
+            string clientSN = Guid.NewGuid().ToString("N");
+            var trackingDb = new UserTrackingDB();
+            trackingDb.TrackFile(clientSN, "S1", "", EnumApplicationId.EBook, "a.doc", "doc", "", DateTime.Now);
+            trackingDb.TrackFile(clientSN, "S1", "", EnumApplicationId.EBook, "a.mp3", "mp3", "", DateTime.Now);
+
+            trackingDb.GetFilesInfo(new[] { "doc" });
+
+            using (var db = new SQLiteConnection("Data Source=" + dat))
+            {
+                db.Open();
+                var query = new SQLiteCommand("SELECT group_concat(FileType) FROM UserTrackFile WHERE ClientSN = @ClientSN", db);
+                query.Parameters.AddWithValue("@ClientSN", clientSN);
+                Assert.Equal("mp3", query.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void EachSwitchRecordsTheLeftApplicationFromItsStartToTheSwitch()
+        {
+            string dat = CreateDat();
             var server = new UserTrackServerObject();
             var t0 = new DateTime(2020, 3, 15, 8, 0, 0);
             server.SessionStart(EnumApplicationId.PlatformFramework, "1", "Math", "B1", "", t0);

@@ -14,8 +14,8 @@ namespace NewResourceThumbnail
     public partial class ZipPanel
     {
         public static readonly DependencyProperty ZipUighurFontFamilyProperty
-            = DependencyProperty.Register("ZipUighurFontFamilyProperty", typeof(string),
-                typeof(ResourcePanel), new UIPropertyMetadata("Microsoft YaHei"));
+            = DependencyProperty.Register("LanguageFontFamily", typeof(string),
+                typeof(ZipPanel), new UIPropertyMetadata("Microsoft YaHei"));
         /// <summary>
         /// 语言字体
         /// </summary>

@@ -274,11 +274,7 @@ namespace NewResourceThumbnail
 			get { return (int)GetValue(LanguageFontSizeProperty); }
 			set { SetValue(LanguageFontSizeProperty, value); }
 		}
-		/// <summary>
-		/// The property is registered as "UighurFontFamily" while its CLR wrapper is
-		/// LanguageFontFamily. Both names refer to the same value.
-		/// </summary>
-		public static readonly DependencyProperty UighurFontFamilyProperty = DependencyProperty.Register("UighurFontFamily", typeof(string), typeof(ResourcePanel), new UIPropertyMetadata("Microsoft YaHei"));
+		public static readonly DependencyProperty UighurFontFamilyProperty = DependencyProperty.Register("LanguageFontFamily", typeof(string), typeof(ResourcePanel), new UIPropertyMetadata("Microsoft YaHei"));
 		public string LanguageFontFamily
 		{
 			get { return (string)GetValue(UighurFontFamilyProperty); }

@@ -76,7 +76,7 @@ namespace NewResourceThumbnail
         /// default on Loaded.
         /// </summary>
         public static readonly DependencyProperty UighurFontFamilyProperty =
-            DependencyProperty.Register("UighurFontFamily",
+            DependencyProperty.Register("LanguageFontFamily",
                                         typeof(string),
                                         typeof(ResourceSearchPanelForWhiteboard),
                                         new UIPropertyMetadata("Microsoft YaHei"));

@@ -262,6 +262,8 @@ namespace NewResourceThumbnail.ViewModel
                 IsBusy = true;
                 new Thread(() =>
                 {
+                  try
+                  {
                     var uppackDir = GetUnpackDir(_zipPath);
 
                     var needUnpackItems = new List<ResourceItem>();
@@ -323,6 +325,12 @@ namespace NewResourceThumbnail.ViewModel
                             RaiseDisplay(this, new RoutedEventArgs(null, needUnpackItems));
                         }));
                     }
+                  }
+                  catch (Exception e)
+                  {
+                    Logger.Log.Error("ZipView.UnPackZip Error[{0}]", e.Message);
+                    UIDispatcher.Invoke(new Action(() => { IsBusy = false; }));
+                  }
                 }).Start();
             }
         }

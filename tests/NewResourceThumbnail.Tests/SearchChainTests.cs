@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using Model;
 using NewResourceThumbnail;
 using NewResourceThumbnail.ViewModel;
 using Xunit;
@@ -51,6 +52,61 @@ namespace NewResourceThumbnail.Tests
             Assert.Equal(new[] { SearchHelper.LimitMaxCountEachSearch, 5 }, shown);
             Assert.Empty(data.RemainRes);
             File.Delete(file);
+        }
+
+    }
+
+    public class HistoryDirManagerTests
+    {
+        private static HistoryDirManager Pushed(params HistoryDirItem[] dirs)
+        {
+            var history = new HistoryDirManager();
+            foreach (var dir in dirs)
+                history.PushDir(dir);
+            return history;
+        }
+
+        private static readonly HistoryDirItem Root = new HistoryDirItem("Root", null, DirType.RootDir, 0);
+
+        [Fact]
+        public void Another_book_after_going_back_takes_the_current_place()
+        {
+            var history = Pushed(Root, new HistoryDirItem("Book A", new BookIndex(), DirType.BookDir, 0),
+                new HistoryDirItem("Unit 1", new Unit(), DirType.UnitDir, 0));
+            history.Previous();
+            var bookB = new HistoryDirItem("Book B", new BookIndex(), DirType.BookDir, 0);
+
+            history.PushDir(bookB);
+
+            Assert.Same(bookB, history.CurrentDir);
+            Assert.Same(Root, history.PreviousDir);
+            Assert.Null(history.NextDir);
+            Assert.Equal(Path.Combine("Root", "Book B"), history.CurrentShowDir);
+        }
+
+        [Fact]
+        public void Popping_leaves_no_next_entry()
+        {
+            var book = new HistoryDirItem("Book A", new BookIndex(), DirType.BookDir, 0);
+            var history = Pushed(Root, book, new HistoryDirItem("Unit 1", new Unit(), DirType.UnitDir, 0));
+
+            history.PopDir();
+
+            Assert.Same(book, history.CurrentDir);
+            Assert.Null(history.NextDir);
+        }
+
+        [Fact]
+        public void A_book_pushed_after_clearing_starts_a_new_history()
+        {
+            var history = Pushed(Root, new HistoryDirItem("Book A", new BookIndex(), DirType.BookDir, 0));
+            history.ClearHistory();
+
+            history.PushDir(new HistoryDirItem("Book B", new BookIndex(), DirType.BookDir, 0));
+
+            Assert.Null(history.PreviousDir);
+            Assert.Null(history.NextDir);
+            Assert.Equal("Book B", history.CurrentShowDir);
         }
     }
 }

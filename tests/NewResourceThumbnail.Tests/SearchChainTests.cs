@@ -54,6 +54,26 @@ namespace NewResourceThumbnail.Tests
             File.Delete(file);
         }
 
+        [Fact]
+        public void A_search_resumed_in_the_other_bound_goes_on_to_the_end()
+        {
+            using (new ResourceIO.Tests.StoreFixture())
+            {
+                var steps = new SearchStep_WithBook();
+                steps.RefreshResourceItemsHandler = items => { };
+                var search = new SearchParamsData();
+                search.ClearState();
+                search.SearchingBound = ResourceBound.Other;
+                var data = new SearchResultData();
+                data.ClearState();
+                data.nextStep = Steps.SearchOtherView;
+
+                steps.SearchSteps(search, data);
+
+                Assert.Equal(Steps.SearchEndView, data.nextStep);
+            }
+        }
+
     }
 
     public class HistoryDirManagerTests

@@ -74,6 +74,11 @@ namespace NewResourceThumbnail.Tests
             }
         }
 
+        [Fact]
+        public void Letters_of_a_keyword_are_not_taken_for_separators()
+        {
+            Assert.Equal("math unit", ParamConvert.KeywordConvert("math unit", ParamConvert.ConvertSeprator, true));
+        }
     }
 
     public class HistoryDirManagerTests

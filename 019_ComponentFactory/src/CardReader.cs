@@ -211,9 +211,9 @@ namespace ComponentFactory
         {
             resourceObject = XmalPathToContent(resourceObject);
             string advCardClass = resourceObject.IndexInfo.AdvancedCardClass;
-            // With no class in the index, the first extend-info type name is used, so ExtendInfo
-            // must then hold at least one entry.
-            if (String.IsNullOrEmpty(advCardClass))
+            // With no class in the index, the first extend-info type name is used, if there is
+            // one.
+            if (String.IsNullOrEmpty(advCardClass) && resourceObject.ExtendInfo != null && resourceObject.ExtendInfo.Any())
                 advCardClass = resourceObject.ExtendInfo.FirstOrDefault().ExtendInfoType.ToString();
             if (string.IsNullOrEmpty(advCardClass) ||
                 IsClassNameEqual(advCardClass, "puzzel"))

@@ -180,8 +180,10 @@ namespace EBookLib
         private void HotSpotPlayerLoaded(object sender, RoutedEventArgs e)
         {
             // Subscribed in Loaded, so failures before loading are not handled. If Loaded fires
-            // again after re-adding to the tree, the handlers run once per subscription.
+            // again after re-adding to the tree, the handlers are still subscribed once.
             BookSubject.GetSubject().RegisterObserver(this);
+            this.MediaEnded -= new RoutedEventHandler(AudioPlayerMediaEnded);
+            this.MediaFailed -= new EventHandler<ExceptionRoutedEventArgs>(AudioPlayerMediaFailed);
             this.MediaEnded += new RoutedEventHandler(AudioPlayerMediaEnded);
             this.MediaFailed +=
                 new EventHandler<ExceptionRoutedEventArgs>(AudioPlayerMediaFailed);

@@ -74,6 +74,7 @@ namespace AdvancedCard.CnWordEval
         /// </summary>
         private object syncObj = new object();
         private RecordMode recordMode;
+        private WordInfo recordCmpWord;
         private bool isDisplayScore;
         private bool isFirstShowCompareReadTip = true;
         /// <summary>
@@ -433,11 +434,11 @@ namespace AdvancedCard.CnWordEval
 
         private void ProcessSingleWordResult(EvaluatingResult value)
         {
-            if (this.CurrentCmpWord != null && value.Sentences.Count > 0)
+            if (this.recordCmpWord != null && value.Sentences.Count > 0)
             {
                 // Only the first result is used, because the paper held just this word.
-                this.CurrentCmpWord.EvalResult = value.Sentences[0].DV[0];
-                this.CurrentCmpWord.IsEvaluated = true;
+                this.recordCmpWord.EvalResult = value.Sentences[0].DV[0];
+                this.recordCmpWord.IsEvaluated = true;
                 // Recomputed only once a whole-card score exists.
                 if (this.TotalScore >= 0)
                 {
@@ -558,6 +559,7 @@ namespace AdvancedCard.CnWordEval
                 EvalParam param = this.BuildEvalParam(this.evalMode, paper, recFile);
 
                 this.CurrentEvalId = param.EvalOptions.Id;
+                this.recordCmpWord = this.CurrentCmpWord;
                 MelroFen.Common.LogUtil.Log.InfoFormat("single BuildEvalParam,eval id:{0}", this.CurrentEvalId);
 
                 bRet = this.engineMgr.EvalSvc.StartRecord(param);

@@ -70,6 +70,12 @@ namespace ComponentFactory.Tests
         }
 
         [Fact]
+        public void ACardWithNoClassAndNoExtendInfoGivesAnEmptyString()
+        {
+            Assert.Equal(string.Empty, CardReader.GetResContent(new ResourceObject()));
+        }
+
+        [Fact]
         public void ImitationCardGivesTextAndAudioPairsInTheCardFolder()
         {
             const string xaml = "<Canvas xmlns:ti=\"clr-namespace:ResourceElementCtl;assembly=ResourceElementCtl\" xmlns:ctl=\"clr-namespace:ResourceElementCtl.Interface;assembly=ResourceElementCtl\" xmlns:s=\"clr-namespace:System;assembly=mscorlib\">"

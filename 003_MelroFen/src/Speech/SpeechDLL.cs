@@ -245,7 +245,7 @@ namespace MelroFen.Speech
             }
             catch (Exception ex)
             {
-                throw new SpeechPlayException(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 
@@ -419,7 +419,7 @@ namespace MelroFen.Speech
             }
             catch (Exception ex)
             {
-                throw new SpeechRecordException(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 
@@ -589,7 +589,7 @@ namespace MelroFen.Speech
             }
             catch (Exception ex)
             {
-                throw new SpeechTestSoundException(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 

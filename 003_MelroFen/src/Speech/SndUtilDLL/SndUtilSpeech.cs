@@ -231,7 +231,7 @@ namespace MelroFen.Speech.SndUtilDLL
             }
             catch (Exception ex)
             {
-                throw new Exception(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), ex);
+                System.Diagnostics.Trace.WriteLine(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace));
             }
         }
 

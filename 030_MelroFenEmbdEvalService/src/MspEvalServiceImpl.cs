@@ -275,6 +275,10 @@ namespace MelroFen.EmbdEvalService
             arg.EvalID = this.evalId;
             arg.Pitch.StdPitch = imiResultArgs.Pitch.StdPitch;
             arg.Pitch.StdBounds = imiResultArgs.Pitch.StdBounds;
+            // The session's folder and parameters are read when the result arrives, not when the
+            // posted callback runs.
+            string tmpDir = evalTmpDir;
+            EmbdEvalEngineParam param = evalParam;
 
             syncCtx.Post(delegate
             {
@@ -285,12 +289,12 @@ namespace MelroFen.EmbdEvalService
                 // imitation results are never copied or saved here.
                 if (arg.EventType == EventType.EvalResult)
                 {
-                    arg.GetAdditionalInfo()["HistoryFilePath"] = evalTmpDir; //结果保存路径传给外部
+                    arg.GetAdditionalInfo()["HistoryFilePath"] = tmpDir; //结果保存路径传给外部
                     //拷贝录音文件到外部指定的路径
-                    SafeCopy(GetRecFile(evalTmpDir), evalParam.RecordFile);
+                    SafeCopy(GetRecFile(tmpDir), param.RecordFile);
                     // Saves the raw engine XML, not the parsed arguments, replacing any earlier
                     // result.txt in the folder.
-                    SaveEvalResult(GetEvalResultFile(evalTmpDir), data);
+                    SaveEvalResult(GetEvalResultFile(tmpDir), data);
                 }
                 var handlers = EvalResulted.GetInvocationList();
                 foreach (EventHandler<EmbdEvalResultArgs> handler in handlers)

@@ -2,6 +2,7 @@ using System.Xml;
 using System;
 using MelroFen.Common;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Evaluater
 {
@@ -89,11 +90,11 @@ namespace Evaluater
 
         private void InnerParseEvalResult(XmlNode xmlNode)
         {
-            evalResult.Score = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "total_score", "0"));
-            evalResult.AccuracyScore = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "phone_score", "0"));
-            evalResult.FluencyScore = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "fluency_score", "0"));
+            evalResult.Score = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "total_score", "0"), CultureInfo.InvariantCulture);
+            evalResult.AccuracyScore = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "phone_score", "0"), CultureInfo.InvariantCulture);
+            evalResult.FluencyScore = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "fluency_score", "0"), CultureInfo.InvariantCulture);
             
-            float toneScore = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "tone_score", "0"));
+            float toneScore = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "tone_score", "0"), CultureInfo.InvariantCulture);
             evalResult.GetAdditionalInfo()["ToneScore"] = toneScore;
 
             // The raw total counts three times and the other three scores once each. For example,
@@ -145,9 +146,9 @@ namespace Evaluater
         {
             SentenceEvalResult resultItem = new SentenceEvalResult();
             resultItem.IS = "0";
-            resultItem.FS = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "fluency_score", "0"));
-            resultItem.TS = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "tone_score", "0"));
-            resultItem.PS = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "phone_score", "0"));
+            resultItem.FS = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "fluency_score", "0"), CultureInfo.InvariantCulture);
+            resultItem.TS = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "tone_score", "0"), CultureInfo.InvariantCulture);
+            resultItem.PS = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "phone_score", "0"), CultureInfo.InvariantCulture);
 
             ParseBasicInfo(xmlNode, resultItem,indexInfo.SentenceIndex);
 
@@ -336,7 +337,7 @@ namespace Evaluater
             resultItem.ED = "";
             resultItem.ST = Convert.ToDouble(GetXmlAttrOrDefault(xmlNode, "beg_pos", "0")) / 100;
             resultItem.ET = Convert.ToDouble(GetXmlAttrOrDefault(xmlNode, "end_pos", "0")) / 100;
-            resultItem.S = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "total_score", "0"));
+            resultItem.S = Convert.ToSingle(GetXmlAttrOrDefault(xmlNode, "total_score", "0"), CultureInfo.InvariantCulture);
             resultItem.S1 = GetXmlAttrOrDefault(xmlNode, "symbol", "");
         }
 

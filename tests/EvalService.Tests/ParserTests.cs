@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Evaluater;
 using MelroFen.EmbdEvalService;
 using MelroFen.EngineService.Model.EmbdEval;
@@ -8,9 +10,9 @@ namespace EvalService.Tests
 {
     public class ParserTests
     {
-        static EvaluatingResult Parse(string sentences)
+        static EvaluatingResult Parse(string sentences, string total = "80")
         {
-            string xml = "<xml_result><read_sentence><rec_paper><read_sentence total_score='80' phone_score='70' fluency_score='90' tone_score='60'>"
+            string xml = "<xml_result><read_sentence><rec_paper><read_sentence total_score='" + total + "' phone_score='70' fluency_score='90' tone_score='60'>"
                 + sentences + "</read_sentence></rec_paper></read_sentence></xml_result>";
             var result = new EvaluatingResult();
             new EvalResultParser().ParseEvalResult(result, ref xml);
@@ -63,6 +65,22 @@ namespace EvalService.Tests
             Assert.Equal(60, r.WordScoreList.Single().nOralScore);
             Assert.Equal(40, r.Pitch.UserBounds.Single().nEndPos);
             Assert.Null(EvalResultConverter.ToEmbdEvalResultArg("<Data/>"));
+        }
+
+        [Fact]
+        public void Scores_ReadTheDotWhateverTheCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal((3 * 80.5f + 70 + 90 + 60) / 6f, Parse("", "80.5").Score, 3);
+                string xml = "<xml_result><read_word><rec_paper><read_word total_score='4.56'><sentence index='0'><word total_score='3.01' beg_pos='10' end_pos='40'/></sentence></read_word></rec_paper></read_word></xml_result>";
+                EmbdEvalResultArgs r = EvalResultConverter.ToEmbdEvalResultArg(xml);
+                Assert.Equal(91, r.AllScore.nOralScore);
+                Assert.Equal(60, r.WordScoreList.Single().nOralScore);
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
     }
 }

@@ -72,6 +72,27 @@ namespace MelroFen.Speech.Tests
         }
 
         [Fact]
+        public void PlayedHandlerCanPlayAgain()
+        {
+            string file = MakeWav("play.wav", 0.5, 0.5);
+            int ends = 0; var done = new ManualResetEventSlim();
+            using (var speech = new SpeechDLL { ProgressInterval = 300 })
+            {
+                float length;
+                speech.Played += (s, e) =>
+                {
+                    ends++;
+                    if (ends == 1) speech.Play(file);
+                    else if (ends == 2) speech.PlayRange(file, 0.1f, 0.4f, out length);
+                    else done.Set();
+                };
+                speech.Play(file);
+                Wait(done);
+            }
+            Assert.Equal(3, ends);
+        }
+
+        [Fact]
         public void PauseHoldsPlayingAndStopEndsIt()
         {
             string file = MakeWav("play.wav", 2, 0.5);

@@ -46,7 +46,6 @@ namespace Evaluater
         private int hModelHandle = 0;
 
         private static EseeDllImporter.iSECallBack _OnEvalCallback = new EseeDllImporter.iSECallBack(EseeEngine.OnEvalCallback);
-        private static bool initialized = false;
         private static ConcurrentDictionary<string, bool> _initializedVersions = new ConcurrentDictionary<string, bool>();
         private static object objLock = new object();
 
@@ -620,7 +619,6 @@ namespace Evaluater
                 int nRet = this.EseeDllImporter.ISEInitialize(IntPtr.Zero);
                 if (nRet == 0 || nRet == 24)
                 {
-                    initialized = true;
                     _initializedVersions[this.EngineVersion] = true;
                     LogUtil.Log.Info("EseeEngine:ISEInitialize, Initialize success!");
                     return true;
@@ -644,7 +642,6 @@ namespace Evaluater
                 EseeDllImporter.ISEUninitialize();
                 bool removed;
                 _initializedVersions.TryRemove(this.EngineVersion, out removed);
-                initialized = _initializedVersions.Count > 0;
             }
         }
 

@@ -354,14 +354,14 @@ namespace MelroFen.AiETEngine
             EmbdEvalResultArgs evalResultArgs = new EmbdEvalResultArgs(this.evalID);
             // Only these five statuses count as errors; for any other status the caller goes on to
             // scoring.
-            if (errCode == (long)StatusCode.G_ET_ERR_ENGINE)
+            if (errCode == StatusCode.G_ET_ERR_ENGINE)
             {
                 evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "引擎错误";
                 retValue = true;
             }
-            else if (errCode == (long)StatusCode.G_ET_ERR_INVALID)
+            else if (errCode == StatusCode.G_ET_ERR_INVALID)
             {
                 evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
@@ -369,7 +369,7 @@ namespace MelroFen.AiETEngine
                 retValue = true;
 
             }
-            else if (errCode == (long)StatusCode.G_ET_MEM_ERR)
+            else if (errCode == StatusCode.G_ET_MEM_ERR)
             {
                 evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
@@ -377,14 +377,14 @@ namespace MelroFen.AiETEngine
                 retValue = true;
 
             }
-            else if (errCode == (long)StatusCode.G_ET_ERR_RATE)
+            else if (errCode == StatusCode.G_ET_ERR_RATE)
             {
                 evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
                 evalResultArgs.ErrDetail = "响应超时";
                 retValue = true;
             }
-            else if (errCode == (long)StatusCode.G_ET_ERR_TIMEOUT)
+            else if (errCode == StatusCode.G_ET_ERR_TIMEOUT)
             {
                 evalResultArgs.EventType = EventType.Error;
                 evalResultArgs.ErrCode = errCode;
@@ -679,7 +679,7 @@ namespace MelroFen.AiETEngine
                         else if (wParam == 1)
                         {
                             IntPtr indexOfBound = lParam;
-                            tagBoundInfo boundInfo = (tagBoundInfo)Marshal.PtrToStructure((IntPtr)indexOfBound, typeof(tagBoundInfo));
+                            tagBoundInfo boundInfo = (tagBoundInfo)Marshal.PtrToStructure(indexOfBound, typeof(tagBoundInfo));
                             if (isUserPitch)
                                 pitchResult.UserBounds.Add(boundInfo);
                             else

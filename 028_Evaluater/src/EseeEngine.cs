@@ -549,16 +549,16 @@ namespace Evaluater
             switch (eEventID)
             {
                 // error
-                case 3:
+                case ESEEConst.ISE_EVENT_ERROR:
                     evtEnd.Set();
                     LogUtil.Log.Warn("ISE_EVENT_ERROR:评测出错");
                     break;
                 // warning
-                case 5:
+                case ESEEConst.ISE_EVENT_WARNING:
                     LogUtil.Log.Warn("ISE_EVENT_WARNING!");
                     break;
                 // end
-                case 2:
+                case ESEEConst.ISE_EVENT_STATE:
                     {
                         if ((wParam == 5) || (wParam == 2))
                         {
@@ -568,7 +568,7 @@ namespace Evaluater
                     }
                     break;
                 // endpoint
-                case 6:
+                case ESEEConst.ISE_EVENT_ENDPOINT:
                     {
                         LogUtil.Log.Warn("ISE_EVENT_ENDPOINT");
                         if (OnVADTimeOut != null)
@@ -577,7 +577,7 @@ namespace Evaluater
                         }
                     }
                     break;
-                case 7: // tracking info
+                case ESEEConst.ISE_EVENT_TRACKINFO: // tracking info
                     {
                         ISE_UNIT_INFO unit = (ISE_UNIT_INFO)Marshal.PtrToStructure((IntPtr)wParam, typeof(ISE_UNIT_INFO));
                         Console.WriteLine("RACKINFO:{0}", unit.ToString());
@@ -588,7 +588,7 @@ namespace Evaluater
                         break;
                     }
                 // slight warning
-                case 12:
+                case ESEEConst.ISE_EVENT_SLIGHT_WARNING:
                     LogUtil.Log.Debug("ISE_EVENT_SLIGHT_WARNING");
                     break;
 

@@ -268,35 +268,35 @@ namespace MelroFen.AiETEngine
                     nStatus = RunStep();
                     switch (nStatus & 0x00000000FFFFFFFFL)
                     {
-                        case 32:
+                        case ConstVar.AiETPErr_TempDone:
                             LogUtil.Log.Debug("带读音处理完毕!");
                             exitFlag = true;
                             break;
-                        case 33:
-                            RaiseResult(EventType.Error, 33, "带读音质量不高!");
+                        case ConstVar.AiETPErr_TempWarning:
+                            RaiseResult(EventType.Error, ConstVar.AiETPErr_TempWarning, "带读音质量不高!");
                             exitFlag = true;
                             break;
                         case 2147483660L:
                             RaiseResult(EventType.Error, 2147483660L, "带读音成功处理,带读音被拒识!");
                             exitFlag = true;
                             break;
-                        case 19:
+                        case StatusCode.G_NORMAL_MSG_ID:
                             Thread.Sleep(10);
                             break;
-                        case 21://检测到开始说话
-                            RaiseResult(EventType.VAD, 21, "检测到开始语音了");
+                        case ConstVar.AiETPErr_StartSpeaking://检测到开始说话
+                            RaiseResult(EventType.VAD, ConstVar.AiETPErr_StartSpeaking, "检测到开始语音了");
                             break;
-                        case 22://检测到语音结束
-                            RaiseResult(EventType.VAD, 22, "检测到语音结束");
+                        case ConstVar.AiETPErr_StopSpeaking://检测到语音结束
+                            RaiseResult(EventType.VAD, ConstVar.AiETPErr_StopSpeaking, "检测到语音结束");
                             break;
-                        case 23://说话超时
+                        case StatusCode.G_ET_ERR_TIMEOUT://说话超时
                             RaiseResult(EventType.Error, StatusCode.G_ET_ERR_TIMEOUT, "说话超时了");
                             break;
-                        case 26://录音音量过大
-                            RaiseResult(EventType.Error, 26, "录音音量过大");
+                        case ConstVar.AiETPErr_HighVoice://录音音量过大
+                            RaiseResult(EventType.Error, ConstVar.AiETPErr_HighVoice, "录音音量过大");
                             break;
-                        case 27://录音音量过小
-                            RaiseResult(EventType.Error, 27, "录音音量过小");
+                        case ConstVar.AiETPErr_LowVoice://录音音量过小
+                            RaiseResult(EventType.Error, ConstVar.AiETPErr_LowVoice, "录音音量过小");
                             break;
                         case 0://正常返回
                             break;
@@ -613,11 +613,11 @@ namespace MelroFen.AiETEngine
                     uStatus = RunStep() & 0x00000000FFFFFFFFL;
                     if (uStatus == StatusCode.G_NORMAL_MSG_ID || uStatus == StatusCode.G_ET_ERR_TIMEOUT ||
                         uStatus == 2147483651L ||
-                        uStatus == StatusCode.G_ET_ERR_RATE || uStatus == StatusCode.G_ET_MEM_ERR || uStatus == 34)
+                        uStatus == StatusCode.G_ET_ERR_RATE || uStatus == StatusCode.G_ET_MEM_ERR || uStatus == ConstVar.AiETPErr_Done)
                     {
                         break;
                     }
-                    if (uStatus != 0 && uStatus != 26 && uStatus != 27 && uStatus != 21 && uStatus != 22)
+                    if (uStatus != 0 && uStatus != ConstVar.AiETPErr_HighVoice && uStatus != ConstVar.AiETPErr_LowVoice && uStatus != ConstVar.AiETPErr_StartSpeaking && uStatus != ConstVar.AiETPErr_StopSpeaking)
                     {
                         LogUtil.Log.ErrorFormat("AietRunStep - 跟读音-异常结果: iStatus = 0x{0:x}", uStatus);
                     }
@@ -635,7 +635,7 @@ namespace MelroFen.AiETEngine
                 }
                 // The overall score is fetched and logged only; offline processing raises no
                 // result event.
-                if (uStatus == 34 ||
+                if (uStatus == ConstVar.AiETPErr_Done ||
                     uStatus == StatusCode.G_ET_ERR_RATE)
                 {
                     tagPaperLevel oReadLevel = tagPaperLevel.Default();

@@ -264,7 +264,7 @@ namespace Evaluater
             }
 
             byte[] rawAudio = null;
-            if ((audioFlag & 8) != 0)
+            if ((audioFlag & (int)EnumAudioFlag.AudioFlagSpeex) != 0)
             {
                 try
                 {

@@ -167,7 +167,7 @@ namespace lanmeNo
                 int proRet = 0;
 
                 // 收到停止录音的消息
-                if ((audioFlag & 4) != 0)
+                if ((audioFlag & (int)EnumAudioFlag.AudioFlasgLast) != 0)
                 {
                     LogUtil.Log.Info("EngineService::AudioWrite, got last audio, now end eval.");
                     engine.EvaluateEnd();

@@ -121,7 +121,7 @@ namespace MelroFen.EngineService
         /// </summary>
         void speech_RecordDataCallBack(byte[] RecordData)
         {
-            _engineService.AudioWrite(_evalInstance, 2, RecordData, RecordData.Length);
+            _engineService.AudioWrite(_evalInstance, (int)EnumAudioFlag.AudioFlagContinue, RecordData, RecordData.Length);
         }
 
         void speech_MeterChanged(object sender, ProcValueChangedArgs e)
@@ -258,7 +258,7 @@ namespace MelroFen.EngineService
 
                 // The recorder is stopped before the end flag, so no chunk is written after the
                 // engine ends the evaluation. Flag 4 must come before GetResult.
-                _engineService.AudioWrite(_evalInstance, 4, null, 0);
+                _engineService.AudioWrite(_evalInstance, (int)EnumAudioFlag.AudioFlasgLast, null, 0);
 
                 // For sessions not in user adapt mode, GetResult removes the session from the
                 // pool, which makes _evalInstance stale afterwards.

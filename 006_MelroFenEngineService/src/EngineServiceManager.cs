@@ -171,7 +171,6 @@ namespace MelroFen.EngineService
             {
                 try
                 {
-                    var svc = engine.EngineSvc;
                     if (engine.ClientChannel != null)
                     {
                         engine.ClientChannel.Dispose();
@@ -716,8 +715,7 @@ namespace MelroFen.EngineService
         {
             CustomConfig conf = new CustomConfig();
             conf.ConfigFile = Path.Combine( EngineServiceBinPath, @"@config\Custom.config");
-            bool isDebug = conf.GetAppSetting<bool>("DebugMode", false);
-            return isDebug;
+            return conf.GetAppSetting<bool>("DebugMode", false);
         }
 
         /// <summary>
@@ -753,8 +751,7 @@ namespace MelroFen.EngineService
         {
             // Takes the first match. Each EngineType is added only once, so at most one entry
             // matches.
-            EngineVariable v = engineVars.Where(e=>e.EngineType==value).FirstOrDefault();
-            return v;
+            return engineVars.Where(e=>e.EngineType==value).FirstOrDefault();
         }
 
         private IEngineService GetEngineSvc(EngineType value)

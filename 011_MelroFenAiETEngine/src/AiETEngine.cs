@@ -468,8 +468,7 @@ namespace MelroFen.AiETEngine
         {
             // The count passed is in two-byte units, so a 3200-byte chunk is sent as 1600. An odd
             // trailing byte is not counted.
-            int iStatus = SimpleAiETDllimport.AppendAudio(audioData, audioData.Length / 2);
-            return iStatus;
+            return SimpleAiETDllimport.AppendAudio(audioData, audioData.Length / 2);
         }
 
         /// <summary>
@@ -478,8 +477,7 @@ namespace MelroFen.AiETEngine
         /// <returns></returns>
         private int RunStep()
         {
-            int iStatus = SimpleAiETDllimport.Runstep();
-            return iStatus;
+            return SimpleAiETDllimport.Runstep();
         }
 
         /// <summary>
@@ -488,8 +486,7 @@ namespace MelroFen.AiETEngine
         /// <returns></returns>
         private int EndAudio()
         {
-            int iStatus = SimpleAiETDllimport.EndAudio();
-            return iStatus;
+            return SimpleAiETDllimport.EndAudio();
         }
 
         /// <summary>

@@ -71,8 +71,7 @@ namespace MelroFen.EngineService
                         string txt = sr.ReadToEnd();
                         sr.Close();
                         SimpleTTSSentences ts = (SimpleTTSSentences)JsonConvert.DeserializeObject(txt, typeof(SimpleTTSSentences));
-                        TTSSentences tts = ToTTSSentence(ts);
-                        return tts;
+                        return ToTTSSentence(ts);
                     }
                 }
                 else

@@ -526,8 +526,7 @@ namespace MelroFen.EngineService
         /// <returns></returns>
         private string GetPinyinSpellingCSSML(string word)
         {
-            string cssml = @"<?xml version=""1.0"" encoding=""gb2312""?><speak><phoneme lang=""cn"">" + word + "</phoneme></speak>";
-            return cssml;
+            return @"<?xml version=""1.0"" encoding=""gb2312""?><speak><phoneme lang=""cn"">" + word + "</phoneme></speak>";
         }
 
         /// <summary>

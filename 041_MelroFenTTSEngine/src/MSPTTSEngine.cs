@@ -347,8 +347,7 @@ namespace MelroFen.TTSEngine
                 MspJsonModel jsonmodel = JsonConvert.DeserializeObject<MspJsonModel>(json);
                 Sentence sententce = jsonmodel.Sentence;
                 //转化为TTSSentence
-                TTSSentence sen = ConvertToTTSSentence(sententce);
-                return sen;
+                return ConvertToTTSSentence(sententce);
             }
             catch (Exception ex)
             {

@@ -696,8 +696,7 @@ namespace MelroFen.Speech
             {
 
                 _audioEditor.OpenFile(fileName);
-                int len = (int)Math.Truncate(_audioEditor.AudioLength);
-                return len;
+                return (int)Math.Truncate(_audioEditor.AudioLength);
             }
             catch (Exception ex)
             {

@@ -20,8 +20,7 @@ namespace lanmeNo
         #region 创建引擎实例
         public OREBase GetEngineInstance(string evalInstance)
         {
-            OREBase engine = evalSessionPool.GetInstance(evalInstance);
-            return engine;
+            return evalSessionPool.GetInstance(evalInstance);
         }
 
         public EvalOptions GetEvalOptions(string evalinstance)

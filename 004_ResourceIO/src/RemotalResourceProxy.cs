@@ -454,7 +454,7 @@ namespace ResourceIO
                     foreach (ResourceObject resource in resPackage.Resources)
                     {
                         string zipOrSCard = null;
-                        var needQzerDel = false;
+                        var needPackedFileDel = false;
                         // An existing .scard in the card's folder is reused. Otherwise one is
                         // packed, cached, and then deleted in finally, since the cache keeps its
                         // own copy.
@@ -464,7 +464,7 @@ namespace ResourceIO
                             if (!File.Exists(zipOrSCard))
                             {
                                 zipOrSCard = ResourceAccess.PackResourceFiles(@"", resource.IndexInfo, resource.LocalFilePath, true);
-                                needQzerDel = true; //delete file after the end of finally
+                                needPackedFileDel = true; //delete file after the end of finally
                             }
 
                             resource.IndexInfo.Usage = ResourceUsage.Card;
@@ -483,7 +483,7 @@ namespace ResourceIO
                         }
                         finally
                         {
-                            if (needQzerDel)
+                            if (needPackedFileDel)
                             {
                                 File.Delete(zipOrSCard);
                             }

@@ -1863,13 +1863,13 @@ namespace GatewayProxy
             {
                 if ("grade" == category)
                 {
-                    Grade gradeTretmp = new Grade();
-                    gradeTretmp.Name = jarr[i]["name"].ToString();
-                    gradeTretmp.ID = jarr[i]["code"].ToString();
-                    gradeTretmp.Category = jarr[i]["name"].ToString();
+                    Grade gradeTemp = new Grade();
+                    gradeTemp.Name = jarr[i]["name"].ToString();
+                    gradeTemp.ID = jarr[i]["code"].ToString();
+                    gradeTemp.Category = jarr[i]["name"].ToString();
                     // Every entry's count is fixed at 1. Only the "code" value becomes the ID.
-                    gradeTretmp.ResCount = 1;
-                    bookLibrayInfo.Grades.Add(gradeTretmp);
+                    gradeTemp.ResCount = 1;
+                    bookLibrayInfo.Grades.Add(gradeTemp);
 
                 }
                 else if ("publisher" == category)

@@ -343,7 +343,7 @@ namespace GatewayProxy
                 activeTasksList.Remove(task);
                 RemoveCallBackProcessTaskIf(task);
             }
-            lock (daemonDictLobjObj)
+            lock (daemonDictLockObj)
             {
                 if (deamonDict.ContainsKey(task))
                 {
@@ -415,7 +415,7 @@ namespace GatewayProxy
             while (thisObjAlive)
             {
                 taskList = null;
-                lock (daemonDictLobjObj) {
+                lock (daemonDictLockObj) {
                
                     lock (addActivedLockObj)
                     {
@@ -519,6 +519,6 @@ namespace GatewayProxy
         private static object lockObj = new object();
         private static object addActivedLockObj = new object();
         private static object callBackLockObj = new object();
-        private static object daemonDictLobjObj = new object();
+        private static object daemonDictLockObj = new object();
     }
 }

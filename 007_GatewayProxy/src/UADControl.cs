@@ -160,8 +160,6 @@ namespace GatewayProxy
         #endregion
         
 
-        private object processLockObj = new object();
-
         /// <summary>
         /// Temp folders are created before the service address is read. A missing AppSettings key
         /// yields null, which leaves ServiceUri as only the relative path and serviceHostUri as

@@ -243,7 +243,7 @@ namespace GatewayProxy
                 NeedDoEvent = false;
                 return null;
             }
-            List<GatewayProxy.Interface.Task> list = this.activeTasksList.FindAll((Predicate<GatewayProxy.Interface.Task>) delegate (GatewayProxy.Interface.Task t) {
+            List<GatewayProxy.Interface.Task> list = this.activeTasksList.FindAll(delegate (GatewayProxy.Interface.Task t) {
                 return ((t.taskType == TaskType.DownloadResource) || (t.taskType == TaskType.UploadResource));
             });
             if ((list != null) && (list.Count >= maxExecTasks))

@@ -215,7 +215,7 @@ namespace GatewayProxy
                     List<Task> currTaskList;
                     if (sCancelableTaskDict.ContainsKey(id))
                     {
-                        currTaskList = sCancelableTaskDict[id] as List<Task>;
+                        currTaskList = sCancelableTaskDict[id];
                         currTaskList.Add(task);
                     }
                     else
@@ -244,7 +244,7 @@ namespace GatewayProxy
                         return false;
                     }
                     TaskType taskTypeCmp = (1 == taskType) ? TaskType.UploadResource : TaskType.DownloadResource;
-                    List<Task> currTaskList = sCancelableTaskDict[id] as List<Task>;
+                    List<Task> currTaskList = sCancelableTaskDict[id];
                     for (int i = currTaskList.Count - 1; i > -1; i--)
                     {
                         Task currTask = currTaskList[i];
@@ -275,7 +275,7 @@ namespace GatewayProxy
                         return;
                     }
                     TaskType taskTypeCmp = (1 == taskType) ? TaskType.UploadResource : TaskType.DownloadResource;
-                    List<Task> currTaskList = sCancelableTaskDict[id] as List<Task>;
+                    List<Task> currTaskList = sCancelableTaskDict[id];
                     for (int i = currTaskList.Count - 1; i > -1; i--)
                     {
                         Task currTask = currTaskList[i];

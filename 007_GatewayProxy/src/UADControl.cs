@@ -862,7 +862,7 @@ namespace GatewayProxy
 
             foreach (var item in rawResult[0] as List<ResourceMetaData>)
             {
-                ResourceIndex resourceIndex = ResourceConverter.ResourceMetaDataToResourceIndex(item as ResourceMetaData);
+                ResourceIndex resourceIndex = ResourceConverter.ResourceMetaDataToResourceIndex(item);
                 result.Add(resourceIndex);
             }
             return result;
@@ -956,7 +956,7 @@ namespace GatewayProxy
 
             foreach (var item in rawResult[0] as List<ResourceMetaData>)
             {
-                ResourceIndex resourceIndex = ResourceConverter.ResourceMetaDataToResourceIndex(item as ResourceMetaData);
+                ResourceIndex resourceIndex = ResourceConverter.ResourceMetaDataToResourceIndex(item);
                 result.Add(resourceIndex);
             }
             return result;
@@ -1007,7 +1007,7 @@ namespace GatewayProxy
 
             foreach (var item in rawResult[0] as List<ResourceMetaData>)
             {
-                ResourceIndex resourceIndex = ResourceConverter.ResourceMetaDataToResourceIndex(item as ResourceMetaData);
+                ResourceIndex resourceIndex = ResourceConverter.ResourceMetaDataToResourceIndex(item);
                 result.Add(resourceIndex);
             }
             return result;

@@ -494,7 +494,7 @@ namespace GatewayProxy.Upload
             JObject jd = null;
             try
             {
-                jd = (JObject)JObject.Parse(Meta);
+                jd = JObject.Parse(Meta);
                 // Round-tripping through JObject re-serializes Meta in compact form before it is
                 // sent as file_index.
                 jsonObj = JsonConvert.SerializeObject(jd);

@@ -152,17 +152,17 @@ namespace ResourceIO
 
                                 while (resCountIndexEnumerator.MoveNext())
                                 {
-                                    var kvp = (KeyValuePair<string, int>)resCountIndexEnumerator.Current;
+                                    var kvp = resCountIndexEnumerator.Current;
                                     if (kvp.Key.CompareTo(bookCode) >= 0)
                                     {
                                         break;
                                     }
                                 }
                                 int resCount = 0;
-                                KeyValuePair<string, int> kvp2 = (KeyValuePair<string, int>)resCountIndexEnumerator.Current;
+                                KeyValuePair<string, int> kvp2 = resCountIndexEnumerator.Current;
                                 if (kvp2.Key == bookCode)
                                 {
-                                    resCount = ((KeyValuePair<string, int>)resCountIndexEnumerator.Current).Value;
+                                    resCount = resCountIndexEnumerator.Current.Value;
                                 }
 
                                 if (bookIndexEnumerator.Current.Code == bookCode)

@@ -303,43 +303,43 @@ namespace ResourceIO
         private void InitResourceQualificationTable()
         {
             resourceQualificationTable = new Hashtable();
-            resourceQualificationTable.Add("md5", (Int32)1);
-            resourceQualificationTable.Add("length", (Int32)1);
-            resourceQualificationTable.Add("filemeta.category", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.category", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.publisher", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.code", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.title", (Int32)1);
+            resourceQualificationTable.Add("md5", 1);
+            resourceQualificationTable.Add("length", 1);
+            resourceQualificationTable.Add("filemeta.category", 1);
+            resourceQualificationTable.Add("filemeta.book.category", 1);
+            resourceQualificationTable.Add("filemeta.book.publisher", 1);
+            resourceQualificationTable.Add("filemeta.book.code", 1);
+            resourceQualificationTable.Add("filemeta.book.title", 1);
 
-            resourceQualificationTable.Add("filemeta.book.grade", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.tchid", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.volumn", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.id", (Int32)1);
-            resourceQualificationTable.Add("filemeta.book.subject", (Int32)1);
+            resourceQualificationTable.Add("filemeta.book.grade", 1);
+            resourceQualificationTable.Add("filemeta.book.tchid", 1);
+            resourceQualificationTable.Add("filemeta.book.volumn", 1);
+            resourceQualificationTable.Add("filemeta.book.id", 1);
+            resourceQualificationTable.Add("filemeta.book.subject", 1);
 
-            resourceQualificationTable.Add("filemeta.code", (Int32)1);
-            resourceQualificationTable.Add("filemeta.usage", (Int32)1);
-            resourceQualificationTable.Add("filemeta.title", (Int32)1);
-            resourceQualificationTable.Add("filemeta.resourcetype", (Int32)1);
-            resourceQualificationTable.Add("filemeta.lastmodified", (Int32)1);
+            resourceQualificationTable.Add("filemeta.code", 1);
+            resourceQualificationTable.Add("filemeta.usage", 1);
+            resourceQualificationTable.Add("filemeta.title", 1);
+            resourceQualificationTable.Add("filemeta.resourcetype", 1);
+            resourceQualificationTable.Add("filemeta.lastmodified", 1);
 
-            resourceQualificationTable.Add("filemeta.resourcefile", (Int32)1);
-            resourceQualificationTable.Add("filemeta.author", (Int32)1);
-            resourceQualificationTable.Add("filemeta.packagecode", (Int32)1);
-            resourceQualificationTable.Add("filemeta.createtime", (Int32)1);
-            resourceQualificationTable.Add("filemeta.course", (Int32)1);
+            resourceQualificationTable.Add("filemeta.resourcefile", 1);
+            resourceQualificationTable.Add("filemeta.author", 1);
+            resourceQualificationTable.Add("filemeta.packagecode", 1);
+            resourceQualificationTable.Add("filemeta.createtime", 1);
+            resourceQualificationTable.Add("filemeta.course", 1);
 
-            resourceQualificationTable.Add("filemeta.version", (Int32)1);
-            resourceQualificationTable.Add("filemeta.id", (Int32)1);
-            resourceQualificationTable.Add("filemeta.description", (Int32)1);
-            resourceQualificationTable.Add("filemeta.keywords", (Int32)1);
-            resourceQualificationTable.Add("filemeta.unit", (Int32)1);
+            resourceQualificationTable.Add("filemeta.version", 1);
+            resourceQualificationTable.Add("filemeta.id", 1);
+            resourceQualificationTable.Add("filemeta.description", 1);
+            resourceQualificationTable.Add("filemeta.keywords", 1);
+            resourceQualificationTable.Add("filemeta.unit", 1);
 
-            resourceQualificationTable.Add("filemeta.status", (Int32)1);
-            resourceQualificationTable.Add("filemeta.uploadtime", (Int32)1);
-            resourceQualificationTable.Add("filemeta.belongtodirectory", (Int32)1);
-            resourceQualificationTable.Add("filemeta.localname", (Int32)1);
-            resourceQualificationTable.Add("previewfile", (Int32)1);
+            resourceQualificationTable.Add("filemeta.status", 1);
+            resourceQualificationTable.Add("filemeta.uploadtime", 1);
+            resourceQualificationTable.Add("filemeta.belongtodirectory", 1);
+            resourceQualificationTable.Add("filemeta.localname", 1);
+            resourceQualificationTable.Add("previewfile", 1);
         }
         private void FixResourceInfo(List<ResourceIndex> listResource, ResourceCategory category)
         {
@@ -365,7 +365,7 @@ namespace ResourceIO
             // once for every item on the page.
             if (!string.IsNullOrEmpty(indexInfo.LastModified) && IsResourceDownloaded(indexInfo.ID))
             {
-                ResourceIndex localIndex = (ResourceIndex)resourceCache.GetResourceIndex(indexInfo.ID);
+                ResourceIndex localIndex = resourceCache.GetResourceIndex(indexInfo.ID);
                 if (localIndex == null)
                     return;
                 // A cached copy with no timestamp counts as changed.

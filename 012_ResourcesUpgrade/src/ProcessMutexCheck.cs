@@ -14,8 +14,7 @@ namespace ResourcesUpgrade
        public bool CheckProcessRuning(string processName, int processNumber)
         {
             bool flag = false;
-            string _processName = processName;
-            Process[] proccessList = Process.GetProcessesByName(_processName);
+            Process[] proccessList = Process.GetProcessesByName(processName);
             if (proccessList.Length >= processNumber)
             {
                 flag = true;        

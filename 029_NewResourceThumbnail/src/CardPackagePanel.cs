@@ -15,7 +15,7 @@ namespace NewResourceThumbnail
         /// <summary>
         /// Backs LanguageFontFamily. The default applies until LoadThemes sets a Uighur font.
         /// </summary>
-        public static readonly DependencyProperty ZipUighurFontFamilyProperty
+        public static readonly DependencyProperty LanguageFontFamilyProperty
             = DependencyProperty.Register("LanguageFontFamily", typeof(string),
                 typeof(CardPackagePanel), new UIPropertyMetadata("Microsoft YaHei"));
         /// <summary>
@@ -23,8 +23,8 @@ namespace NewResourceThumbnail
         /// </summary>
         public string LanguageFontFamily
         {
-            get { return (string)GetValue(ZipUighurFontFamilyProperty); }
-            set { SetValue(ZipUighurFontFamilyProperty, value); }
+            get { return (string)GetValue(LanguageFontFamilyProperty); }
+            set { SetValue(LanguageFontFamilyProperty, value); }
         }
 
         #region ToolBarItem

@@ -274,11 +274,11 @@ namespace NewResourceThumbnail
 			get { return (int)GetValue(LanguageFontSizeProperty); }
 			set { SetValue(LanguageFontSizeProperty, value); }
 		}
-		public static readonly DependencyProperty UighurFontFamilyProperty = DependencyProperty.Register("LanguageFontFamily", typeof(string), typeof(ResourcePanel), new UIPropertyMetadata("Microsoft YaHei"));
+		public static readonly DependencyProperty LanguageFontFamilyProperty = DependencyProperty.Register("LanguageFontFamily", typeof(string), typeof(ResourcePanel), new UIPropertyMetadata("Microsoft YaHei"));
 		public string LanguageFontFamily
 		{
-			get { return (string)GetValue(UighurFontFamilyProperty); }
-			set { SetValue(UighurFontFamilyProperty, value); }
+			get { return (string)GetValue(LanguageFontFamilyProperty); }
+			set { SetValue(LanguageFontFamilyProperty, value); }
 		}
 
 		internal Dictionary<ViewCategory, ResourceViewBase> ResourceViewCache

@@ -34,7 +34,7 @@ namespace NewResourceThumbnail
         public static readonly DependencyProperty SearchStateProperty= DependencyProperty.Register("SearchState", typeof(SearchState), typeof(ResourceSearchPanel));        
         public static readonly DependencyProperty LanguageFontSizeProperty = DependencyProperty.Register("LanguageFontSize", typeof(int),
             typeof(ResourceSearchPanel), new UIPropertyMetadata(14));
-        public static readonly DependencyProperty UighurFontFamilyProperty = DependencyProperty.Register("LanguageFontFamily", typeof(string),
+        public static readonly DependencyProperty LanguageFontFamilyProperty = DependencyProperty.Register("LanguageFontFamily", typeof(string),
             typeof(ResourceSearchPanel), new UIPropertyMetadata("Microsoft YaHei"));
         private readonly ViewModel.SearchView _searchView;
 
@@ -248,8 +248,8 @@ namespace NewResourceThumbnail
 
         public string LanguageFontFamily
         {
-            get { return (string)GetValue(UighurFontFamilyProperty); }
-            set { SetValue(UighurFontFamilyProperty, value); }
+            get { return (string)GetValue(LanguageFontFamilyProperty); }
+            set { SetValue(LanguageFontFamilyProperty, value); }
         }
 
         private void SearchViewResourceItemsSelected(object sender, ResourceItemsSelectedEventArgs e)

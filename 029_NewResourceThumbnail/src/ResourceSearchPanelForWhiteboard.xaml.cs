@@ -75,7 +75,7 @@ namespace NewResourceThumbnail
         /// LanguageFontFamily is stored here despite the property name. LoadThemes overwrites the
         /// default on Loaded.
         /// </summary>
-        public static readonly DependencyProperty UighurFontFamilyProperty =
+        public static readonly DependencyProperty LanguageFontFamilyProperty =
             DependencyProperty.Register("LanguageFontFamily",
                                         typeof(string),
                                         typeof(ResourceSearchPanelForWhiteboard),
@@ -185,8 +185,8 @@ namespace NewResourceThumbnail
 
         public string LanguageFontFamily
         {
-            get { return (string)GetValue(UighurFontFamilyProperty); }
-            set { SetValue(UighurFontFamilyProperty, value); }
+            get { return (string)GetValue(LanguageFontFamilyProperty); }
+            set { SetValue(LanguageFontFamilyProperty, value); }
         }
 
         #endregion

@@ -13,7 +13,7 @@ namespace NewResourceThumbnail
     /// </summary>
     public partial class ZipPanel
     {
-        public static readonly DependencyProperty ZipUighurFontFamilyProperty
+        public static readonly DependencyProperty LanguageFontFamilyProperty
             = DependencyProperty.Register("LanguageFontFamily", typeof(string),
                 typeof(ZipPanel), new UIPropertyMetadata("Microsoft YaHei"));
         /// <summary>
@@ -21,8 +21,8 @@ namespace NewResourceThumbnail
         /// </summary>
         public string LanguageFontFamily
         {
-            get { return (string)GetValue(ZipUighurFontFamilyProperty); }
-            set { SetValue(ZipUighurFontFamilyProperty, value); }
+            get { return (string)GetValue(LanguageFontFamilyProperty); }
+            set { SetValue(LanguageFontFamilyProperty, value); }
         }
         #region ToolBarItem
         /// <summary>

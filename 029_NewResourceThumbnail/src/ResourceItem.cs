@@ -299,7 +299,7 @@ namespace NewResourceThumbnail
 			Name = info.Name;
 			Type = (info.Attributes.HasFlag(FileAttributes.Directory) ? ResourceItemType.Directory : ResourceItemType.File);
 			// Only entries without the Directory attribute are cast to FileInfo to read Length.
-			Size = ((Type == ResourceItemType.Directory) ? 0 : ((FileInfo)(object)info).Length);
+			Size = ((Type == ResourceItemType.Directory) ? 0 : ((FileInfo)info).Length);
 			// Only file-system extensions are lower-cased; other sources keep their case.
 			Extension = ((Type == ResourceItemType.Directory) ? string.Empty : info.Extension.ToLower());
 			CreationTime = info.CreationTime;

@@ -351,7 +351,7 @@ namespace EBookLib
         public void Play(Hotspot hotSpot, string audioFile)
         {
             // A null hotSpot is logged without an AudioID.
-            System.Console.WriteLine("Play hotSpot:{0}", hotSpot != null ? (object)hotSpot.AudioID : null);
+            System.Console.WriteLine("Play hotSpot:{0}", hotSpot != null ? hotSpot.AudioID : null);
             if (hotSpot != null && !string.IsNullOrEmpty(audioFile))
             {
                 // Releases the previous media before the new Source. Hotspot is set without

@@ -548,7 +548,7 @@ namespace AdvancedCard.CnWordEval
             }
             if (num > 0)
             {
-                total = (total / ((double)(3 * num))) * 100.0;
+                total = (total / (3 * num)) * 100.0;
             }
             if (total > 98)
                 total = 98;
@@ -574,7 +574,7 @@ namespace AdvancedCard.CnWordEval
             }
             if (num > 0)
             {
-                total = (total / ((double)(3 * num))) * 100.0;
+                total = (total / (3 * num)) * 100.0;
             }
             if (total > 98)
                 total = 98;

@@ -274,7 +274,7 @@ namespace EBookLib.NAudioPlayer
         /// </summary>
         public void Play(Hotspot hotSpot, string audioFile)
         {
-            Console.WriteLine("Play hotSpot:{0}", hotSpot != null ? (object)hotSpot.AudioID : null);
+            Console.WriteLine("Play hotSpot:{0}", hotSpot != null ? hotSpot.AudioID : null);
             // A null hotspot or an empty file is ignored without any notice.
             if (hotSpot != null && !String.IsNullOrEmpty(audioFile))
             {

@@ -442,15 +442,15 @@ namespace NewResourceThumbnail
             // so a longer paste loses one character per pass until it is down to 40.
             if (tb.Text.Length > 40)
             {
-                int num = tb.SelectionStart;
+                int caret = tb.SelectionStart;
                 // With the caret at the start there is no character before it, so the last
                 // character is removed instead.
-                if (num < 1)
+                if (caret < 1)
                 {
-                    num = tb.Text.Length;
+                    caret = tb.Text.Length;
                 }
-                tb.Text = tb.Text.Remove(num - 1, 1);
-                tb.SelectionStart = num - 1; 
+                tb.Text = tb.Text.Remove(caret - 1, 1);
+                tb.SelectionStart = caret - 1; 
             }
         }
 

@@ -859,11 +859,11 @@ namespace NewResourceThumbnail
 			// contents of an expanded card package. Those lists are filtered and sorted
 			// server-side by requerying; card package contents fall through to the base in-memory
 			// handling.
-			bool flag = !(base.ResourceItems.Count > 0 && base.ResourceItems[0].SourceData is ResourceObject);
+			bool notPackageContents = !(base.ResourceItems.Count > 0 && base.ResourceItems[0].SourceData is ResourceObject);
 			// Changing the filter resets to the first page; an unchanged filter keeps the current
 			// page.
-			int num = (Filter != filter) ? 0 : PageIndex;
-			if (flag || base.CurrentHistoryDir.DirType == DirType.UnitDir)
+			int newPageIndex = (Filter != filter) ? 0 : PageIndex;
+			if (notPackageContents || base.CurrentHistoryDir.DirType == DirType.UnitDir)
 			{
 				// An unchanged filter is ignored. At root or book level a changed filter is only
 				// stored, with no reload.
@@ -872,8 +872,8 @@ namespace NewResourceThumbnail
 					Filter = filter;
 					if (HistoryDirManager.CurrentDir != null && HistoryDirManager.CurrentDir.DirType == DirType.UnitDir)
 					{
-						ReloadCurrentCourseResource(num);
-						PageIndex = num;
+						ReloadCurrentCourseResource(newPageIndex);
+						PageIndex = newPageIndex;
 						return null;
 					}
 					if (HistoryDirManager.CurrentDir != null && HistoryDirManager.CurrentDir.DirType == DirType.DownloadedDir)
@@ -889,8 +889,8 @@ namespace NewResourceThumbnail
 
 		public override SortDescriptionCollection HandleSort(ResourceItemSortMode sortMode, SortDirection direction)
 		{
-			bool flag = !(base.ResourceItems.Count > 0 && base.ResourceItems[0].SourceData is ResourceObject);
-			if (flag || base.CurrentHistoryDir.DirType == DirType.UnitDir)
+			bool notPackageContents = !(base.ResourceItems.Count > 0 && base.ResourceItems[0].SourceData is ResourceObject);
+			if (notPackageContents || base.CurrentHistoryDir.DirType == DirType.UnitDir)
 			{
 				// Downloaded resources are sorted in memory by the base class, not by requery.
 				if (ContentType == ViewContentType.LocalResouces)
@@ -923,11 +923,11 @@ namespace NewResourceThumbnail
 		{
 			if (!IsBusy)
 			{
-				int num = (pageIndex != -999) ? pageIndex : PageIndex;
+				int index = (pageIndex != -999) ? pageIndex : PageIndex;
 				ContentType = ViewContentType.AllResouces;
 				if (HistoryDirManager.CurrentDir != null && HistoryDirManager.CurrentDir.DirType == DirType.UnitDir)
 				{
-					DisplayUnitContent(num + 1, PageSize);
+					DisplayUnitContent(index + 1, PageSize);
 				}
 			}
 		}

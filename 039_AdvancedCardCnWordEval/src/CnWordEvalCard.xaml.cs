@@ -436,13 +436,13 @@ namespace AdvancedCard.CnWordEval
                                 int startPos = 0;
                                 for (int j = 0; j < matches.Count; ++j)
                                 {
-                                    int num2 = matches[j].Index;
+                                    int toneDigitIndex = matches[j].Index;
                                     // Split phrases carry only PT and PY.
-                                    TTSPhrase phrase3 = new TTSPhrase();
-                                    phrase3.PT = phrase.PT[j].ToString().Trim();
-                                    phrase3.PY = phrase.PY.Substring(startPos, (num2 + 1) - startPos);
-                                    startPos = num2 + 1;
-                                    phrases.Add(phrase3);
+                                    TTSPhrase syllable = new TTSPhrase();
+                                    syllable.PT = phrase.PT[j].ToString().Trim();
+                                    syllable.PY = phrase.PY.Substring(startPos, (toneDigitIndex + 1) - startPos);
+                                    startPos = toneDigitIndex + 1;
+                                    phrases.Add(syllable);
                                 }
                             }
                             else
@@ -531,24 +531,24 @@ namespace AdvancedCard.CnWordEval
         private int ComputeTotalScore(EvaluatingResult value)
         {
             double total = 0;
-            int num = 0;
-            foreach (SentenceEvalResult result in value.Sentences)
+            int phoneCount = 0;
+            foreach (SentenceEvalResult sentenceResult in value.Sentences)
             {
 
-                foreach (WordEvalResult result2 in result.DV)
+                foreach (WordEvalResult wordResult in sentenceResult.DV)
                 {
 
-                    foreach (WordEvalResult result3 in result2.DV)
+                    foreach (WordEvalResult phnEvalResult in wordResult.DV)
                     {
-                        int errCode = int.Parse(result3.EC);
+                        int errCode = int.Parse(phnEvalResult.EC);
                         total += GetScoreByErrcode(errCode);
-                        num++;
+                        phoneCount++;
                     }
                 }
             }
-            if (num > 0)
+            if (phoneCount > 0)
             {
-                total = (total / (3 * num)) * 100.0;
+                total = (total / (3 * phoneCount)) * 100.0;
             }
             if (total > 98)
                 total = 98;
@@ -562,19 +562,19 @@ namespace AdvancedCard.CnWordEval
         private int ComputeTotalScore(IList<WordInfo> words)
         {
             double total = 0;
-            int num = 0;
+            int phoneCount = 0;
             foreach (WordInfo wordInfo in words)
             {
                 foreach (WordEvalResult phnEvalResult in wordInfo.EvalResult.DV)
                 {
                     int errCode = int.Parse(phnEvalResult.EC);
                     total += GetScoreByErrcode(errCode);
-                    num++;
+                    phoneCount++;
                 }
             }
-            if (num > 0)
+            if (phoneCount > 0)
             {
-                total = (total / (3 * num)) * 100.0;
+                total = (total / (3 * phoneCount)) * 100.0;
             }
             if (total > 98)
                 total = 98;

@@ -34,12 +34,12 @@ namespace AdvancedCard.Song
         /// <summary>
         /// The event.
         /// </summary>
-        private EventHandler<UserTrackArgs> eve;
+        private EventHandler<UserTrackArgs> userTraking;
 
         /// <summary>
         /// The event.
         /// </summary>
-        private MessageNotifyHandler mes;
+        private MessageNotifyHandler messageNofiying;
 
         /// <summary>
         /// The cpu info.
@@ -148,12 +148,12 @@ namespace AdvancedCard.Song
             add
             {
                 EventHandler<UserTrackArgs> handler2;
-                EventHandler<UserTrackArgs> eve = this.eve;
+                EventHandler<UserTrackArgs> eve = this.userTraking;
                 do
                 {
                     handler2 = eve;
                     EventHandler<UserTrackArgs> handler3 = (EventHandler<UserTrackArgs>)Delegate.Combine(handler2, value);
-                    eve = Interlocked.CompareExchange<EventHandler<UserTrackArgs>>(ref this.eve, handler3, handler2);
+                    eve = Interlocked.CompareExchange<EventHandler<UserTrackArgs>>(ref this.userTraking, handler3, handler2);
                 }
                 while (eve != handler2);
             }
@@ -162,12 +162,12 @@ namespace AdvancedCard.Song
             remove
             {
                 EventHandler<UserTrackArgs> handler2;
-                EventHandler<UserTrackArgs> eve = this.eve;
+                EventHandler<UserTrackArgs> eve = this.userTraking;
                 do
                 {
                     handler2 = eve;
                     EventHandler<UserTrackArgs> handler3 = (EventHandler<UserTrackArgs>)Delegate.Remove(handler2, value);
-                    eve = Interlocked.CompareExchange<EventHandler<UserTrackArgs>>(ref this.eve, handler3, handler2);
+                    eve = Interlocked.CompareExchange<EventHandler<UserTrackArgs>>(ref this.userTraking, handler3, handler2);
                 }
                 while (eve != handler2);
             }
@@ -299,12 +299,12 @@ namespace AdvancedCard.Song
             add
             {
                 MessageNotifyHandler handler2;
-                MessageNotifyHandler mes = this.mes;
+                MessageNotifyHandler mes = this.messageNofiying;
                 do
                 {
                     handler2 = mes;
                     MessageNotifyHandler handler3 = (MessageNotifyHandler)Delegate.Combine(handler2, value);
-                    mes = Interlocked.CompareExchange<MessageNotifyHandler>(ref this.mes, handler3, handler2);
+                    mes = Interlocked.CompareExchange<MessageNotifyHandler>(ref this.messageNofiying, handler3, handler2);
                 }
                 while (mes != handler2);
             }
@@ -312,12 +312,12 @@ namespace AdvancedCard.Song
             remove
             {
                 MessageNotifyHandler handler2;
-                MessageNotifyHandler mes = this.mes;
+                MessageNotifyHandler mes = this.messageNofiying;
                 do
                 {
                     handler2 = mes;
                     MessageNotifyHandler handler3 = (MessageNotifyHandler)Delegate.Remove(handler2, value);
-                    mes = Interlocked.CompareExchange<MessageNotifyHandler>(ref this.mes, handler3, handler2);
+                    mes = Interlocked.CompareExchange<MessageNotifyHandler>(ref this.messageNofiying, handler3, handler2);
                 }
                 while (mes != handler2);
             }
@@ -446,9 +446,9 @@ namespace AdvancedCard.Song
                 // The host reports zoom as a percentage. With no subscriber, or a reply of 0, this
                 // falls back to 100.
                 double pageZoomValue = 100;
-                if (this.mes != null)
+                if (this.messageNofiying != null)
                 {
-                    object result = this.mes(this, Model.MessageKeyType.GetPageZoomValue.ToString(), 0);
+                    object result = this.messageNofiying(this, Model.MessageKeyType.GetPageZoomValue.ToString(), 0);
                     // The reply must be a number. If it cannot be parsed, the exception reaches
                     // the caller, which catches it in BrowserFocusInStandardEvent.
                     pageZoomValue = double.Parse(result.ToString());
@@ -562,13 +562,13 @@ namespace AdvancedCard.Song
         {
             try
             {
-                // This reaches mes only when PageZoomValue is above 100. That can only happen
-                // after a subscriber replied, so mes is not null here.
+                // This reaches messageNofiying only when PageZoomValue is above 100. That can only happen
+                // after a subscriber replied, so messageNofiying is not null here.
                 if (this.PageZoomValue > 100)
                 {
                     // While the page has focus, any zoom above 100 is reset to 100. Lower zoom
                     // values are left unchanged.
-                    this.mes(this, Model.MessageKeyType.SetPageZoomValue.ToString(), 100);
+                    this.messageNofiying(this, Model.MessageKeyType.SetPageZoomValue.ToString(), 100);
                 }
             }
             catch (Exception ex)

@@ -26,8 +26,8 @@ namespace EBookLib
                 if (index < 0)
                 {
                     //文件名中没有'_'
-                    string securityDatabaseName1 = noExtentionName + "_2" + extension;
-                    return CreateUniqueFileName(dir, securityDatabaseName1);
+                    string secondName = noExtentionName + "_2" + extension;
+                    return CreateUniqueFileName(dir, secondName);
                 }
 
                 string suffix = noExtentionName.Substring(index + 1);

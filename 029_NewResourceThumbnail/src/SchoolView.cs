@@ -114,7 +114,7 @@ namespace NewResourceThumbnail
 			{
 				try
 				{
-					List<BookIndex> books2;
+					List<BookIndex> books;
 					// With no grade, subject or volume chosen, the cached school library is
 					// listed. If that cache or its book list is null, nothing is shown.
 					if (catalogInfo == null || (catalogInfo.Grade.ID == string.Empty && catalogInfo.Subject.ID == string.Empty && catalogInfo.Volumn.ID == string.Empty))
@@ -126,8 +126,8 @@ namespace NewResourceThumbnail
 					}
 					else
 					{
-						books2 = DataAccess.Instance.GetBooks(ResourceCategory.School, catalogInfo.Grade.ID, catalogInfo.Subject.ID, catalogInfo.Volumn.ID);
-						DisplayBooks(books2);
+						books = DataAccess.Instance.GetBooks(ResourceCategory.School, catalogInfo.Grade.ID, catalogInfo.Subject.ID, catalogInfo.Volumn.ID);
+						DisplayBooks(books);
 					}
 				}
 				catch (System.Exception ex2)
@@ -215,10 +215,10 @@ namespace NewResourceThumbnail
 				HistoryDirManager.ClearHistory();
 				HistoryDirItem item = new HistoryDirItem(string.Empty, catalogInfo, DirType.RootDir, PageIndex);
 				HistoryDirManager.PushDir(item);
-				HistoryDirItem item2 = new HistoryDirItem(catalogInfo.BookInfo.Title, catalogInfo.BookInfo, DirType.BookDir, PageIndex);
-				HistoryDirManager.PushDir(item2);
-				HistoryDirItem item3 = new HistoryDirItem(catalogInfo.Unit.Name, catalogInfo.Unit, DirType.UnitDir, PageIndex);
-				HistoryDirManager.PushDir(item3);
+				HistoryDirItem bookDirItem = new HistoryDirItem(catalogInfo.BookInfo.Title, catalogInfo.BookInfo, DirType.BookDir, PageIndex);
+				HistoryDirManager.PushDir(bookDirItem);
+				HistoryDirItem unitDirItem = new HistoryDirItem(catalogInfo.Unit.Name, catalogInfo.Unit, DirType.UnitDir, PageIndex);
+				HistoryDirManager.PushDir(unitDirItem);
 				OnSortDesRefreshed(new System.EventArgs());
 				RefleshCurrentPath();
 			}
@@ -511,10 +511,10 @@ namespace NewResourceThumbnail
 					item
 				}, FileSource.LocalResources);
 				OnResourceItemsSelected(e);
-				UnSelectedResourceItemEventArgs e2 = new UnSelectedResourceItemEventArgs(item);
+				UnSelectedResourceItemEventArgs unselectedArgs = new UnSelectedResourceItemEventArgs(item);
 				// The item is handed on through the selected event and then released, so it does
 				// not stay selected in the list.
-				OnUnSelectedResourceItem(e2);
+				OnUnSelectedResourceItem(unselectedArgs);
 			}
 			// Only book and unit items navigate. The busy check stops a second push while a load
 			// is running.
@@ -564,15 +564,15 @@ namespace NewResourceThumbnail
 						item
 					}, FileSource.LocalResources);
 					OnResourceItemsSelected(e);
-					UnSelectedResourceItemEventArgs e2 = new UnSelectedResourceItemEventArgs(item);
-					OnUnSelectedResourceItem(e2);
+					UnSelectedResourceItemEventArgs unselectedArgs = new UnSelectedResourceItemEventArgs(item);
+					OnUnSelectedResourceItem(unselectedArgs);
 				}
 				else
 				{
 					// Recorded as downloaded but with no file on disk.
 					MessageBoxEx.Show(string.Format(((string)GlobalVariables.GetResourceByConfig("MessageBoxTip", "openFailed")).ToString(), resourceIndex.Title));
-					UnSelectedResourceItemEventArgs e3 = new UnSelectedResourceItemEventArgs(item);
-					OnUnSelectedResourceItem(e3);
+					UnSelectedResourceItemEventArgs unselectedArgs = new UnSelectedResourceItemEventArgs(item);
+					OnUnSelectedResourceItem(unselectedArgs);
 				}
 			}
 			else
@@ -687,8 +687,8 @@ namespace NewResourceThumbnail
 				// the school root.
 				HistoryDirItem item = new HistoryDirItem("校本资源", null, DirType.RootDir, PageIndex);
 				HistoryDirManager.PushDir(item);
-				HistoryDirItem item2 = new HistoryDirItem("已下载资源", null, DirType.DownloadedDir, PageIndex);
-				HistoryDirManager.PushDir(item2);
+				HistoryDirItem downloadedDirItem = new HistoryDirItem("已下载资源", null, DirType.DownloadedDir, PageIndex);
+				HistoryDirManager.PushDir(downloadedDirItem);
 				OnSortDesRefreshed(new System.EventArgs());
 				RefleshCurrentPath();
 				ResourceQueryParams paras = GetQueryParas();

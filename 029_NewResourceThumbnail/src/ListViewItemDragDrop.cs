@@ -179,8 +179,7 @@ namespace NewResourceThumbnail
 
         private DragDropEffects GetDragDropEffects()
         {
-            DragDropEffects _effects = DragDropEffects.Copy;
-            return _effects;
+            return DragDropEffects.Copy;
         }
 
         private void onGiveFeedback(object sender, GiveFeedbackEventArgs args)

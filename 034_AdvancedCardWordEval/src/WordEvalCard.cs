@@ -1994,10 +1994,10 @@ namespace AdvancedCard.WordEval
             {
                 if (leftZoomBar != null)
                 {
-                    Rect e1 = new Rect(new Size(leftZoomBar.ActualWidth, leftZoomBar.ActualHeight));
+                    Rect barBounds = new Rect(new Size(leftZoomBar.ActualWidth, leftZoomBar.ActualHeight));
                     // The press point is taken relative to the zoom bar, so it is tested against
                     // the bar's own size.
-                    if (e1.Contains(MouseDownOnScrollPosition))
+                    if (barBounds.Contains(MouseDownOnScrollPosition))
                     {
                         return true;
                     }

@@ -47,8 +47,8 @@ namespace VideoControl
                 {
                     case BasicUIType.Img:
                         ImageInfo iminfo = item as ImageInfo;
-                        string c1 = info.GetMediaPath(iminfo.Source);
-                        CreateImage(c1);
+                        string imagePath = info.GetMediaPath(iminfo.Source);
+                        CreateImage(imagePath);
                         break;
                     case BasicUIType.Lable:
                         LabelInfo labelinfo = item as LabelInfo; break;

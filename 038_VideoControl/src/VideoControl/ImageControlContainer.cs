@@ -212,8 +212,8 @@ namespace VideoControl
                 {
                     case BasicUIType.Img:
                         ImageInfo iminfo = item as ImageInfo;
-                        string c1 = info.GetMediaPath(iminfo.Source);
-                        WindowImage win = new WindowImage() { FileSource = c1, Owner = BaseControl.GetParentObject<Window>(this, "EBookWin") };
+                        string imagePath = info.GetMediaPath(iminfo.Source);
+                        WindowImage win = new WindowImage() { FileSource = imagePath, Owner = BaseControl.GetParentObject<Window>(this, "EBookWin") };
                         win.ShowDialog();
                         break;
                     default:

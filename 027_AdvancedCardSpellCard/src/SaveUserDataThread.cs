@@ -75,24 +75,22 @@ namespace AdvancedCard.SpellCard
                     // tick 5000 is saved once TickCount passes 6200.
                     if (Environment.TickCount - mTick > 1200)
                     {
-                        {
-                            // The handler runs on the control's UI thread; Invoke blocks this loop
-                            // until it returns, and exceptions are discarded.
-                            mParent.Dispatcher.Invoke(new Action(()=> {
-                                try
-                                {
-                                    mHandler(mEventSender, mEventArgs);
-                                    (mEventSender as SpellControl).ClearSaveUserTrackData();
-                                }
-                                catch(Exception)
-                                { }
-                            }));
-                            // Clearing mThreadTime lets the next Start create a new thread; each
-                            // thread saves at most once.
-                            lock (this)
+                        // The handler runs on the control's UI thread; Invoke blocks this loop
+                        // until it returns, and exceptions are discarded.
+                        mParent.Dispatcher.Invoke(new Action(()=> {
+                            try
                             {
-                                clear();
+                                mHandler(mEventSender, mEventArgs);
+                                (mEventSender as SpellControl).ClearSaveUserTrackData();
                             }
+                            catch(Exception)
+                            { }
+                        }));
+                        // Clearing mThreadTime lets the next Start create a new thread; each
+                        // thread saves at most once.
+                        lock (this)
+                        {
+                            clear();
                         }
                         break;
                     }

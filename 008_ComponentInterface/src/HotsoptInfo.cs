@@ -194,7 +194,7 @@ namespace ComponentInterface
             {
                 // Lowercases the stored menu style. After PopMenuInfo.GetStyle has run, that
                 // stored style is empty, so an empty style is written.
-                result = "<popmenu style=\"" + mMenuInfo._mSstyle.ToLower() + "\">";
+                result = "<popmenu style=\"" + mMenuInfo.Style.ToLower() + "\">";
                 foreach (var p in ControlInfos)
                 {
                     result += p.ToXML();

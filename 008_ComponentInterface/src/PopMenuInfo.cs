@@ -87,7 +87,7 @@ namespace ComponentInterface
         /// <returns></returns>
         public string GetStyle(string s)
         {
-            // Parsed once on the first request, then the raw string is cleared, so _mSstyle
+            // Parsed once on the first request, then the raw string is cleared, so Style
             // returns an empty string from then on.
             if (mStyleCollection == null)
             {
@@ -106,7 +106,7 @@ namespace ComponentInterface
         /// <summary>
         /// 样式集
         /// </summary>
-        public string _mSstyle
+        public string Style
         {
             // The raw style text as read from XML. It is empty after the first GetStyle call.
             get

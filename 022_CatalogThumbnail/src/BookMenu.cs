@@ -206,9 +206,9 @@ namespace CatalogThumbnail
         private void SetCurrentPosition()
         {
             int current = unitList.Children.IndexOf(currentUnitItem);
-            int ttt = current * ITEMHEIGHT;
+            int itemTop = current * ITEMHEIGHT;
 
-            if (MOVE_HEIGHT + ITEMHEIGHT - ttt > 0)
+            if (MOVE_HEIGHT + ITEMHEIGHT - itemTop > 0)
             {
                 Canvas.SetTop(unitList, 0);
             }

@@ -1076,8 +1076,8 @@ namespace WhiteboardModel
         {
             try
             {
-                string RAZaspxLocation = @"HKEY_LOCAL_MACHINE\SOFTWARE\lorriRo Info TEK\bbt\2.0";
-                object rlp = Register.GetRegValue(RAZaspxLocation, "ResourcesPath");
+                string registryKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\lorriRo Info TEK\bbt\2.0";
+                object rlp = Register.GetRegValue(registryKey, "ResourcesPath");
                 if (rlp != null)
                 {
                     string resourcePath = rlp.ToString();

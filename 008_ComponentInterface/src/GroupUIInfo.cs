@@ -313,7 +313,7 @@ namespace ComponentInterface
                     continue;
                 }
 
-                BasicUIInfo baseUI = (BasicUIInfo)UIInfoFactory.GetBaseUI(subNode.Name);
+                BasicUIInfo baseUI = UIInfoFactory.GetBaseUI(subNode.Name);
                 if (baseUI != null)
                 {
                     // The factory hands out a prototype, so each child gets its own instance

@@ -40,7 +40,7 @@ namespace WhiteboardModel
         public static bool ClickInElements(this MouseButtonEventArgs e, params FrameworkElement[] elements)
         {
             // A null array reaches ToList, which throws ArgumentNullException.
-            return ClickInElements(e, (elements as IEnumerable<FrameworkElement>).ToList());
+            return ClickInElements(e, elements.ToList());
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace ComponentFactory
             }
             else
             {
-                container = tagetCtr as GalleryControlContainer;
+                container = tagetCtr;
             }
 
             // A ctrl that is not a gallery container is not removed from the inside list; only the

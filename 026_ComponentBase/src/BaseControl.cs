@@ -758,7 +758,7 @@ namespace ComponentBase
 
         #region Editing
         public static readonly DependencyProperty IsEditingProperty =
-           DependencyProperty.Register("IsEditing", typeof(bool), typeof(BaseControl), new UIPropertyMetadata((bool)false));
+           DependencyProperty.Register("IsEditing", typeof(bool), typeof(BaseControl), new UIPropertyMetadata(false));
 
         public bool IsEditing
         {

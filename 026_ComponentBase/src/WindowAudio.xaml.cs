@@ -379,7 +379,7 @@ namespace ComponentBase
         {
             const double widthMargin = 150;
             double textWidth = widthMargin;
-            double gridWidth = ((System.Windows.FrameworkElement)(Grid)).Width - ((System.Windows.FrameworkElement)(Grid)).Margin.Left;
+            double gridWidth = Grid.Width - Grid.Margin.Left;
             if (textWidth > gridWidth)
             {
                 IsShowAnimation = true;
@@ -428,7 +428,7 @@ namespace ComponentBase
                 // Example: Grid width 360 minus left margin 10 gives 350. The title starts 350 to
                 // the right and ends its own width past the left edge, taking 10 seconds each
                 // pass.
-                double gridWidth = ((System.Windows.FrameworkElement)(Grid)).Width - ((System.Windows.FrameworkElement)(Grid)).Margin.Left;
+                double gridWidth = Grid.Width - Grid.Margin.Left;
                 thicknessAnimation.From = new Thickness(gridWidth,0,0,0);
                 thicknessAnimation.To = new Thickness(textWidth * -1, 0, 0, 0);
               

@@ -52,7 +52,7 @@ namespace ComponentBase
             int frameIndex = 0;
             try
             {
-                frameIndex = (int)axShockwaveFlash1.CurrentFrame();
+                frameIndex = axShockwaveFlash1.CurrentFrame();
             }
             catch (Exception)
             {

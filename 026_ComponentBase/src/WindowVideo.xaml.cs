@@ -173,7 +173,7 @@ namespace ComponentBase
             // Hours are folded into minutes, so 1:05:09 shows as "65:09". Slider Value is in
             // milliseconds to match the Maximum set in MediaOpened.
             lblPlayTime.Text = string.Format("{0:00}:{1:00}", mediaElement.Position.Minutes + mediaElement.Position.Hours * 60, mediaElement.Position.Seconds);
-            playSlider.Value = (double)(mediaElement.Position.TotalMilliseconds);
+            playSlider.Value = mediaElement.Position.TotalMilliseconds;
         }
 
         /// <summary>

@@ -45,7 +45,6 @@ namespace ComponentFactory
         public AdvancedCardCreator()
         {
             pluginDir = Path.Combine(Model.DirectoryStructure.InstallPath, "AdvancedCard");
-            string binPath = Model.DirectoryStructure.BinPath;
             assemblys = new Dictionary<string, EditableTuple<string,Assembly,string>>();
             assemblys.Add("situ", new EditableTuple<string,Assembly,string>(Path.Combine(pluginDir, "AdvancedCard.SituDlg.dll"), null, "AdvancedCard.SituDlg.SituDlgControl"));
             assemblys.Add("gallery", new EditableTuple<string, Assembly, string>(Path.Combine(pluginDir, "AdvancedCard.Multimedia.dll"), null, "AdvancedCard.Multimedia.CustomControl.GalleryPreview"));

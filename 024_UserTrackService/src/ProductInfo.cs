@@ -137,7 +137,6 @@ namespace UserTrackService
                         var instance = new ProductInfo();
                         if (File.Exists(iniFilePath))
                         {
-                            var sb = new StringBuilder();
                             instance.ProductInfoPath = iniFilePath;
                             // Only these keys are read. ProductID, ProductVersion, ProductBranch,
                             // DongleSN and SoftwareSN stay null.

@@ -29,7 +29,6 @@ namespace RegResourceIcon
                 fileTypeRegInfo.ExtendName = extendName;
                 fileTypeRegInfo.IcoPath = icopath;
 
-                FileTypeRegister ftr = new FileTypeRegister();
                 Console.Write("----------------------开始注册---------------------------");
                 //注册关联文件类型
                 if (!FileTypeRegister.FileTypeRegistered(extendName))

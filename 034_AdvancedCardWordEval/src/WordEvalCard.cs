@@ -1139,7 +1139,7 @@ namespace AdvancedCard.WordEval
                                 // to the normal state before the engine delivers the score.
                                 if (State == WordEvalCardState.SingleWordRecording || State == WordEvalCardState.SingleWordNormal)
                                 {
-                                    if (e.WordScoreList != null && e.WordScoreList.Count > 0)
+                                    if (recordWordIndex >= 0 && e.WordScoreList != null && e.WordScoreList.Count > 0)
                                     {
 
                                         Words[recordWordIndex].IsEvaluated = true;

@@ -7,6 +7,7 @@ using Utils;
 using GatewayProxy.Interface;
 using System.Text;
 using Model;
+using Newtonsoft.Json;
 
 
 namespace GatewayProxy
@@ -190,7 +191,7 @@ namespace GatewayProxy
             string valueString = t as string;
             if (!string.IsNullOrEmpty(valueString))
             {
-                strValue = string.Format("\"{0}\"", valueString.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                strValue = JsonConvert.ToString(valueString);
             }
             else if ((t as Enum) != null)
             {

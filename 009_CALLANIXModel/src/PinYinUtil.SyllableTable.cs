@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Runtime.CompilerServices;
 using System.Web.UI;
 
 namespace CALLANIX.Model
 {
 	public partial class PinYinUtil
 	{
-		private static readonly object _htPinyinLock = new object();
 		//下面为完整的单音节字符串集的hashmap,每次使用时只构建一次
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static Hashtable GetHtPinyin()
 		{
             // Later calls return the same shared table, so callers see one instance.
@@ -136,13 +137,7 @@ namespace CALLANIX.Model
                 // two groups.
                 ht.Add(al1[j], p);
             }
-            lock (_htPinyinLock)
-            {
-                if (_htPinyin == null)
-                {
-                    _htPinyin = ht;
-                }
-            }
+            _htPinyin = ht;
             return _htPinyin;
 		}
 	}

@@ -80,9 +80,8 @@ namespace ResourceIO
             resourceInfo.IndexInfo.AutoFixInfor(ResourceCategory.Undefined);                        
 
             // Descriptors and thumbnails go into the source folders before packing so the image
-            // contains them.
-            SaveResourceDescriptorFile(resourceInfo, resourcePath);
-
+            // contains them. The package's own descriptor is written after the loop, so it records
+            // its children with their IDs and PackageCode.
             String childResDir;
             foreach(ResourceObject childres in resourceInfo.Resources)
             {
@@ -95,6 +94,7 @@ namespace ResourceIO
                 SaveResourceThumbnailFile(childres, childResDir);
                 SaveResourceDescriptorFile(childres, childResDir);
             }
+            SaveResourceDescriptorFile(resourceInfo, resourcePath);
 
             string resourceIsoFile = saveToIsoFile;
             try

@@ -89,6 +89,8 @@ namespace ResourceIO.Tests
             Assert.Equal(package.IndexInfo.ID + ".card", Path.GetFileName(cardFile));
             string mounted = ResourceAccess.MountResourcePackageFile(cardFile);
             Assert.True(File.Exists(Path.Combine(mounted, "C1", "C1.xaml")));
+            // The package's own descriptor records its cards as packed, with the package as their PackageCode.
+            Assert.Equal(package.IndexInfo.ID, Utils.SerializeUtil.DeserializeFromXml<ResourcePackage>(Path.Combine(mounted, "index.xmlx")).Resources.Single().IndexInfo.PackageCode);
             ResourceAccess.UnmountFile(cardFile);
             Assert.False(Directory.Exists(mounted));
 

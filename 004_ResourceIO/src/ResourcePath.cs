@@ -34,14 +34,14 @@ namespace ResourceIO
         /// <exception cref="ArgumentException">当索引中书本信息未设置时，抛出此异常</exception>
         public static string GetResourcePath(ResourceIndex index, ResourceCategory category)
         {
-            // Paths sit under the UserDiy store location and the book code. Book B1, Unit U2, Course
-            // C3 and Code R9 give <user>\B1\U2\C3\R9\. Empty parts are skipped, and card packages
-            // leave out their own Code.
+            // Paths sit under the category's store location and the book code. Book B1, Unit U2,
+            // Course C3 and Code R9 give <store>\B1\U2\C3\R9\. Empty parts are skipped, and card
+            // packages leave out their own Code.
             if (index.Book == null)
             {
                 throw new ArgumentException("Book index information is null.");
             }
-            string resPath = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.UserDiy);
+            string resPath = ResourceAccess.ResourceConfig.GetResourceLocation(category);
             string resBookPath = Path.Combine(resPath, index.Book.Code);            
             StringBuilder pathBuilder = new StringBuilder();
 

@@ -119,6 +119,14 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
+        public void AResourcePathLiesUnderTheStoreOfItsCategory()
+        {
+            ResourceIndex index = StoreFixture.NewIndex("path.txt", "R5", "B5");
+            string ebook = ResourceAccess.ResourceConfig.GetResourceLocation(ResourceCategory.EBook);
+            Assert.StartsWith(Path.Combine(ebook, "B5"), ResourcePath.GetResourcePath(index, ResourceCategory.EBook));
+        }
+
+        [Fact]
         public void ConfigMapsEachCategoryToItsProxy()
         {
             Assert.IsType<LocalResourceProxy>(ResourceAccess.GetResourceProxy(ResourceCategory.EBook));

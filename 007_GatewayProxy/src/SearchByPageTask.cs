@@ -16,7 +16,7 @@ namespace GatewayProxy
 {
     /// <summary>
     /// Paged resource search. The request body is a JSON query built from include and exclude
-    /// fields. Post parameters carry paging, URL options and the filter terms. The result is an
+    /// fields. Post parameters carry paging, URL options, the sort order and the filter terms. The result is an
     /// ArrayList of the metadata list, the total count and the returned count.
     /// </summary>
     class SearchByPageTask : TransportDataTask
@@ -81,6 +81,10 @@ namespace GatewayProxy
             String publisher = this.GetPublisher(param);
             String volumn = this.GetVolumn(param);
             String unit = this.GetBookUnit(param);
+            if (!String.IsNullOrEmpty(orderStr))
+            {
+                temparams.Add("order", orderStr);
+            }
 
             // Without a keyword, each filter is its own exact post parameter. With one, the
             // keyword goes in "q" and the filters become one expression in "filters". Each term is

@@ -81,7 +81,7 @@ namespace GatewayProxy
             }
 
             //查询条件【资源类型，书编码，标题，关键字】
-            GetOrder(queryParams);
+            string order = GetOrder(queryParams);
             string type = GetType(queryParams);
             string bookCode = GetBookCode(queryParams);
             string title = GetResTitle(queryParams);
@@ -93,6 +93,10 @@ namespace GatewayProxy
             string publisher = GetPublisher(queryParams);
             string volumn = GetVolumn(queryParams);
             string bookUnit = GetBookUnit(queryParams);
+            if (!string.IsNullOrEmpty(order))//排序
+            {
+                table.Add("order", order);
+            }
 
             //资源桥接中不能添加关键字查询条件
             if (string.IsNullOrEmpty(keywords))

@@ -397,7 +397,7 @@ namespace GatewayServer
         }
 
         /// <summary>Filters by the properties.* and general.title parameters (plain names for the cloud search), or by q
-        /// (title or description) and filters.</summary>
+        /// (title or description) and filters; sorts by order when given.</summary>
         private List<JObject> Search(Req r, string prefix)
         {
             var terms = new List<Tuple<string, string[]>>();
@@ -406,9 +406,14 @@ namespace GatewayServer
             string title = r[prefix == "" ? "title" : "general.title"], q = r["q"];
             foreach (Match m in Regex.Matches(r["filters"] ?? "", @"\+([\w.]+):\(([^)]*)\)"))
                 terms.Add(Tuple.Create(m.Groups[1].Value, Regex.Split(m.Groups[2].Value, " OR ")));
-            return AllMeta().Where(m => terms.All(t => t.Item1 == "general.title" ? Contains(m, t.Item1, t.Item2[0]) : Has(m, t.Item1, t.Item2))
+            List<JObject> found = AllMeta().Where(m => terms.All(t => t.Item1 == "general.title" ? Contains(m, t.Item1, t.Item2[0]) : Has(m, t.Item1, t.Item2))
                 && (title == null || Contains(m, "general.title", title))
                 && (q == null || Contains(m, "general.title", q) || Contains(m, "general.description", q))).ToList();
+            // order is one {field: 1 | -1} pair (1 ascending); the field is looked up under general, then statistics.
+            JProperty order = r["order"] == null ? null : JObject.Parse(r["order"]).Properties().FirstOrDefault();
+            if (order == null) return found;
+            Func<JObject, JValue> sortKey = m => (JValue)(m.SelectToken("general." + order.Name) ?? m.SelectToken("statistics." + order.Name) ?? JValue.CreateNull());
+            return ((int)order.Value == 1 ? found.OrderBy(sortKey) : found.OrderByDescending(sortKey)).ToList();
         }
 
         private static bool Contains(JObject m, string path, string text)

@@ -62,6 +62,21 @@ namespace GatewayProxy.Tests
         }
 
         [Fact]
+        public void SearchesFollowTheRequestedOrder()
+        {
+            Upload(f, "ord-1", "book-o", 300);
+            Upload(f, "ord-2", "book-o", 100);
+            Upload(f, "ord-3", "book-o", 200);
+            int total, count;
+            var up = new ResourceQueryParams { Book = "book-o", OrderField = "size", OrderBy = "asc" };
+            var down = new ResourceQueryParams { Book = "book-o", OrderField = "size", OrderBy = "desc" };
+            Assert.Equal(new[] { "ord-2", "ord-3", "ord-1" }, f.Control.SearchByPage(up, 1, 10, out total, out count).ConvertAll(r => r.ID));
+            Assert.Equal(new[] { "ord-1", "ord-3", "ord-2" }, f.Control.SearchByPage(down, 1, 10, out total, out count).ConvertAll(r => r.ID));
+            Assert.Equal(new[] { "ord-2", "ord-3", "ord-1" }, f.Control.SearchByPageFromYun(up, 1, 10, out total, out count).ConvertAll(r => r.ID));
+            Assert.Equal(new[] { "ord-1", "ord-3", "ord-2" }, f.Control.SearchByPageFromYun(down, 1, 10, out total, out count).ConvertAll(r => r.ID));
+        }
+
+        [Fact]
         public void MissingFilesAndIdsFail()
         {
             Assert.False(f.Control.UploadResource(new ResourceIndex { ID = "x" }, Path.Combine(f.Dir, "none.dat")));

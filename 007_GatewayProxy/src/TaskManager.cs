@@ -11,7 +11,7 @@ namespace GatewayProxy
     /// <summary>
     /// Singleton that queues tasks, caps how many download and upload tasks run at once, reports
     /// their progress on a timer, and drops tasks idle too long. Lock order is lockObj, then
-    /// addActivedLockObj.
+    /// addActivedLockObj, then daemonDictLockObj.
     /// </summary>
     class TaskManager:ITaskManager
     {
@@ -415,9 +415,9 @@ namespace GatewayProxy
             while (thisObjAlive)
             {
                 taskList = null;
-                lock (daemonDictLockObj) {
+                lock (addActivedLockObj) {
                
-                    lock (addActivedLockObj)
+                    lock (daemonDictLockObj)
                     {
                         int activedTaskListCount = this.activeTasksList.Count;
                         if (activedTaskListCount != 0)

@@ -259,7 +259,7 @@ namespace GatewayProxy
 
         /// <summary>
         /// Merges resource types and usages through the type maps into one comma list of codes.
-        /// Returns empty when both lists are null or empty.
+        /// Returns empty when both lists are null or empty, or when every code is skipped.
         /// </summary>
         private string GetType(ResourceQueryParams param)
         {
@@ -310,6 +310,11 @@ namespace GatewayProxy
                     builder.Append(resType);
                 }
                 builder.Append(",");
+            }
+            // All codes were skipped, and removing a comma from an empty builder would throw.
+            if (builder.Length == 0)
+            {
+                return string.Empty;
             }
             return builder.Remove(builder.Length - 1, 1).ToString();
         }

@@ -53,6 +53,9 @@ namespace GatewayProxy.Tests
             Assert.Equal("res-3", f.Control.SearchByPageFromYun(query, 1, 5, out total, out count)[0].ID);
             Assert.Equal("res-3", f.Control.SearchByPage(new ResourceQueryParams { Keyword = "res-3" }, 1, 5, out total, out count)[0].ID);
             Assert.Equal(1, total);
+            // Other has no server type code (every code is skipped), so no type condition is sent.
+            var other = new ResourceQueryParams { Book = "book-c", ResourceType = new List<ResourceType> { ResourceType.Other } };
+            Assert.Equal("res-3", f.Control.SearchByPage(other, 1, 5, out total, out count)[0].ID);
 
             index.Title = "Renamed";
             Assert.True(f.Control.UpdateResourceDescriptor(index));

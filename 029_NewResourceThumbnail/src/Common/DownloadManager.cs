@@ -99,9 +99,9 @@ namespace NewResourceThumbnail.Common
                         && downloadItem.State == DownloadState.DownloadCompleted) > 0
                         && ResourceAccess.IsResourceDownloaded(resIndex.ID, resIndex.Category))
                     {
-                        // A completed entry whose file is still cached ends the whole batch, so
-                        // items after it are neither queued nor started.
-                        return;
+                        // A completed entry whose file is still cached is skipped; the items
+                        // after it are still queued.
+                        continue;
                     }
                     else
                     {
@@ -132,9 +132,9 @@ namespace NewResourceThumbnail.Common
                 }
             }
            
-            // Only the first item is passed on. It starts only if nothing is downloading, and the
-            // rest wait for TryDownload after each finish. An empty list throws here.
-            this.TryDownload(items[0]);
+            // The first waiting item starts only if nothing is downloading, and the rest wait for
+            // TryDownload after each finish.
+            this.TryDownload();
         }
 
         public void AddDownloadItem(DownloadItem item)

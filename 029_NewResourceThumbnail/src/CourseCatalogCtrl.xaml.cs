@@ -325,18 +325,19 @@ namespace NewResourceThumbnail
         #region 当年级、学科、册数有变化时
         /// <summary>
         /// A new grade narrows the subjects and resets both subject and volume to "all".
-        /// CurrentGrade must be set before GetSubjects, since the lookup reads it.
+        /// CurrentGrade must be set before GetSubjects, since the lookup reads it, and each reset
+        /// comes before its list is rebuilt, since the rebuild checks the item of the current one.
         /// </summary>
         private void SelectedGrade(Grade grade)
         {
             CurrentGrade = grade;
             var subjects = GetSubjects(CurrentGrade);
-            SubjectChanged(subjects);
             CurrentSubject = _wholeSubject;
+            SubjectChanged(subjects);
 
             var volumns = GetVolumns(CurrentGrade, CurrentSubject);
-            VolumnsChanged(volumns);
             CurrentVolumn = _wholeVolumn;
+            VolumnsChanged(volumns);
             // Listeners always receive the full grade, subject and volume, not just the part that
             // changed.
             if (CourseCatalogChanged != null)
@@ -360,8 +361,8 @@ namespace NewResourceThumbnail
             CurrentSubject = subject;
 
             var volumns = GetVolumns(CurrentGrade, CurrentSubject);
-            VolumnsChanged(volumns);
             CurrentVolumn = _wholeVolumn;
+            VolumnsChanged(volumns);
             if (CourseCatalogChanged != null)
             {
                 CourseCatalogChangedEventArgs eventsArg = new CourseCatalogChangedEventArgs();

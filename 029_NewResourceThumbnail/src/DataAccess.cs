@@ -661,11 +661,18 @@ namespace NewResourceThumbnail
                     }
                 //省市自治县资源
                 case ResourceCategory.Regional:
-                // Regional, Remote and Province all read the books of RemoteLibrary.
+                    {
+                        filterBooksCopy = Instance.RegionalLibrary.Books;
+                        break;
+                    }
                 case ResourceCategory.Remote:
-                case ResourceCategory.Provinces:
                     {
                         filterBooksCopy = Instance.RemoteLibrary.Books;
+                        break;
+                    }
+                case ResourceCategory.Provinces:
+                    {
+                        filterBooksCopy = Instance.ProvinceLibrary.Books;
                         break;
                     }
                 //预设资源

@@ -287,11 +287,12 @@ namespace NewResourceThumbnail.ViewModel
             // that was showing when it was entered, so this is the page to return to.
             int lastPageIndex = this.HistoryDirManager.CurrentDir.PageIndex;
             HistoryDirItem dirItem = this.HistoryDirManager.Previous();
+            // Applied before ShowDirectory, so the root entry that RefreshView pushes stores it
+            // and its worker restores it once loading completes.
+            this.PageIndex = lastPageIndex;
             this.ShowDirectory(dirItem);
 
             this.RefleshCurrentPath();
-            // Applied after ShowDirectory and the path refresh.
-            this.PageIndex = lastPageIndex;
         }
 
         private void RefleshCurrentPath()

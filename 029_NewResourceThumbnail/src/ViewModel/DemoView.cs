@@ -864,11 +864,11 @@ namespace NewResourceThumbnail.ViewModel
                     case ResourceSelectionMode.Multi:
 
                         // Multi modes accept only local non-folder items. Each item that passes is
-                        // appended to filterResources, and FilterItems refers to that same list.
+                        // appended to filterResources once, and FilterItems refers to that same list.
                         return (object f) =>
                         {
                             isFilter = ((ResourceItem)f).Type != ResourceItemType.Directory && !((ResourceItem)f).IsNetworkResource && filterFunc(filter, (ResourceItem)f);
-                            if (isFilter)
+                            if (isFilter && !filterResources.Contains((ResourceItem)f))
                             {
                                 filterResources.Add((ResourceItem)f);
                             }
@@ -882,7 +882,7 @@ namespace NewResourceThumbnail.ViewModel
                         return (object f) =>
                         {
                             isFilter = ((ResourceItem)f).Type != ResourceItemType.Directory && ((ResourceItem)f).IsNetworkResource && filterFunc(filter, (ResourceItem)f);
-                            if (isFilter)
+                            if (isFilter && !filterResources.Contains((ResourceItem)f))
                             {
                                 filterResources.Add((ResourceItem)f);
                             }
@@ -897,7 +897,7 @@ namespace NewResourceThumbnail.ViewModel
                             // Folders always pass in Single mode, so navigation stays possible
                             // under any filter.
                             isFilter = ((ResourceItem)f).Type == ResourceItemType.Directory || filterFunc(filter, (ResourceItem)f);
-                            if (isFilter)
+                            if (isFilter && !filterResources.Contains((ResourceItem)f))
                             {
                                 filterResources.Add((ResourceItem)f);
                             }

@@ -479,8 +479,9 @@ namespace NewResourceThumbnail.ViewModel
 
         /// <summary>
         /// Returns a per-item predicate for a collection view. Items that pass are collected in a
-        /// list created once per call. FilterItems is reassigned to that list on each evaluation,
-        /// so it reflects the items accepted so far.
+        /// list created once per call, each item once however often the view runs the predicate.
+        /// FilterItems is reassigned to that list on each evaluation, so it reflects the items
+        /// accepted so far.
         /// </summary>
         public virtual Predicate<object> HandleFilter(ResourceSelectionMode selectionMode, object filter)
         {
@@ -542,7 +543,7 @@ namespace NewResourceThumbnail.ViewModel
                     {
                         var item = (ResourceItem)f;
                         isFilter = item.Type != ResourceItemType.Directory && !item.IsNetworkResource && matchesFilter(filter, item);
-                        if (isFilter)
+                        if (isFilter && !filterResources.Contains(item))
                         {
                             filterResources.Add(item);
                         }
@@ -555,7 +556,7 @@ namespace NewResourceThumbnail.ViewModel
                     {
                         var item = (ResourceItem)f;
                         isFilter = item.Type != ResourceItemType.Directory && item.IsNetworkResource && matchesFilter(filter, item);
-                        if (isFilter)
+                        if (isFilter && !filterResources.Contains(item))
                         {
                             filterResources.Add(item);
                         }
@@ -570,7 +571,7 @@ namespace NewResourceThumbnail.ViewModel
                     {
                         var item = (ResourceItem)f;
                         isFilter = item.Type == ResourceItemType.Directory || matchesFilter(filter, item);
-                        if (isFilter)
+                        if (isFilter && !filterResources.Contains(item))
                         {
                             filterResources.Add(item);
                         }

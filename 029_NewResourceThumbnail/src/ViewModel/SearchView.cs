@@ -319,12 +319,14 @@ namespace NewResourceThumbnail.ViewModel
             _searchInfos.Clear();
             _resTotalCount = 0;
 
-            // The previous search is aborted before the strategy, parameter and result state are
-            // reset below, so two searches are not kept running against the same state.
+            // The previous search is aborted, and waited for until it has ended, before the
+            // strategy, parameter and result state are reset below, so two searches are not kept
+            // running against the same state.
             if (_searchThread != null)
             {
                 //放两线程存在
                 _searchThread.Abort();
+                _searchThread.Join();
             }
 
             searchStrategy.ClearState();

@@ -778,9 +778,9 @@ namespace WhiteboardModel
             // Does nothing unless isVoice is true.
             if (!isVoice) return;
             string animationPropertyName = mode == ToolbarToggleMode.Width ? "Width" : "Height";
-            // There is no fallback to Width or Height. Before layout the size is 0, and the open
-            // animation then runs from 0 to 0. The parent is not made visible here.
-            double size = mode == ToolbarToggleMode.Width ? toolbar.ActualWidth : toolbar.ActualHeight;
+            // As in the overloads above, Width or Height is used while the actual size is 0 (before
+            // layout or while collapsed). The parent is not made visible here.
+            double size = mode == ToolbarToggleMode.Width ? (toolbar.ActualWidth == 0 ? toolbar.Width : toolbar.ActualWidth) : (toolbar.ActualHeight == 0 ? toolbar.Height : toolbar.ActualHeight);
             if (!isAning)
             {
                 if (toolbar.Visibility != Visibility.Visible)

@@ -101,6 +101,9 @@ namespace ComponentBase
                 if (IsCrossBoder(designerItem, _width, _height))
                 {
                     DataObject _dOb = new DataObject("BASE_CONTROL", designerItem);
+                    // Set before the drag starts, so a handler added by an earlier drag does not
+                    // cancel this one.
+                    isCross = true;
                     //执行拖放操作  
                     DragDrop.DoDragDrop(designerItem, _dOb, DragDropEffects.Move);
 
@@ -111,7 +114,6 @@ namespace ComponentBase
                             ee.Action = DragAction.Cancel;
                         }
                     };
-                    isCross = true;
                     return;
                 }
 

@@ -151,9 +151,10 @@ namespace ComponentBase
            
             
 
-            // The type style goes on first. A mini button then replaces it with mini_btn and shows
-            // no icon.
-            _button.Style = (Style)this.FindResource(_btnStyle);
+            // The type style goes on first; with none chosen (empty key) the template's style stays.
+            // A mini button then replaces it with mini_btn and shows no icon.
+            if (!string.IsNullOrEmpty(_btnStyle))
+                _button.Style = (Style)this.FindResource(_btnStyle);
 
             if (_isMiniButton)
             {

@@ -320,6 +320,10 @@ namespace EBookLib
                     this.Position = TimeSpan.FromMilliseconds(0);
                 }
 
+            // A fallback that Pause paused for this hotspot goes on; Resume does nothing otherwise.
+            if (hotspot != null && hotspot.State == HotspotState.Pause)
+                alternatePlayer.Resume();
+
             // 发送消息让其它媒体控件停止播放,热点声音时停止其他声音
             BookSubject.GetSubject().Message = new PauseMediaCtrlMessge(null);
             BookSubject.GetSubject().NotifyObserver();
@@ -370,6 +374,8 @@ namespace EBookLib
         public new void Pause()
         {
             base.Pause();
+            // The fallback player, when MediaElement failed, pauses too.
+            alternatePlayer.Pause();
             this.IsPlaying = false;
 
             if (hotspot != null)
@@ -384,6 +390,7 @@ namespace EBookLib
         public new void Stop()
         {
             base.Stop();
+            alternatePlayer.Stop();
             this.IsPlaying = false;
             if (hotspot != null)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows;
 using Utils;
 
@@ -180,11 +181,12 @@ namespace EBookLib.NAudioPlayer
                 _audioPlayer.Tempo = oldRatio;
                 _audioPlayer.Play();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // Any exception, including calling Play with no player, is turned into AudioFailed
-                // instead of propagating.
-                Dispatcher.Invoke(new Action(() => RaiseEvent(new RoutedEventArgs(AudioFailedEvent, this))));
+                // instead of propagating. AudioFailed handlers take ExceptionRoutedEventArgs, whose
+                // constructor WPF keeps internal.
+                Dispatcher.Invoke(new Action(() => RaiseEvent((RoutedEventArgs)Activator.CreateInstance(typeof(ExceptionRoutedEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { AudioFailedEvent, this, ex }, null))));
             }
         }
 

@@ -39,7 +39,7 @@ namespace MelroFen.TTSEngine
             [MarshalAs(UnmanagedType.LPStr)]StringBuilder paramValue, ref int valueLen);
 
         [DllImport(DllPath, EntryPoint = "QTTSSessionBegin", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-        public static extern string QTTSSessionBegin([MarshalAs(UnmanagedType.LPStr)]string params_, ref int errorCode);
+        public static extern IntPtr QTTSSessionBegin([MarshalAs(UnmanagedType.LPStr)]string params_, ref int errorCode);
 
         [DllImport(DllPath, EntryPoint = "QTTSSessionEnd", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
         public static extern int QTTSSessionEnd([MarshalAs(UnmanagedType.LPStr)]string sessionID,[MarshalAs(UnmanagedType.LPStr)]string hints);

@@ -119,7 +119,7 @@ namespace MelroFen.TTSEngine
                 TTSSentences sentences = new TTSSentences();
                 string session_begin_params = vcn;
                 int ret = (int)UErrorCode.MSP_SUCCESS;
-                string session_id = MSPTTSDllImport.QTTSSessionBegin(session_begin_params, ref ret);
+                string session_id = Marshal.PtrToStringAnsi(MSPTTSDllImport.QTTSSessionBegin(session_begin_params, ref ret));
                 Console.WriteLine("session begin ret {0},{1} param:\r\n {2}", ret, string.IsNullOrEmpty(session_id) ? "null" : session_id, session_begin_params);
                 if (ret == (int)UErrorCode.MSP_SUCCESS)
                 {

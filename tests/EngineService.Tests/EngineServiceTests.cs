@@ -9,6 +9,7 @@ using MelroFen.Common;
 using MelroFen.EngineService;
 using MelroFen.EngineService.Interface;
 using MelroFen.EngineService.Model;
+using MelroFen.TTSEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -116,6 +117,21 @@ namespace EngineService.Tests
             Assert.NotEqual(host.Id, Hosts().Single().Id);
             Assert.NotNull(mgr.TTSSvc.SynthText(new SynthParams { SynthText = "again " + DateTime.Now.Ticks, AudioPath = TempWav() }));
             Stop(mgr);
+        }
+
+        [Fact]
+        public void MSPTTSEngine_SynthesisesOneSessionAfterAnother()
+        {
+            ITTSEngine engine = new MSPTTSEngine();
+            Assert.True(engine.Init(string.Empty));
+            foreach (string text in new[] { "你好。", "Hello world!" })
+            {
+                var p = new SynthParams { SynthText = text, AudioPath = TempWav() };
+                TTSSentences sens = engine.SynthTxtAndDownLoad(p);
+                Assert.Equal(text, sens.Sentences.Single().Text);
+                Assert.True(new FileInfo(p.AudioPath).Length - 44 >= sens.Sentences[0].ET * 32000);
+            }
+            engine.Dispose();
         }
 
         [Fact]

@@ -47,7 +47,7 @@ static void freeSession(void)
 
 const char *QTTSSessionBegin(const char *params, int *errorCode)
 {
-    char *ret; const char *spd = params ? strstr(params, "spd=") : NULL;
+    const char *spd = params ? strstr(params, "spd=") : NULL;
     freeSession();
     sess = calloc(1, sizeof(Session));
     sess->sylMs = 250;
@@ -60,9 +60,7 @@ const char *QTTSSessionBegin(const char *params, int *errorCode)
     }
     snprintf(sess->id, sizeof(sess->id), "stub-session-%d", ++sessCount);
     *errorCode = 0;
-    ret = malloc(strlen(sess->id) + 1); /* the caller's marshaller frees it */
-    strcpy(ret, sess->id);
-    return ret;
+    return sess->id; /* owned by the library until QTTSSessionEnd, as the engine's own */
 }
 
 static int isLatin(unsigned c) { return (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '\''; }

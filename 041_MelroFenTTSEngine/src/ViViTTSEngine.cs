@@ -198,7 +198,7 @@ namespace MelroFen.TTSEngine
                 readOpt.SynthText = txt;
                 // WordsType is cast straight to EnumSynthType. Only the value 1 turns VPTTreat on.
                 readOpt.SynthType = (EnumSynthType)wordstype;
-                readOpt.TextType = p.UseCSSML ? EnumTextType.PlainText : EnumTextType.CSSML;
+                readOpt.TextType = p.UseCSSML ? EnumTextType.CSSML : EnumTextType.PlainText;
                 if (wordstype == 1)
                 {
                     readOpt.VPTTreat = true;

@@ -1630,8 +1630,9 @@ namespace GatewayProxy
                 LogUtil.Log.Error("获取用户信息错误");
                 return new Tuple<string, string>("", "-1");
             }
-            // On success Item2 is empty; on failure Item1 is empty and Item2 is "-1".
-            return Tuple.Create(info.TaskResult as string, "");
+            // On success Item2 is empty; on failure Item1 is empty and Item2 is the server's
+            // error code, or "-1" when no reply came.
+            return info.TaskResult as Tuple<string, string> ?? Tuple.Create(info.TaskResult as string, "");
         }
 
 

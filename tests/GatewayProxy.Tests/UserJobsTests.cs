@@ -23,6 +23,7 @@ namespace GatewayProxy.Tests
             Assert.Equal("131", c.Login("amy", "wrong").Item2);
             Assert.True(c.UpdateUserProfile("amy", "{\"email\":\"amy@x.org\",\"name\":\"Amy\"}").Item1);
             Assert.Contains("Amy", c.GetUserProfile("amy").Item1);
+            Assert.Equal("130", c.GetUserProfile("bob").Item2);
 
             Assert.True(c.ChangeUserPassword("amy", "pw1", "pw2").Item1);
             Assert.False(c.ChangeUserPassword("amy", "pw1", "pw3").Item1);

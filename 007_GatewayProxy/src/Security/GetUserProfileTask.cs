@@ -41,16 +41,14 @@ namespace GatewayProxy.Security
                     if (!po.IsInvokeMethodSuccess)
                     {
                         Utils.LogUtil.Log.Error(string.Format("获取用户信息错误"));
-                        // On failure TaskResult stays null and the error code is not kept, so
-                        // callers see only null. Because Result is cleared next, the reply is not
-                        // parsed again.
-                        taskInfos.TaskResult = null;
+                        // On failure TaskResult is ("", error code), so callers can hand the
+                        // code on. Because Result is cleared next, the reply is not parsed again.
+                        taskInfos.TaskResult = Tuple.Create("", po.ErrorCode.ToString());
                         threadWorker.Result = null;
                     }
                     else
                     {
-                        // On success the raw reply data string is stored, not a tuple like the
-                        // other tasks use.
+                        // On success the raw reply data string is stored, not a tuple.
                         taskInfos.TaskResult = po.Data;
                         threadWorker.Result = null;
                     }

@@ -65,6 +65,17 @@ namespace GatewayProxy.Tests
         }
 
         [Fact]
+        public void SearchValueWithAmpersandReachesTheServerWhole()
+        {
+            Upload(f, "amp-2", "book-q", 100);
+            var index = new ResourceIndex { ID = "amp-1", Title = "Lesson & co", BookCode = "book-q", ResourceType = ResourceType.Image, Thumbnail = f.NewImage("amp-1.png") };
+            Assert.True(f.Control.UploadResource(index, f.NewFile("amp-1.dat", 100)));
+            int total, count;
+            var query = new ResourceQueryParams { Book = "book-q", Title = "Lesson & co" };
+            Assert.Equal(new[] { "amp-1" }, f.Control.SearchByPage(query, 1, 10, out total, out count).ConvertAll(r => r.ID));
+        }
+
+        [Fact]
         public void SearchesFollowTheRequestedOrder()
         {
             Upload(f, "ord-1", "book-o", 300);

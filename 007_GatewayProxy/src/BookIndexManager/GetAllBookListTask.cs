@@ -93,8 +93,8 @@ namespace GatewayProxy.BookIndexManager
         public override Hashtable GetPostParamsTable(string str)
         {
             Hashtable requestParams = base.GetPostParamsTable(str);
-            // The value is the literal JSON {"code":1}. For a GET it goes into the query string as
-            // it is, since GetPostData rewrites only '+'.
+            // The value is the literal JSON {"code":1}. For a GET it goes into the query string,
+            // percent-encoded by GetPostData.
             requestParams.Add("fields",@"{""code"":1}");
             return requestParams;
         }

@@ -235,9 +235,9 @@ namespace GatewayProxy.PostData
                 if (val != null)
                 {
                     string tem = val.ToString();
-                    // Only '+' is rewritten, as %2b, so the server does not decode it as a space.
-                    // Other characters are sent as they are.
-                    tem = tem.Replace("+", "%2b");
+                    // The value is percent-encoded, so '&', '=', '#', '%' and '+' in it reach the
+                    // server as part of the value ('+' as %2B, not read as a space).
+                    tem = Uri.EscapeDataString(tem);
                     str += string.Format("&{0}={1}", en.Key.ToString(), tem);
                 }
             }

@@ -242,7 +242,7 @@ namespace GatewayProxy.PostData
                 }
             }
             // Drops the '&' in front of the first pair.
-            return str.Substring(1, str.Length - 1);
+            return str.Length > 0 ? str.Substring(1, str.Length - 1) : str;
         }
 
         /// <summary>

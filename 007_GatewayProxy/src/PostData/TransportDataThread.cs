@@ -222,7 +222,7 @@ namespace GatewayProxy.PostData
             }
             // This strips the leading "&". For example, {a=1, b=2} gives "&a=1&b=2" and then
             // "a=1&b=2". Hashtable order is not defined.
-            return result.Substring(1, result.Length - 1);
+            return result.Length > 0 ? result.Substring(1, result.Length - 1) : result;
         }
     }
 }

@@ -91,6 +91,15 @@ namespace GatewayProxy.Tests
         }
 
         [Fact]
+        public void FileHeldOpenForReadingUploads()
+        {
+            string path = f.NewFile("held-1.dat", 100);
+            var index = new ResourceIndex { ID = "held-1", Title = "Lesson held-1", BookCode = "book-r", ResourceType = ResourceType.Image, Thumbnail = f.NewImage("held-1.png") };
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.True(f.Control.UploadResource(index, path));
+        }
+
+        [Fact]
         public void MissingFilesAndIdsFail()
         {
             Assert.False(f.Control.UploadResource(new ResourceIndex { ID = "x" }, Path.Combine(f.Dir, "none.dat")));

@@ -296,9 +296,9 @@ namespace GatewayProxy.Upload
                 {
                     try
                     {
-                        // The file is opened for read and write, so a read-only file fails here
-                        // with IO_Error.
-                        fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite);
+                        // The file is only read, so a read-only file, or one another program
+                        // holds open for reading, can be uploaded.
+                        fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                     }
                     catch (Exception e) { LogUtil.Log.Error(e.StackTrace, e);this.TaskErrorCode = TaskErrorCode.IO_Error;StateChange(TaskStatus.Failed);return; }
                 }

@@ -111,7 +111,7 @@ namespace GatewayServer
                     foreach (string pair in Encoding.UTF8.GetString(r.Body).Split('&'))
                     {
                         int i = pair.IndexOf('=');
-                        if (i > 0) r.Form[pair.Substring(0, i)] = pair.Substring(i + 1).Replace("%2b", "+");
+                        if (i > 0) r.Form[pair.Substring(0, i)] = HttpUtility.UrlDecode(pair.Substring(i + 1));
                     }
                 r.Seg = ctx.Request.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                 Route(r);

@@ -24,6 +24,8 @@ namespace GatewayProxy.Tests
             Assert.Equal(new[] { "b1", "b2" }, c.GetAllBookList().OrderBy(s => s));
             Assert.Equal("Book One", c.GetAllBookInfoList()["b1"].IndexInfo.Title);
             Assert.Equal(new[] { "b2" }, c.GetBookInfosBatch(new List<string> { "b2" }).Item1.Keys);
+            Assert.True(c.AddBookInfo("b3", Info.Replace("b1", "b3").Replace("One", "& Three")));
+            Assert.Equal("Book & Three", c.GetAllBookInfoList()["b3"].IndexInfo.Title);
 
             ResourceJobsTests.Upload(f, "cat-b1", "b1", 100, ResourceType.EBook);
             Book book = c.GetBookInfo("b1");

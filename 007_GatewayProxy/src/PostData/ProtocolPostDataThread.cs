@@ -266,9 +266,9 @@ namespace GatewayProxy.PostData
                 if (obj != null)
                 {
                     string postValue = obj.ToString();
-                    // Only "+" is escaped, because form decoding reads a bare "+" as a space.
-                    // Other characters are sent unencoded.
-                    postValue = postValue.Replace("+", "%2b");
+                    // The value is form-encoded: "+" becomes "%2b", so form decoding does not read
+                    // it as a space, and "&", "=" and "%" stay inside the value.
+                    postValue = HttpUtility.UrlEncode(postValue);
                     result += string.Format("&{0}={1}", en.Key.ToString(), postValue);
                 }
             }

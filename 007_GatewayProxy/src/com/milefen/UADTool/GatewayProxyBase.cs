@@ -80,7 +80,7 @@ namespace com.milefen.UADTool
 
         /// <summary>
         /// Joins pairs with '&amp;' and drops the leading one, so {a:1,b:2} gives "a=1&amp;b=2".
-        /// Only "+" in values is escaped, as %2b, and Hashtable order is undefined. An empty
+        /// Values are form-encoded ("+" as %2b), and Hashtable order is undefined. An empty
         /// table makes Substring throw ArgumentOutOfRangeException.
         /// </summary>
         protected string GetPostData(Hashtable paras)
@@ -89,7 +89,7 @@ namespace com.milefen.UADTool
             IDictionaryEnumerator enumerator = paras.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                strPara += string.Format("&{0}={1}", enumerator.Key.ToString(), enumerator.Value.ToString().Replace("+", "%2b"));
+                strPara += string.Format("&{0}={1}", enumerator.Key.ToString(), System.Web.HttpUtility.UrlEncode(enumerator.Value.ToString()));
             }
             return strPara.Substring(1, strPara.Length - 1);
         }

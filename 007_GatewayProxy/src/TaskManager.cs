@@ -281,9 +281,13 @@ namespace GatewayProxy
             }
 
             // The task is registered as active before Start, so the daemon and the progress timer
-            // already see it.
+            // already see it. A task another thread has already registered is not started again.
             lock (addActivedLockObj)
             {
+                if (this.activeTasksList.Contains(task))
+                {
+                    return;
+                }
                 this.AddActivedTask(task);
             }
             taskControl.Start();

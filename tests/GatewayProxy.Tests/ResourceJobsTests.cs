@@ -173,6 +173,54 @@ namespace GatewayProxy.Tests
             Assert.Equal(20, answered);
         }
 
+        [Fact]
+        public void AQueuedDownloadFreedByTwoRemovalsAtOnceStartsOnce()
+        {
+            var manager = NewTaskManager(2);
+            var a = new QueuedTask(); var b = new QueuedTask(); var w = new QueuedTask { Gate = new ManualResetEvent(false) };
+            manager.AddTask(a); manager.AddTask(b); manager.AddTask(w);
+            Assert.Equal(0, w.Starts);
+            // One removal starts w and is held inside its Start while the other removal runs.
+            var remover = new Thread(() => manager.RemoveTask(a));
+            remover.Start();
+            Assert.True(w.Entered.WaitOne(5000));
+            manager.RemoveTask(b);
+            w.Gate.Set();
+            remover.Join();
+            Assert.Equal(1, w.Starts);
+        }
+
+        internal static ITaskManager NewTaskManager(int maxExecTasks)
+        {
+            var type = typeof(UADControl).Assembly.GetType("GatewayProxy.TaskManager");
+            var manager = (ITaskManager)System.Activator.CreateInstance(type, true);
+            manager.MaxExecTasks = maxExecTasks;
+            return manager;
+        }
+
+        /// <summary>A download that only counts its starts; with a Gate its first Start waits on it before leaving Waited.</summary>
+        internal class QueuedTask : Task, ITaskControl
+        {
+            public int Starts;
+            public ManualResetEvent Gate;
+            public readonly ManualResetEvent Entered = new ManualResetEvent(false);
+            public QueuedTask() : base(new System.Collections.Hashtable()) { taskType = TaskType.DownloadResource; }
+            public override event TaskCompletedDelegate OnTaskCompletedEvent { add { } remove { } }
+            public override event TaskStatusChanagedDelegate OnTaskStatusChanagedEvent { add { } remove { } }
+            public override event TaskFailedDelegate OnTaskFailedEvent { add { } remove { } }
+            public override event TaskCanceledDelegate OnTaskCanceledEvent { add { } remove { } }
+            public override TaskInfos GetTaskInfos() { return null; }
+            public override void Init() { errorCode = TaskErrorCode.Pretreatment_Ok; taskStatus = TaskStatus.Waited; }
+            public void Start()
+            {
+                if (Interlocked.Increment(ref Starts) == 1 && Gate != null) { Entered.Set(); Gate.WaitOne(); }
+                taskStatus = TaskStatus.Started;
+            }
+            public void Cancel() { }
+            public void Suspend() { }
+            public void Resume() { }
+        }
+
         private static void WaitFor(System.Func<bool> done)
         {
             for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);

@@ -497,7 +497,8 @@ namespace GatewayProxy
             // lock runs them one at a time.
             lock (callBackLockObj)
             {
-                if (this.processChanagedHandler == null)
+                TaskProcessChanagedDelegate handler = this.processChanagedHandler;
+                if (handler == null)
                 {
                     return;
                 }
@@ -505,7 +506,7 @@ namespace GatewayProxy
                 {
                     return;
                 }
-                processChanagedHandler(GetCallBackProcessTasksArray());
+                handler(GetCallBackProcessTasksArray());
             }
 
         }

@@ -221,13 +221,20 @@ namespace GatewayProxy
         }
         
         /// <summary>
-        /// Only taskList is emptied; the active list, the progress list and the idle counts keep
-        /// their entries.
+        /// Each task also leaves the active list, the progress list and the idle counts, as in
+        /// RemoveTask, so its slot is free again; no waiting task is started.
         /// </summary>
         public void Clear()
         {
             lock (lockObj)
             {
+                lock (addActivedLockObj)
+                {
+                    foreach (Task task in taskList)
+                    {
+                        this.RemoveActivedTask(task);
+                    }
+                }
                 taskList.Clear();
             }
         }

@@ -190,6 +190,18 @@ namespace GatewayProxy.Tests
             Assert.Equal(1, w.Starts);
         }
 
+        [Fact]
+        public void ATaskRunningWhenTheListIsClearedNoLongerHoldsItsSlot()
+        {
+            var manager = NewTaskManager(1);
+            manager.AddTask(new QueuedTask());
+            manager.Clear();
+            var b = new QueuedTask(); var c = new QueuedTask();
+            manager.AddTask(b); manager.AddTask(c);
+            manager.RemoveTask(b);
+            Assert.Equal(1, c.Starts);
+        }
+
         internal static ITaskManager NewTaskManager(int maxExecTasks)
         {
             var type = typeof(UADControl).Assembly.GetType("GatewayProxy.TaskManager");

@@ -1441,31 +1441,21 @@ namespace GatewayProxy
                 return string.Empty;
             }
 
-            string base64Data = string.Empty;
-            TextReader reader = null;
+            byte[] fileBytes = null;
 
             try
             {
-                reader = new StreamReader(path);
-                base64Data = reader.ReadToEnd();
+                fileBytes = File.ReadAllBytes(path);
             }
             catch (Exception ex)
             {
                 Utils.LogUtil.Log.Error(string.Format("ReadBase64Text Error path:{0}\r\nex.StackTrace:{1}", path, ex.StackTrace), ex);
                 return string.Empty;
             }
-            finally
-            {
-                if (reader != null)
-                {
-                    reader.Close();
-                }
-            }
 
-            // The text is read with StreamReader's encoding detection and then re-encoded in the
-            // system ANSI code page (Encoding.Default). The result is therefore the base64 of that
-            // re-encoding, not of the raw file bytes.
-            return Convert.ToBase64String(Encoding.Default.GetBytes(base64Data));
+            // The raw file bytes are encoded, whatever the text encoding, so Base64ToXML writes
+            // back the same file.
+            return Convert.ToBase64String(fileBytes);
         }
 
         /// <summary>

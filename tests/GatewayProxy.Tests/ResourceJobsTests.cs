@@ -202,6 +202,15 @@ namespace GatewayProxy.Tests
             Assert.Equal(1, c.Starts);
         }
 
+        [Fact]
+        public void ARuleFileKeepsItsBytesThroughBase64()
+        {
+            string rule = Path.Combine(f.Dir, "rule.xml"), copy = Path.Combine(f.Dir, "rule-copy.xml");
+            File.WriteAllText(rule, "<rule name=\"语文\"/>", new System.Text.UTF8Encoding(true));
+            Assert.True(UADHelper.Base64ToXML(copy, UADHelper.ReadBase64Text(rule)));
+            Assert.Equal(File.ReadAllBytes(rule), File.ReadAllBytes(copy));
+        }
+
         internal static ITaskManager NewTaskManager(int maxExecTasks)
         {
             var type = typeof(UADControl).Assembly.GetType("GatewayProxy.TaskManager");

@@ -73,7 +73,8 @@ namespace ComponentInterface
 
         /// <summary>
         /// The opening tag is written literally but closed through GetUITypeStr, so the two must
-        /// match. The order is the geopad child, the layout, then events.
+        /// match. The order is the geopad child, the layout, then events; the geopad child and the
+        /// layout are written only when present.
         /// </summary>
         public override string ToXML()
         {
@@ -91,7 +92,10 @@ namespace ComponentInterface
             {
                 sb.AppendLine(info.ToXML());
             }
-            sb.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                sb.AppendLine(Layout.ToXML());
+            }
             foreach (EventInfo ei in mEvents)
             {
                 sb.AppendLine(ei.ToXML());

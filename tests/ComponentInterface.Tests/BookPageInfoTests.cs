@@ -127,6 +127,21 @@ namespace ComponentInterface.Tests
         }
 
         [Fact]
+        public void GeoPadWidgetWithoutALayoutIsSavedAndKeepsItsFile()
+        {
+            Book book = BookWithSavedWidget();
+            BookPageInfo page = BookPageInfo.Open(book, 0);
+            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
+                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:geopad id=\"g2\" bound=\"0;0;40;40\">" +
+                "<geopad src=\"shape.ggb\" /></eb:geopad></eb:absolutelayout>")).GroupUIInfos[0]);
+            page.Save();
+
+            var geoPad = (GeoPadControlInfo)BookPageInfo.Open(book, 0).GetGroup("g2");
+            Assert.Equal("shape.ggb", geoPad.Source);
+            Directory.Delete(DirectoryStructure.InstallPath, true);
+        }
+
+        [Fact]
         public void UnloadedPageNoLongerUpdatesItsWidgets()
         {
             var generator = new BookPageGenerator(new PageCanvas());

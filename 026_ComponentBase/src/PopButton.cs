@@ -237,9 +237,9 @@ namespace ComponentBase
                 _imgSourceStr = imageSource;
             }
 
-            // Css overrides the InitData style only when it is non-empty and FindResource returns
-            // it.
-            if (!string.IsNullOrEmpty(cssSource) && this.FindResource(cssSource) != null)
+            // Css overrides the InitData style only when it is non-empty and TryFindResource finds
+            // it; an unknown key keeps the InitData style.
+            if (!string.IsNullOrEmpty(cssSource) && this.TryFindResource(cssSource) != null)
             {
                 _btnStyle = cssSource;
             }

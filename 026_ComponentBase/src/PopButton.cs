@@ -138,10 +138,12 @@ namespace ComponentBase
 
         /// <summary>
         /// The template parts exist only after ApplyTemplate, so _button and _img stay null until
-        /// this handler runs.
+        /// this handler runs. It runs on the first Loaded only, so a button re-added to the tree
+        /// does not widen its title again.
         /// </summary>
         private void PopButtonLoaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= new RoutedEventHandler(PopButtonLoaded);
             this.ApplyTemplate();
 
             _button = (Button)this.Template.FindName(BUTTON_NAME, this);

@@ -80,8 +80,8 @@ namespace ComponentInterface
         }
 
         /// <summary>
-        /// Needs a layout, since it is dereferenced; the note control is written when present.
-        /// Events are written after them in parsed order.
+        /// The note control and the layout are written when present. Events are written after
+        /// them in parsed order.
         /// </summary>
         public override string ToXML()
         {
@@ -94,7 +94,10 @@ namespace ComponentInterface
             {
                 buff.AppendLine(GetInfo().ToXML());
             }
-            buff.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                buff.AppendLine(Layout.ToXML());
+            }
 
             //Events
             foreach (EventInfo ev in mEvents)

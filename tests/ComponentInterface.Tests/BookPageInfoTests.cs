@@ -142,6 +142,21 @@ namespace ComponentInterface.Tests
         }
 
         [Fact]
+        public void NoteWidgetWithoutALayoutIsSavedAndKeepsItsFile()
+        {
+            Book book = BookWithSavedWidget();
+            BookPageInfo page = BookPageInfo.Open(book, 0);
+            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
+                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:note id=\"n1\" bound=\"0;0;40;40\">" +
+                "<note src=\"board.xml\" /></eb:note></eb:absolutelayout>")).GroupUIInfos[0]);
+            page.Save();
+
+            var note = (NoteControlInfo)BookPageInfo.Open(book, 0).GetGroup("n1");
+            Assert.Equal("board.xml", note.Source);
+            Directory.Delete(DirectoryStructure.InstallPath, true);
+        }
+
+        [Fact]
         public void UnloadedPageNoLongerUpdatesItsWidgets()
         {
             var generator = new BookPageGenerator(new PageCanvas());

@@ -78,9 +78,9 @@ namespace ComponentInterface
             return r;
         }
         /// <summary>
-        /// Needs a layout, since it is dereferenced; the file control and the src attribute read by
-        /// Parse are written when present. CanEdit is written as "True" or "False", which Parse
-        /// reads back case-insensitively.
+        /// The file control, the layout and the src attribute read by Parse are written when
+        /// present. CanEdit is written as "True" or "False", which Parse reads back
+        /// case-insensitively.
         /// </summary>
         public override string ToXML()
         {
@@ -93,7 +93,8 @@ namespace ComponentInterface
 
             if (GetInfo() != null)
                 buff.AppendLine(GetInfo().ToXML());
-            buff.AppendLine(Layout.ToXML());
+            if (Layout != null)
+                buff.AppendLine(Layout.ToXML());
 
             //Events
             foreach (EventInfo ev in mEvents)

@@ -157,6 +157,21 @@ namespace ComponentInterface.Tests
         }
 
         [Fact]
+        public void AttachmentWidgetWithoutALayoutIsSavedAndKeepsItsSource()
+        {
+            Book book = BookWithSavedWidget();
+            BookPageInfo page = BookPageInfo.Open(book, 0);
+            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
+                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:proc3rd id=\"p1\" bound=\"0;0;40;40\" src=\"lesson.docx\" />" +
+                "</eb:absolutelayout>")).GroupUIInfos[0]);
+            page.Save();
+
+            var attachment = (Process3rdInfo)BookPageInfo.Open(book, 0).GetGroup("p1");
+            Assert.Equal("lesson.docx", attachment.Source);
+            Directory.Delete(DirectoryStructure.InstallPath, true);
+        }
+
+        [Fact]
         public void UnloadedPageNoLongerUpdatesItsWidgets()
         {
             var generator = new BookPageGenerator(new PageCanvas());

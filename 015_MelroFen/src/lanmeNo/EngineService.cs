@@ -118,6 +118,8 @@ namespace lanmeNo
                     else
                     {
                         LogUtil.Log.Error("EngineService::EvaluateBegin, fail to begin eval session.");
+                        engine.Dispose();
+                        return string.Empty;
                     }
                 }
 

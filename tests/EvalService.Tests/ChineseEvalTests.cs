@@ -43,6 +43,25 @@ namespace EvalService.Tests
         }
 
         [Fact]
+        public void AdaptSession_ThatFailsToBeginAgainLeavesThePool()
+        {
+            var service = new lanmeNo.EngineService();
+            Assert.True(service.Init());
+            var options = new EvalOptions { EngineVersion = "SEE41_cn", EvalType = "read_syllable", Id = "adapter" };
+            options.GetUserFields()["UserAdaptMode"] = "true";
+            string instance = service.EvaluateBegin(options, Paper("我", "wo3"));
+            Assert.NotEqual("", instance);
+            service.AudioWrite(instance, 4, null, 0);
+            Assert.Equal(0, service.SaveUserModel(instance));   // saving ends the engine's instance
+
+            var again = new EvalOptions { EngineVersion = "SEE41_cn", EvalType = "read_word", Id = "adapter" };
+            again.GetUserFields()["UserAdaptMode"] = "true";
+            again.GetUserFields()["EvalInstance"] = instance;
+            Assert.Equal("", service.EvaluateBegin(again, Paper("我", "wo3")));
+            Assert.Equal(-1, service.AudioWrite(instance, 2, new byte[2], 2));
+        }
+
+        [Fact]
         public void Pool_RefusesUnknownSessionsAndMissingIds()
         {
             var service = new lanmeNo.EngineService();

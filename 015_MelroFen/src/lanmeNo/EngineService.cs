@@ -51,6 +51,7 @@ namespace lanmeNo
             }
 
             OREBase engine = null;
+            string instance = null;
 
             try
             {
@@ -71,7 +72,7 @@ namespace lanmeNo
                             return string.Empty;
                         }
 
-                        string instance = userFields["EvalInstance"].ToString();
+                        instance = userFields["EvalInstance"].ToString();
 
                         engine = evalSessionPool.GetInstance(instance);
                         if (engine == null)
@@ -108,7 +109,7 @@ namespace lanmeNo
 
                     engine.UserAdaptMode = isUserAdaptMode;
 
-                    string instance = engine.CreateEvalInstacne(evalOptions.Id);
+                    instance = engine.CreateEvalInstacne(evalOptions.Id);
 
                     if (!String.IsNullOrEmpty(instance))
                     {
@@ -128,7 +129,7 @@ namespace lanmeNo
                 // Any nonzero code is treated as failure.
                 if (beginVal != 0)
                 {
-                    engine.Dispose();
+                    evalSessionPool.RemoveInstance(instance);
                     LogUtil.Log.Error("EngineService::EvaluateBegin, fail to begin evaluate session.");
                     return string.Empty;
                 }

@@ -29,8 +29,7 @@ namespace Model
             resourceMetaData.Properties.Type.Add(ResourceTypeMap.ReourcesUsageMap[resourceIndex.Usage]);
             resourceMetaData.Properties.Type.Add(ResourceTypeMap.ResourceTypesMap[resourceIndex.ResourceType]);
             // Comma text is split, e.g. "a,b" gives ["a","b"] and "" gives one empty entry. The
-            // reverse conversion stores this list as JSON text instead, so the two forms differ
-            // after a round trip.
+            // reverse conversion joins the list with commas again.
             resourceMetaData.Properties.BelongtoDirectroy.AddRange(resourceIndex.BelongToDirectory.Split(','));
             resourceMetaData.Date.CreateTime = resourceIndex.CreateTime;
             resourceMetaData.Date.LastModified = resourceIndex.LastModified;
@@ -74,7 +73,7 @@ namespace Model
                 resourceIndex.Title = resourceMetaData.General.Title;
                 resourceIndex.Size = resourceMetaData.General.Length;
                 resourceIndex.Author = resourceMetaData.General.Creator;
-                resourceIndex.BelongToDirectory = SerializeUtil.SerializeToJSON(resourceMetaData.Properties.BelongtoDirectroy);
+                resourceIndex.BelongToDirectory = string.Join(",", resourceMetaData.Properties.BelongtoDirectroy);
                 resourceIndex.BookCode = resourceMetaData.Properties.Book.FirstOrDefault();
                 resourceIndex.Code = resourceMetaData.Properties.Book.FirstOrDefault();
                 resourceIndex.Course = resourceMetaData.Properties.Course.FirstOrDefault();

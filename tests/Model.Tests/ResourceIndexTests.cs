@@ -55,5 +55,15 @@ namespace Model.Tests
             Assert.Equal(ResourceType.Video, back.ResourceType);
             Assert.Equal(ResourceUsage.TeachMaterial, back.Usage);
         }
+
+        [Fact]
+        public void DirectoriesSurviveTheGatewayMetadata()
+        {
+            var index = new ResourceIndex { ID = "r2", BelongToDirectory = "3,7", ResourceType = ResourceType.Video, Usage = ResourceUsage.TeachMaterial };
+
+            var back = ResourceConverter.ResourceMetaDataToResourceIndex(ResourceConverter.ResourceIndexToResourceMetaData(index));
+
+            Assert.Equal("3,7", back.BelongToDirectory);
+        }
     }
 }

@@ -24,7 +24,7 @@ namespace ResourceIO
             resourcePath = localResPath;
             if (dbConnection == null)
             {
-                this.dbConnection = new DBAccess(Path.Combine(), "");
+                this.dbConnection = new DBAccess(Path.Combine(localResPath, "localresources.dat"), "");
             }
             else
             {

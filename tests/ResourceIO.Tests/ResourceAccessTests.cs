@@ -42,6 +42,16 @@ namespace ResourceIO.Tests
         }
 
         [Fact]
+        public void AHelperWithoutAConnectionReadsTheResourceFoldersDatabase()
+        {
+            ResourceIndex index = StoreFixture.NewIndex("helper.txt", "H1", "B5");
+            ResourceAccess.ImportResource(f.NewFile("helper.txt", "hi"), index, ResourceCategory.EBook, false, null);
+
+            var helper = new LocalResourceHelper(null, Path.Combine(f.Root, "resources"));
+            Assert.Equal("helper.txt", helper.GetEBookTreeResourceProxy().GetResourceIndex(index.ID).Title);
+        }
+
+        [Fact]
         public void QueryMatchesKeywordsExactly()
         {
             foreach (string title in new[] { "a_b.txt", "axb.txt" })

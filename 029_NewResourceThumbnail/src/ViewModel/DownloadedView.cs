@@ -153,15 +153,14 @@ namespace NewResourceThumbnail.ViewModel
         }
 
         /// <summary>
-        /// A null list clears IsBusy and then throws. Null entries are logged and skipped, and only
-        /// indexes still reported as downloaded become items.
+        /// A null list adds nothing, as for an empty one. Null entries are logged and skipped, and
+        /// only indexes still reported as downloaded become items.
         /// </summary>
         private void PushResources(List<ResourceIndex> lstIndex,ref ObservableCollection<ResourceItem> resourceItems)
         {
             if (lstIndex == null)
             {
-                IsBusy = false;
-                throw new NullReferenceException(" ResourceAccess.GetDownloadedResource(ResourceCategory, paras, ref totalCount, -1, 15); 异常!");
+                return;
             }
 
             foreach (var indexInfo in lstIndex)

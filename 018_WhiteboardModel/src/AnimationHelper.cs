@@ -377,8 +377,9 @@ namespace WhiteboardModel
             if (element.Visibility == Visibility.Visible) return;
 
             // Replaces any existing RenderTransform and scales about the midpoint. A 300x200
-            // element scales about (150,100).
-            element.RenderTransform = new ScaleTransform(1.0, 1.0, element.Width / 2.0, element.Height / 2.0);
+            // element scales about (150,100). As in the toggles below, the laid-out size is used,
+            // and Width or Height while it is 0 (before layout or while collapsed).
+            element.RenderTransform = new ScaleTransform(1.0, 1.0, (element.ActualWidth == 0 ? element.Width : element.ActualWidth) / 2.0, (element.ActualHeight == 0 ? element.Height : element.ActualHeight) / 2.0);
             element.Visibility = Visibility.Visible;
 
             // Only the direct parent is made visible. A hidden parent would keep the child hidden.
@@ -418,7 +419,7 @@ namespace WhiteboardModel
         {
             // Unlike DisplayAnimation, there is no visibility check. An already hidden element
             // still gets a new transform and runs the shrink.
-            element.RenderTransform = new ScaleTransform(1.0, 1.0, element.Width / 2.0, element.Height / 2.0);
+            element.RenderTransform = new ScaleTransform(1.0, 1.0, (element.ActualWidth == 0 ? element.Width : element.ActualWidth) / 2.0, (element.ActualHeight == 0 ? element.Height : element.ActualHeight) / 2.0);
 
             DoubleAnimation scaleYAnimation = new DoubleAnimation()
             {
@@ -665,7 +666,7 @@ namespace WhiteboardModel
 
                 // This is the same 300 ms pop-in as DisplayAnimation, but the parent is shown
                 // first.
-                toolbar.RenderTransform = new ScaleTransform(1.0, 1.0, toolbar.Width / 2.0, toolbar.Height / 2.0);
+                toolbar.RenderTransform = new ScaleTransform(1.0, 1.0, (toolbar.ActualWidth == 0 ? toolbar.Width : toolbar.ActualWidth) / 2.0, (toolbar.ActualHeight == 0 ? toolbar.Height : toolbar.ActualHeight) / 2.0);
 
                 toolbar.Visibility = Visibility.Visible;
 

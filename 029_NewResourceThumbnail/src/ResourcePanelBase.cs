@@ -799,9 +799,9 @@ namespace NewResourceThumbnail
         private void DisplayAnimation()
         {
             // A fresh transform per call replaces any animation still running on the old one. The
-            // scale center is half of Width and Height, so growth is about the middle of the
-            // panel's set size.
-            RenderTransform = new ScaleTransform(1, 1, Width / 2, Height / 2);
+            // scale center is half of the laid-out size (Width and Height while it is 0, before
+            // layout or while collapsed), so growth is about the middle of the panel.
+            RenderTransform = new ScaleTransform(1, 1, (ActualWidth == 0 ? Width : ActualWidth) / 2, (ActualHeight == 0 ? Height : ActualHeight) / 2);
             // Made visible before the animation starts so the growth is seen.
             Visibility = Visibility.Visible;
             double duration = 300;
@@ -831,7 +831,7 @@ namespace NewResourceThumbnail
 
         private void HideAnimation()
         {
-            RenderTransform = new ScaleTransform(1, 1, Width / 2, Height / 2);
+            RenderTransform = new ScaleTransform(1, 1, (ActualWidth == 0 ? Width : ActualWidth) / 2, (ActualHeight == 0 ? Height : ActualHeight) / 2);
             double duration = 300;
             DoubleAnimation scaleYAnimation = new DoubleAnimation()
             {

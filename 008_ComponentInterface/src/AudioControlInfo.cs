@@ -108,7 +108,10 @@ namespace ComponentInterface
             {
                 sb.AppendLine(info.ToXML());
             }
-            sb.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                sb.AppendLine(Layout.ToXML());
+            }
             sb.AppendLine(string.Format("</{0}>",GetUITypeStr()));
             return sb.ToString();
         }

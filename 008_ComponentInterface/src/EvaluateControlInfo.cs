@@ -142,7 +142,10 @@ namespace ComponentInterface
             {
                 sb.AppendLine(GetInfo().ToXML());
             }
-            sb.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                sb.AppendLine(Layout.ToXML());
+            }
             foreach (var e in mEvents)
             {
                 sb.AppendLine(e.ToXML());

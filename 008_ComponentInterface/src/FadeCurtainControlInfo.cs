@@ -78,8 +78,8 @@ namespace ComponentInterface
         }
 
         /// <summary>
-        /// Needs a layout, since it is dereferenced; the fade curtain control is written when
-        /// present. Events follow them in parsed order.
+        /// The fade curtain control and the layout are written when present. Events follow them
+        /// in parsed order.
         /// </summary>
         public override string ToXML()
         {
@@ -92,7 +92,10 @@ namespace ComponentInterface
             {
                 buff.AppendLine(GetInfo().ToXML());
             }
-            buff.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                buff.AppendLine(Layout.ToXML());
+            }
 
             //Events
             foreach (EventInfo ev in mEvents)

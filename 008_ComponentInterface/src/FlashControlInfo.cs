@@ -108,7 +108,10 @@ namespace ComponentInterface
             {
                 sb.AppendLine(GetInfo().ToXML());
             }
-            sb.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                sb.AppendLine(Layout.ToXML());
+            }
             foreach (EventInfo ei in mEvents)
             {
                 sb.AppendLine(ei.ToXML());

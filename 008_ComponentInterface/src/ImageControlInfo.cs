@@ -80,7 +80,10 @@ namespace ComponentInterface
             {
                 sb.AppendLine(this.GetInfo().ToXML());
             }
-            sb.AppendLine(Layout.ToXML());
+            if (Layout != null)
+            {
+                sb.AppendLine(Layout.ToXML());
+            }
             foreach (var e in mEvents)
             {
                 sb.AppendLine(e.ToXML());

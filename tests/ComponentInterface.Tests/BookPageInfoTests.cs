@@ -127,47 +127,23 @@ namespace ComponentInterface.Tests
         }
 
         [Fact]
-        public void GeoPadWidgetWithoutALayoutIsSavedAndKeepsItsFile()
+        public void WidgetsWithoutALayoutAreSavedAndKeepTheirFiles()
         {
             Book book = BookWithSavedWidget();
             BookPageInfo page = BookPageInfo.Open(book, 0);
-            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
-                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:geopad id=\"g2\" bound=\"0;0;40;40\">" +
-                "<geopad src=\"shape.ggb\" /></eb:geopad></eb:absolutelayout>")).GroupUIInfos[0]);
+            page.LayoutInfo.GroupUIInfos.AddRange(LayoutControlInfo.Parse(page, Load(
+                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:geopad id=\"g2\" bound=\"0;0;40;40\"><geopad src=\"shape.ggb\" /></eb:geopad>" +
+                "<eb:note id=\"n1\" bound=\"0;0;40;40\"><note src=\"board.xml\" /></eb:note><eb:proc3rd id=\"p1\" bound=\"0;0;40;40\" src=\"lesson.docx\" />" +
+                "<eb:img id=\"i1\" bound=\"0;0;40;40\" /><eb:audio id=\"a2\" bound=\"0;0;40;40\" /><eb:flash id=\"f1\" bound=\"0;0;40;40\" />" +
+                "<eb:gallery id=\"l1\" bound=\"0;0;40;40\" /><eb:fadeCurtain id=\"c1\" bound=\"0;0;40;40\" /><eb:evaluate id=\"e1\" bound=\"0;0;40;40\" />" +
+                "</eb:absolutelayout>")).GroupUIInfos);
             page.Save();
 
-            var geoPad = (GeoPadControlInfo)BookPageInfo.Open(book, 0).GetGroup("g2");
-            Assert.Equal("shape.ggb", geoPad.Source);
-            Directory.Delete(DirectoryStructure.InstallPath, true);
-        }
-
-        [Fact]
-        public void NoteWidgetWithoutALayoutIsSavedAndKeepsItsFile()
-        {
-            Book book = BookWithSavedWidget();
-            BookPageInfo page = BookPageInfo.Open(book, 0);
-            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
-                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:note id=\"n1\" bound=\"0;0;40;40\">" +
-                "<note src=\"board.xml\" /></eb:note></eb:absolutelayout>")).GroupUIInfos[0]);
-            page.Save();
-
-            var note = (NoteControlInfo)BookPageInfo.Open(book, 0).GetGroup("n1");
-            Assert.Equal("board.xml", note.Source);
-            Directory.Delete(DirectoryStructure.InstallPath, true);
-        }
-
-        [Fact]
-        public void AttachmentWidgetWithoutALayoutIsSavedAndKeepsItsSource()
-        {
-            Book book = BookWithSavedWidget();
-            BookPageInfo page = BookPageInfo.Open(book, 0);
-            page.LayoutInfo.GroupUIInfos.Add(LayoutControlInfo.Parse(page, Load(
-                "<eb:absolutelayout xmlns:eb=\"EBookLib\"><eb:proc3rd id=\"p1\" bound=\"0;0;40;40\" src=\"lesson.docx\" />" +
-                "</eb:absolutelayout>")).GroupUIInfos[0]);
-            page.Save();
-
-            var attachment = (Process3rdInfo)BookPageInfo.Open(book, 0).GetGroup("p1");
-            Assert.Equal("lesson.docx", attachment.Source);
+            BookPageInfo saved = BookPageInfo.Open(book, 0);
+            Assert.Equal("shape.ggb", ((GeoPadControlInfo)saved.GetGroup("g2")).Source);
+            Assert.Equal("board.xml", ((NoteControlInfo)saved.GetGroup("n1")).Source);
+            Assert.Equal("lesson.docx", ((Process3rdInfo)saved.GetGroup("p1")).Source);
+            Assert.All(new[] { "i1", "a2", "f1", "l1", "c1", "e1" }, id => Assert.NotNull(saved.GetGroup(id)));
             Directory.Delete(DirectoryStructure.InstallPath, true);
         }
 

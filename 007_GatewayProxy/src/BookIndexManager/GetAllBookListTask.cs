@@ -94,7 +94,7 @@ namespace GatewayProxy.BookIndexManager
         {
             Hashtable requestParams = base.GetPostParamsTable(str);
             // The value is the literal JSON {"code":1}. For a GET it goes into the query string,
-            // percent-encoded by GetPostData.
+            // form-encoded by GetPostData.
             requestParams.Add("fields",@"{""code"":1}");
             return requestParams;
         }

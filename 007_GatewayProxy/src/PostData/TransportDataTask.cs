@@ -235,9 +235,9 @@ namespace GatewayProxy.PostData
                 if (val != null)
                 {
                     string tem = val.ToString();
-                    // The value is percent-encoded, so '&', '=', '#', '%' and '+' in it reach the
-                    // server as part of the value ('+' as %2B, not read as a space).
-                    tem = Uri.EscapeDataString(tem);
+                    // The value is form-encoded, as in the POST body, so '&', '=', '#', '%' and '+'
+                    // in it reach the server as part of the value ('+' as %2b, not read as a space).
+                    tem = System.Web.HttpUtility.UrlEncode(tem);
                     str += string.Format("&{0}={1}", en.Key.ToString(), tem);
                 }
             }

@@ -272,8 +272,10 @@ namespace ResourceIO.Tests
             int last = -1;
             try
             {
-                string local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "",
-                    (id, action, progress, status, data) => { last = status; ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote); });
+                string local = null;
+                var download = System.Threading.Tasks.Task.Run(() => local = ResourceAccess.GetResourceFile(ResourceCategory.Remote, index.ID, "",
+                    (id, action, progress, status, data) => { last = status; ResourceAccess.CancelDownloadFile(index.ID, ResourceCategory.Remote); }));
+                Assert.True(download.Wait(20000));
                 Assert.Equal("", local);
             }
             finally

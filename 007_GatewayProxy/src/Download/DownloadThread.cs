@@ -54,13 +54,15 @@ namespace GatewayProxy.Download
 
         public override void ThreadStart()
         {
+            // Set before the thread runs, so a cancel or suspend that comes first is not
+            // overwritten.
+            this.ThreadStateCode = TaskErrorCode.Start_Ok;
             thisThread = new Thread(new ThreadStart(this.ThreadDownLoad));
             thisThread.Start();
         }
 
         public void ThreadDownLoad()
         {
-            this.ThreadStateCode = TaskErrorCode.Start_Ok;
             byte[] downBuffer = new byte[4096];
             try
             {

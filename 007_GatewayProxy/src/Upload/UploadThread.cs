@@ -47,6 +47,9 @@ namespace GatewayProxy.Upload
 
         public override void ThreadStart()
         {
+            // Set before the thread runs, so a cancel or suspend that comes first is not
+            // overwritten.
+            ThreadStateCode = TaskErrorCode.Start_Ok;
             Thread upload_thread = new Thread(ThreadUpload);
             upload_thread.Start();
         }
@@ -54,7 +57,6 @@ namespace GatewayProxy.Upload
 
         private void ThreadUpload()
         {
-            ThreadStateCode = TaskErrorCode.Start_Ok;
             StreamReader requestReader = null;
             Stream responseStream = null;
             HttpWebResponse response = null;

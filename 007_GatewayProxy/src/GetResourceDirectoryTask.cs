@@ -33,6 +33,10 @@ namespace GatewayProxy
                 param.Add("productid", paramsTable["productid"].ToString());
             if (paramsTable.Contains("enabbr"))               //属性英文名
                 param.Add("enabbr", paramsTable["enabbr"].ToString());
+            if (paramsTable.Contains("lastmodifytime"))
+                param.Add("lastmodifytime", paramsTable["lastmodifytime"].ToString());
+            if (paramsTable.Contains("filemeta"))
+                param.Add("filemeta", paramsTable["filemeta"].ToString());
             return param;
         }
 

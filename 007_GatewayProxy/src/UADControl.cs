@@ -1460,6 +1460,8 @@ namespace GatewayProxy
             objParam.Add("Method", HttpMethod.PUT);
             objParam.Add("ResourceView", ResourceView.RESOURCE_DIRECTORY_RESOURCEVIEW);
             objParam.Add("productid", "bbt");
+            objParam.Add("lastmodifytime", timestamp);
+            objParam.Add("filemeta", resourceDir);
             TaskInfos info = null;
             info = _pool.StartNewTask(objParam, TaskType.GetResourceDirectory, ServiceUri).GetTaskInfos();
             string resDir = info.TaskResult as string;

@@ -578,6 +578,8 @@ namespace GatewayServer
                 Reply(r.Ctx, 200, "1");
                 return;
             }
+            // A PUT changes the tree's meta and answers with the tree, as a GET does.
+            if (r.Method == "PUT") File.WriteAllText(Store("treemeta.json"), r["filemeta"] ?? "");
             // A store with no tree uploaded yet holds an empty one.
             var root = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject { ["nodes"] = new JArray() };
             Reply(r.Ctx, 200, new JObject { ["data"] = new JArray(new JObject { ["root"] = root }) }.ToString());

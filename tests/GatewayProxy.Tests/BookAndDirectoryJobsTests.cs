@@ -49,7 +49,8 @@ namespace GatewayProxy.Tests
             Assert.Contains("\"g1\"", library);
             Assert.Contains("\"b1\"", library);
             Assert.Contains("Grade 1", c.GetResourceCategory("grade"));
-            Assert.Contains("\"g1\"", c.UpdateResourceDirectory("1", ""));
+            Assert.Contains("\"g1\"", c.UpdateResourceDirectory("2", "{\"name\":\"renamed\"}"));
+            Assert.Equal("{\"name\":\"renamed\"}", File.ReadAllText(Path.Combine(f.Dir, "store", "treemeta.json")));
             Assert.Equal(new[] { "b1" }, c.GetBooksResourceStatistics().Keys);
 
             ResourceJobsTests.Upload(f, "aud-1", "b1", 100);

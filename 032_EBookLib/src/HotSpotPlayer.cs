@@ -389,14 +389,14 @@ namespace EBookLib
         /// </summary>
         public new void Stop()
         {
+            Hotspot stoppedHotspot = this.hotspot;
             base.Stop();
             alternatePlayer.Stop();
             this.IsPlaying = false;
             if (hotspot != null)
             {
                 hotspot.State = HotspotState.Normal;
-                // Cleared before the event below, so Stop's HotSpotPlayEnded always carries a null
-                // hotspot.
+                // Cleared before the event below, which still carries the stopped hotspot.
                 this.Hotspot = null;
 
                 this.Source = null;
@@ -405,7 +405,7 @@ namespace EBookLib
             // 如果注册了事件则发出播放完成或失败的事件
             if (this.HotSpotPlayEnded != null)
             {
-                HotSpotPlayEndedEventArgs hotSpotPlayEndedEventArgs = new HotSpotPlayEndedEventArgs(this.hotspot);
+                HotSpotPlayEndedEventArgs hotSpotPlayEndedEventArgs = new HotSpotPlayEndedEventArgs(stoppedHotspot);
                 this.HotSpotPlayEnded(this, hotSpotPlayEndedEventArgs);
             }
         }

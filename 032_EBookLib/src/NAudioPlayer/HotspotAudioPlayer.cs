@@ -307,6 +307,7 @@ namespace EBookLib.NAudioPlayer
         /// </summary>
         public new void Stop()
         {
+            Hotspot stoppedHotspot = _hotspot;
             base.Stop();
             IsPlaying = false;
             if (Hotspot != null)
@@ -322,9 +323,8 @@ namespace EBookLib.NAudioPlayer
             if (_hotSpotPlayEnded != null)
             {
 
-                // When a hotspot was attached it has already been cleared above, so listeners
-                // receive null here.
-                HotSpotPlayEndedEventArgs args = new HotSpotPlayEndedEventArgs(_hotspot);
+                // The hotspot was cleared above, so listeners receive the one that was stopped.
+                HotSpotPlayEndedEventArgs args = new HotSpotPlayEndedEventArgs(stoppedHotspot);
 
                 _hotSpotPlayEnded(this, args);
             }
